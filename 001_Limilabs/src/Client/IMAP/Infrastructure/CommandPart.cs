@@ -1,0 +1,11 @@
+using Limilabs.Infrastructure;
+
+namespace Limilabs.Client.IMAP.Infrastructure
+{
+    /// <summary>
+    /// Holds single part of a command.
+    /// </summary>
+    class CommandPart
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Lanlavik.Progiciel.Data.Licence
+{
+    /// <summary>
+    /// Collection des Activity
+    /// </summary>
+    public class ActivityCollection : NamedValueCollection<Activity>
+    { 
+    }
+}

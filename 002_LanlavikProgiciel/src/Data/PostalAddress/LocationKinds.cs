@@ -1,0 +1,28 @@
+using System;
+using Lanlavik.Data;
+using Lanlavik.Resources;
+using Lanlavik.Progiciel.Data.Helpers;
+
+namespace Lanlavik.Progiciel.Data.PostalAddress
+{
+
+    /// <summary>
+    /// Differents kinds of location / address
+    /// </summary>
+	[Flags]
+	public enum LocationKinds
+    {
+        /// <summary>
+        /// Cities
+        /// </summary>
+        Cities = 0x1,
+        /// <summary>
+        /// Region level2 (called canton in france)
+        /// </summary>
+        RegionsLevel2 = 0x2,
+        /// <summary>
+        /// None
+        /// </summary>
+        None = 0x4
+    }
+}

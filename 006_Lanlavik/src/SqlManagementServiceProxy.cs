@@ -1,0 +1,20 @@
+using Lanlavik.ServiceModel;
+
+namespace Lanlavik
+{
+	/// <summary>
+	/// Proxy for ISqlManagementService; it adds nothing to the base helper and only exposes the
+	/// parameterless constructor.
+	/// </summary>
+	public class SqlManagementServiceProxy : ServiceProviderHelper<ISqlManagementService>
+	{
+		#region Constructors
+		public SqlManagementServiceProxy() 
+			: base()
+		{
+		}
+
+
+		#endregion
+	}
+}

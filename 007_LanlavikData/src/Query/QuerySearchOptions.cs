@@ -1,0 +1,11 @@
+using Lanlavik.Data.Query.Internal;
+
+namespace Lanlavik.Data.Query
+{
+    /// <summary>
+    /// Adds nothing to the shared options; it stands as a separate type for search queries.
+    /// </summary>
+    public class QuerySearchOptions : QueryOptionsBase
+    {
+    }
+}

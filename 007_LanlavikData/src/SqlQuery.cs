@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+using Lanlavik.Formatting;
+
+namespace Lanlavik.Data
+{
+    /// <summary>
+    /// Serialized with the data contract serializer; only the marked members are sent.
+    /// </summary>
+    [DataContract]
+    public class SqlQuery
+    {
+        [DataMember]
+        public string CommandText { get; set; }
+
+        [DataMember]
+        public string StackTrace { get; set; }
+
+        [DataMember]
+        public DateTime ExecutedDate { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Lanlavik.ServiceModel.Configuration
+{
+    /// <summary>
+    /// Deployment groups keyed by name.
+    /// </summary>
+    class DeploymentGroupDictionary : Dictionary<string, DeploymentGroup>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanlavik.ServiceModel.Configuration
+{
+    interface IContractForWcf
+    {
+        string Name { get; }
+
+        string ImplementationType { get; }
+    }
+}

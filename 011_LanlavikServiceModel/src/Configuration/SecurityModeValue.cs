@@ -1,0 +1,9 @@
+namespace Lanlavik.ServiceModel.Configuration
+{
+    internal enum SecurityModeValue
+    {
+        Default,
+        On,
+        Off
+    }
+}

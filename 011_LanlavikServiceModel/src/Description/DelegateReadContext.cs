@@ -1,0 +1,4 @@
+namespace Lanlavik.ServiceModel.Description
+{
+    public delegate void DelegateReadContext<TClientContext>(TClientContext clientContext) where TClientContext : ContextBase;
+}

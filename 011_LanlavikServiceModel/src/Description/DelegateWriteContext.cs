@@ -1,0 +1,4 @@
+namespace Lanlavik.ServiceModel.Description
+{
+    public delegate void DelegateWriteContext<TClientContext>(TClientContext clientContext) where TClientContext : ContextBase;
+}

@@ -1,0 +1,14 @@
+using Lanlavik.Data;
+using Lanlavik.ServiceModel.Diagnostics;
+using Lanlavik.ServiceModel.Serialization;
+using Microsoft.Extensions.Logging;
+
+namespace Lanlavik.ServiceModel
+{
+    interface IServiceProviderForMWC
+    {
+		bool IsCurrentThreadOwner { get; }
+
+        ClientContextBase ClientContext { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lanlavik.ServiceModel.Security
+{
+    public interface ITokensContextAccessor
+    {
+        TokensContext TokensContext { get; set; }
+    }
+}

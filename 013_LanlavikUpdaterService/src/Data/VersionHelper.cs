@@ -1,0 +1,13 @@
+using System;
+
+namespace Lanlavik.UpdaterService.Data
+{
+    public static class VersionHelper
+    {
+        public static Version WithoutRevision(this Version version)
+        {
+            Requires.NotNull(version, nameof(version));
+            return new Version(version.Major, version.Minor, version.Build);
+        }
+    }
+}

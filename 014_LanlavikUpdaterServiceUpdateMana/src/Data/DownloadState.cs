@@ -1,0 +1,12 @@
+namespace Lanlavik.UpdaterService.UpdateManager.Data
+{
+    /// <summary>
+    /// Values are stored as numbers, so they must not be renumbered.
+    /// </summary>
+    public enum DownloadState
+    {
+        Downloading = 0,
+        DownloadInError = 1,
+        Downloaded = 2,
+    }
+}
