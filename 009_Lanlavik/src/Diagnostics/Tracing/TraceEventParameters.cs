@@ -1,0 +1,9 @@
+namespace Lanlavik.Diagnostics.Tracing
+{
+    /// <summary>
+    /// Parameters of Trace.TrackEvent.
+    /// </summary>
+    public class TraceEventParameters : TraceParametersBase
+    {
+    }
+}

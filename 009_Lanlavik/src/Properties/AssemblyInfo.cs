@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("ZALNETRO.ServiceModel.Framework")]
+[assembly: InternalsVisibleTo("Backend.Tests")]
