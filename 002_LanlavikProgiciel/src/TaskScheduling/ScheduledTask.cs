@@ -1,5 +1,4 @@
 using System;
-using Lanlavik.Progiciel.Mobile.Data.Interface.V1;
 using System.Runtime.Serialization;
 
 namespace Lanlavik.Progiciel.TaskScheduling

@@ -1,13 +1,10 @@
 using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
-using Lanlavik.Progiciel.Data.Applications;
 using Lanlavik.Progiciel.Data.Domain;
-using Lanlavik.Progiciel.Data.Domain.Search;
 using System;
 using System.IO;
 using System.Reflection;
-using Lanlavik.Progiciel.Data.Migration;
 using Lanlavik.Progiciel.Configuration;
 using System.Text;
 

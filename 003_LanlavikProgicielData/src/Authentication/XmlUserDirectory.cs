@@ -46,17 +46,11 @@ namespace Lanlavik.Progiciel.Data.Authentication
         /// </summary>
         protected void Load()
         {
-            if (File.Exists(_XMLDomainsFilePath))
+            // An empty Domains.xml registers no domains; Users.xml is still read.
+            if (File.Exists(_XMLDomainsFilePath) && new FileInfo(_XMLDomainsFilePath).Length != 0)
             {
                 using (FileStream fs = new FileStream(_XMLDomainsFilePath, FileMode.Open, FileAccess.Read))
                 {
-                    // An empty Domains.xml returns from Load at once, so Users.xml is not read in
-                    // that case.
-                    if (fs.Length == 0)
-                    {
-                        return;
-                    }
-
                     // The file must hold a List<DomainDescription> as written by Save; any other
                     // content makes ReadObject throw.
                     DataContractSerializer blDomainSerializer = new DataContractSerializer(typeof(List<DomainDescription>));

@@ -42,7 +42,8 @@ namespace Lanlavik.Progiciel.Data.Domain
 
         FromFiles = 1,
 
-        FromCode = 2
+        FromCode = 2,
+        TopoBase = 3
     }
 
     /// <summary>

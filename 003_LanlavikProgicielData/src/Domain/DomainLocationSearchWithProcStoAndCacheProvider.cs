@@ -1,6 +1,5 @@
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
-using Lanlavik.MWC.Data.Providers.Factory;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -73,7 +72,7 @@ namespace Lanlavik.Progiciel.Data.Domain
                 string dataSource = dataSources[i];
                 // The element is copied into a local so the lambda captures this server and not
                 // the loop variable.
-                dataSourceTasks[i] = Task.Factory.StartNew(
+                dataSourceTasks[i] = System.Threading.Tasks.Task.Factory.StartNew(
                     () => GetDomainsCached(dataSource, applicationName, clientId, domainId, dataSetLabel));
             }
 
@@ -83,7 +82,7 @@ namespace Lanlavik.Progiciel.Data.Domain
 
             try
             {
-                isOk = Task.WaitAll(dataSourceTasks, maxWaitingMs);
+                isOk = System.Threading.Tasks.Task.WaitAll(dataSourceTasks, maxWaitingMs);
             }
             catch (AggregateException exception)
             {
@@ -126,7 +125,7 @@ namespace Lanlavik.Progiciel.Data.Domain
                 try
                 {
                     // We wait for *much* more waiting! it looks crapy
-                    Task.WaitAll(dataSourceTasks);
+                    System.Threading.Tasks.Task.WaitAll(dataSourceTasks);
                     isOk = true;
                 }
                 catch (AggregateException exception)

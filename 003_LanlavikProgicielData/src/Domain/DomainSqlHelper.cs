@@ -18,6 +18,8 @@ using DatabaseRef = Lanlavik.Data.BusinessErrorKinds.DatabaseRef;
 
 namespace Lanlavik.Progiciel.Data.Domain
 {
+    using Configuration = Lanlavik.Configuration;
+
     /// <summary>
     /// Classe portant les fonctions statiques de manipulation d'un domaine.
     /// </summary>

@@ -1,5 +1,4 @@
 using Lanlavik.Data;
-using Lanlavik.Data.Searching;
 using System.Collections.Generic;
 
 namespace Lanlavik.Progiciel.Data.Domain

@@ -12,7 +12,6 @@ using Lanlavik.Data.Internal;
 using Lanlavik.Data.SqlClient;
 using Lanlavik.Diagnostics;
 using Lanlavik.Progiciel.Data.Domain;
-using Lanlavik.Progiciel.Data.License;
 using Lanlavik.Progiciel.Data.Licence;
 using Lanlavik.Security;
 

@@ -1,4 +1,3 @@
-using Lanlavik.Database;
 using Lanlavik.Progiciel.Data.Authentication;
 using Lanlavik.Progiciel.ServiceModel;
 

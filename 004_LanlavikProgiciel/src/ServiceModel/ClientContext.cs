@@ -3,7 +3,6 @@ using System.ServiceModel;
 using System.Text;
 
 using Lanlavik.Data.Internal.ServiceModel;
-using Lanlavik.Data.SimpleIDbTransactionManager;
 using Lanlavik.Progiciel.Data.Domain;
 using Lanlavik.Progiciel.Data.Licence;
 using Lanlavik.Progiciel.ServiceModel.Description;

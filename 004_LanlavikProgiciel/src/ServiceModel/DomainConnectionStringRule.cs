@@ -5,13 +5,10 @@ using System.Data.SqlClient;
 using System.Globalization;
 using System.ServiceModel;
 using Lanlavik.Data;
-using Lanlavik.Data.SimpleIDbTransactionManager;
 using Lanlavik.Data.SqlClient;
 using Lanlavik.Progiciel.Data.Domain;
 using Lanlavik.Progiciel.Data.Licence;
-using Lanlavik.Progiciel.IdentityModel.Helpers;
 using Lanlavik.Progiciel.ServiceModel;
-using Lanlavik.Progiciel.ServiceModel.Helpers;
 using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.Configuration;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Lanlavik.Data;
 using Lanlavik.Progiciel.Authentication;
-using Lanlavik.Progiciel.Authentication.Common;
 using Lanlavik.Progiciel.Data.Domain;
 
 namespace Lanlavik.Progiciel.Data.Authentication

@@ -5,8 +5,6 @@ using System.Globalization;
 using Lanlavik.Data.Backup;
 using Lanlavik.Data.Package;
 using Lanlavik.Data.Process;
-using Lanlavik.Data.Diagnostics;
-using Lanlavik.Progiciel.Data.Component;
 using Lanlavik.Progiciel.Data.Authentication;
 using Lanlavik.Progiciel.Data.Domain;
 

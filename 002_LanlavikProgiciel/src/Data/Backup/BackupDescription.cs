@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 
 using Lanlavik.Data;
 using Lanlavik.Data.Internal;
-using Lanlavik.Progiciel.Data.Component;
 using Lanlavik.Progiciel.Data.Domain;
 using Lanlavik.Data.Backup;
 using Lanlavik.Data.Package;

@@ -40,6 +40,15 @@ namespace Lanlavik.Progiciel.Data.Backup
         /// </summary>
         [EnumMember]
         [EnumValueDescription("CommandLine", ResourcesSource.Framework)]
-        CommandLine = 0x10
+        CommandLine = 0x10,
+        [EnumMember]
+        [EnumValueDescription("UserTurnOver", ResourcesSource.Framework)]
+        UserTurnOver = 0x20,
+        [EnumMember]
+        [EnumValueDescription("UserCurrent", ResourcesSource.Framework)]
+        UserCurrent = 0x40,
+        [EnumMember]
+        [EnumValueDescription("UserForeFatherBackup", ResourcesSource.Framework)]
+        UserForeFatherBackup = 0x80
     }
 }

@@ -16,6 +16,12 @@ namespace Lanlavik.Progiciel.Data.Domain
         /// <summary>
         /// State auto close on
         /// </summary>
-        AutoCloseOn
+        AutoCloseOn,
+        Online,
+        Restoring,
+        Floating,
+        Fermeture,
+        Active,
+        Disabled
     }
 }

@@ -21,6 +21,8 @@ namespace Lanlavik.Progiciel.Data.Domain
         /// Dedicated hosting.
         /// </summary>
         [EnumValueDescription(null, "Dedicated")]
-        Dedicated
+        Dedicated,
+        [EnumValueDescription(null, "Cloud")]
+        Cloud
     }
 }

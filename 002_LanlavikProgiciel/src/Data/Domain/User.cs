@@ -5,6 +5,8 @@ using Lanlavik.Data;
 
 namespace Lanlavik.Progiciel.Data.Domain
 {
+    using Security = Lanlavik.Security;
+
     /// <summary>
     /// Représente un utilisateur d'un domaine et l'information de domaine associée
     /// </summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Lanlavik.Data.Collections;
-using Lanlavik.Progiciel.Data.Library;
 using Lanlavik.Rights;
 
 namespace Lanlavik.Progiciel.Data.HelpVideos

@@ -29,5 +29,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         /// </summary>
         [EnumValueDescription("School", ResourcesSource.Framework)]
         School = 3,
+        [EnumValueDescription("Mandat", ResourcesSource.Framework)]
+        Mandat = 4,
     }
 }

@@ -54,9 +54,8 @@ namespace Lanlavik.Progiciel.Data.Licence
 		{
 			get
 			{
-				// The delegate is invoked on each access, and the private key must have been
-				// registered first.
-				return _signingPrivateKey.GetKey();
+				// The delegate is invoked on each access; null while no private key is registered.
+				return _signingPrivateKey == null ? null : _signingPrivateKey.GetKey();
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace Lanlavik.Progiciel.Data.Licence
     class TextLicenceWriter : BinaryBlockWriter
     {
         private readonly string _textLicence;
-        private BinaryBlock.BinaryBlock _currentBloc;
+        private IO.BinaryBlock.BinaryBlock _currentBloc;
         BinaryBlockWriter currentWriter = null;
 
         enum SyntaxElement
@@ -53,7 +53,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             LicenceWriter writer = new LicenceWriter();
             currentWriter = writer;
-            Stack<BinaryBlock.BinaryBlock> blockStack = new Stack<BinaryBlock.BinaryBlock>();
+            Stack<IO.BinaryBlock.BinaryBlock> blockStack = new Stack<IO.BinaryBlock.BinaryBlock>();
 
             StringReader stringReader = new StringReader(_textLicence);
             List<string> lines = getLines(stringReader);
@@ -82,7 +82,7 @@ namespace Lanlavik.Progiciel.Data.Licence
                     }
                     else
                     {
-                        _currentBloc = new BinaryBlock.BinaryBlock(getParent(), nouveau);
+                        _currentBloc = new IO.BinaryBlock.BinaryBlock(getParent(), nouveau);
                     }
                 }
                 else if (sansWhiteSpace.Equals("END", StringComparison.OrdinalIgnoreCase))

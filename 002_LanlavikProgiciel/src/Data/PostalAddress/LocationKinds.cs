@@ -1,7 +1,6 @@
 using System;
 using Lanlavik.Data;
 using Lanlavik.Resources;
-using Lanlavik.Progiciel.Data.Helpers;
 
 namespace Lanlavik.Progiciel.Data.PostalAddress
 {

@@ -1,6 +1,5 @@
 using Lanlavik.Data;
 using Lanlavik.Resources;
-using Lanlavik.Progiciel.Data.Helpers;
 
 namespace Lanlavik.Progiciel.Data.PostalAddress
 {

@@ -230,7 +230,7 @@ namespace Lanlavik.Progiciel.Data.Documents.PlatformConnector
             BusinessResult<Stream> br = new BusinessResult<Stream>();
             // Runs the call on the thread pool and waits, so the caller's synchronization context
             // is not captured by the await.
-            Task.Run(async () =>
+            System.Threading.Tasks.Task.Run(async () =>
             {
                 br = await _documentApiCaller.GetStreamAsync(url);
             }).Wait();

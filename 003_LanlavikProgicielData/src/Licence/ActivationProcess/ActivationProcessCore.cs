@@ -4,7 +4,6 @@ using Lanlavik.Data;
 using Lanlavik.Diagnostics;
 using System.IO;
 using Lanlavik.Globalization;
-using Lanlavik.Client;
 using System.Globalization;
 
 namespace Lanlavik.Progiciel.Data.Licence.ActivationProcess
@@ -38,7 +37,7 @@ namespace Lanlavik.Progiciel.Data.Licence.ActivationProcess
             if (data == null)
                 throw new ArgumentNullException("data");
             this.Data = data;
-            this.Data.CurrentStep = ProtectionStep.Activation;
+            this.Data.CurrentStep = ProtectionStep.Activating;
         }
         //licenceId & machineId must be assigned, because activation process activates a unique licenceId for a unique machineId
         public void ActivateLicence()

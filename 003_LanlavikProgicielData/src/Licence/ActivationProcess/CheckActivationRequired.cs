@@ -30,7 +30,7 @@ namespace Lanlavik.Progiciel.Data.Licence.ActivationProcess
 
             ApplicationVersion = GetCompleteVersion(applicationVersion);
 
-            Data.CurrentStep = ProtectionStep.LicenceActivation;
+            Data.CurrentStep = ProtectionStep.CheckingActivationRequired;
         }
 
         /// <summary>

@@ -72,8 +72,8 @@ namespace Lanlavik.Progiciel.Data.Licence.CheckVolumes
             }
             else
             {
-                if (uvd != null && checkUsedVolumesData.UsedVolumesData.ExhaustedVolumes != null)
-                    ret = (bool)checkUsedVolumesData.UsedVolumesData.ExhaustedVolumes;
+                if (uvd != null && uvd.ExhaustedVolumes != null)
+                    ret = (bool)uvd.ExhaustedVolumes;
                 else
                     ret = false;
             }
@@ -302,10 +302,10 @@ namespace Lanlavik.Progiciel.Data.Licence.CheckVolumes
                 else
                 {
                     BusinessResult br2 = new BusinessResult();
-                    _monthlyUsedVolumesDataProvider.SetMonthlyUsedVolumeCollections(_checkUsedVolumesData.Licence.LicenceId, DateTime.Today, monthlyUsedVolumes, ref br2);
+                    _monthlyUsedVolumesDataProvider.SetMonthlyUsedVolumeCollections(_checkUsedVolumesData.Licence.LicenceId, DateTime.Today, monthlyUsedVolumes, out br2);
                     br.Merge(br2);//recuperation des exceptions remonté
                     BusinessResult br3 = new BusinessResult();
-                    _monthlyUsedVolumesDataProvider.SetDelayBeforePeriodicVolumesReporting(DateTime.Now.AddDays(LicenceConstants.DelayBeforePeriodicVolumesReportingExhausted), _checkUsedVolumesData.Licence, ref br3);
+                    _monthlyUsedVolumesDataProvider.SetDelayBeforePeriodicVolumesReporting(DateTime.Now.AddDays(LicenceConstants.DelayBeforePeriodicVolumesReportingExhausted), _checkUsedVolumesData.Licence, out br3);
                     br.Merge(br3);
                 }
             }

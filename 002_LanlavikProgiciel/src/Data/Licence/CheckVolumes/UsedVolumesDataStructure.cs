@@ -43,7 +43,7 @@ namespace Lanlavik.Progiciel.Data.Licence.CheckVolumes
         internal virtual void Write(UsedVolumesData usedVolumesData)
         {
             UsedVolumesDataWriter br = new UsedVolumesDataWriter();
-            using (BinaryBlock.BinaryBlock header = new BinaryBlock.BinaryBlock(br, BinaryBlockKind.Header))
+            using (IO.BinaryBlock.BinaryBlock header = new IO.BinaryBlock.BinaryBlock(br, BinaryBlockKind.Header))
             {
                 // The header holds the format version, which the reader checks against
                 // GetBlockStructure; changing it needs a matching case there.
@@ -53,24 +53,24 @@ namespace Lanlavik.Progiciel.Data.Licence.CheckVolumes
             // Field order inside each block must match the Dequeue order in
             // UsedVolumesDataReader.HandledBlock, because values are read back by position and not
             // by name.
-            using (BinaryBlock.BinaryBlock fixedBlock = new BinaryBlock.BinaryBlock(br, BinaryBlockKind.MutableData, DynamicDataRefPos))
+            using (IO.BinaryBlock.BinaryBlock fixedBlock = new IO.BinaryBlock.BinaryBlock(br, BinaryBlockKind.MutableData, DynamicDataRefPos))
             {
                 // The payload is encrypted with the first key of KeysStore, nested inside the
                 // mutable block at DynamicDataRefPos.
-                using (BinaryBlock.BinaryBlock cryptedBlock = new CryptedBinaryBlock(fixedBlock, KeysStore<UsedVolumesData>.CryptingKeys[0].GetKey()))
+                using (IO.BinaryBlock.BinaryBlock cryptedBlock = new CryptedBinaryBlock(fixedBlock, KeysStore<UsedVolumesData>.CryptingKeys[0].GetKey()))
                 {
-                    using (BinaryBlock.BinaryBlock usedVolumesInformations = new BinaryBlock.BinaryBlock(cryptedBlock, BinaryBlockKind.UsedVolumesInformations))
+                    using (IO.BinaryBlock.BinaryBlock usedVolumesInformations = new IO.BinaryBlock.BinaryBlock(cryptedBlock, BinaryBlockKind.UsedVolumesInformations))
                     {
                         //-----------------------------
                         // Write used volume informations.
                         //-----------------------------
                         usedVolumesInformations.Write(usedVolumesData.LastCheck);
                         usedVolumesInformations.Write(usedVolumesData.ExhaustedVolumes);
-                        using (BinaryBlock.BinaryBlock usedVolumes = new BinaryBlock.BinaryBlock(usedVolumesInformations, BinaryBlockKind.UsedVolumes))
+                        using (IO.BinaryBlock.BinaryBlock usedVolumes = new IO.BinaryBlock.BinaryBlock(usedVolumesInformations, BinaryBlockKind.UsedVolumes))
                         {
                             foreach (UsedVolume volume in usedVolumesData.UsedVolumes)
                             {
-                                using (BinaryBlock.BinaryBlock usedVolume = new BinaryBlock.BinaryBlock(usedVolumes, BinaryBlockKind.UsedVolume))
+                                using (IO.BinaryBlock.BinaryBlock usedVolume = new IO.BinaryBlock.BinaryBlock(usedVolumes, BinaryBlockKind.UsedVolume))
                                 {
                                     usedVolume.Write(volume.Code);
                                     usedVolume.Write(volume.Value);
@@ -86,7 +86,7 @@ namespace Lanlavik.Progiciel.Data.Licence.CheckVolumes
                                     //------------------------
                                     if (volume.Activity != null && !string.IsNullOrEmpty(volume.Activity.Code))
                                     {
-                                        using (BinaryBlock.BinaryBlock activity = new BinaryBlock.BinaryBlock(usedVolume, BinaryBlockKind.Activity))
+                                        using (IO.BinaryBlock.BinaryBlock activity = new IO.BinaryBlock.BinaryBlock(usedVolume, BinaryBlockKind.Activity))
                                         {
                                             //-----------------------------
                                             // Write the activity code.

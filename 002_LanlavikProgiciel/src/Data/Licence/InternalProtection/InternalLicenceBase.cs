@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 
-using Lanlavik.Crypto;
 
 using Lanlavik.Progiciel.Data.Licence.IO.BinaryBlock;
 

@@ -26,6 +26,7 @@ namespace Lanlavik.Progiciel.Data.Licence.IO.BinaryBlock
         NullableInt64 = 0x0d,
         NullableDecimal = 0x0e,
         Unknown = 0xff,
+        Composite = 0x100,
         /// <summary>
         /// Values above 0xff are structural block kinds; they cannot fit in a single byte.
         /// </summary>
