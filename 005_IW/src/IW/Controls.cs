@@ -9,8 +9,7 @@ using Microsoft.Xna.Framework.Audio;
 namespace IW
 {
     /// <summary>
-    /// Key-binding menu. Menu item i edits controls[i + 1]; slot 0 and slots after 8 are never
-    /// loaded or saved.
+    /// Key-binding menu. Menu item i edits controls[i + 1]; slot 0 is never loaded or saved.
     /// </summary>
     class Controls
     {
@@ -69,12 +68,12 @@ namespace IW
         {
             string str;
             str = "X";
-            // controls.cfg must exist with at least eight Keys names; a missing file, short file
-            // or unknown name throws, and the constructor calls this.
+            // controls.cfg must exist with ten Keys names (slots 1 to 10); a missing file, short
+            // file or unknown name throws, and the constructor calls this.
             using (StreamReader sr = new StreamReader("controls.cfg"))
             {
 
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < 10; i++)
                 {
                    
                    str= sr.ReadLine();
@@ -85,11 +84,11 @@ namespace IW
         }
         public void saveSettings()
         {
-            // Writes slots 1 to 8 in the order loadSettings reads them; unbound slots are written
+            // Writes slots 1 to 10 in the order loadSettings reads them; unbound slots are written
             // as None, which parses back.
             TextWriter tw = new StreamWriter("controls.cfg");
             
-            for (int i = 1; i < 9; i++)
+            for (int i = 1; i < 11; i++)
             {
                 
                 tw.WriteLine(controls[i]);
@@ -134,7 +133,7 @@ namespace IW
            else
            {
                // Clears the key from any other slot first so one key is never bound twice.
-               for (int i = 1; i < 9; i++)
+               for (int i = 1; i < 11; i++)
                {
 
                    if (controls[i] == keys[0]) controls[i] = Keys.None;

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.IO;
+using ZALNETRO;
 
 namespace IW
 {
@@ -135,50 +135,13 @@ namespace IW
             // The first line of config.cfg is a 10-character prefix followed by the language name.
             // The name is used to build the .iwl path, so the line must be at least 10 characters
             // long.
-            Language = new Language("Language\\" + line.Remove(0,10) + ".iwl");
+            Language = new Language(Path.Combine("Language", line.Remove(0,10) + ".iwl"));
             LUI = Language.LUI;  
             Play = new PlayEngine(Content, Graphics.GraphicsDevice.Viewport.AspectRatio, Graphics, Font, GUI,LUI);
             Play.MediaVolume = MediaPlayer.Volume;
 
-            // Each slot's position is a progress level. IW.iwp holds the code at index Progress,
-            // and the lookup below turns that code back into the index.
-            Cheats = new string[20];
-            Cheats[0] = "xgJH92BmaX";
-            Cheats[1] = "owbHGaO4i5";
-            Cheats[2] = "qJQbKZiRjG";
-            Cheats[3] = "AaxvVYPgj4";
-            Cheats[4] = "cPFhlOCkoI";
-            Cheats[5] = "n9Tbnkck20";
-            Cheats[6] = "Qerr8dPzud";
-            Cheats[7] = "iS0PrmHexf";
-            Cheats[8] = "QAkpIOjF2y";
-            Cheats[9] = "5FuMT1Z69x";
-            Cheats[10] = "DlK92JLYab";
-            Cheats[11] = "0Fow8drmlN";
-            Cheats[12] = "mMyEG8K4Vg";
-            Cheats[13] = "dXOb0PzcWx";
-            Cheats[14] = "evAc7HMobN";
-            Cheats[15] = "eUb9tK6ps9";
-            Cheats[16] = "9tZCB0KfgQ";
-            Cheats[17] = "9vbz7hQI9i";
+            LoadProgress();
 
-            // IW.iwp must exist and its first line must hold a code.
-            sr = new StreamReader("IW.iwp");
-            using (sr) 
-            {
-                line = sr.ReadLine();
-            }
-            // Progress becomes the index of the stored code within Cheats. If nothing matches,
-            // Progress keeps its initial 0, and the menu then offers Tutorial and Initium.
-            for (int i = 0; i < 20; i++)
-            {
-                if (line.Equals(Cheats[i]))
-                {
-                    Progress = i;
-                    break;
-                }
-            }
-            
             LoadMenu();
 
             Play.explosionParticles = new ExplosionParticleSystem(this, Content);
@@ -205,15 +168,54 @@ namespace IW
 
         void LoadProgress()
         {
-            
+            String line;
+            // Each slot's position is a progress level. IW.iwp holds the code at index Progress,
+            // and the lookup below turns that code back into the index.
+            Cheats = new string[18];
+            Cheats[0] = "xgJH92BmaX";
+            Cheats[1] = "owbHGaO4i5";
+            Cheats[2] = "qJQbKZiRjG";
+            Cheats[3] = "AaxvVYPgj4";
+            Cheats[4] = "cPFhlOCkoI";
+            Cheats[5] = "n9Tbnkck20";
+            Cheats[6] = "Qerr8dPzud";
+            Cheats[7] = "iS0PrmHexf";
+            Cheats[8] = "QAkpIOjF2y";
+            Cheats[9] = "5FuMT1Z69x";
+            Cheats[10] = "DlK92JLYab";
+            Cheats[11] = "0Fow8drmlN";
+            Cheats[12] = "mMyEG8K4Vg";
+            Cheats[13] = "dXOb0PzcWx";
+            Cheats[14] = "evAc7HMobN";
+            Cheats[15] = "eUb9tK6ps9";
+            Cheats[16] = "9tZCB0KfgQ";
+            Cheats[17] = "9vbz7hQI9i";
+
+            // IW.iwp must exist and its first line must hold a code.
+            StreamReader sr = new StreamReader("IW.iwp");
+            using (sr) 
+            {
+                line = sr.ReadLine();
+            }
+            // Progress becomes the index of the stored code within Cheats. If nothing matches,
+            // Progress keeps its initial 0, and the menu then offers Tutorial and Initium.
+            for (int i = 0; i < Cheats.Length; i++)
+            {
+                if (line.Equals(Cheats[i]))
+                {
+                    Progress = i;
+                    break;
+                }
+            }
         }
 
         void SaveProgress(int x)
         {
-            // Progress always moves forward by exactly one step, whatever x is. The code for the
-            // new level overwrites the save file, and LoadLevels then appends the newly unlocked
-            // entry.
-            Progress++;
+            // Progress moves forward by exactly one step, whatever x is, up to the last code. The
+            // code for the new level overwrites the save file, and LoadLevels then appends the
+            // newly unlocked entry.
+            if (Progress < Cheats.Length - 1)
+                Progress++;
             StreamWriter sw = new StreamWriter("IW.iwp");
             sw.Write(Cheats[Progress]);
             sw.Close();

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SkinnedModel;
+using Intelligent_Arena;
 
 namespace IW
 {
@@ -209,7 +210,7 @@ namespace IW
             {
                 // The first ability fires again only after Q is released. This stops holding the
                 // key from repeating it, whatever key Controls[5] holds.
-                if (KeyState.IsKeyUp(Keys.Q)) Spam = true;
+                if (KeyState.IsKeyUp(Controls[5])) Spam = true;
                 // Abilities start only from idle. Their order here gives the lower slot priority
                 // when several keys are down.
                 if (Action == 0)

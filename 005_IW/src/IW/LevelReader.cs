@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Intelligent_Arena;
 
 namespace IW
 {
@@ -32,9 +33,9 @@ namespace IW
 
         public LevelReader(string Name)
         {
-            // Name is a bare level name: "level1" opens Maps\level1.iwm relative to the working
+            // Name is a bare level name: "level1" opens Maps/level1.iwm relative to the working
             // directory. A missing file throws from the StreamReader.
-            Path = "Maps\\" + Name + ".iwm";
+            Path = System.IO.Path.Combine("Maps", Name + ".iwm");
             Lines = new List<string>();
             using (StreamReader sr = new StreamReader(Path))
             {

@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -83,9 +82,10 @@ namespace IW
                         case 0:
                             for (int i = 0; i < languageFiles.Count; i++)
                             {
-                                // "Language: English" becomes "Language\English.iwl", which must
-                                // match a path returned by Directory.GetFiles("Language").
-                                if (languageFiles[i].Equals("Language\\" + line.Remove(0, 10) + ".iwl"))
+                                // "Language: English" becomes "Language/English.iwl" (with the
+                                // system's separator), which must match a path returned by
+                                // Directory.GetFiles("Language").
+                                if (languageFiles[i].Equals(Path.Combine("Language", line.Remove(0, 10) + ".iwl")))
                                 {
                                     language = i;
                                     break;
@@ -128,8 +128,8 @@ namespace IW
         public void saveSettings()
         {
             TextWriter tw = new StreamWriter("config.cfg");
-            // Writes the language file path without its "Language\" prefix (9 characters) and its
-            // ".iwl" extension (4 characters). Example: "Language\English.iwl" is written as
+            // Writes the language file path without its "Language/" prefix (9 characters) and its
+            // ".iwl" extension (4 characters). Example: "Language/English.iwl" is written as
             // "English", which is the form loadSettings expects.
             tw.WriteLine("Language: " + languageFiles[language].Remove(languageFiles[language].Length-4).Remove(0,9));
             tw.WriteLine("Width: " + resolutions[resolution].X);

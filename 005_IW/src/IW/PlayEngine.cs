@@ -7,6 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using SkinnedModel;
+using Intelligent_Arena;
+using ZALNETRO;
 
 namespace IW
 {
@@ -263,9 +265,9 @@ namespace IW
         {
             Hook = content.Load<Model>("Models\\Objects\\hook");
             SkinningData skinningData = Hook.Tag as SkinningData;
+            if (skinningData == null) throw new InvalidOperationException("This model does not contain a SkinningData tag.");
             HookClips = new AnimationClip[1];
             HookClips[0] = skinningData.AnimationClips["idle"];
-            if (skinningData == null) throw new InvalidOperationException("This model does not contain a SkinningData tag.");
             HookAnim = new AnimationPlayer(skinningData);
             HookAnim.StartClip(HookClips[0]);
 
@@ -712,7 +714,7 @@ namespace IW
 
                 // Rotation is stored in degrees and converted to radians here; 90 becomes Pi/2.
                 Item.Add(new Item(ModelList[AnimationId], Level.ObjectInfos[i].Position, Player.Speed, Scale,
-                    Level.ObjectInfos[i].Movable, Level.ObjectInfos[i].Rotation / 180 * MathHelper.Pi,
+                    Level.ObjectInfos[i].Movable, Level.ObjectInfos[i].Rotation / 180f * MathHelper.Pi,
                     Level.ObjectInfos[i].Type, Level.ObjectInfos[i].Label, Level.ObjectInfos[i].Target));
 
                 // Movable objects are marked -5 and solid ones -3 in SMap, so both block the
@@ -1341,12 +1343,13 @@ namespace IW
             
             #region text
             int h = 0, k = 0;
-            for (int i = 0; i < Texts.Count; i++)
+            for (int i = 0; i - k < Texts.Count; i++)
             {
                 Texts[i - k].Step++;
-                if (Texts[i - k].Step > Texts[i].Duration)
+                if (Texts[i - k].Step > Texts[i - k].Duration)
                 {
                     Texts.RemoveAt(i - k);
+                    k++;
                 }
             }
             #endregion
