@@ -63,6 +63,8 @@ namespace IW
         {
             Hook_UnshackledCoop.hook.Dispose();
             Hook_UnshackledCoop.hook = null;
+            Hook_UnshackledCoop.hook2.Dispose();
+            Hook_UnshackledCoop.hook2 = null;
         }
 
         public static Hook hook;

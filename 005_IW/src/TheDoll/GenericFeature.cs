@@ -85,8 +85,7 @@ public class GenericFeature
     /// </summary>
     void Player_UpdateMSC(On.Player.orig_UpdateMSC orig, Player self)
     {
-        // Read before the self.room null test below, so a null room throws here.
-        AbstractCreature firstAlivePlayer3 = self.room.game.FirstAlivePlayer;
+        AbstractCreature firstAlivePlayer3 = self.room?.game.FirstAlivePlayer;
         if (self.room != null && self.room.game.session is StoryGameSession && (self.AI == null && (self.room.game.session as StoryGameSession).saveState.hasRobo || self.AI != null && (self.playerState as MoreSlugcats.PlayerNPCState).Drone) && (self.myRobot == null || self.myRobot.slatedForDeletetion) && (!ModManager.CoopAvailable || (firstAlivePlayer3 != null && firstAlivePlayer3.realizedCreature != null && firstAlivePlayer3.realizedCreature == self)))
         {
             if (Plugin.IWmodule.TryGetValue(self, out iWModule) && iWModule._IsIW)
@@ -153,14 +152,11 @@ public class GenericFeature
         if ((self != null) && (self is Player) && ((self as Player).slugcatStats.name == Plugin.IWName))
         {
             IWModule? iWModule;
-            if (Plugin.IWmodule.TryGetValue(self as Player, out iWModule))
+            // Without a module or with no shield left, orig applies the damage on its own.
+            if (!Plugin.IWmodule.TryGetValue(self as Player, out iWModule) || iWModule.duration <= 0)
             {
-                // With no shield left, orig applies damage, and the code below then runs as well,
-                // so the hit is processed a second time.
-                if (iWModule.duration <= 0)
-                {
-                    orig(self, source, directionAndMomentum, hitChunk, hitAppendage, type, damage, stunBonus);
-                }
+                orig(self, source, directionAndMomentum, hitChunk, hitAppendage, type, damage, stunBonus);
+                return;
             }
             if (source != null && source.owner is Creature)
             {
@@ -173,9 +169,9 @@ public class GenericFeature
                 {
                     hitChunk.vel += Vector2.ClampMagnitude(directionAndMomentum.Value / hitChunk.mass, 10f);
                 }
-                else if (hitAppendage != null && this is PhysicalObject.IHaveAppendages)
+                else if (hitAppendage != null && self is PhysicalObject.IHaveAppendages)
                 {
-                    (this as PhysicalObject.IHaveAppendages).ApplyForceOnAppendage(hitAppendage, directionAndMomentum.Value);
+                    (self as PhysicalObject.IHaveAppendages).ApplyForceOnAppendage(hitAppendage, directionAndMomentum.Value);
                 }
             }
             // Damage and stun are scaled by the creature template's resistances, as the base game
@@ -224,7 +220,7 @@ public class GenericFeature
             }
             self.Stun((int)num2);
             // The shield loses ten units per point of scaled damage; with damage 1 from a
-            // non-explosive hit, 1 unit. This line throws if no module was found for the player.
+            // non-explosive hit, 1 unit.
             iWModule.duration -= 10 * num;
             if (ModManager.MSC)
             {

@@ -41,6 +41,30 @@ namespace TheDoll
                 return bodyPos + Mathf.Lerp(-1f, 1f, t) * perp * Mathf.Lerp(5f, 13f, t2) + dir * Mathf.Lerp(5f, l, t2) * (1f + Mathf.Sin(3.1415927f * t) * 0.35f * Mathf.Lerp(-1f, 1f, t2));
             }
 
+            /// <summary>
+            /// One tick of the cloth. Each point keeps half its velocity and is pulled toward its rest
+            /// position below the chest, along the line to the hips: the top row firmly, the hem
+            /// loosely and with a little weight, so the gown trails the body.
+            /// </summary>
+            public void Update()
+            {
+                Vector2 bodyPos = self.bodyChunks[0].pos;
+                Vector2 dir = (self.bodyChunks[1].pos - bodyPos).normalized;
+                if (dir.magnitude == 0f) dir = new Vector2(0f, -1f);
+                Vector2 perp = Custom.PerpendicularVector(dir);
+                for (int x = 0; x < divs; x++)
+                {
+                    for (int y = 0; y < divs; y++)
+                    {
+                        float t2 = (float)y / (float)(divs - 1);
+                        clothPoints[x, y, 1] = clothPoints[x, y, 0];
+                        Vector2 ideal = IdealPosForPoint(x, y, bodyPos, dir, perp, 25f);
+                        clothPoints[x, y, 2] = clothPoints[x, y, 2] * 0.5f + (ideal - clothPoints[x, y, 0]) * Mathf.Lerp(0.9f, 0.3f, t2) + new Vector2(0f, -0.5f * t2);
+                        clothPoints[x, y, 0] += clothPoints[x, y, 2];
+                    }
+                }
+            }
+
             public void InitiateSprite(int sprite, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
             {
                 // Grid mesh with divs-1 quads per side gives divs by divs vertices, which is 121

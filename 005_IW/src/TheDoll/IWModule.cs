@@ -631,10 +631,8 @@ namespace TheDoll
                     pearlList.Aggregate("", (message, pearl) =>
                     {
                         message += pearl.value;
-                        // IndexOf is always less than Count here, so every entry, the last one
-                        // included, is followed by a comma. LoadDatas skips the empty piece this
-                        // leaves.
-                        if (pearlList.IndexOf(pearl) < pearlList.Count) message += ",";
+                        // Every entry but the last is followed by a comma.
+                        if (pearlList.IndexOf(pearl) < pearlList.Count - 1) message += ",";
                         return message;
                     });
         }

@@ -261,12 +261,12 @@ namespace TheDoll
                     added = true;
                     type = (self.objectInStomach as DataPearl.AbstractDataPearl).dataPearlType;
                     currentPearl = self.objectInStomach;
-                    // A null pearlList counts as unread, yet Add is still called on that same
-                    // list. Misc pearls are never recorded, so they always count as new.
+                    // A null pearlList counts as unread and is made before the Add. Misc pearls
+                    // are never recorded, so they always count as new.
                     if ((DeathPersistentSaveDataRx.GetTreatmentOfType<PearlReadSession>().pearlList == null || !DeathPersistentSaveDataRx.GetTreatmentOfType<PearlReadSession>().pearlList.Contains(type)) && type.value != "Misc" && type.value != "Misc2")
                     {
                         Debug.Log("[The Seeker] New Pearl Record:" + type.value);
-                        DeathPersistentSaveDataRx.GetTreatmentOfType<PearlReadSession>().pearlList.Add(type);
+                        (DeathPersistentSaveDataRx.GetTreatmentOfType<PearlReadSession>().pearlList ??= new List<DataPearlType>()).Add(type);
                     }
 
                     else

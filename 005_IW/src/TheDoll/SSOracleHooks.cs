@@ -96,10 +96,11 @@ namespace TheDoll
                         }
                     }
                     // With MSC active, both known IDs always get a fresh instance that is appended
-                    // to allSubBehaviors. The search result above only stands when MSC is off.
-                    if (ModManager.MSC && f == IWEnums.MeetDoll)
+                    // to allSubBehaviors. The search result above only stands when MSC is off and
+                    // it found one.
+                    if ((ModManager.MSC || subBehavior == null) && f == IWEnums.MeetDoll)
                         subBehavior = new SSOracleMeetDoll(self);
-                    else if (ModManager.MSC && f == MoreSlugcats.MoreSlugcatsEnums.SSOracleBehaviorSubBehavID.SlumberParty)
+                    else if ((ModManager.MSC || subBehavior == null) && f == MoreSlugcats.MoreSlugcatsEnums.SSOracleBehaviorSubBehavID.SlumberParty)
                         subBehavior = new SSSleepoverBehavior(self);
                     self.allSubBehaviors.Add(subBehavior);
                     self.currSubBehavior.Deactivate();
