@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 namespace Lanlavik.IO
 {
     /// <summary>
-    /// Compares contents through their hash key (SHA-256, in base 64).
+    /// Compares contents through their hash key (SHA-1, in hexadecimal).
     /// </summary>
     public static class FilesCompare
     {
@@ -20,18 +20,25 @@ namespace Lanlavik.IO
         public static string GenerateHashKey(Stream stream)
         {
             Requires.NotNull(stream, nameof(stream));
-            using (var sha = SHA256.Create())
+            using (var sha = SHA1.Create())
             {
-                return Convert.ToBase64String(sha.ComputeHash(stream));
+                return BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", string.Empty);
             }
         }
 
         /// <summary>
-        /// Whether the file has the given hash key; false when the file does not exist.
+        /// Whether the file has the given hash key (case ignored), or the same content as the other file when
+        /// another file is named; false when the file does not exist.
         /// </summary>
-        public static bool HashCompareFile(string filePath, string hashKey)
+        public static bool HashCompareFile(string filePath, string hashKeyOrFilePath)
         {
-            return File.Exists(filePath) && string.Equals(GenerateHashKey(filePath), hashKey, StringComparison.Ordinal);
+            if (!File.Exists(filePath) || string.IsNullOrEmpty(hashKeyOrFilePath))
+            {
+                return false;
+            }
+
+            string expected = File.Exists(hashKeyOrFilePath) ? GenerateHashKey(hashKeyOrFilePath) : hashKeyOrFilePath;
+            return string.Equals(GenerateHashKey(filePath), expected, StringComparison.OrdinalIgnoreCase);
         }
 
         public static bool CompareByteArrays(byte[] first, byte[] second)
