@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http.Headers;
-using __LanlavikCommon__.Lanlavik.Win32.Http;
 using System.Web.Http.Filters;
 
 namespace Lanlavik.Web.Http

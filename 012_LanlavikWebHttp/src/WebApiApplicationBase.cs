@@ -6,11 +6,8 @@ using System.Reflection;
 using System.Web.Http;
 using System.Web.Http.Description;
 using System.Web.Http.Filters;
-using Lanlavik.Commons;
-using Lanlavik.Commons.Reflection;
 using Lanlavik.Configuration;
 using System.Collections.Generic;
-using System.Web.Http.Cors;
 using Lanlavik.Web.Http.ApiExplorer;
 using Lanlavik.IO;
 using System.Collections.ObjectModel;
@@ -18,8 +15,6 @@ using Lanlavik.Diagnostics;
 using Lanlavik.Web.Http.Diagnostics;
 using Newtonsoft.Json;
 using Lanlavik.Web.Http.Serialization;
-using __LanlavikCommon__.Lanlavik.Common;
-using __LanlavikCommon__.Lanlavik.Win32.Http;
 using Microsoft.Web.Http.Versioning;
 using Lanlavik.Web.Http.Versioning;
 using Microsoft.Web.Http.Description;
@@ -33,9 +28,10 @@ using System.IO;
 using Lanlavik.ServiceModel.Runtime;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
-using Lanlavik.ServiceModel.Runtime.Context;
 using System.Web.Http.Results;
 using Lanlavik.Web.Http.OpenApi;
+using Lanlavik.Web.Http.IdentityModel;
+using System.Web.Http.Routing;
 using Lanlavik.Diagnostics.Tracing;
 using Lanlavik.Platform;
 
@@ -65,6 +61,42 @@ namespace Lanlavik.Web.Http
         {
             // pour forcer le passage en TLS 1.2 (la version par défaut pas toujours satisfaisante)
             ServicePointManager.SecurityProtocol = ServicePointManager.SecurityProtocol | SecurityProtocolType.Tls12;
+        }
+
+        /// <summary>
+        /// Configure le serveur WebApi (appelée par réflexion par le démarrage auto-hébergé) : traces, paramètres
+        /// du serveur, règle de connexion, ressources, JSON, authentification, routes versionnées, documentation
+        /// Swagger par niveau d'accès, puis référencement des points d'accès
+        /// </summary>
+        public void Initialize(HttpConfiguration config)
+        {
+            Requires.NotNull(config, nameof(config));
+
+            ConfigureTraces(config);
+            InitializeServiceParameters();
+            InitializeConnectionStringRule();
+            RegisterApplicationResourcesAssemblies();
+            ConfigureJson(config);
+
+            if (AuthenticationActivated())
+            {
+                config.Filters.Add(new JsonWebTokenAuthenticationAttribute());
+            }
+
+            config.AddApiVersioning();
+            var constraintResolver = new DefaultInlineConstraintResolver();
+            constraintResolver.ConstraintMap.Add("apiVersion", typeof(ApiVersionRouteConstraint));
+            config.MapHttpAttributeRoutes(constraintResolver);
+
+            foreach (ApiAccessLevel accessLevel in Enum.GetValues(typeof(ApiAccessLevel)))
+            {
+                string level = accessLevel.ToString().ToLowerInvariant();
+                config.EnableSwagger("swagger/" + level + "/docs/{apiVersion}", CompleteSwaggerConfiguration(accessLevel))
+                      .EnableSwaggerUi("swagger/" + level + "/ui/index", SwaggerUiConfiguration());
+            }
+
+            config.EnsureInitialized();
+            ReferenceEndpoints(config);
         }
 
         /// <summary>

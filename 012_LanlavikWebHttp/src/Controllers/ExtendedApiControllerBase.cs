@@ -23,7 +23,7 @@ namespace Lanlavik.Web.Http.Controllers
     {
         #region Fields
 
-        private const string _culturePattern = "(([A-z])+-([A-z])+)";
+        private const string _culturePattern = "(([A-Za-z])+-([A-Za-z])+)";
         private const string _errorSeparator = "\r\nin :\r\n";
 
         #endregion

@@ -37,7 +37,7 @@ namespace Lanlavik.Web.Http.OpenApi
                     /* может принимать значение query, header, path или formData https://github.com/Swagger-2/Swagger-Spec/tree/2.0#parameterObject */
                     @in = attribute.ParameterType,
                     /* допустимый тип параметра https://github.com/Swagger-2/Swagger-Spec/blob/2.0/versions/2.0.md#dataTypes */
-                    type = attribute.DataType.Name.ToLowerInvariant(),
+                    type = attribute.DataType?.Name.ToLowerInvariant(),
                     required = attribute.Required
 
                 });

@@ -65,11 +65,10 @@ namespace Lanlavik.Web.Http.SelfHost
                 {
                     Trace.WriteLine("AngularServerMiddleware.Invoke sending To Angular", TraceLevel.Info);
                     await SendToAngular(arg);
+                    return;
                 }
             }
 
-            // Runs even after SendToAngular, so a rewritten request passes through the static file
-            // middleware twice.
             await _innerMiddleware.Invoke(arg);
         }
 

@@ -26,10 +26,6 @@ namespace Lanlavik.Web.Http.SelfHost
             // first and Web API only sees what they pass on.
             TryMountFilesServers(appBuilder);
             MountWebApiServer(appBuilder);
-
-            // Error details are switched on for the global configuration, not for the
-            // HttpConfiguration that MountWebApiServer builds and hands to UseWebApi.
-            GlobalConfiguration.Configuration.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
         }
 
         /// <summary>
@@ -87,6 +83,7 @@ namespace Lanlavik.Web.Http.SelfHost
         private static void MountWebApiServer(IAppBuilder appBuilder)
         {
             var httpConfiguration = new HttpConfiguration();
+            httpConfiguration.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
 
             // The API is initialised only when the base type, assembly name and derived type are
             // all known; otherwise Web API runs with an empty configuration.

@@ -19,8 +19,7 @@ namespace Lanlavik.Web.Http.Serialization
         {
             JsonProperty filteredJProperty = jProperty;
 
-            // Only properties declared on SerializableEntity or on a direct subclass are filtered.
-            // Deeper subclasses are not matched by this check.
+            // Only properties declared on SerializableEntity or on one of its subclasses are filtered.
             if (IsASerializableEntity(filteredJProperty))
             {
                 var filterPredicate = DetermineFilter(filteredJProperty);
@@ -37,7 +36,7 @@ namespace Lanlavik.Web.Http.Serialization
 
         private static bool IsASerializableEntity(JsonProperty jProperty)
         {
-            return jProperty.DeclaringType == typeof(SerializableEntity) || jProperty.DeclaringType.BaseType == typeof(SerializableEntity);
+            return typeof(SerializableEntity).IsAssignableFrom(jProperty.DeclaringType);
         }
 
         private static Predicate<object> DetermineFilter(JsonProperty property)
