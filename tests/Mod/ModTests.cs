@@ -160,6 +160,8 @@ namespace Backend.Tests.Mod
             var session = CustomSaveTx.DeathPersistentSaveDataRx.GetTreatmentOfType<PearlReadSession>();
             session.pearlList.Clear();
             Player p = ModHost.NewPlayer();
+            var inRoom = new DataPearl(new DataPearl.AbstractDataPearl(p.room.world, new DataPearl.AbstractDataPearl.DataPearlType("CC", true)));
+            p.room.AddObject(inRoom);
             var hi = new DataPearl.AbstractDataPearl.DataPearlType("HI", true);
             p.objectInStomach = new DataPearl.AbstractDataPearl(p.room.world, hi);
             p.Update(false);
@@ -168,11 +170,42 @@ namespace Backend.Tests.Mod
             Assert.True(Plugin.pearlReading.TryGetValue(p, out PearlReading reading));
             Assert.Equal(IWEnums.Doll_HI, reading.currentConversation.id);
             Assert.Equal("HI", session.SaveToString(false, false));
+            Assert.Same(inRoom, Module(p).indicator.pearl);
 
             p.objectInStomach = null;
             p.Update(false);
             Assert.Null(reading.currentConversation);
             Assert.Equal(new[] { "Reading ended." }, p.room.game.cameras[0].hud.dialogBox.messages.ToArray());
+        }
+
+        [Fact]
+        public void Typing_toy_shows_glyphs_and_emoji_until_left_alt()
+        {
+            Player p = ModHost.NewPlayer();
+            IWModule m = Module(p);
+            Plugin.option.cfgtypingeasteregg.Value = true;
+            try
+            {
+                Input.Held.Add(KeyCode.LeftControl);
+                Input.Pressed.UnionWith(new[] { KeyCode.E, KeyCode.K });
+                p.Update(false);
+                Assert.Equal(2, m.labelList.Count);
+                Assert.InRange(m.labelList[0].text.Length, 1, 3);
+                Assert.Single(m.emojiList);
+                Assert.Contains(m.labelList[0], p.room.updateList);
+
+                Input.Pressed.Clear();
+                Input.Held.Add(KeyCode.LeftAlt);
+                p.Update(false);
+                Assert.Empty(m.labelList);
+                Assert.True(m.emojiList.Count == 0 && m.cursor == null);
+            }
+            finally
+            {
+                Input.Held.Clear();
+                Input.Pressed.Clear();
+                Plugin.option.cfgtypingeasteregg.Value = false;
+            }
         }
 
         [Fact]
