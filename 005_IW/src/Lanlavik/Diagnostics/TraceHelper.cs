@@ -235,12 +235,7 @@ namespace Lanlavik.Diagnostics
                     break;
             }
 
-            // This changes the caller's TraceParameter, and the '.' is prefixed again on every
-            // call made with the same parameter.
-            if (!String.IsNullOrEmpty(parameter.SenderDescriptionSup))
-            {
-                parameter.SenderDescriptionSup = "." + parameter.SenderDescriptionSup;
-            }
+            string senderDescriptionSup = String.IsNullOrEmpty(parameter.SenderDescriptionSup) ? parameter.SenderDescriptionSup : "." + parameter.SenderDescriptionSup;
 
             string description;
             string comments = parameter.Comments;
@@ -248,7 +243,7 @@ namespace Lanlavik.Diagnostics
             // target. A null sender or target formats as an empty value.
             if (HashCodesEnabled)
             {
-                // The last argument, SenderDescriptionSup, is placed right after the owner type,
+                // The last argument, SenderDescriptionSup after a '.', is placed right after the owner type,
                 // e.g. "owner=Button.Ok;".
                 description = String.Format(CultureInfo.InvariantCulture,
                 "{0}:{1}{2};{3}{4};{5}{6}{25};{7}{8};{9}{10};{11}{12};{13}{14};{15}{16};{17}{18};{19}{20};{21}{22};{23}{24};",
@@ -263,7 +258,7 @@ namespace Lanlavik.Diagnostics
                 _targetLabel, parameter.Target,
                 _targetHashCodeLabel, parameter.Target?.GetHashCode(),
                 _handledLabel, parameter.Handled,
-                _commentsLabel, comments, parameter.SenderDescriptionSup);
+                _commentsLabel, comments, senderDescriptionSup);
             }
             else
             {
@@ -278,7 +273,7 @@ namespace Lanlavik.Diagnostics
                 _senderLabel, ToDescriptionWithContents(parameter.Sender),
                 _targetLabel, parameter.Target,
                 _handledLabel, parameter.Handled,
-                _commentsLabel, comments, parameter.SenderDescriptionSup);
+                _commentsLabel, comments, senderDescriptionSup);
             }
             // The line reaches whatever listeners are registered on System.Diagnostics.Trace.
             Dia.Trace.WriteLine(description);

@@ -25,8 +25,7 @@ namespace Lanlavik.Diagnostics
         public object Sender { get; set; }
 
         /// <summary>
-        /// AppendLine prefixes a '.' to this value in place, then writes it right after the owner
-        /// type.
+        /// AppendLine writes this value after a '.', right after the owner type.
         /// </summary>
         public string SenderDescriptionSup { get; set; }
 
