@@ -67,6 +67,29 @@ namespace Lanlavik
             return args == null || args.Length == 0 ? text : string.Format(culture, text, args);
         }
 
+        /// <summary>
+        /// The string of the first id that has one (the next ids are fallbacks); the first id when none has.
+        /// </summary>
+        public string GetString(string[] ids, params object[] args)
+        {
+            return GetStringByLanguage(CultureInfo.CurrentUICulture, ids, args);
+        }
+
+        public string GetStringByLanguage(CultureInfo culture, string[] ids, params object[] args)
+        {
+            Requires.NotNullOrEmpty(ids, nameof(ids));
+            culture = culture ?? CultureInfo.CurrentUICulture;
+            foreach (string id in ids)
+            {
+                if (Find(ResolveId(id), culture) != null)
+                {
+                    return GetStringByLanguage(id, culture, args);
+                }
+            }
+
+            return GetStringByLanguage(ids[0], culture, args);
+        }
+
         protected virtual string ResolveId(string id)
         {
             return id;

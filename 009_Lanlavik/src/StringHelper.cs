@@ -21,7 +21,7 @@ namespace Lanlavik
         /// <summary>
         /// Whether the text holds at least one of the characters.
         /// </summary>
-        public static bool ContainsOneAtLeast(this string value, char[] characters)
+        public static bool ContainsOneAtLeast(this string value, params char[] characters)
         {
             return !string.IsNullOrEmpty(value) && characters != null && value.IndexOfAny(characters) >= 0;
         }

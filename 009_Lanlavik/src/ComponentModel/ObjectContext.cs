@@ -92,6 +92,9 @@ namespace Lanlavik.ComponentModel
         private readonly ConcurrentDictionary<IObjectDescription, object> _instances = new ConcurrentDictionary<IObjectDescription, object>();
         private readonly ConcurrentDictionary<IObjectDescription, IObjectDescription> _translations = new ConcurrentDictionary<IObjectDescription, IObjectDescription>();
 
+        /// <summary>Tells whether an object is a remoting proxy (set at start by the framework's initializer).</summary>
+        public static Func<object, bool> IsTransparentProxy { get; set; }
+
         public ObjectContext(IObjectProviderOwner owner, params ObjectScope[] scopes)
         {
             Requires.NotNull(owner, "owner");
