@@ -157,6 +157,13 @@ namespace Lanlavik.Data
 
 
         /// <exception cref="DBConnectionException">An exception is return if the connectionString is still null or empty.</exception>
+		public virtual string GetConnectionString(ConnectionType connectionType, bool seekForDatabase)
+		{
+			// The rule of this base class reads the settings only and has no database to look for.
+			return GetConnectionString(connectionType);
+		}
+
+		/// <exception cref="DBConnectionException">An exception is return if the connectionString is still null or empty.</exception>
 		public virtual string GetConnectionString(ConnectionType connectionType)
         {
             string connectionString = string.Empty;
@@ -172,7 +179,7 @@ namespace Lanlavik.Data
                 case WorkLoadMode.MasterAndMultiReadOnlySlave:
                      switch (ConnectionAccessHelper.CurrentAccess)
                      {
-                         case ConnectionAccess.Read:
+                         case ConnectionAccess.ReadOnly:
                               if (connectionType == ConnectionType.BackgroundWorker)
                               {
                                   connectionString = ReadOnlyBackgroundWorker_DBConnectionString;

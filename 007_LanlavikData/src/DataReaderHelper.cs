@@ -20,7 +20,7 @@ namespace Lanlavik.Data
         /// <param name="nomChamp">Nom de la colonne</param>
         /// <param name="valeurSiDBNull">Valeur par défaut dans le cas où la valeur d'un champ en base de donnée est null.</param>
         /// <returns></returns>
-        public static T GetValue<T>(IDataReader dataReader, string nomChamp, T valeurSiDBNull)
+        public static T GetValue<T>(this IDataReader dataReader, string nomChamp, T valeurSiDBNull)
         {
             if (dataReader[nomChamp] == DBNull.Value)
             {
@@ -37,7 +37,7 @@ namespace Lanlavik.Data
         /// <param name="dataReader">Instance IDataREader de la base</param>
         /// <param name="nomChamp">Nom de la colonne</param>
         /// <returns></returns>
-        public static T GetValue<T>(IDataReader dataReader, string nomChamp) where T : struct
+        public static T GetValue<T>(this IDataReader dataReader, string nomChamp) where T : struct
         {
             //on lève une exception si la valeur n'a pas été renseigné en base
             if (dataReader[nomChamp] == DBNull.Value)
@@ -74,7 +74,7 @@ namespace Lanlavik.Data
         /// <param name="nomChamp">Nom de la colonne</param>
         /// <returns></returns>
         /// <exception cref="InvalidCastException"> Chaîne recherchée comme String mais valeur non compatiable</exception>
-        public static String GetStringValue(IDataReader dataReader, string nomChamp)
+        public static String GetStringValue(this IDataReader dataReader, string nomChamp)
         {
             if (dataReader[nomChamp] == DBNull.Value)
             {

@@ -123,6 +123,11 @@ namespace Lanlavik.Data
 			return false;
 		}
 
+		void IWorkingStateOwned.SetOwner(OwnedBindableObjectBase owner)
+		{
+			SetOwner(owner);
+		}
+
 		internal void SetOwner(OwnedBindableObjectBase owner)
 		{
 			if (this.Owner != owner)

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 
+using Lanlavik.Data.Package;
+
 namespace Lanlavik.Data.Backup
 {
     /// <summary>

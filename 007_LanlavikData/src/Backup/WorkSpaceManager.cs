@@ -242,7 +242,7 @@ namespace Lanlavik.Data.Backup
 					// and the checks below read those values. Detection must therefore run before
 					// them.
 					BurningManager.Burning.DetectMedia(drive.ToUpperInvariant());
-					if (BurningManager.Burning.CurrentMedia == Imapi.IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_UNKNOWN)
+					if (BurningManager.Burning.CurrentMedia == Lanlavik.IO.Imapi.IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_UNKNOWN)
 					{
 						br.Violations.Add(BusinessErrorKinds.BackupServices.WorkingOnDriveNoSupportError, BusinessViolationLevel.Error, ResourceTypes.Framework, "Backup.Common.MediaTypeUnknown");
 					}
@@ -501,7 +501,7 @@ namespace Lanlavik.Data.Backup
 				if (BurningManager.Burning != null && BurningManager.Burning.IsBurnableMedia(path))
 				{
 					BurningManager.Burning.DetectMedia(path);
-					if (BurningManager.Burning.CurrentMedia == Imapi.IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_UNKNOWN)
+					if (BurningManager.Burning.CurrentMedia == Lanlavik.IO.Imapi.IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_UNKNOWN)
 					{
 						throw new WorkSpaceNoSupportException(FrameworkResources.Instance.GetString("Errors.NoSupportInDriveErrorMessage"), e);
 					}

@@ -30,7 +30,7 @@ namespace Lanlavik.Data.Expressions
         public override object Execute(ExpressionManager manager)
         {           
             //extract the operation to apply between first and secondOperand
-            BinaryOperation operation = this._operator.Operation;
+            System.Func<ExpressionManager, Expression, Expression, object> operation = this._operator.Operation;
 
             //call of the operation on the operands
             return operation(manager, this._fistOperand, this._secondOperand);

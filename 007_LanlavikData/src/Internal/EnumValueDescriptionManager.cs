@@ -300,7 +300,7 @@ namespace Lanlavik.Data.Internal
             }
 
             // Values without an attribute fall back to the Application resource source.
-            return ResourcesSource.Application;
+            return ResourcesSource.ApplicationResources;
         }
 
         /// <summary>Gets the resource context of the enum.</summary>

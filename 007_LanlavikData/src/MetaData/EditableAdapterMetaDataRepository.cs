@@ -248,7 +248,7 @@ namespace Lanlavik.Data.MetaData
         }
 
         [Conditional("DEBUG")]
-        private static void CheckDependOnPropertyType(Type wrapperObjectType, DependOnAttribute dependOn, Type propertyType)
+        private static void CheckDependOnPropertyType(Type wrapperObjectType, Attribute dependOn, Type propertyType)
         {
         }
 

@@ -1,3 +1,4 @@
+using System;
 namespace Lanlavik.Data.SqlClient
 {
 	/// <summary>
@@ -13,5 +14,9 @@ namespace Lanlavik.Data.SqlClient
 		/// Vide le cache.
 		/// </summary>
 		void Clear();
+		/// <summary>
+		/// Ajoute la version d'un serveur au cache.
+		/// </summary>
+		void Add(string dataSource, Version value);
 	}
 }

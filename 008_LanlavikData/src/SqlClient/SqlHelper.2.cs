@@ -1397,7 +1397,7 @@ DROP TABLE #SVer";
             {
                 connect.Open();
                 // This overload passes no parameters to the script.
-                connect.ExecuteScriptStream(readerStream, null, timeout);
+                connect.ExecuteScriptStream(readerStream, (Dictionary<string, string>)null, timeout);
             }
         }
 

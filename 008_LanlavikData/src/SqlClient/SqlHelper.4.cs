@@ -1095,7 +1095,7 @@ namespace Lanlavik.Data.SqlClient
             }
             else
             {
-                checkResult.Violations.Add(BusinessErrorKinds.DatabaseRef.DataBaseRefBase, BusinessViolationLevel.Error, ResourceTypes.errors, "Errors.UpdateCommonBaseImpossibleMessage");
+                checkResult.Violations.Add(BusinessErrorKinds.DatabaseRef.DataBaseRefBase, BusinessViolationLevel.Error, ResourceTypes.Framework, "Errors.UpdateCommonBaseImpossibleMessage");
             }
 
             // checkResult, including any added violation, is merged into a plain BusinessResult

@@ -561,7 +561,7 @@ EXECUTE sp_executesql @SQLString, @ParmDefinition, @fileGroupName = @fileGroupNa
 		internal bool SetEmergencyState(string databaseName, out string sqlErrorMessage)
 		{
 			//Contrôler si la base est en état suspect
-			if (CheckBaseState(databaseName) == StateDataBase.Suspect)
+			if ((StateDataBase)CheckBaseState(databaseName) == StateDataBase.Suspect)
 			{
 				// EMERGENCY is forced only on a base already in Suspect state. Any other state
 				// returns false with an explanatory message.
@@ -827,7 +827,7 @@ EXECUTE sp_executesql @SQLString, @ParmDefinition, @fileGroupName = @fileGroupNa
                     }
                     else
                     {
-                        string newConnStr = this.GetConnectionStringWithAdminIP(this.DataSource, dataBaseName, 0);
+                        string newConnStr = GetConnectionStringWithAdminIP(this.DataSource, dataBaseName, 0);
                         connBase = new ConnectBase(ConnectionType.AdminIP, newConnStr);
                     }
 
@@ -925,7 +925,7 @@ EXECUTE sp_executesql @SQLString, @ParmDefinition, @fileGroupName = @fileGroupNa
             }
             catch (Exception exception)
             {
-                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Function,
+                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Framework,
                     exception.Message);
             }
 
@@ -955,7 +955,7 @@ EXECUTE sp_executesql @SQLString, @ParmDefinition, @fileGroupName = @fileGroupNa
             }
             catch (Exception exception)
             {
-                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Function,
+                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Framework,
                     exception.Message);
             }
             return result;

@@ -188,12 +188,12 @@ namespace Lanlavik.Data.SqlClient
                     using (ConnectBase tmpConnection = new ConnectBase(DataSource, _lanlavikCommonBaseName, string.Empty, string.Empty, ConnectionType.AdminIP))
                     {
                         tmpConnection.Open();
-                        tmpConnection.ExecuteScriptStream(reader, parametres, this.GetCommandTimeout(tmpConnection, 70));
+                        tmpConnection.ExecuteScriptStream(reader, parametres, GetCommandTimeout(tmpConnection, 70));
                     }
                 }
                 else
                 {
-                    connection.ExecuteScriptStream(reader, parametres, this.GetCommandTimeout(connection, 70));
+                    connection.ExecuteScriptStream(reader, parametres, GetCommandTimeout(connection, 70));
                 }
             }
         }
@@ -205,7 +205,7 @@ namespace Lanlavik.Data.SqlClient
         /// <param name="timeout">The timeout.</param>
         public void ShrinkLogFile(string baseName, int timeout = 30)
         {
-            this.ExecuteScriptResource(_resShrinkFileLogCommands, baseName, null, this.GetCommandTimeout(null, timeout));
+            this.ExecuteScriptResource(_resShrinkFileLogCommands, baseName, null, GetCommandTimeout(null, timeout));
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace Lanlavik.Data.SqlClient
         /// <returns>data Base Access Mode</returns>
         public DataBaseAccessStatus GetDataBaseAccessMode(string dataBaseName)
         {
-            DataBaseAccessStatus status = DataBaseAccessStatus.Error;
+            DataBaseAccessStatus status = DataBaseAccessStatus.Unknown;
             if (!string.IsNullOrEmpty(dataBaseName))
             {
                 // The transaction is suppressed so this read does not enlist in an ambient
@@ -306,7 +306,7 @@ namespace Lanlavik.Data.SqlClient
                     connection.Open();
                     using (SqlCommand sqlCommand = connection.CreateStoredProcCommand("IW.DeleteFile"))
                     {
-                        sqlCommand.CommandTimeout = this.GetCommandTimeout(connection, 0);
+                        sqlCommand.CommandTimeout = GetCommandTimeout(connection, 0);
                         SqlParameter paramFileName = new SqlParameter("@path", SqlDbType.NVarChar)
                         {
                             Value = path
@@ -792,7 +792,7 @@ namespace Lanlavik.Data.SqlClient
                         using (SqlCommand command = connection.CreateSqlCommand("[IW].[PSMDFInfo]"))
                         {
                             command.CommandType = CommandType.StoredProcedure;
-                            command.CommandTimeout = this.GetCommandTimeout(connection, 30);
+                            command.CommandTimeout = GetCommandTimeout(connection, 30);
                             if (parameters != null)
                             {
                                 command.Parameters.AddRange(parameters);
@@ -885,7 +885,7 @@ namespace Lanlavik.Data.SqlClient
 
             SqlOrXmlRessourceScriptNameWithVersion refConfigXmlScriptWithVersion = null;
 
-            if (SqlOrXmlRessourceScriptNameWithVersion.TryGetSqlRessourceScriptNameWithVersion(resourceXmlName, ref refConfigXmlScriptWithVersion))
+            if (SqlOrXmlRessourceScriptNameWithVersion.TryGetSqlRessourceScriptNameWithVersion(resourceXmlName, out refConfigXmlScriptWithVersion))
             {
                 // The table name is taken from the resource name and inserted into the SQL text
                 // without quoting.

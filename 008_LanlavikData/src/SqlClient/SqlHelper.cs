@@ -13,7 +13,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Collections.ObjectModel;
-using Lanlavik.Data.Diagnostics;
 using IW.Diagnostics;
 using Lanlavik.Diagnostics;
 using IW.Data.Diagnostics;

@@ -62,7 +62,7 @@ namespace Lanlavik.Data.SqlClient
             return password;
         }
 
-        public static string DeobfuscateConnectionString(string connectionString)
+        public static string DeobfuscateConnectionString(this string connectionString)
         {
             SqlConnectionStringBuilder sb = new SqlConnectionStringBuilder(connectionString);
 

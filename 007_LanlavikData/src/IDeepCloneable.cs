@@ -1,0 +1,10 @@
+namespace Lanlavik.Data
+{
+    /// <summary>
+    /// Objet qui sait se cloner en profondeur.
+    /// </summary>
+    public interface IDeepCloneable
+    {
+        object Clone();
+    }
+}

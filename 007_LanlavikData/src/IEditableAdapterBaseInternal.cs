@@ -1,0 +1,7 @@
+namespace Lanlavik.Data
+{
+    internal interface IEditableAdapterBaseInternal
+    {
+        EditableAdapterFactory AdapterFactory { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lanlavik.Data
+{
+    internal interface IEditableAdapterInternal : IEditableAdapter, IEditableAdapterBase, IEditableAdapterBaseInternal
+    {
+        object UpdatingEntity { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lanlavik.Data
+{
+    internal interface IEditableObjectInternal
+    {
+        void BeginEditNew();
+    }
+}

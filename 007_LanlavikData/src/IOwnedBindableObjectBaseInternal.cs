@@ -1,0 +1,7 @@
+namespace Lanlavik.Data
+{
+    internal interface IOwnedBindableObjectBaseInternal : IOwnedBindableObjectBase, IWorkingStateOwned
+    {
+        void ResetOwner();
+    }
+}

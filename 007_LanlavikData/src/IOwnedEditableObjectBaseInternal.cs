@@ -1,0 +1,6 @@
+namespace Lanlavik.Data
+{
+    internal interface IOwnedEditableObjectBaseInternal
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanlavik.Data
+{
+    /// <summary>
+    /// Entité enveloppant une valeur primitive.
+    /// </summary>
+    public interface IPrimitiveEntity
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanlavik.ComponentModel
+{
+    /// <summary>
+    /// Description d'un cache.
+    /// </summary>
+    public interface ICacheDescription : IObjectDescription
+    {
+    }
+}

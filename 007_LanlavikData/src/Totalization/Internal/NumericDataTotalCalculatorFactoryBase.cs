@@ -1,0 +1,9 @@
+namespace Lanlavik.Data.Totalization.Internal
+{
+    /// <summary>
+    /// Fabrique de calculateurs de totaux numériques.
+    /// </summary>
+    internal abstract class NumericDataTotalCalculatorFactoryBase : DataTotalCalculatorFactoryBase
+    {
+    }
+}
