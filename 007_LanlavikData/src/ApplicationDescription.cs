@@ -57,6 +57,11 @@ namespace Lanlavik.Data
         [DataMember]
         public DateTime ExpiryDate { get; set; }
         /// <summary>
+        /// Obtient ou définit le nom de l'application des correctifs.
+        /// </summary>
+        [DataMember]
+        public string PatchApplicationName { get; set; }
+        /// <summary>
         /// Obtient ou définit la version de synchronisation mobile de l'application.
         /// </summary>
         [DataMember]

@@ -14,5 +14,10 @@ namespace Lanlavik.Data
         /// <summary>Avertissement : l'opération a abouti avec réserve.</summary>
         [EnumMember]
         Warning,
+        /// <summary>Information : l'opération a abouti.</summary>
+        [EnumMember]
+        Information,
+        /// <summary>Alerte : une erreur (même valeur que <see cref="Error"/>).</summary>
+        Alert = Error,
     }
 }

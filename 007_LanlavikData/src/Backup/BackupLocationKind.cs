@@ -29,6 +29,10 @@ namespace Lanlavik.Data.Backup
         /// </summary>
         [EnumValueDescription("Web", ResourcesSource.IWResources)]
         [EnumMember]
-        Web = 0x03
+        Web = 0x03,
+        /// <summary>Le poste client (même valeur que <see cref="Local"/>).</summary>
+        ClientComputer = Local,
+        /// <summary>Le fournisseur de services (même valeur que <see cref="Server"/>).</summary>
+        ServiceProvider = Server
     }
 }

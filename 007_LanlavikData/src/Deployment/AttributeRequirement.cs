@@ -14,6 +14,10 @@ namespace Lanlavik.Data.Deployment
 		/// </summary>
 		ValueCanBeEmpty,
 		/// <summary>
+		/// L'attribut est obligatoire, avec une valeur (même valeur que <see cref="ValueRequired"/>).
+		/// </summary>
+		Mandatory = ValueRequired,
+		/// <summary>
 		/// Utilisé en parsing pour indiquer que l'absence de cet attribut est acceptée.
 		/// </summary>
 		AttributeCanBeIgnored,

@@ -52,6 +52,18 @@ namespace Lanlavik.Data.Deployment
 		/// </summary>
 		[EnumValueDescription("Incompatible", ResourcesSource.IWResources)]
 		[EnumMember(Value = "Incompatible")]
-		Incompatible = 6
+		Incompatible = 6,
+		[EnumValueDescription("Unknown", ResourcesSource.IWResources)]
+		[EnumMember(Value = "Unknown")]
+		Unknown = 7,
+		[EnumValueDescription("DownloadFailed", ResourcesSource.IWResources)]
+		[EnumMember(Value = "DownloadFailed")]
+		DownloadFailed = 8,
+		[EnumValueDescription("Installing", ResourcesSource.IWResources)]
+		[EnumMember(Value = "Installing")]
+		Installing = 9,
+		[EnumValueDescription("InstallationFailed", ResourcesSource.IWResources)]
+		[EnumMember(Value = "InstallationFailed")]
+		InstallationFailed = 10
 	}
 }

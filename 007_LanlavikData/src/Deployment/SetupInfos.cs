@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 using Lanlavik.Data.Properties;
 using Lanlavik.Diagnostics;
@@ -35,6 +37,8 @@ namespace Lanlavik.Data.Deployment
             LocalConnectionTest = localConnectionTest;
             ModeleId = modeleId;
             IsUsingRemoteServices = isUsingRemoteServices;
+            LinkedApplications = new Dictionary<string, string>();
+            LinkedApplicationsInfos = new Collection<DeploymentProviderInfos>();
         }
 
         #region Properties
@@ -149,6 +153,18 @@ namespace Lanlavik.Data.Deployment
         /// </summary>
         [DataMember(Order = 13)]
         public bool IsUsingRemoteServices { get; set; }
+
+        /// <summary>
+        /// Applications liées (nom, chemin).
+        /// </summary>
+        [DataMember(Order = 15)]
+        public Dictionary<string, string> LinkedApplications { get; set; }
+
+        /// <summary>
+        /// Descriptions de déploiement des applications liées.
+        /// </summary>
+        [DataMember(Order = 16)]
+        public Collection<DeploymentProviderInfos> LinkedApplicationsInfos { get; private set; }
 
         #endregion
     }

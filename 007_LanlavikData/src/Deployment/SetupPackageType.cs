@@ -29,5 +29,22 @@ namespace Lanlavik.Data.Deployment
 		/// </summary>
 		[EnumValueDescription("Patch", ResourcesSource.IWResources)]
 		Patch = 3,
+		/// <summary>
+		/// Package portant d'autres packages (correctifs).
+		/// </summary>
+		[EnumValueDescription("Bundle", ResourcesSource.IWResources)]
+		Bundle = 4,
+		/// <summary>
+		/// Package de mise à jour du service.
+		/// </summary>
+		[EnumValueDescription("PackageServiceUpdate", ResourcesSource.IWResources)]
+		PackageServiceUpdate = 5,
+		// Noms donnés aux mêmes valeurs par les services de mise à jour.
+		Setup = Program,
+		Parameters = Params,
+		PackageSetup = Program,
+		PackageSetupParams = Params,
+		PackageSetupPatch = Patch,
+		PatchesCarrier = Bundle,
 	}
 }

@@ -13,5 +13,13 @@ namespace Lanlavik.Data.Deployment
 		/// Mise à jour importante.
 		/// </summary>
 		Important = 1,
+		/// <summary>
+		/// Mise à jour majeure.
+		/// </summary>
+		Major = 2,
+		/// <summary>
+		/// Mise à jour critique.
+		/// </summary>
+		Critical = 3,
 	}
 }

@@ -19,5 +19,24 @@ namespace Lanlavik.Data.Internal
 		/// </summary>
 		[EnumMemberAttribute]
 		Framework,
+		// Catégories de ressources d'applications : elles sont lues comme Application.
+		[EnumMemberAttribute]
+		MessageCode,
+		[EnumMemberAttribute]
+		Messages,
+		[EnumMemberAttribute]
+		Constant,
+		[EnumMemberAttribute]
+		Error,
+		[EnumMemberAttribute]
+		Data,
+		[EnumMemberAttribute]
+		Other,
+		[EnumMemberAttribute]
+		Domain,
+		/// <summary>
+		/// Même valeur que <see cref="Application"/>.
+		/// </summary>
+		ApplicationResources = Application,
 	}
 }

@@ -458,7 +458,7 @@ namespace Lanlavik.Data.Package
         /// <summary>
         /// The final label of the package.
         /// </summary>
-        internal virtual string FinalName
+        public virtual string FinalName
         {
             get
             {

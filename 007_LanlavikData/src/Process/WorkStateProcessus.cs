@@ -18,6 +18,8 @@ namespace Lanlavik.Data.Process
 		/// Etat "En attente de démarrage" (pour démarrage en mode "standard" uniquement)
 		/// </summary>
 		[EnumMember]
+        Nothing = 0,
+		[EnumMember]
         Pending = 1,
 		/// <summary>
 		/// Etat "En cours"

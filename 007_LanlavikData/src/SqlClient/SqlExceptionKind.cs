@@ -26,6 +26,10 @@ namespace Lanlavik.Data.SqlClient
 		/// <summary>
 		/// Erreur framework non identifié, il faut rajouter un type ou traiter le cas à partir du SqlExceptionHandler global du framework
 		/// </summary>
-		Undefined
+		Undefined,
+		/// <summary>
+		/// Le domaine de la base n'est pas celui attendu.
+		/// </summary>
+		BadDomain
 	}
 }
