@@ -15,7 +15,6 @@ namespace Lanlavik.Data.Deployment
             if (_registeredProviders == null)
             {
                 String myAssemblyName = "ZALNETRO.Data";
-                myAssemblyName += ".MWC";
 
                 _registeredProviders = new Dictionary<string, string>
                     {
