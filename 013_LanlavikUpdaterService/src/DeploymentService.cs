@@ -20,6 +20,7 @@ using Lanlavik.UpdaterService.Helpers;
 using Lanlavik.UpdaterService.Processors;
 using Lanlavik.UpdaterService.UpdateManager;
 using Lanlavik.UpdaterService.UpdateManager.Data;
+using TraceHelper = Lanlavik.UpdaterService.Helpers.TraceHelper;
 
 namespace Lanlavik.UpdaterService
 {
@@ -451,7 +452,7 @@ namespace Lanlavik.UpdaterService
             settings.BinaryName = parameters.BinaryName;
             settings.ClientLayerRevision = parameters.ClientLayerRevision;
             settings.CurrentVersion = parameters.CurrentVersion;
-            settings.IdentificationKind = (IdentificationKind)parameters.IdentificationKind;
+            settings.IdentificationKind = (UpdateManager.Data.IdentificationKind)parameters.IdentificationKind;
             settings.DownloadServer = parameters.DownloadServer;
             settings.IsFah = parameters.IsFah;
             settings.FrameworkVersion = parameters.FrameworkVersion;
@@ -641,7 +642,7 @@ namespace Lanlavik.UpdaterService
                             break;
                         }
                         bool isLinkedInstallation = false;
-                        if (settings.LinkedApplications != null)
+                        if (settings?.LinkedApplications != null)
                         {
                             foreach (KeyValuePair<string, string> linkedApplication in settings.LinkedApplications)
                             {
@@ -853,6 +854,7 @@ namespace Lanlavik.UpdaterService
             switch (packageType)
             {
                 case SetupPackageType.Setup:
+                case SetupPackageType.Parameters:
                     brResult.Value = InternalPackageUpdateInfosHelper.GetExternalSetupDescription(firstUpdate);
                     break;
                 case SetupPackageType.Patch:
@@ -1588,6 +1590,10 @@ namespace Lanlavik.UpdaterService
             UpdaterParametersItem settings = CurrentUpdaterParameters.Find(applicationName, applicationPath);
             var manifest = new FileInfo(Path.Combine(applicationPath, "Services", LayerDescription.PatchManifestName));
             lastLocalBreaking = -1;
+            if (settings == null)
+            {
+                return null;
+            }
             if (manifest.Exists)
             {
                 LayerDescription layerDescription = LayerDescription.GetLayerDescriptionFromManifest(manifest);

@@ -547,12 +547,13 @@ namespace Lanlavik.UpdaterService
             // Vérification de la présence sur le disque pour déterminer si c'est une mise à jour
             if (File.Exists(packageFile))
             {
+                bool isSamePackage = FilesCompare.HashCompareFile(packageCheckSumFileName, packageCheckSumFile);
                 File.Delete(packageCheckSumFile);
                 File.Delete(packageFile);
 
                 // Equal hashes mean the index entry already describes this package, so only the
                 // files are moved in.
-                if (FilesCompare.HashCompareFile(packageCheckSumFileName, packageCheckSumFile))
+                if (isSamePackage)
                 {
                     File.Move(packageCheckSumFileName, packageCheckSumFile);
 

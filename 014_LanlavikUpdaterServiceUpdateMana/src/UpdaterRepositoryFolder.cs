@@ -116,9 +116,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
                         throw;
                 }
 
-                // OpenOrCreate does not truncate. A hash shorter than the existing content would
-                // leave old bytes at the end.
-                using (Stream hashStream = new FileStream(Path.Combine(DeploymentPath, fileName + ".sha1"), FileMode.OpenOrCreate))
+                using (Stream hashStream = new FileStream(Path.Combine(DeploymentPath, fileName + ".sha1"), FileMode.Create))
                 {
                     hashStream.Seek(0, SeekOrigin.Begin);
                     using (StreamWriter hashWriter = new StreamWriter(hashStream))

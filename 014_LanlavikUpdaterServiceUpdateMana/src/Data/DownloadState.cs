@@ -8,5 +8,10 @@ namespace Lanlavik.UpdaterService.UpdateManager.Data
         Downloading = 0,
         DownloadInError = 1,
         Downloaded = 2,
+        Completed = 3,
+        Pending = 4,
+        Error = 5,
+        ToDownloadAgain_DueToBadResult = 6,
+        ShouldBeReady = 7,
     }
 }

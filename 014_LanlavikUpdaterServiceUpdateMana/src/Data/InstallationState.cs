@@ -10,5 +10,10 @@ namespace Lanlavik.UpdaterService.UpdateManager.Data
         Installed = 2,
         InstallInError = 3,
         Obselete = 4,
+        Failed = 5,
+        Installing = 6,
+        Unknown = 7,
+        Different = 8,
+        IsProcessingAnalyzing = 9,
     }
 }
