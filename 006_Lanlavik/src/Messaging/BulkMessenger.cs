@@ -90,7 +90,7 @@ namespace Lanlavik.Messaging
 			// text; SMS needs the text. Any other flag combination is rejected.
 			switch (messageContext.ChannelToUse)
 			{
-				case MailingChannels.Mail:
+				case MailingChannels.Email:
 					if (String.IsNullOrEmpty(message.ContentHtml))
 					{
 						message.ContentHtml = message.ContentText;
@@ -112,7 +112,7 @@ namespace Lanlavik.Messaging
 					break;
 				// For mail plus SMS, the text is kept so the SMS channel still has content after
 				// the HTML fallback.
-				case MailingChannels.Mail | MailingChannels.Sms:
+				case MailingChannels.Email | MailingChannels.Sms:
 					if (String.IsNullOrEmpty(message.ContentHtml))
 					{
 						message.ContentHtml = message.ContentText;
@@ -435,13 +435,13 @@ namespace Lanlavik.Messaging
 		{
 			switch (messageContext.ChannelToUse)
 			{
-				case MailingChannels.Mail:
+				case MailingChannels.Email:
 					tagEMailEnable = ConstChannelEnabled;
 					break;
 				case MailingChannels.Sms:
 					tagSmsEnable = ConstChannelEnabled;
 					break;
-				case MailingChannels.Mail | MailingChannels.Sms:
+				case MailingChannels.Email | MailingChannels.Sms:
 					tagEMailEnable = ConstChannelEnabled;
 					tagSmsEnable = ConstChannelEnabled;
 					break;
