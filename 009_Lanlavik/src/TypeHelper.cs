@@ -56,15 +56,15 @@ namespace Lanlavik
         }
 
         /// <summary>
-        /// Whether baseType is an ancestor class of type; level then counts the inheritance steps between them.
+        /// Whether baseType is type itself or an ancestor class of it; level then counts the inheritance steps between
+        /// them (0 for the type itself).
         /// </summary>
         public static bool IsAncestorBaseClass(Type type, Type baseType, ref int level)
         {
             Requires.NotNull(baseType, nameof(baseType));
             int steps = 0;
-            for (Type current = type?.BaseType; current != null; current = current.BaseType)
+            for (Type current = type; current != null; current = current.BaseType, steps++)
             {
-                steps++;
                 if (current == baseType || (baseType.IsGenericTypeDefinition && current.IsGenericType && current.GetGenericTypeDefinition() == baseType))
                 {
                     level = steps;

@@ -28,6 +28,7 @@ namespace Lanlavik.Diagnostics.Tracing
         private static TelemetryConfiguration _configuration;
         private static TelemetryClient _client;
         private static string _clientKey;
+        private static bool _processorsBuilt;
 
         public static string AppInsightsInstrumentationKey { get; set; }
 
@@ -102,6 +103,12 @@ namespace Lanlavik.Diagnostics.Tracing
                     IsTest = isTest,
                 };
                 System.Diagnostics.Trace.Listeners.Add(CurrentTraceInstance);
+                if (!_processorsBuilt)
+                {
+                    // In a test environment the telemetry goes under the internal key.
+                    Configuration.TelemetryProcessorChainBuilder.Use(next => new InternalKeyTelemetryProcessor(next, isTest)).Build();
+                    _processorsBuilt = true;
+                }
             }
         }
 
