@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Lanlavik.IO;
 
 namespace Lanlavik {
     /// <summary>

@@ -84,6 +84,10 @@ namespace Lanlavik.Security.Cryptography
                             rsaCryptoCertificateExported.ImportParameters( certificateParameter );
                             certificateInstance.PrivateKey = rsaCryptoCertificateExported;
                         }
+                        catch ( PlatformNotSupportedException )
+                        {
+                            // Mono keeps the key in memory and can't swap it: the certificate keeps its own, exportable, key.
+                        }
                         catch ( Exception ex )
                         {
                             throw new CertificateException( "IO.Security.Certificate.LoadNewSelfSignedCertificateError" , ex );

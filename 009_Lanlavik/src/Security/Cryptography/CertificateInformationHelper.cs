@@ -9,7 +9,6 @@ using Lanlavik.Security.Cryptography;
 
 
 using Lanlavik.IO;
-using Lanlavik.Security.AccessControl;
 
 namespace Lanlavik.Security.Cryptography
 {
@@ -191,10 +190,10 @@ namespace Lanlavik.Security.Cryptography
 				// returns null.
 				switch (certificateIdentity.TypeStore)
 				{
-					case CertificateTypeStore.Cer:
+					case CertificateTypeStore.File:
 						found = CertificateHelper.LoadCertificate(certificateIdentity.CertificateFilePath, certificateIdentity.CertificateFilePassword);
 						break;
-					case CertificateTypeStore.Store:
+					case CertificateTypeStore.CertificateStore:
 						found = CertificateHelper.SelectCertificates(certificateIdentity.StoreLocation);
 						break;
 				}

@@ -3,8 +3,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Security;
 
-using Lanlavik.Xml;
-using Lanlavik.Configuration.XmlSerialization;
 using System.Collections.ObjectModel;
 
 namespace Lanlavik.Security.Cryptography

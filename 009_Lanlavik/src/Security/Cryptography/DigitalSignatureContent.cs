@@ -6,12 +6,9 @@ using System.Runtime.Serialization;
 using System.Diagnostics.CodeAnalysis;
 using System.Security;
 
-using Lanlavik.Xml;
 
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using Lanlavik.Xml;
-using Lanlavik.Configuration.XmlSerialization;
 
 namespace Lanlavik.Security.Cryptography
 {

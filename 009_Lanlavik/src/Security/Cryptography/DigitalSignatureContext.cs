@@ -2,8 +2,6 @@ using System.Runtime.Serialization;
 using System.Diagnostics.CodeAnalysis;
 using System.Security;
 
-using Lanlavik.Xml;
-using Lanlavik.Configuration.XmlSerialization;
 
 namespace Lanlavik.Security.Cryptography
 {

@@ -371,8 +371,8 @@ namespace Lanlavik.Security.Cryptography
 				// digest is larger than the key allows. This is refused up front.
 				if (rsaCryptoServiceProvider.KeySize == 512 &&
 					digitalSignatureContext.DigitalSignatureContent.AlgorithmId != null &&
-					(digitalSignatureContext.DigitalSignatureContent.AlgorithmId == Cryptography.AlgorithmId.SHA384 ||
-					digitalSignatureContext.DigitalSignatureContent.AlgorithmId == Cryptography.AlgorithmId.SHA512))
+					(digitalSignatureContext.DigitalSignatureContent.AlgorithmId == Cryptography.AlgorithmId.Sha384 ||
+					digitalSignatureContext.DigitalSignatureContent.AlgorithmId == Cryptography.AlgorithmId.Sha512))
 				{
 					throw new CertificateException("IO.Security.Certificate.noSignWithCertificateKeySize512AndSHAUpTo256");
 				}
@@ -381,8 +381,8 @@ namespace Lanlavik.Security.Cryptography
 				// SHA1 was requested, needs the key moved to an AES-capable provider or the hash
 				// lowered to SHA1.
 				if (rsaCryptoServiceProvider.CspKeyContainerInfo.ProviderType != 24 &&
-					!rsaCryptoServiceProvider.CspKeyContainerInfo.ProviderName.Equals("Microsoft Enhanced RSA and AES Cryptographic Provider", StringComparison.InvariantCultureIgnoreCase) &&
-					digitalSignatureContext.DigitalSignatureContent.AlgorithmId != Cryptography.AlgorithmId.SHA1)
+					!string.Equals(rsaCryptoServiceProvider.CspKeyContainerInfo.ProviderName, "Microsoft Enhanced RSA and AES Cryptographic Provider", StringComparison.InvariantCultureIgnoreCase) &&
+					digitalSignatureContext.DigitalSignatureContent.AlgorithmId != Cryptography.AlgorithmId.Sha1)
 				{
 					try
 					{
@@ -390,7 +390,7 @@ namespace Lanlavik.Security.Cryptography
 						// the hash falls back to SHA1 instead.
 						if (!rsaCryptoServiceProvider.CspKeyContainerInfo.Exportable)
 						{
-							digitalSignatureContext.DigitalSignatureContent.AlgorithmId = Cryptography.AlgorithmId.SHA1;
+							digitalSignatureContext.DigitalSignatureContent.AlgorithmId = Cryptography.AlgorithmId.Sha1;
 						}
 						else
 						{
@@ -411,7 +411,7 @@ namespace Lanlavik.Security.Cryptography
 					}
 					catch (CryptographicException)
 					{
-						digitalSignatureContext.DigitalSignatureContent.AlgorithmId = Cryptography.AlgorithmId.SHA1;
+						digitalSignatureContext.DigitalSignatureContent.AlgorithmId = Cryptography.AlgorithmId.Sha1;
 					}
 				}
 			}

@@ -27,7 +27,7 @@ namespace Lanlavik.Security.Cryptography.Providers
             FileContentTypes contentType = providerContext.ContentType;
             // Only Office content types are accepted here; every other operation of this provider
             // except the certificate check throws NotSupportedException.
-            return (contentType == FileContentTypes.DocxFormat || contentType == FileContentTypes.XlsxFormat || contentType == FileContentTypes.PptxFormat || contentType == FileContentTypes.DocFormat);
+            return (contentType == FileContentTypes.Word || contentType == FileContentTypes.Excel || contentType == FileContentTypes.PowerPoint || contentType == FileContentTypes.DocFormat);
         }
 
         /// <summary>

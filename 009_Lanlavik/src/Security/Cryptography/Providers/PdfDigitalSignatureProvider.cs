@@ -37,7 +37,7 @@ namespace Lanlavik.Security.Cryptography.Providers
         public bool IsStreamOperableOnProvider(DigitalSignatureProviderContext providerContext)
         {
             if (providerContext == null) { return false; }
-            return (FileContentTypes.PdfDocument == providerContext.ContentType);
+            return (FileContentTypes.Pdf == providerContext.ContentType);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Lanlavik.Security.Cryptography.Providers
             }
 
             // The detected type must be PDF; ContentType also rewinds the stream after detection.
-            if (FileContentTypes.PdfDocument != providerContext.ContentType)
+            if (FileContentTypes.Pdf != providerContext.ContentType)
             {
                 throw new CertificateException("IO.Security.Certificate.NoAnalyseWithoutProvider");
             }
@@ -74,7 +74,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                 fileDesc.ContentType = providerContext.ContentType;
 
                 AcroFields afs = readerITS.AcroFields;
-                ArrayList names = afs.GetSignatureNames();
+                var names = afs.GetSignatureNames();
                 fileDesc.IsSigned = names.Count > 0;
 
                 fileDesc.PageCount = readerITS.NumberOfPages;
@@ -204,7 +204,7 @@ namespace Lanlavik.Security.Cryptography.Providers
 
                                 UpdateAppearance(readerITS, appearanceITS, providerContext.DigitalSignatureContent);
 
-                                var signITS = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_DETACHED);
+                                var signITS = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Detached);
                                 signITS.Reason = appearanceITS.Reason;
                                 signITS.Contact = appearanceITS.Contact;
                                 signITS.Location = appearanceITS.Location;
@@ -216,8 +216,8 @@ namespace Lanlavik.Security.Cryptography.Providers
                                 var sizeSignature = 15000;
                                 if (tempSisze > 0) { sizeSignature = tempSisze; }
 
-                                var exclusionITS = new System.Collections.Hashtable();
-                                exclusionITS[PdfName.CONTENTS] = sizeSignature * 2 + 2;
+                                var exclusionITS = new System.util.NullValueDictionary<PdfName, int>();
+                                exclusionITS[PdfName.Contents] = sizeSignature * 2 + 2;
                                 // PreClose fixes the byte ranges; the Contents gap must be
                                 // reserved before the hash is computed over the remaining bytes.
                                 appearanceITS.PreClose(exclusionITS);
@@ -226,7 +226,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                                 // The key is left null because signing is done outside Bouncy
                                 // Castle with the Windows key; only the chain and hash name are
                                 // used.
-                                var pks = new PdfPKCS7(hashPrivateKey, chainCertificate.ToArray(), null, providerContext.HashAlgorithm, false);
+                                var pks = new PdfPkcs7(hashPrivateKey, chainCertificate.ToArray(), null, providerContext.HashAlgorithm, false);
 
                                 var digest = DigestUtilities.GetDigest(providerContext.HashAlgorithm);
                                 var rangeSignatureStream = appearanceITS.RangeStream;
@@ -244,7 +244,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                                 var signaturetime = DateHelper.GetGMTDateTime(DateTime.Now);
                                 // The authenticated attributes, not the raw document digest, are
                                 // what the private key signs.
-                                var bAuthenticateAttribute = pks.GetAuthenticatedAttributeBytes(digestToBeSigned, signaturetime, null);
+                                var bAuthenticateAttribute = PdfPkcs7.GetAuthenticatedAttributeBytes(digestToBeSigned, signaturetime, null);
 
                                 // Only RSA keys held by a CSP can sign; any other key type stops
                                 // signing.
@@ -266,7 +266,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                                 var rgbHash = rsaCryptoServiceProvide.SignData(bAuthenticateAttribute, providerContext.HashAlgorithmObject);
 
                                 pks.SetExternalDigest(rgbHash, null, "RSA");
-                                var encodedSig = pks.GetEncodedPKCS7(digestToBeSigned, signaturetime, null, null);
+                                var encodedSig = pks.GetEncodedPkcs7(digestToBeSigned, signaturetime, null, null);
 
                                 // The encoded signature must fit the reserved space, with up to 2
                                 // bytes of slack.
@@ -291,7 +291,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                                 System.Array.Copy(encodedSig, 0, paddedSig, 0, encodedSig.Length);
 
                                 dictionaryITS = new PdfDictionary();
-                                dictionaryITS.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
+                                dictionaryITS.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
                                 successOnLong = true;
                             }
                             finally
@@ -429,7 +429,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                         return digitalSignCollection;
                     }
 
-                    ArrayList names = acroFieldITS.GetSignatureNames();
+                    var names = acroFieldITS.GetSignatureNames();
                     foreach (string name in names)
                     {
                         var identityCertificate = new CertificateIdentity();
@@ -541,7 +541,7 @@ namespace Lanlavik.Security.Cryptography.Providers
                 if (appearanceITS.CertChain != null && appearanceITS.CertChain.Length > 0)
                 {
                     textSignatureSB.Append(
-                                            PdfPKCS7.GetSubjectFields(appearanceITS.CertChain[0]).GetField("CN"));
+                                            PdfPkcs7.GetSubjectFields(appearanceITS.CertChain[0]).GetField("CN"));
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace Lanlavik.Security.Cryptography.Providers
             if (providerContext == null) { return false; }
             // Only XML content is accepted here; every other operation of this provider except the
             // certificate check throws NotSupportedException.
-            return (FileContentTypes.XmlDocument == providerContext.ContentType);
+            return (FileContentTypes.Xml == providerContext.ContentType);
         }
 
         /// <summary>

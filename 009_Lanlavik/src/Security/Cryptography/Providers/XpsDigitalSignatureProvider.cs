@@ -26,7 +26,7 @@ namespace Lanlavik.Security.Cryptography.Providers
             if (providerContext == null) { return false; }
             // Only XPS content is accepted here; every other operation of this provider except the
             // certificate check throws NotSupportedException.
-            return (FileContentTypes.XpsFormat == providerContext.ContentType);
+            return (FileContentTypes.Xps == providerContext.ContentType);
         }
 
         /// <summary>
