@@ -38,12 +38,11 @@ namespace Lanlavik.IO {
             drive += ":";
 
             // Persistance du mapping, avec le process IW en admin. Avec le temps, deviendra la methode normale de persistance
-            Subst(drive, folder);
-
             if (new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator)) {
                 return MapFolderToDrive(drive, folder, true);
             }
             else {
+                Subst(drive, folder);
                 // Sinon : appel de l'utilitaire avec le substute à faire. la clé de registre est persistée, le mapping de lecteur est mis immediatement
                 if (!File.Exists(_pSubstExeFilePath)) {
                     Lanlavik.Diagnostics.Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "SubstituteDriveHelper: Impossible de lancer l'utilitaire d'ajout de lecteur substitué permanent : le fichier est inexistant ('{0}')", _pSubstExeFilePath), Lanlavik.Diagnostics.TraceLevel.Warning);
@@ -52,7 +51,7 @@ namespace Lanlavik.IO {
                 try {
                     Process p = new Process();
                     p.StartInfo.FileName = _pSubstExeFilePath;
-                    p.StartInfo.Arguments = string.Join(" ", new string[] { drive, folder });
+                    p.StartInfo.Arguments = drive + " \"" + folder.Replace("\"", string.Empty) + "\"";
                     p.StartInfo.UseShellExecute = true;
                     p.Start();
                     // Success below means only that the helper started. Its exit code is not read,

@@ -496,12 +496,11 @@ namespace Lanlavik.Security.Cryptography
             }
             if ( allCertificates != null && allCertificates.Count > 0 )
             {
-                // This result can be null when the identity carries no criteria, in which case
-                // reading Count throws NullReferenceException.
+                // This result is null when the identity carries no criteria: nothing is then filtered.
                 CertificateInformationCollection certificatInfos = SelectCertificates( allCertificates , identityCertificat );
                 // Exactly one match is required: zero or several matches throw, so a null return
                 // only happens when the collection itself is empty.
-                if ( certificatInfos.Count <= 0 )
+                if ( certificatInfos == null || certificatInfos.Count <= 0 )
                 {
                     throw new CertificateException( "IO.Security.Certificate.NoCertificateFiltered" );
                 }
@@ -573,9 +572,8 @@ namespace Lanlavik.Security.Cryptography
             }
             finally
             {
-                // When the X509Store constructor throws, store is still null and Close raises a
-                // NullReferenceException that hides the first error.
-                store.Close();
+                // When the X509Store constructor throws, store is still null and there is nothing to close.
+                store?.Close();
             }
         }
 

@@ -54,9 +54,8 @@ namespace Lanlavik.Security.Cryptography
 		{
 			get
 			{
-				// Wraps the stored array on every call; if no value was ever set this fails,
-				// because the Collection constructor rejects null.
-				return new Collection<Byte>(this._signingValue);
+				// Wraps the stored array on every call; with no value set the collection is empty.
+				return new Collection<Byte>(this._signingValue ?? new Byte[0]);
 			}
 		}
 

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using Lanlavik;
+using Lanlavik.IO;
+using Lanlavik.IO.Imapi;
+using Xunit;
+
+namespace Backend.Tests.CoreRest
+{
+    public class BurningTests
+    {
+        // J40 (disc burning needs Windows IMAPI2: here the burner is absent and the media list is checked)
+        [Fact]
+        public void ItemsToBurnAreSizedBySectorAndNoBurnerIsFoundHere()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            try
+            {
+                File.WriteAllBytes(Path.Combine(dir, "one.bak"), new byte[1]);
+                File.WriteAllBytes(Path.Combine(dir, "sub", "a.bin"), new byte[2048]);
+                File.WriteAllBytes(Path.Combine(dir, "sub", "b.bin"), new byte[2049]);
+                var items = new Collection<object>();
+                var burningBase = new FrameworkBurningBase();
+
+                burningBase.AddFile(Path.Combine(dir, "one.bak"), items);
+                burningBase.AddFolder(Path.Combine(dir, "sub"), items);
+
+                Assert.Equal(2048 + 2048 + 4096, burningBase.GetTotalMediaSize(items));
+                Assert.Throws<FileNotFoundException>(() => burningBase.AddFile(Path.Combine(dir, "none.bak"), items));
+
+                BurningManager.RegisterRealBurningBaseType(typeof(BurningImapiV2));
+                Assert.Null(BurningManager.Burning);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
