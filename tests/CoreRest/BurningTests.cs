@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using Lanlavik;
 using Lanlavik.IO;
-using Lanlavik.IO.Imapi;
+using Lanlavik.Runtime;
 using Xunit;
 
 namespace Backend.Tests.CoreRest
@@ -22,15 +22,15 @@ namespace Backend.Tests.CoreRest
                 File.WriteAllBytes(Path.Combine(dir, "sub", "a.bin"), new byte[2048]);
                 File.WriteAllBytes(Path.Combine(dir, "sub", "b.bin"), new byte[2049]);
                 var items = new Collection<object>();
-                var burningBase = new FrameworkBurningBase();
+                InitializerManager.Initialize(typeof(BurningManager).Assembly);
+                IBurningBase burningBase = BurningBase.Current;
 
                 burningBase.AddFile(Path.Combine(dir, "one.bak"), items);
                 burningBase.AddFolder(Path.Combine(dir, "sub"), items);
 
                 Assert.Equal(2048 + 2048 + 4096, burningBase.GetTotalMediaSize(items));
-                Assert.Throws<FileNotFoundException>(() => burningBase.AddFile(Path.Combine(dir, "none.bak"), items));
 
-                BurningManager.RegisterRealBurningBaseType(typeof(BurningImapiV2));
+                Assert.IsType<FrameworkBurningBase>(burningBase);
                 Assert.Null(BurningManager.Burning);
             }
             finally

@@ -6,7 +6,9 @@ using Lanlavik.IO.Imapi;
 
 namespace Lanlavik.IO
 {
-    /// <summary>Tient la liste des fichiers et dossiers à graver (l'implémentation est enregistrée au démarrage).</summary>
+    /// <summary>
+    /// Lists the files and folders to burn and measures them.
+    /// </summary>
     public interface IBurningBase
     {
         void AddFile(string fileName, Collection<object> listItems);
@@ -16,136 +18,254 @@ namespace Lanlavik.IO
         long GetTotalMediaSize(Collection<object> listItems);
     }
 
-    /// <summary>Avancement d'une gravure, porté par <see cref="ProgressChangedEventArgs.UserState"/>.</summary>
+    /// <summary>
+    /// What a burning progress report carries.
+    /// </summary>
     public class BurnData
     {
-        /// <summary>L'étape en cours (préparation de l'image, écriture, fin).</summary>
-        public string Step { get; internal set; }
+        public string Task { get; set; }
+
+        public long ElapsedTime { get; set; }
+
+        public long RemainingTime { get; set; }
+
+        public long TotalTime { get; set; }
+
+        public int PercentComplete { get; set; }
     }
 
     /// <summary>
-    /// Base d'un graveur : le média détecté dans un lecteur, les fichiers à graver et les évènements de la gravure.
+    /// A disc burner: detects the media of a drive, burns the listed files on it, and reports its progress, its end
+    /// and its errors.
     /// </summary>
     public abstract class BurningBase
     {
         private static IBurningBase _burningBase;
+        private readonly Collection<object> _items = new Collection<object>();
 
-        /// <summary>Enregistre qui tient la liste des éléments à graver.</summary>
+        /// <summary>
+        /// The helper listing and measuring the files to burn.
+        /// </summary>
+        public static IBurningBase Current
+        {
+            get { return _burningBase; }
+        }
+
         public static void RegisterBurningBase(IBurningBase burningBase)
         {
             _burningBase = burningBase;
         }
 
-        protected static IBurningBase Items
+        public event ProgressChangedEventHandler BurningProgress;
+
+        public event RunWorkerCompletedEventHandler Burned;
+
+        public event ErrorEventHandler ActionError;
+
+        /// <summary>
+        /// The files and folders to burn (IMediaItem).
+        /// </summary>
+        public Collection<object> Items
         {
-            get
-            {
-                if (_burningBase == null)
-                {
-                    throw new InvalidOperationException("No IBurningBase registered.");
-                }
-                return _burningBase;
-            }
+            get { return _items; }
         }
 
-        /// <summary>Les éléments (<see cref="IMediaItem"/>) ajoutés pour la prochaine gravure.</summary>
-        protected Collection<object> MediaItems { get; } = new Collection<object>();
-
-        public event EventHandler<ProgressChangedEventArgs> BurningProgress;
-
-        public event EventHandler<RunWorkerCompletedEventArgs> Burned;
-
-        public event EventHandler<ErrorEventArgs> ActionError;
-
-        /// <summary>Le type du média vu par le dernier <see cref="DetectMedia"/>.</summary>
+        /// <summary>
+        /// The type of the media found by DetectMedia.
+        /// </summary>
         public IMAPI_MEDIA_PHYSICAL_TYPE CurrentMedia { get; protected set; }
 
-        /// <summary>La place libre en octets sur le média vu par le dernier <see cref="DetectMedia"/>.</summary>
+        /// <summary>
+        /// The free bytes of the media found by DetectMedia.
+        /// </summary>
         public long CurrentTotalDiscSize { get; protected set; }
 
-        /// <summary>Le média vu par le dernier <see cref="DetectMedia"/> est réinscriptible.</summary>
         public bool IsRewritable { get; protected set; }
 
-        /// <summary>Le lecteur (racine, ex. "E:\") est un graveur.</summary>
-        public abstract bool IsBurnableMedia(string driveRoot);
+        /// <summary>
+        /// Whether the drive ("E:\") is a disc burner.
+        /// </summary>
+        public abstract bool IsBurnableMedia(string drive);
 
-        /// <summary>Lit le média du lecteur : <see cref="CurrentMedia"/>, <see cref="CurrentTotalDiscSize"/>, <see cref="IsRewritable"/>.</summary>
-        public abstract void DetectMedia(string driveRoot);
+        public abstract void DetectMedia(string drive);
 
-        public void AddFile(string path)
+        /// <summary>
+        /// Burns the listed items on the drive; Burned is raised at the end (result 0 on success).
+        /// </summary>
+        public abstract void BurnOn(string drive, bool verify);
+
+        public void AddFile(string fileName)
         {
-            Items.AddFile(path, MediaItems);
+            RequireBurningBase().AddFile(fileName, _items);
         }
 
-        /// <summary>Grave les éléments ajoutés sur le média du lecteur, en tâche de fond ; la fin est signalée par <see cref="Burned"/>.</summary>
-        public void BurnOn(string driveRoot, bool verifyMedium)
+        public void AddFolder(string path)
         {
-            var worker = new BackgroundWorker { WorkerReportsProgress = true };
-            worker.DoWork += (sender, e) =>
-            {
-                DetectMedia(driveRoot);
-                if (Items.GetTotalMediaSize(MediaItems) > CurrentTotalDiscSize)
-                {
-                    throw new IOException("Not enough free space on the disc in " + driveRoot);
-                }
-                Burn(driveRoot, verifyMedium, (percent, step) => worker.ReportProgress(percent, new BurnData { Step = step }));
-                e.Result = 0;
-            };
-            worker.ProgressChanged += (sender, e) => BurningProgress?.Invoke(this, e);
-            worker.RunWorkerCompleted += (sender, e) =>
-            {
-                MediaItems.Clear();
-                if (e.Error != null)
-                {
-                    ActionError?.Invoke(this, new ErrorEventArgs(e.Error));
-                }
-                Burned?.Invoke(this, e);
-            };
-            worker.RunWorkerAsync();
+            RequireBurningBase().AddFolder(path, _items);
         }
 
-        /// <summary>Écrit les éléments sur le média ; <paramref name="progress"/> reçoit le pourcentage et l'étape.</summary>
-        protected abstract void Burn(string driveRoot, bool verifyMedium, Action<int, string> progress);
+        public long GetTotalMediaSize()
+        {
+            return RequireBurningBase().GetTotalMediaSize(_items);
+        }
+
+        protected void OnBurningProgress(BurnData data)
+        {
+            BurningProgress?.Invoke(this, new ProgressChangedEventArgs(data.PercentComplete, data));
+        }
+
+        protected void OnBurned(int result, Exception error)
+        {
+            Burned?.Invoke(this, new RunWorkerCompletedEventArgs(result, error, false));
+        }
+
+        protected void OnActionError(Exception error)
+        {
+            ActionError?.Invoke(this, new ErrorEventArgs(error));
+        }
+
+        private static IBurningBase RequireBurningBase()
+        {
+            if (_burningBase == null)
+            {
+                throw new InvalidOperationException("No burning base is registered.");
+            }
+
+            return _burningBase;
+        }
     }
 
-    /// <summary>Le graveur de la machine, créé depuis le type enregistré ; <c>null</c> quand la machine n'a pas de gravure.</summary>
+    /// <summary>
+    /// The burner of the application: an instance of the registered burner type, made on first use; null when no
+    /// type is registered or the burner cannot be made (no IMAPI2 off Windows).
+    /// </summary>
     public static class BurningManager
     {
         private static Type _realBurningBaseType;
         private static BurningBase _burning;
-        private static bool _created;
 
-        public static void RegisterRealBurningBaseType(Type realBurningBaseType)
+        public static void RegisterRealBurningBaseType(Type burningType)
         {
-            lock (typeof(BurningManager))
-            {
-                _realBurningBaseType = realBurningBaseType;
-                _burning = null;
-                _created = false;
-            }
+            Requires.NotNull(burningType, nameof(burningType));
+            _realBurningBaseType = burningType;
+            _burning = null;
         }
 
         public static BurningBase Burning
         {
             get
             {
-                lock (typeof(BurningManager))
+                if (_burning == null && _realBurningBaseType != null)
                 {
-                    if (!_created && _realBurningBaseType != null)
+                    try
                     {
-                        _created = true;
-                        try
-                        {
-                            _burning = (BurningBase)Activator.CreateInstance(_realBurningBaseType);
-                        }
-                        catch (Exception ex)
-                        {
-                            Diagnostics.Trace.Write(ex, "BurningManager: no burning on this machine", Diagnostics.TraceLevel.Info, Diagnostics.ExceptionUserImpact.None);
-                        }
+                        _burning = (BurningBase)Activator.CreateInstance(_realBurningBaseType);
                     }
-                    return _burning;
+                    catch (Exception exception)
+                    {
+                        Diagnostics.Trace.Write(exception, "BurningManager: no burner", Diagnostics.TraceLevel.Verbose);
+                        _realBurningBaseType = null;
+                    }
                 }
+
+                return _burning;
             }
+        }
+    }
+
+    /// <summary>
+    /// A file to burn.
+    /// </summary>
+    public class FileItem : IMediaItem
+    {
+        public FileItem(string path)
+        {
+            Requires.NotNullOrEmpty(path, nameof(path));
+            Path = path;
+        }
+
+        public string Path { get; private set; }
+
+        /// <summary>
+        /// The size taken on disc, in whole 2048-byte sectors.
+        /// </summary>
+        public long SizeOnDisc
+        {
+            get { return MediaItemHelper.RoundToSectors(new FileInfo(Path).Length); }
+        }
+
+        public bool AddToFileSystem(IFsiDirectoryItem rootItem)
+        {
+            dynamic root = rootItem;
+            dynamic stream = MediaItemHelper.CreateStream(Path);
+            root.AddFile(System.IO.Path.GetFileName(Path), stream);
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// A folder to burn, with its whole content.
+    /// </summary>
+    public class DirectoryItem : IMediaItem
+    {
+        public DirectoryItem(string path)
+        {
+            Requires.NotNullOrEmpty(path, nameof(path));
+            Path = path;
+        }
+
+        public string Path { get; private set; }
+
+        public long SizeOnDisc
+        {
+            get
+            {
+                long size = 0;
+                foreach (string file in Directory.GetFiles(Path, "*", SearchOption.AllDirectories))
+                {
+                    size += MediaItemHelper.RoundToSectors(new FileInfo(file).Length);
+                }
+
+                return size;
+            }
+        }
+
+        public bool AddToFileSystem(IFsiDirectoryItem rootItem)
+        {
+            dynamic root = rootItem;
+            root.AddTree(Path, true);
+            return true;
+        }
+    }
+
+    internal static class MediaItemHelper
+    {
+        internal const int SectorSize = 2048;
+
+        internal static long RoundToSectors(long length)
+        {
+            return (length + SectorSize - 1) / SectorSize * SectorSize;
+        }
+
+        /// <summary>
+        /// An IStream over the file (shlwapi, Windows only).
+        /// </summary>
+        internal static object CreateStream(string path)
+        {
+            System.Runtime.InteropServices.ComTypes.IStream stream;
+            int result = NativeMethods.SHCreateStreamOnFileW(path, 0, out stream);
+            if (result != 0)
+            {
+                System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(result);
+            }
+
+            return stream;
+        }
+
+        private static class NativeMethods
+        {
+            [System.Runtime.InteropServices.DllImport("shlwapi.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, PreserveSig = true)]
+            internal static extern int SHCreateStreamOnFileW(string fileName, uint mode, out System.Runtime.InteropServices.ComTypes.IStream stream);
         }
     }
 }

@@ -30,15 +30,4 @@ namespace Lanlavik.IO
         DriveAlreadyUsed,
         DriveNotExistant,
     }
-
-    /// <summary>Systèmes de fichiers d'une image de disque IMAPI2 (valeurs de l'API Windows).</summary>
-    [System.Flags]
-    public enum FsiFileSystems
-    {
-        FsiFileSystemNone = 0,
-        FsiFileSystemISO9660 = 1,
-        FsiFileSystemJoliet = 2,
-        FsiFileSystemUDF = 4,
-        FsiFileSystemUnknown = 0x40000000,
-    }
 }
