@@ -84,7 +84,7 @@ namespace Backend.Tests.CoreRest
                     CertificateInformation = certificate,
                     DigitalSignatureContent = new DigitalSignatureContent { Reason = "r" },
                 }));
-                Assert.Equal("IO.Security.Certificate.NoAnalyseWithoutProvider", noProvider.Id);
+                Assert.Equal("IO.Security.Certificate.NoAnalyseWithoutProvider", noProvider.Message);
                 Assert.Equal(text, noProvider.CurrentFilePath);
 
                 Assert.Throws<ArgumentNullException>(() => manager.Sign(text, new DigitalSignatureContext

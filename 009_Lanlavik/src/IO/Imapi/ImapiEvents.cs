@@ -34,7 +34,7 @@ namespace Lanlavik.IO.Imapi
 	public delegate void DFileSystemImageImport_EventHandler([In][MarshalAs(UnmanagedType.IDispatch)] object sender, FsiFileSystems fileSystem, string currentItem, int importedDirectoryItems, int totalDirectoryItems, int importedFileItems, int totalFileItems);
 
 	/// <summary>Connects handlers to the connection point of a COM event source (one sink a handler).</summary>
-	public abstract class ComEventProviderBase<THandler> : IDisposable where THandler : class
+	internal abstract class ComEventProviderBase<THandler> : IDisposable where THandler : class
 	{
 		private readonly IConnectionPoint _connectionPoint;
 		private readonly Dictionary<THandler, int> _cookies = new Dictionary<THandler, int>();
@@ -79,7 +79,7 @@ namespace Lanlavik.IO.Imapi
 	}
 
 	/// <summary>Event provider of <see cref="DFileSystemImage_Event"/>.</summary>
-	public sealed class DFileSystemImage_EventProvider : ComEventProviderBase<DFileSystemImage_EventHandler>, DFileSystemImage_Event
+	internal sealed class DFileSystemImage_EventProvider : ComEventProviderBase<DFileSystemImage_EventHandler>, DFileSystemImage_Event
 	{
 		public DFileSystemImage_EventProvider(object source)
 			: base(source, typeof(DFileSystemImageEvents).GUID)
@@ -107,7 +107,7 @@ namespace Lanlavik.IO.Imapi
 	}
 
 	/// <summary>Event provider of <see cref="DFileSystemImageImport_Event"/>.</summary>
-	public sealed class DFileSystemImageImport_EventProvider : ComEventProviderBase<DFileSystemImageImport_EventHandler>, DFileSystemImageImport_Event
+	internal sealed class DFileSystemImageImport_EventProvider : ComEventProviderBase<DFileSystemImageImport_EventHandler>, DFileSystemImageImport_Event
 	{
 		public DFileSystemImageImport_EventProvider(object source)
 			: base(source, typeof(DFileSystemImageImportEvents).GUID)

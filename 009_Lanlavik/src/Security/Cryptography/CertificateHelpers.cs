@@ -113,21 +113,17 @@ namespace Lanlavik.Security.Cryptography
         public CertificateException(string id)
             : base(GetMessage(id))
         {
-            Id = id;
         }
 
         public CertificateException(string id, Exception innerException)
             : base(GetMessage(id), innerException)
         {
-            Id = id;
         }
 
         protected CertificateException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
             : base(info, context)
         {
         }
-
-        public string Id { get; }
 
         /// <summary>Le fichier en cours de traitement quand l'erreur est arrivée.</summary>
         public string CurrentFilePath { get; set; }
