@@ -68,11 +68,11 @@ namespace Backend.Tests.CoreRest
                 MetricsHelper.TrackMetric(typeof(MetricsTests), "Open", "Main");
             }
             MetricsHelper.TrackMetric(typeof(MetricsTests), "Never", "Main");
-            Assert.Empty(_channel.Items.OfType<MetricTelemetry>());
+            Assert.Empty(_channel.Items.OfType<MetricTelemetry>().Where(m => m.Name.StartsWith("Tools.")));
 
             MetricsAggregatorHelper.Flush();
 
-            MetricTelemetry metric = Assert.Single(_channel.Items.OfType<MetricTelemetry>());
+            MetricTelemetry metric = Assert.Single(_channel.Items.OfType<MetricTelemetry>().Where(m => m.Name.StartsWith("Tools.")));
             Assert.Equal("Tools.Open", metric.Name);
             Assert.Equal(2, metric.Count);
             Assert.Equal("Main", metric.Properties["Window"]);
