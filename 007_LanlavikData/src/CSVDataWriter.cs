@@ -161,7 +161,17 @@ namespace Lanlavik.Data
 
         public void Append(IDataRecord record)
         {
-            throw new NotImplementedException();
+            if (record == null)
+            {
+                throw new ArgumentNullException("record");
+            }
+            // Each field is written with the writer's culture; a null (DBNull) field stays empty.
+            string[] datas = new string[record.FieldCount];
+            for (int i = 0; i < datas.Length; i++)
+            {
+                datas[i] = record.IsDBNull(i) ? null : Convert.ToString(record.GetValue(i), _culture);
+            }
+            Write(datas);
         }
 
         #region IDataWriter Methods
@@ -197,7 +207,22 @@ namespace Lanlavik.Data
 
         public void SetSchemaTable(DataTable schemaTable)
         {
-            throw new NotImplementedException();
+            if (schemaTable == null)
+            {
+                throw new ArgumentNullException("schemaTable");
+            }
+            // The column names given to the constructor are kept. Otherwise they come from a
+            // standard schema table (one row per column) or, as CSVDataReader gives them, from
+            // the table's own columns.
+            if (_columnNames == null)
+            {
+                DataColumn nameColumn = schemaTable.Columns[System.Data.Common.SchemaTableColumn.ColumnName];
+                _columnNames = new string[nameColumn != null ? schemaTable.Rows.Count : schemaTable.Columns.Count];
+                for (int i = 0; i < _columnNames.Length; i++)
+                {
+                    _columnNames[i] = nameColumn != null ? Convert.ToString(schemaTable.Rows[i][nameColumn], _culture) : schemaTable.Columns[i].ColumnName;
+                }
+            }
         }
 
         private CSVDataWriter(CultureInfo culture, bool isTextWriterOwner)

@@ -1,0 +1,24 @@
+using Lanlavik.Data.Messaging;
+using Xunit;
+
+namespace Backend.Tests.Data
+{
+    /// <summary>
+    /// J23: message validation, one valid and one invalid message.
+    /// </summary>
+    public class MessageValidationTests
+    {
+        [Fact]
+        public void AReceiverWithoutMailNorMobileMakesTheMessageInvalid()
+        {
+            var valid = new Message();
+            valid.To.Add(new Receiver { FirstName = "Ana", LastName = "Lopez", EMail = "ana@example.org" });
+            Assert.True(MessageHelper.Validate(valid).IsSuccess);
+
+            var invalid = new Message();
+            invalid.To.Add(new Receiver { FirstName = "Bob", LastName = "Stone" });
+            var result = MessageHelper.Validate(invalid);
+            Assert.False(result.IsSuccess);
+        }
+    }
+}
