@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Lanlavik.Data.Deployment;
+using Xunit;
+
+namespace Backend.Tests.Data
+{
+    /// <summary>
+    /// J22: a setup package built from a content folder, its description read back, and its content extracted.
+    /// </summary>
+    public class SetupPackageTests
+    {
+        [Fact]
+        public void APackageCarriesItsDescriptionAndItsFolderContent()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid().ToString("N"));
+            string content = Path.Combine(root, "content");
+            Directory.CreateDirectory(Path.Combine(content, "bin"));
+            File.WriteAllText(Path.Combine(content, "setup.ini"), "[setup]\r\nname=demo");
+            File.WriteAllBytes(Path.Combine(content, "bin", "tool.dll"), new byte[] { 1, 2, 3, 4 });
+            string package = Path.Combine(root, "demo.pkg");
+            try
+            {
+                var description = new SetupDescription { Title = "Demo", ApplicationName = "DemoApp", Version = "1.2.3" };
+                SetupPackageHelper.CreatePackage(description, content, package);
+                Assert.True(File.Exists(package));
+
+                SetupDescription read = SetupPackageHelper.GetDescription(package);
+                Assert.Equal("Demo", read.Title);
+                Assert.Equal("1.2.3", read.Version);
+
+                string target = Path.Combine(root, "out");
+                SetupPackageHelper.ExtractPackage(package, target);
+                Assert.Equal("[setup]\r\nname=demo", File.ReadAllText(Path.Combine(target, "setup.ini")));
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(Path.Combine(target, "bin", "tool.dll")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
