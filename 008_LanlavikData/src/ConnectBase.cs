@@ -717,9 +717,7 @@ namespace Lanlavik.Data
             if (scriptStream.Length > 0)
             {
                 //on split au cas où il existe plusieur batchs sous forme "GO"
-                string pattern = @"^\s*go\b"; // Don't forget ignore case
-                var regex = new Regex(pattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
-                var splits = regex.Split(scriptStream);
+                var splits = SplitScript(scriptStream);
 
                 string s = null;
 
@@ -753,6 +751,16 @@ namespace Lanlavik.Data
             {
                 throw new SqlHelperException("Exécution impossible : le script est vide");
             }
+        }
+
+        /// <summary>
+        /// Sépare un script en lots sur les lignes qui commencent par GO (quelle que soit la casse).
+        /// </summary>
+        internal static string[] SplitScript(string scriptStream)
+        {
+            string pattern = @"^\s*go\b"; // Don't forget ignore case
+            var regex = new Regex(pattern, RegexOptions.Multiline | RegexOptions.IgnoreCase);
+            return regex.Split(scriptStream);
         }
 
         internal void ExecuteScriptStream(string scriptStream, SqlParameter[] scriptParameters, int commandTimeout)

@@ -28,5 +28,13 @@ namespace Lanlavik.Data.Messaging
         /// vide si non utilise.
         /// </value>
         public string PwdWebService { get; set; }
+
+        /// <summary>
+        /// Gets or sets IdGroupDestSuffix: suffixe du nom du groupe de destinataires.
+        /// </summary>
+        /// <value>
+        /// vide si non utilise.
+        /// </value>
+        public string IdGroupDestSuffix { get; set; }
     }
 }

@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 
 // The parts that use this assembly's internal members.
 [assembly: InternalsVisibleTo("ZALNETRO.ServiceModel.Framework")]
+[assembly: InternalsVisibleTo("ZALNETRO.ServiceModel")]
 [assembly: InternalsVisibleTo("IP.Data")]
 [assembly: InternalsVisibleTo("IP.ServiceModel")]
 [assembly: InternalsVisibleTo("IW.Web.Http")]
+[assembly: InternalsVisibleTo("Backend.Tests")]

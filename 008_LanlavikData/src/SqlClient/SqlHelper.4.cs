@@ -276,7 +276,7 @@ namespace Lanlavik.Data.SqlClient
             }
 
             // Récupération du paramètre de retour.
-            SqlParameter outputIdParam = SqlParameterHelper.GetParameter("ReturnValue", SqlDbType.Int);
+            SqlParameter outputIdParam = new SqlParameter("ReturnValue", SqlDbType.Int);
             outputIdParam.Direction = ParameterDirection.ReturnValue;
 
             string pathOfBackup = parameters.PathOfBakFile;
@@ -308,7 +308,7 @@ namespace Lanlavik.Data.SqlClient
                     };
 
             // Nom de la procedure stockée
-            string procedureStockeeName = "[ZALNETRO-Master].[ZALNETRO].[DatabaseBackup]";
+            string procedureStockeeName = "[IW-Master].[IW].[DatabaseBackup]";
 
             // Paramètres de la connexion.
             ConnectBase connect;
@@ -430,7 +430,7 @@ namespace Lanlavik.Data.SqlClient
             long fileLength = -2;
             if (connect != null)
             {
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.ReadFileLength"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.ReadFileLength"))
                 {
                     cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -479,7 +479,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.CopyFile"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.CopyFile"))
                 {
                     // 600 seconds allows for large backup files copied between servers.
                     cmd.CommandTimeout = GetCommandTimeout(connect, 600);
@@ -532,7 +532,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.ExistFile"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.ExistFile"))
                 {
                     cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -579,7 +579,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.ExistDirectory"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.ExistDirectory"))
                 {
                     cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -628,7 +628,7 @@ namespace Lanlavik.Data.SqlClient
                 {
                     connect.Open();
 
-                    using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.GetAccessFile"))
+                    using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.GetAccessFile"))
                     {
                         cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -683,7 +683,7 @@ namespace Lanlavik.Data.SqlClient
                 {
                     connect.Open();
 
-                    using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.GetAccessDirectory"))
+                    using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.GetAccessDirectory"))
                     {
                         cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -745,7 +745,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.GetFreeSpace"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.GetFreeSpace"))
                 {
                     // 240 seconds, longer than the other checks, because the procedure may have to
                     // reach the target drive.

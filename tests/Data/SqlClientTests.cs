@@ -1,0 +1,110 @@
+using System;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Reflection;
+using Lanlavik.Data;
+using Lanlavik.Data.SqlClient;
+using Xunit;
+
+namespace Backend.Tests.Data
+{
+    /// <summary>
+    /// J24 without a SQL Server: connection strings built by the rules, scripts split on GO, SQL errors turned
+    /// into violations, password obfuscation. The rule is set for the test thread only.
+    /// </summary>
+    public class SqlClientTests
+    {
+        [Fact]
+        public void ConnectionStringsComeFromTheRuleCompletedByTheConnectionParameters()
+        {
+            ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=srv1;Initial Catalog=Sales;User ID=app;Password=secret");
+            try
+            {
+                using (var onOtherBase = new ConnectBase("Stock", ConnectionType.Default))
+                {
+                    var built = new SqlConnectionStringBuilder(onOtherBase.CurrentConnection.ConnectionString);
+                    Assert.Equal("srv1", built.DataSource);
+                    Assert.Equal("Stock", built.InitialCatalog);
+                    Assert.Equal("app", built.UserID);
+                    Assert.Equal("secret", built.Password);
+                    Assert.Equal(ConnectionStringRuleBase.WorkStationId, built.WorkstationID);
+                }
+            }
+            finally
+            {
+                ConnectBase.ThreadConnectionStringRule = null;
+            }
+        }
+
+        [Fact]
+        public void ScriptsAreSplitOnGoLinesOnly()
+        {
+            string script = "CREATE TABLE T (Id int)\r\nGO\r\nINSERT INTO T VALUES (1) -- go on\ngo\nSELECT 'GOTO' FROM T\r\n  Go  \r\n";
+            string[] batches = ConnectBase.SplitScript(script).Where(b => b.Trim().Length > 0).Select(b => b.Trim()).ToArray();
+            Assert.Equal(new[] { "CREATE TABLE T (Id int)", "INSERT INTO T VALUES (1) -- go on", "SELECT 'GOTO' FROM T" }, batches);
+        }
+
+        [Fact]
+        public void SqlErrorsBecomeViolations()
+        {
+            ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=nowhere;Integrated Security=true");
+            try
+            {
+                var br = new BusinessResult();
+                SqlException exception = NewSqlException(
+                    Tuple.Create(2627, (byte)14, "Violation of PRIMARY KEY constraint 'PK_Customer'. Cannot insert duplicate key in object 'dbo.Customer'."),
+                    Tuple.Create(1205, (byte)13, "Transaction was deadlocked and has been chosen as the deadlock victim."),
+                    Tuple.Create(50001, (byte)16, "The customer is locked."));
+
+                SqlExceptionHandler handler = SqlExceptionHandler.Analyze(exception, br);
+
+                SqlBusinessViolation key = handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 2627);
+                Assert.Equal(SqlExceptionKind.PrimaryKey, key.Kind);
+                Assert.Equal("PK_Customer", key.ConstraintName);
+                Assert.Equal("dbo.Customer", key.TableName);
+                Assert.Equal(SqlExceptionKind.CustomError, handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 50001).Kind);
+                Assert.False(br.IsSuccess);
+                Assert.Equal(BusinessErrorKinds.DatabaseRef.DeadLock, br.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
+
+                Assert.Throws<SqlCriticalException>(() => SqlExceptionHandler.Analyze(NewSqlException(Tuple.Create(824, (byte)24, "I/O error.")), new BusinessResult()));
+            }
+            finally
+            {
+                ConnectBase.ThreadConnectionStringRule = null;
+            }
+        }
+
+        [Fact]
+        public void ObfuscatedPasswordsComeBackInConnectionStrings()
+        {
+            string obfuscated = SqlPasswordObfuscationHelper.ObfuscatePassword("S3cret!");
+            Assert.NotEqual("S3cret!", obfuscated);
+            Assert.True(SqlPasswordObfuscationHelper.IsPasswordObfuscated(obfuscated));
+            Assert.False(SqlPasswordObfuscationHelper.IsPasswordObfuscated("S3cret!"));
+            Assert.Equal("S3cret!", SqlPasswordObfuscationHelper.DeobfuscatePassword(obfuscated));
+
+            string connectionString = new SqlConnectionStringBuilder { DataSource = "srv1", UserID = "app", Password = obfuscated }.ConnectionString;
+            Assert.Equal("S3cret!", new SqlConnectionStringBuilder(connectionString.DeobfuscateConnectionString()).Password);
+        }
+
+        /// <summary>SqlException has no public constructor: it is built as SqlClient builds it.</summary>
+        private static SqlException NewSqlException(params Tuple<int, byte, string>[] errors)
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+            var collection = (SqlErrorCollection)Activator.CreateInstance(typeof(SqlErrorCollection), true);
+            ConstructorInfo errorConstructor = typeof(SqlError).GetConstructors(flags).OrderByDescending(c => c.GetParameters().Length).First();
+            foreach (var error in errors)
+            {
+                object[] arguments = errorConstructor.GetParameters().Select(p =>
+                    p.Name == "infoNumber" ? error.Item1 :
+                    p.Name == "errorClass" ? error.Item2 :
+                    p.Name == "errorMessage" ? error.Item3 :
+                    p.ParameterType == typeof(string) ? "srv" :
+                    p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+                typeof(SqlErrorCollection).GetMethod("Add", flags).Invoke(collection, new[] { errorConstructor.Invoke(arguments) });
+            }
+            MethodInfo create = typeof(SqlException).GetMethods(flags).First(m => m.Name == "CreateException" && m.GetParameters().Length == 2 && m.GetParameters()[1].ParameterType == typeof(string));
+            return (SqlException)create.Invoke(null, new object[] { collection, "11.0.0" });
+        }
+    }
+}
