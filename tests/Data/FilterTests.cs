@@ -27,8 +27,8 @@ namespace Backend.Tests.Data
             };
             Filter byName = AdvancedFilterHelper.CreateFilter();
             byName.FilterFieldId = "name";
-            byName.Criterion = Criterion.Contain;
-            byName.Value = "an";
+            byName.Criterion = Criterion.StartWith;
+            byName.Value = "Da";
             Filter byBalance = AdvancedFilterHelper.CreateFilter();
             byBalance.FilterFieldId = "balance";
             byBalance.Criterion = Criterion.GreaterThan;
@@ -43,11 +43,12 @@ namespace Backend.Tests.Data
             var customers = new[]
             {
                 new Customer { Name = "Anne", Balance = 50m },
-                new Customer { Name = "Daniel", Balance = 250m },
+                new Customer { Name = @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\f0\fs20 D\b an\b0 iel\par}", Balance = 250m },
                 new Customer { Name = "Bob", Balance = 900m },
             };
 
-            Assert.Equal(new[] { "Daniel" }, ExpressionManager.Filter(customers, expression).Select(c => c.Name));
+            // A text field may hold RTF: its plain text is what the filter compares.
+            Assert.Equal(new[] { 250m }, ExpressionManager.Filter(customers, expression).Select(c => c.Balance));
         }
     }
 }
