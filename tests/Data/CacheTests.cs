@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using System.Linq;
 using Lanlavik.ComponentModel.Internal;
 using Lanlavik.Data;
@@ -48,6 +49,28 @@ namespace Backend.Tests.Data
             provider.ClearCache();
             Assert.Null(provider.KeyToEntity(3).Value);
             Assert.Equal(2, CountryProvider.Loads);
+        }
+
+        [Fact]
+        public void AnAsynchronousCacheIsFilledOnAWorkerAndServedOnceComplete()
+        {
+            int calls = 0;
+            var loaded = new ManualResetEventSlim();
+            var description = new AsyncFullCacheDescription<int, Country>(Lanlavik.ComponentModel.ObjectScope.Application, e =>
+            {
+                Interlocked.Increment(ref calls);
+                loaded.Wait(5000);
+                return new BusinessResult<List<Country>> { Value = new List<Country> { new Country { Id = 7, Name = "Italy" } } };
+            });
+            AsyncFullCache<int, Country> cache = ObjectDescriptionHelper.InstanceFor(description, null);
+
+            cache.PreloadAsync();
+            Assert.Equal(Lanlavik.ComponentModel.AsyncCacheState.Partial, cache.State);
+            loaded.Set();
+            Assert.Equal("Italy", cache.TryGetByTechnicalKey(7).Value.Name);
+            Assert.Equal(Lanlavik.ComponentModel.AsyncCacheState.Complete, cache.State);
+            Assert.Single(cache.Values.Value);
+            Assert.Equal(1, calls);
         }
     }
 }

@@ -41,8 +41,14 @@ namespace Backend.Tests.Data
             total.NotifyDataModified(a1, "Amount", old, a1.Amount);
             Assert.Equal(25m, total.GetCalculator("Amount", new object[] { "A" }).GetTotalValue());
 
+            // A line that changes group leaves the totals of the old group for those of the new one.
+            a2.Category = "B";
+            total.NotifyDataModified(a2, "Category", "A", "B");
+            Assert.Equal(20m, total.GetCalculator("Amount", new object[] { "A" }).GetTotalValue());
+            Assert.Equal(15m, total.GetCalculator("Amount", new object[] { "B" }).GetTotalValue());
+
             total.NotifyDataRemoved(b1);
-            Assert.Equal(3m, total.GetCalculator("Amount", new object[] { "B" }).GetTotalValue());
+            Assert.Equal(8m, total.GetCalculator("Amount", new object[] { "B" }).GetTotalValue());
             Assert.Equal(28m, total.GetCalculator("Amount", new object[0]).GetTotalValue());
             Assert.Contains(changes, e => e.TotalName == "Amount" && e.Criterias == null && Equals(e.NewValue, 28m));
         }

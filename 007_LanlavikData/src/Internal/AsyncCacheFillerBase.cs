@@ -221,6 +221,14 @@ namespace Lanlavik.Data.Internal
             {
                 return;
             }
+            // The worker's Finished handler fills the cache under the same lock, so the two fills
+            // cannot run at once; the state is checked again once the lock is held.
+            lock (_ness)
+            {
+            if (this.CacheState == Lanlavik.Data.CacheState.Complete)
+            {
+                return;
+            }
             //Utilisation du Worker s'il existe et sinon sans le worker
             //Ceci permet de travailler indifferemment en mode déconnecté ou connecté
             //Et de s'affranchir du mode de fonctionnement du cache avec worker ou non.
@@ -262,6 +270,7 @@ namespace Lanlavik.Data.Internal
                     this.FillCache(result.Value);
                 }
                 businessResult.Merge(result);
+            }
             }
         }
 
