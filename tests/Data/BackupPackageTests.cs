@@ -81,6 +81,10 @@ namespace Backend.Tests.Data
                 Assert.Equal(store, Path.GetDirectoryName(packageFile.FileName));
                 Assert.False(File.Exists(package));
 
+                // The rotation finds the stored backup in the folder: with one to keep, today's backup is the one to update.
+                Assert.Equal(packageFile.FileName, new TurnOverManager(1).GetBackupToUpdate(target).FileName);
+                Assert.Null(new TurnOverManager(2).GetBackupToUpdate(target));
+
                 var restoring = new NotesContext();
                 var stored = ContainerRootHelper.LoadDescriptionFromPackage(packageFile.FileName);
                 new ContainerProviderManager(providers) { ProviderContext = restoring }.RestoreContainer(stored, packageFile.FileName);
