@@ -63,7 +63,7 @@ namespace Lanlavik.Progiciel.Data
         /// <param name="loginName">Nom de l'utilisateur</param>
         /// <param name="passWord">Mot de passe de l'utilisateur</param>
         internal Connect(string dataSource, String baseName, String loginName, String passWord)
-            : base(dataSource, baseName, loginName, passWord)
+            : base(dataSource, baseName, loginName, passWord, Lanlavik.Data.ConnectionType.Default)
         { }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using Lanlavik;
 using Lanlavik.Data;
+using Lanlavik.Data.Internal;
 using Lanlavik.Progiciel.Data;
 using System.Security.Cryptography;
 using System.Text;

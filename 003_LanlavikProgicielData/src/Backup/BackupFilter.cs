@@ -110,7 +110,7 @@ namespace Lanlavik.Progiciel.Data.Backup
 			// VersionSqlServer is read only when the filter has a maximum; a backup from a newer
 			// SQL Server than that cannot be restored there.
 			if (lowerOrSameSql && backupDescription.VersionSqlServer.CompareTo(this.DomainFilter.MaxVersionSqlServer, VersionCompareMode.Revision) > 0)
-				br.AddWarning(BusinessErrorKinds.BackupServices.BackupFilterWarning, ResourceTypes.Data, "Backup.Common.BackupFilterExplain_VersionSqlServerConflicting", backupDescription.VersionSqlServer.GetSqlServerVersionLabel());
+				br.AddWarning(BusinessErrorKinds.BackupServices.BackupFilterWarning, ResourceTypes.Data, "Backup.Common.BackupFilterExplain_VersionSqlServerConflicting", Lanlavik.Data.SqlClient.SqlServerVersionHelper.GetSqlServerVersionLabel(backupDescription.VersionSqlServer));
 
 			if (sameDomain)
 			{

@@ -50,7 +50,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         {
             // Opens a Single-type connection with empty credentials before switching the database
             // to multi-user.
-            using (ConnectBase database = new ConnectBase(instanceName, baseName, String.Empty, String.Empty, ConnectionType.Single))
+            using (ConnectBase database = new ConnectBase(instanceName, baseName, String.Empty, String.Empty, ConnectionType.Default))
             {
                 database.Open();
                 new Lanlavik.Data.SqlClient.SqlHelper().SetMultiUserDataBase(database, baseName);
@@ -1259,7 +1259,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
                     if (baseState == 4)
                     {
                         string errMsg = string.Empty;
-                        if (!sqlHelper.SetEmergencyState(logicalBaseName, ref errMsg))
+                        if (!sqlHelper.SetEmergencyState(logicalBaseName, out errMsg))
                         {
                             Errors.Add(errMsg);
                         }
@@ -1391,7 +1391,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
             string exceptionMessage = string.Empty;
             // No try/catch here: failures come back through exceptionMessage, and anything the
             // helper throws reaches the caller.
-            var result = new Lanlavik.Data.SqlClient.SqlHelper(hostName, instanceName).TestSqlServerSALogin(ref connectionString, ref exceptionMessage);
+            var result = new Lanlavik.Data.SqlClient.SqlHelper(hostName, instanceName).TestSqlServerSALogin(ref connectionString, out exceptionMessage);
             if (!string.IsNullOrEmpty(exceptionMessage))
             {
                 Errors.Add(exceptionMessage);
@@ -1412,7 +1412,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
             Errors.Clear();
 
             string exceptionMessage = string.Empty;
-            var result = new Lanlavik.Data.SqlClient.SqlHelper(hostName, instanceName).TestSqlServerAdminLogin(ref connectionString, ref exceptionMessage);
+            var result = new Lanlavik.Data.SqlClient.SqlHelper(hostName, instanceName).TestSqlServerAdminLogin(ref connectionString, out exceptionMessage);
             if (!string.IsNullOrEmpty(exceptionMessage))
             {
                 Errors.Add(exceptionMessage);
@@ -1433,7 +1433,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
             Errors.Clear();
 
             string exceptionMessage = string.Empty;
-            var result = new Lanlavik.Data.SqlClient.SqlHelper(hostName, instanceName).TestSqlServerIntegratedSecurityLogin(ref connectionString, ref exceptionMessage);
+            var result = new Lanlavik.Data.SqlClient.SqlHelper(hostName, instanceName).TestSqlServerIntegratedSecurityLogin(ref connectionString, out exceptionMessage);
             if (!string.IsNullOrEmpty(exceptionMessage))
             {
                 Errors.Add(exceptionMessage);

@@ -1,7 +1,6 @@
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
 using Lanlavik.Platform;
-using Lanlavik.ServiceModel;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -69,7 +69,7 @@ namespace Lanlavik.Progiciel.Data.Licence
 					// This assumes the failed result holds at least one violation, and wraps the
 					// first message in the provider-not-found text.
 					br2.Violations[0].Message = FrameworkResources.Instance.GetString("Licence.Licence.ProviderLicenceNotFound", br2.Violations[0].Message);
-					Trace.WriteLine(br2.GetAllViolationMessages(), TraceLevel.Normal);
+					Trace.WriteLine(br2.GetAllViolationMessages(), TraceLevel.Info);
 					br.Merge(br2);
 					return result;
 				}

@@ -3,7 +3,7 @@ using System.Globalization;
 using Lanlavik.Data;
 using Lanlavik.Data.Internal;
 using Lanlavik.Diagnostics;
-using Lanlavik.FrameworkResources;
+using static Lanlavik.FrameworkResources;
 using Lanlavik.IO;
 using Lanlavik.Progiciel.Data.Authentication;
 using Lanlavik.Progiciel.Data.Documents.Entities;
@@ -219,7 +219,7 @@ namespace Lanlavik.Progiciel.Data.Documents.PlatformConnector
             }
             catch (ArgumentOutOfRangeException ex)
             {
-                br.AddError(BusinessViolationErrorKind.ConnectorError, "Invalid Url : {0}", ex.Message);
+                br.AddError(BusinessErrorKinds.Rule.UrlFormat, "Invalid Url : {0}", ex.Message);
                 TraceErrors(br);
                 return br;
             }
