@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using Lanlavik.Data;
+using Lanlavik.Progiciel.Data.Domain;
+using Lanlavik.Progiciel.Data.Licence;
+using Lanlavik.Progiciel.Data.Licence.CheckValidity;
+using Lanlavik.Progiciel.Data.Licence.IO.BinaryBlock;
+using Xunit;
+
+namespace Backend.Tests.Progiciel
+{
+    /// <summary>J25: licences are refused with the shipped keys, and the validity rules refuse bad licence data.</summary>
+    public class LicenceTests
+    {
+        private sealed class Data : ICheckLicenceValidityData
+        {
+            public InstalledLicence InstalledLicence { get; set; }
+            public DateTime? LastUseDate { get; set; }
+            public DateTime SystemDate { get; set; } = new DateTime(2026, 6, 1);
+            public bool Canceled;
+            public Guid MachineId { get; set; } = Guid.NewGuid();
+            public bool IsFah => false;
+            public ProtectionStep CurrentStep { get; set; }
+            public bool IsEmployee => false;
+            public Version MinAuthorizedVersion => new Version(1, 0);
+            public bool IsConnected => false;
+            public bool ClientHasPaid() => true;
+            public bool IsLicenceCanceled() => Canceled;
+            public void SaveLicence(InstalledLicence installedLicence) { }
+            public DateTime ApplicationExpirationDate => new DateTime(2030, 1, 1);
+            public int WarningDelayBeforeLicenceExpiration => 60;
+            public int WarningDelayBeforeSecondaryLicenceExpiration => 30;
+            public int WarningDelayBeforeDemoExpiration => 30;
+            public int WarningDelayBeforeVolumesExhausted => 60;
+            public int WarningDelayBeforePeriodicVolumesReportingExhausted => 15;
+            public bool UserCanHandleLicenceWarnings => true;
+        }
+
+        private static Data Valid()
+        {
+            var data = new Data { LastUseDate = new DateTime(2026, 5, 31) };
+            var licence = new InstalledLicence { Domain = new DomainDescription() };
+            licence.ActivationRequired = true;
+            licence.ActivationExpirationDate = data.SystemDate.AddDays(10);
+            data.InstalledLicence = licence;
+            return data;
+        }
+
+        private static LicenceValidity Check(Data data)
+        {
+            BusinessResult br;
+            return CheckLicenceValidity.CheckValidity(data, out br);
+        }
+
+        [Fact]
+        public void LicenceFileIsRefusedWithShippedKeysAndRulesRefuseBadLicences()
+        {
+            DefaultLicenceKeys.SetDefaultLicenceKeys();
+            // A licence file laid out as the format says, whose encrypted part no shipped key opens.
+            var file = new MemoryStream();
+            var writer = new LicenceWriter(file);
+            var cipher = new byte[256];
+            new Random(1).NextBytes(cipher);
+            using (var header = new BinaryBlock(writer, BinaryBlockKind.Header))
+            {
+                header.Write(1);
+                header.Write(int.MaxValue);
+                header.Write(int.MaxValue);
+            }
+            using (var immutable = new BinaryBlock(writer, BinaryBlockKind.ImmutableData))
+            using (var crypted = new BinaryBlock(immutable, BinaryBlockKind.CryptedData))
+                crypted.Write(cipher);
+            file.Position = 0;
+            Assert.Throws<LicenceFormatException>(() => LicenceDataContainer.GetInstalledLicenceFromStream(file));
+
+            Assert.Equal(LicenceValidity.ReadWrite, Check(Valid()));
+
+            var rolledBack = Valid();
+            rolledBack.SystemDate = rolledBack.LastUseDate.Value.AddDays(-1);
+            Assert.Equal(LicenceValidity.None, Check(rolledBack));
+
+            var canceled = Valid();
+            canceled.Canceled = true;
+            Assert.Equal(LicenceValidity.None, Check(canceled));
+
+            var missedActivation = Valid();
+            missedActivation.InstalledLicence.ActivationExpirationDate = missedActivation.SystemDate.AddDays(-1);
+            Assert.Equal(LicenceValidity.None, Check(missedActivation));
+
+            var demo = Valid();
+            demo.InstalledLicence.IsDemo = true;
+            demo.InstalledLicence.LockingDate = demo.SystemDate.AddDays(-40);
+            demo.InstalledLicence.LockingReason = LockingReason.ExpiredDemo;
+            Assert.Equal(LicenceValidity.None, Check(demo));
+
+            var expired = Valid();
+            expired.InstalledLicence.ExpirationDate = expired.SystemDate.AddDays(-90);
+            Assert.Equal(LicenceValidity.ReadWrite, Check(expired));
+            Assert.Equal(LockingReason.ExpiredLicence, expired.InstalledLicence.LockingReason);
+            expired.SystemDate = expired.InstalledLicence.LockingDate.Value.AddDays(1);
+            Assert.Equal(LicenceValidity.None, Check(expired));
+        }
+    }
+}
