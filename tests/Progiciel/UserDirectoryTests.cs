@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using Lanlavik.Configuration;
+using Lanlavik.Data;
+using Lanlavik.Progiciel.Authentication;
+using Lanlavik.Progiciel.Data.Authentication;
+using Lanlavik.Progiciel.Data.Domain;
+using Xunit;
+
+namespace Backend.Tests.Progiciel
+{
+    /// <summary>J26: user directories (memory and XML files), tokens and password rules.</summary>
+    public class UserDirectoryTests
+    {
+        [Fact]
+        public void XmlDirectoryKeepsUsersInItsFilesAndAuthenticatesThem()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ip-users-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string setup = Path.Combine(folder, "setup.xml");
+            File.WriteAllText(setup, "<Setup><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></Setup>");
+            SetupParameters.Default = SetupParameters.Load(setup);
+
+            BusinessResult br;
+            var domain = new DomainDescription { Id = 7, Name = "Cabinet" };
+            var directory = new XmlUserDirectory(false) { EncryptsPassword = true };
+            directory.CreateDomain(domain, out br);
+            Assert.True(br.IsSuccess);
+            directory.CreateUser(new User { Login = "alice", Password = "Secret-42", Domain = domain }, out br);
+            Assert.True(br.IsSuccess);
+
+            var reloaded = new XmlUserDirectory(true) { EncryptsPassword = true };
+            User alice = reloaded.AuthenticateUser(new AuthenticationInfo { DomainId = 7, UserLogin = "alice", UserPass = "Secret-42" }, out br);
+            Assert.Equal("alice", alice.Login);
+            Assert.Null(reloaded.AuthenticateUser(new AuthenticationInfo { DomainId = 7, UserLogin = "alice", UserPass = "secret-42" }, out br));
+            Assert.False(br.IsSuccess);
+
+            Assert.False(PasswordRulesHelper.CheckPasswordValue("abc").IsSuccess);
+            Assert.True(PasswordRulesHelper.CheckPasswordValue(PasswordRulesHelper.GeneratePasswordValue()).IsSuccess);
+
+            SetupParameters.Default = null;
+        }
+    }
+}
