@@ -10,6 +10,7 @@ using Xunit;
 namespace Backend.Tests.Progiciel
 {
     /// <summary>J26: user directories (memory and XML files), tokens and password rules.</summary>
+    [Collection("SetupParameters")]
     public class UserDirectoryTests
     {
         [Fact]
