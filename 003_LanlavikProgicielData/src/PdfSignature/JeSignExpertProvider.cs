@@ -7,7 +7,7 @@ namespace Lanlavik.Progiciel.Data.PdfSignature
     /// The e-signature service's provider; holds the conversion of the service's timestamps
     /// (milliseconds since 1970-01-01 UTC) that its data classes use.
     /// </summary>
-    internal partial class JeSignExpertProvider
+    internal class JeSignExpertProvider
     {
         internal static DateTime? TimeStampToDateTimeLocal(long timeStamp)
         {
