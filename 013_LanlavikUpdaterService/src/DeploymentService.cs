@@ -1741,13 +1741,13 @@ namespace Lanlavik.UpdaterService
                                 break;
                             case SetupPackageType.Setup:
                             case SetupPackageType.Bundle:
-                                if (VersionHelper.WithoutRevision(new Version(updatePackageDescription.PackageDescription.Version)) >= currentVersion)
+                                if (Data.VersionHelper.WithoutRevision(new Version(updatePackageDescription.PackageDescription.Version)) >= currentVersion)
                                 {
                                     isStillNeeded = true;
                                 }
                                 break;
                             case SetupPackageType.Patch:
-                                if (VersionHelper.WithoutRevision(new Version(updatePackageDescription.PackageDescription.VersionMax)) >= currentVersion)
+                                if (Data.VersionHelper.WithoutRevision(new Version(updatePackageDescription.PackageDescription.VersionMax)) >= currentVersion)
                                 {
                                     isStillNeeded = true;
                                 }

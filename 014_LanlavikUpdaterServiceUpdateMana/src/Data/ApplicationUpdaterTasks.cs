@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
-using Lanlavik.Data.Deployment.Exceptions;
 using Lanlavik.Diagnostics;
 
 namespace Lanlavik.UpdaterService.UpdateManager.Data

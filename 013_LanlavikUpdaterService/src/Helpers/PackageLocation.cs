@@ -1,0 +1,12 @@
+namespace Lanlavik.UpdaterService.Helpers
+{
+    /// <summary>
+    /// Where a package description was found.
+    /// </summary>
+    public enum PackageLocation
+    {
+        NotFound,
+        Server,
+        Local
+    }
+}
