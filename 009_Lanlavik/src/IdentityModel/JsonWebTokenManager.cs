@@ -16,6 +16,12 @@ namespace Lanlavik.IdentityModel
     {
         private readonly List<byte[]> _secrets = new List<byte[]>();
 
+        static JsonWebTokenManager()
+        {
+            // The application signs with the secrets it has, shorter than the 256 bits newer IdentityModel versions ask.
+            AppContext.SetSwitch("Switch.Microsoft.IdentityModel.UnsafeRelaxHmacKeySizeValidation", true);
+        }
+
         public virtual string GenerateToken(byte[] secret, string audience, string issuer, IEnumerable<Claim> claims, int expireMinutes)
         {
             Requires.NotNull(secret, nameof(secret));
