@@ -84,6 +84,7 @@ namespace Lanlavik.Web.Http
             }
 
             config.AddApiVersioning();
+            config.AddVersionedApiExplorer();
             var constraintResolver = new DefaultInlineConstraintResolver();
             constraintResolver.ConstraintMap.Add("apiVersion", typeof(ApiVersionRouteConstraint));
             config.MapHttpAttributeRoutes(constraintResolver);

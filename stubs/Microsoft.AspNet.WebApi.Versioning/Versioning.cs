@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Description;
 using System.Web.Http.Dispatcher;
+using System.Web.Http;
 using System.Web.Http.Routing;
 using Microsoft.Web.Http;
 using Microsoft.Web.Http.Routing;
@@ -90,12 +91,83 @@ namespace Microsoft.Web.Http.Dispatcher
 
 namespace Microsoft.Web.Http.Description
 {
+    using System.Collections.ObjectModel;
+    using System.Globalization;
+    using System.Reflection;
+
     /// <summary>An API description that belongs to one API version; GroupName names its document.</summary>
     public class VersionedApiDescription : ApiDescription
     {
         public string GroupName { get; set; }
         public ApiVersion ApiVersion { get; set; }
         public bool IsDeprecated { get; set; }
+    }
+
+    /// <summary>Describes each action once per API version that its controller serves, grouped as "v1", "v1.5"...;
+    /// actions of controllers that declare no version keep their plain description.</summary>
+    public class VersionedApiExplorer : IApiExplorer
+    {
+        private static readonly PropertyInfo _responseDescription = typeof(ApiDescription).GetProperty(nameof(ApiDescription.ResponseDescription));
+        private readonly System.Web.Http.HttpConfiguration _configuration;
+        private readonly Lazy<Collection<ApiDescription>> _descriptions;
+
+        public VersionedApiExplorer(System.Web.Http.HttpConfiguration configuration)
+        {
+            _configuration = configuration;
+            _descriptions = new Lazy<Collection<ApiDescription>>(Explore);
+        }
+
+        public Collection<ApiDescription> ApiDescriptions => _descriptions.Value;
+
+        private Collection<ApiDescription> Explore()
+        {
+            var controllers = _configuration.Services.GetHttpControllerSelector().GetControllerMapping().Values;
+            var descriptions = new List<ApiDescription>(new ControllerFilteredExplorer(_configuration, c => Providers(c).Count == 0).ApiDescriptions);
+            foreach (ApiVersion version in controllers.SelectMany(c => Providers(c).SelectMany(p => p.Versions)).Distinct().OrderBy(v => v))
+            {
+                var explorer = new ControllerFilteredExplorer(_configuration, c => Providers(c).Any(p => p.Versions.Contains(version)));
+                descriptions.AddRange(explorer.ApiDescriptions.Select(description => Versioned(description, version)));
+            }
+            return new Collection<ApiDescription>(descriptions);
+        }
+
+        private static Collection<IApiVersionProvider> Providers(HttpControllerDescriptor controller) => controller.GetCustomAttributes<IApiVersionProvider>(true);
+
+        private static ApiDescription Versioned(ApiDescription description, ApiVersion version)
+        {
+            var versioned = new VersionedApiDescription
+            {
+                HttpMethod = description.HttpMethod,
+                RelativePath = description.RelativePath,
+                ActionDescriptor = description.ActionDescriptor,
+                Route = description.Route,
+                Documentation = description.Documentation,
+                ApiVersion = version,
+                GroupName = "v" + version.MajorVersion.ToString(CultureInfo.InvariantCulture) + (version.MinorVersion == 0 ? string.Empty : "." + version.MinorVersion.ToString(CultureInfo.InvariantCulture)),
+                IsDeprecated = Providers(description.ActionDescriptor.ControllerDescriptor).Where(p => p.Versions.Contains(version)).All(p => (p.Options & ApiVersionProviderOptions.Deprecated) != 0),
+            };
+            _responseDescription.SetValue(versioned, description.ResponseDescription);
+            foreach (ApiParameterDescription parameter in description.ParameterDescriptions)
+            {
+                versioned.ParameterDescriptions.Add(parameter);
+            }
+            return versioned;
+        }
+
+        private sealed class ControllerFilteredExplorer : System.Web.Http.Description.ApiExplorer
+        {
+            private readonly Func<HttpControllerDescriptor, bool> _filter;
+
+            public ControllerFilteredExplorer(System.Web.Http.HttpConfiguration configuration, Func<HttpControllerDescriptor, bool> filter) : base(configuration)
+            {
+                _filter = filter;
+            }
+
+            public override bool ShouldExploreController(string controllerVariableValue, HttpControllerDescriptor controllerDescriptor, IHttpRoute route)
+            {
+                return _filter(controllerDescriptor) && base.ShouldExploreController(controllerVariableValue, controllerDescriptor, route);
+            }
+        }
     }
 }
 
@@ -114,6 +186,18 @@ namespace System.Web.Http
                 throw new ArgumentNullException(nameof(configuration));
             }
             configuration.Services.Replace(typeof(IHttpControllerSelector), new ApiVersionControllerSelector(configuration));
+        }
+
+        /// <summary>Replaces the API explorer with one describing each action per API version.</summary>
+        public static VersionedApiExplorer AddVersionedApiExplorer(this HttpConfiguration configuration)
+        {
+            if (configuration == null)
+            {
+                throw new ArgumentNullException(nameof(configuration));
+            }
+            var explorer = new VersionedApiExplorer(configuration);
+            configuration.Services.Replace(typeof(IApiExplorer), explorer);
+            return explorer;
         }
     }
 
