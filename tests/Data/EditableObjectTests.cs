@@ -1,3 +1,5 @@
+using System.Data;
+using System.IO;
 using Lanlavik.Data;
 using Xunit;
 
@@ -50,6 +52,28 @@ namespace Backend.Tests.Data
             view.Age = 31;
             view.EndEdit();
             Assert.Equal(31, view.Entity.Age);
+        }
+
+        [Fact]
+        public void DynamicEntitiesAreStreamedAsRowsOfTheirDescribedColumns()
+        {
+            var columns = new ColumnDescriptionCollection("Contact");
+            columns.Add(new ColumnDescription("Name", ColumnType.String));
+            columns.Add(new ColumnDescription("Age", ColumnType.Integer));
+            DynamicViewTypeDescription.GetOrCreateTypeDescription(columns);
+            var contact = new DynamicEntity("Contact");
+            contact.SetValue("Name", "Ana");
+            contact.SetValue("Age", 30);
+
+            using (Stream stream = DynamicViewTypeDescription.CreateStream(contact))
+            using (IDataReader reader = new DataContainerReader(stream))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("Ana", reader.GetString(reader.GetOrdinal("Name")));
+                Assert.Equal(30, reader.GetInt32(reader.GetOrdinal("Age")));
+                Assert.Equal(typeof(int), reader.GetFieldType(1));
+                Assert.False(reader.Read());
+            }
         }
     }
 }
