@@ -8,13 +8,8 @@ namespace Lanlavik.Diagnostics.Tracing
     /// </summary>
     public class TraceMetricParameters : TraceParametersBase
     {
-        private readonly IDictionary<string, string> _dimensions = new Dictionary<string, string>();
-
         public string Namespace { get; set; }
 
-        public IDictionary<string, string> Dimensions
-        {
-            get { return _dimensions; }
-        }
+        public IDictionary<string, string> Dimensions { get; set; } = new Dictionary<string, string>();
     }
 }

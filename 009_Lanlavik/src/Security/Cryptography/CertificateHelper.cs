@@ -84,6 +84,10 @@ namespace Lanlavik.Security.Cryptography
                             rsaCryptoCertificateExported.ImportParameters( certificateParameter );
                             certificateInstance.PrivateKey = rsaCryptoCertificateExported;
                         }
+                        catch ( PlatformNotSupportedException )
+                        {
+                            // Mono keeps the key in memory and can't swap it: the certificate keeps its own, exportable, key.
+                        }
                         catch ( Exception ex )
                         {
                             throw new CertificateException( "IO.Security.Certificate.LoadNewSelfSignedCertificateError" , ex );
@@ -492,12 +496,11 @@ namespace Lanlavik.Security.Cryptography
             }
             if ( allCertificates != null && allCertificates.Count > 0 )
             {
-                // This result can be null when the identity carries no criteria, in which case
-                // reading Count throws NullReferenceException.
+                // This result is null when the identity carries no criteria: nothing is then filtered.
                 CertificateInformationCollection certificatInfos = SelectCertificates( allCertificates , identityCertificat );
                 // Exactly one match is required: zero or several matches throw, so a null return
                 // only happens when the collection itself is empty.
-                if ( certificatInfos.Count <= 0 )
+                if ( certificatInfos == null || certificatInfos.Count <= 0 )
                 {
                     throw new CertificateException( "IO.Security.Certificate.NoCertificateFiltered" );
                 }
@@ -569,9 +572,8 @@ namespace Lanlavik.Security.Cryptography
             }
             finally
             {
-                // When the X509Store constructor throws, store is still null and Close raises a
-                // NullReferenceException that hides the first error.
-                store.Close();
+                // When the X509Store constructor throws, store is still null and there is nothing to close.
+                store?.Close();
             }
         }
 
