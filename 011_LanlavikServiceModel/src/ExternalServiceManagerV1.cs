@@ -28,7 +28,7 @@ namespace Lanlavik.ServiceModel
         /// <summary>
         /// Adresses des points d'accès de l'application tierce pour le type de configuration demandé
         /// </summary>
-        public SimpleBusinessResult<Collection<string>> GetAddressesOfTheThirdPartyApplication(string applicationName, ConfigurationTypeV1 configType)
+        public SimpleBusinessResult<Collection<string>> GetAddressesOfTheThirdPartyApplication(string applicationName, ConfigurationType configType)
         {
             SimpleBusinessResult<Collection<string>> result = new SimpleBusinessResult<Collection<string>>();
             Collection<string> addresseList = new Collection<string>();
@@ -47,7 +47,7 @@ namespace Lanlavik.ServiceModel
             try
             {
                 SimpleBusinessResult<Collection<ServiceHostApplicationInfosV1>> resultAccess = new SimpleBusinessResult<Collection<ServiceHostApplicationInfosV1>>();
-                if (configType == ConfigurationTypeV1.Local)
+                if (configType == ConfigurationType.Local)
                 {
                     resultAccess = ApplicationDirectoryAccessor.Instance.LocalApplicationDirectoryService.GetRegisteredLocalServiceHostApplications(applicationName);
                 }

@@ -1,5 +1,4 @@
 using Lanlavik.Data;
-using Lanlavik.ServiceModel.Diagnostics;
 using Lanlavik.ServiceModel.Serialization;
 using Microsoft.Extensions.Logging;
 

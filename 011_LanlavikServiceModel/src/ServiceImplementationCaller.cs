@@ -42,7 +42,7 @@ namespace Lanlavik.ServiceModel
             // Falls back to the shared instance only when endpoint authentication is Active;
             // otherwise a null accessor is kept and reaching the authorization check would throw
             // NullReferenceException.
-            if (this._tokenRepositoryAccessor == null && this._serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.Active)
+            if (this._tokenRepositoryAccessor == null && this._serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.ActivatedByToken)
             {
                 this._tokenRepositoryAccessor = TokensContextAccessor.Instance;
             }

@@ -243,7 +243,7 @@ namespace Lanlavik.ServiceModel
         {
             // Tracing happens only when endpoint security is set to EndpointWarning; in every
             // other mode, unauthenticated calls go untraced.
-            if (_serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.EndpointWarning)
+            if (_serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.Warning)
             {
                 // scParameters must be non-null, or Select throws before anything is traced.
                 var parameters = scParameters.Select(item => item.Value).ToArray();

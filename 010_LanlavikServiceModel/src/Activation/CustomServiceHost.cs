@@ -15,6 +15,7 @@ using Lanlavik.ServiceModel.Dispatcher;
 using Lanlavik.ServiceModel.Runtime;
 using Lanlavik.ServiceModel.Compression;
 using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Configuration.Internal;
 
 namespace Lanlavik.ServiceModel.Activation
 {
@@ -142,7 +143,7 @@ namespace Lanlavik.ServiceModel.Activation
                         string bindingConfigurationName = _endpointElementsByName[endpoint.Name].BindingConfiguration;
                         BindingConfiguration bindingConfiguration = WcfClientConfiguration.BindingConfigurationCollection[bindingConfigurationName];
 
-                        if (bindingConfiguration.MessageEncodingType != MessageEncodingType.Unknow)
+                        if (bindingConfiguration.MessageEncodingType != MessageEncodingType.Default)
                         {
                             if (customBinding.Elements[i] as TextMessageEncodingBindingElement != null && bindingConfiguration.MessageEncodingType == MessageEncodingType.Binary)
                             {
@@ -173,6 +174,10 @@ namespace Lanlavik.ServiceModel.Activation
                 }
                 endpoint.Binding = customBinding;
                 endpoint.Behaviors.Add(serverEndpointBehavior);
+                foreach (OperationDescription operation in endpoint.Contract.Operations)
+                {
+                    AnonymousAccessAttribute.AddOperationBehavior(operation);
+                }
             }
         }
 
@@ -199,10 +204,13 @@ namespace Lanlavik.ServiceModel.Activation
         {
             System.Configuration.Configuration configuration = GetConfiguration(configFileName);
             ServiceModelSectionGroup serviceModelSectionGroup = ServiceModelSectionGroup.GetSectionGroup(configuration);
-            ServiceElement serviceElement = GetServiceElement(serviceModelSectionGroup.Services.Services, Description.ConfigurationName);
+            // Mono leaves ConfigurationName empty while the description is applied; the service
+            // type's full name is the default configuration name on both runtimes.
+            string configurationName = string.IsNullOrEmpty(Description.ConfigurationName) ? Description.ServiceType.FullName : Description.ConfigurationName;
+            ServiceElement serviceElement = GetServiceElement(serviceModelSectionGroup.Services.Services, configurationName);
             if (serviceElement == null)
             {
-                throw new ArgumentException("Erreur lors du chargement de la configuration des services par l’hébergeur. ServiceElement '" + Description.ConfigurationName + "' non trouvé dans la configuration chargée depuis '" + configFileName + "'.");
+                throw new ArgumentException("Erreur lors du chargement de la configuration des services par l’hébergeur. ServiceElement '" + configurationName + "' non trouvé dans la configuration chargée depuis '" + configFileName + "'.");
             }
             RemoveIgnoredEndpoints(serviceElement);
             foreach (ServiceEndpointElement serviceEndpointElement in serviceElement.Endpoints)
@@ -212,7 +220,43 @@ namespace Lanlavik.ServiceModel.Activation
                     _endpointElementsByName.Add(serviceEndpointElement.Name, serviceEndpointElement);
                 }
             }
-            LoadConfigurationSection(serviceElement);
+            LoadConfigurationSection(serviceModelSectionGroup, serviceElement);
+        }
+
+        /// <summary>
+        /// Adds the endpoints and behaviours of the service element. ServiceHostBase.LoadConfigurationSection
+        /// does this on .NET, but Mono looks the binding and behaviour configuration names up in the
+        /// process's own .exe.config instead of the mapped file; applied here, both runtimes read them
+        /// from the mapped file.
+        /// </summary>
+        private void LoadConfigurationSection(ServiceModelSectionGroup serviceModelSectionGroup, ServiceElement serviceElement)
+        {
+            foreach (ServiceEndpointElement endpointElement in serviceElement.Endpoints)
+            {
+                Binding binding = MappedConfiguration.CreateBinding(serviceModelSectionGroup, endpointElement.Binding, endpointElement.BindingConfiguration);
+                ServiceEndpoint endpoint = AddServiceEndpoint(endpointElement.Contract, binding, endpointElement.Address);
+                endpoint.Name = endpointElement.Name;
+                if (!string.IsNullOrEmpty(endpointElement.BehaviorConfiguration))
+                {
+                    foreach (BehaviorExtensionElement behaviorElement in serviceModelSectionGroup.Behaviors.EndpointBehaviors[endpointElement.BehaviorConfiguration])
+                    {
+                        endpoint.Behaviors.Add((IEndpointBehavior)MappedConfiguration.CreateBehavior(behaviorElement));
+                    }
+                }
+            }
+
+            if (!string.IsNullOrEmpty(serviceElement.BehaviorConfiguration))
+            {
+                foreach (BehaviorExtensionElement behaviorElement in serviceModelSectionGroup.Behaviors.ServiceBehaviors[serviceElement.BehaviorConfiguration])
+                {
+                    IServiceBehavior behavior = (IServiceBehavior)MappedConfiguration.CreateBehavior(behaviorElement);
+                    foreach (IServiceBehavior sameKind in Description.Behaviors.Where(existing => existing.GetType() == behavior.GetType()).ToList())
+                    {
+                        Description.Behaviors.Remove(sameKind);
+                    }
+                    Description.Behaviors.Add(behavior);
+                }
+            }
         }
 
         private static ServiceElement GetServiceElement(ServiceElementCollection services, string elementName)

@@ -47,8 +47,8 @@ namespace Lanlavik.ServiceModel.Activation
 
             Lanlavik.Runtime.InitializerManager.Initialize();
 
-            ConfigDeployment.DeployServeurConfiguration(Lanlavik.Configuration.SetupParameters.Default.Service.ConfigFilePrefix, path, TypeHost.IIS);
-            ServiceApplicationInitBase.InitServiceApplication(TypeHost.IIS);
+            ConfigDeployment.DeployServeurConfiguration(Lanlavik.Configuration.SetupParameters.Default.Service.ConfigFilePrefix, path, TypeHost.ServicesHostIIS);
+            ServiceApplicationInitBase.InitServiceApplication(TypeHost.ServicesHostIIS);
 
             Dictionary<string, ServiceParameter> serviceParameters = new Dictionary<string, ServiceParameter>();
    
@@ -83,7 +83,7 @@ namespace Lanlavik.ServiceModel.Activation
 
         public virtual void Application_End(object sender, EventArgs e)
         {
-            ServiceApplicationInitBase.StopServiceApplication(TypeHost.IIS);
+            ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostIIS);
         }
 
         #endregion

@@ -89,7 +89,7 @@ namespace Lanlavik.ServiceModel.Configuration
                     }
                 }
 
-                var protocolType = ProtocolType.Unknown;
+                var protocolType = default(ProtocolType);
                 // Keys that are not ProtocolType names are dropped, together with their
                 // assemblies.
                 if (Enum.TryParse(key, out protocolType))
@@ -121,7 +121,7 @@ namespace Lanlavik.ServiceModel.Configuration
                     }
                 }
 
-                var protocolType = ProtocolType.Unknown;
+                var protocolType = default(ProtocolType);
                 if (Enum.TryParse(key, out protocolType))
                 {
                     services.Add(protocolType, assemblyList);

@@ -48,7 +48,7 @@ namespace Lanlavik.ServiceModel.Configuration
     {
       get 
       {
-        return ProtocolType.Wcf;
+        return ProtocolType.WCF;
       }
     }
 

@@ -9,7 +9,7 @@ namespace Lanlavik.ServiceModel.Configuration
     /// </summary>
     internal class WcfContract : ContractBase, IContractForWcf
     {
-        public override Lanlavik.ServiceModel.Configuration.Internal.ProtocolType ProtocolType => Lanlavik.ServiceModel.Configuration.Internal.ProtocolType.Wcf;
+        public override Lanlavik.ServiceModel.Configuration.Internal.ProtocolType ProtocolType => Lanlavik.ServiceModel.Configuration.Internal.ProtocolType.WCF;
 
         internal WcfContract(string name, string implementationType)
             : base(name, implementationType)

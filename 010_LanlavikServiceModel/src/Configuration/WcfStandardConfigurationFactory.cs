@@ -30,7 +30,7 @@ namespace Lanlavik.ServiceModel.Configuration
         /// These type properties tell the base factory which client configuration, explorer and
         /// deployment classes to create for the Standard protocol.
         /// </summary>
-        protected internal override ProtocolType ProtocolType => ProtocolType.Standard;
+        protected internal override ProtocolType ProtocolType => ProtocolType.WCFStandard;
 
         protected internal override Type CustomClientConfigurationType => typeof(WcfStandardClientConfiguration);
 

@@ -58,10 +58,8 @@ namespace Lanlavik.ServiceModel.Dispatcher
             {
                 throw new ArgumentNullException("request");
             }
-            if (channel == null)
-            {
-                throw new ArgumentNullException("channel");
-            }
+            // The channel is not used here, and Mono passes none to message inspectors, so it is
+            // not required.
             if (instanceContext == null)
             {
                 throw new ArgumentNullException("instanceContext");

@@ -2,6 +2,7 @@ using Lanlavik.Configuration;
 using Lanlavik.Configuration.ExtensionMethods;
 using Lanlavik.Data.Backup;
 using Lanlavik.Diagnostics;
+using Lanlavik.Diagnostics.Tracing;
 using Lanlavik.IO;
 using Lanlavik.Reflection;
 using Lanlavik.ServiceModel;

@@ -116,10 +116,8 @@ namespace Lanlavik.ServiceModel.Configuration
             XmlNode securityServiceManager = bindingType.SelectSingleNode(string.Format(CultureInfo.InvariantCulture, "/binding[@name='{0}ServiceManager']/security", _name));
             switch (_baseParameter.Binding.BindingType)
             {
-                case BindingType.WSHttpBinding:
-                case BindingType.NetHttpBinding:
-                case BindingType.NetTcpBinding:
-                case BindingType.NetNamedPipeBinding:
+                case BindingType.netTcpBinding:
+                case BindingType.netNamedPipeBinding:
                     if (SecurityModeValue == SecurityModeValue.On)
                     {
                         security.Attributes["mode"].Value = Convert.ToString(SecurityMode.Transport, CultureInfo.InvariantCulture);

@@ -68,7 +68,7 @@ namespace Lanlavik.ServiceModel.Configuration
                     security.Attributes[ConstClass.AttributeMode].Value = _security.ToString();
                     switch (_bindingType)
                     {
-                        case BindingType.NetTcpBinding:
+                        case BindingType.netTcpBinding:
                             XmlElement transport = (XmlElement)security.SelectSingleNode(".//" + ConstClass.ItemTransport);
                             if (transport != null)
                             {

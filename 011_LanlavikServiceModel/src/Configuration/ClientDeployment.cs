@@ -21,7 +21,7 @@ namespace Lanlavik.ServiceModel.Configuration
 
         internal void GenerateEndpointElements(List<string> serviceManagerAddressCollection, XmlElement targetClientElement, Dictionary<string, ApplicationParameter> applicationParameterCollection, bool forceNonSecureEndpoints = false)
         {
-            List<XmlElement> edpCollection = EndPointGenerator.GenerateEndpointList(serviceManagerAddressCollection, ConfigurationType, Name, ForcePersistentServices, targetClientElement, DeploymentGroupCollection, applicationParameterCollection, null, null, TypeHost.ServicesHostTools, null, EndPointGeneratorType.Client, null, generateClientElements: true, forceNonSecureEndpoints: forceNonSecureEndpoints);
+            List<XmlElement> edpCollection = EndPointGenerator.GenerateEndpointList(serviceManagerAddressCollection, ConfigurationType, Name, ForcePersistentServices, targetClientElement, DeploymentGroupCollection, applicationParameterCollection, null, null, TypeHost.ServicesHostTools, null, EndPointGeneratorType.Client, null, generateEndPointAddress: true, forceNonSecureEndpoints: forceNonSecureEndpoints);
 
             foreach (XmlElement endpointElement in edpCollection)
             {

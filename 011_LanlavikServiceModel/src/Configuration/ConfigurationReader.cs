@@ -226,7 +226,7 @@ namespace Lanlavik.ServiceModel.Configuration
                 // editing the setup file; see BuildMachineAddressEnvVarName for the name, e.g.
                 // ZALNETRO.ServiceModel.Server.Consume.<name>.<type>.defaultMachineAddress.
                 string envVarName = BuildMachineAddressEnvVarName(currentConfigurationNode.Name, groupNodeName, configurationName, configurationType);
-                if (Lanlavik.Configuration.EnvironmentVariableHelper.TryGetNotEmpty(envVarName, out string envVarValue))
+                if (Lanlavik.EnvironmentVariableHelper.TryGetNotEmpty(envVarName, out string envVarValue))
                 {
                     Lanlavik.Diagnostics.Trace.WriteLine(
                         string.Format(
@@ -259,7 +259,7 @@ namespace Lanlavik.ServiceModel.Configuration
                     configurationType,
                     ConstClass.AttributeDefaultPublicMachineAddress);
 
-                if (Lanlavik.Configuration.EnvironmentVariableHelper.TryGetNotEmpty(envVarName, out string envVarValue))
+                if (Lanlavik.EnvironmentVariableHelper.TryGetNotEmpty(envVarName, out string envVarValue))
                 {
                     Lanlavik.Diagnostics.Trace.WriteLine(
                         string.Format(
@@ -308,7 +308,7 @@ namespace Lanlavik.ServiceModel.Configuration
                         groupsNodeName,
                         configurationName,
                         configurationType),
-                    Lanlavik.Diagnostics.TraceLevel.Warn);
+                    Lanlavik.Diagnostics.TraceLevel.Warning);
             }
             else
             {

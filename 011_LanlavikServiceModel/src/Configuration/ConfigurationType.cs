@@ -18,6 +18,10 @@ namespace Lanlavik.ServiceModel.Configuration
         [EnumMember]
         Reseau,
         [EnumMember]
-        FAH
+        FAH,
+        [EnumMember]
+        StandardMwc,
+        [EnumMember]
+        GlobalConfigurationNamespace
     }
 }

@@ -54,7 +54,7 @@ namespace Lanlavik.ServiceModel.Security
             ServiceEndpointsSecurityActivation serviceEndpointsAuthentication = _serviceEndpointsSecurityContext.ServiceEndpointsAuthentication;
             // With checking off, neither the token nor the anonymous attribute is looked at, and
             // no token is stored.
-            if (serviceEndpointsAuthentication == ServiceEndpointsSecurityActivation.NoAuthentication)
+            if (serviceEndpointsAuthentication == ServiceEndpointsSecurityActivation.Disabled)
             {
                 return;
             }
@@ -134,16 +134,16 @@ namespace Lanlavik.ServiceModel.Security
             switch (_serviceEndpointsSecurityContext.ServiceEndpointsAuthentication)
             {
                 // No checking
-                case ServiceEndpointsSecurityActivation.NoAuthentication:
+                case ServiceEndpointsSecurityActivation.Disabled:
                     break;
 
                 // Log trace
-                case ServiceEndpointsSecurityActivation.NotifyOnly:
+                case ServiceEndpointsSecurityActivation.Warning:
                     TraceMisauthenticatedCall(methodInfo);
                     break;
 
                 // Exception
-                case ServiceEndpointsSecurityActivation.Authenticate:
+                case ServiceEndpointsSecurityActivation.ActivatedByToken:
                 default:
                     throw new LanlavikAuthenticationException("Une authentification est requise pour se connecter à ce service.");
             }

@@ -14,7 +14,7 @@ namespace Lanlavik.ServiceModel.Security
 		/// Méthode pour récupérer le token d'accès associé au tenant.
 		/// Une chaîne vide est retournée si le Token est introuvable pour le tenant.
 		/// </summary>
-		public string ReadAccessToken(TenantScheme tenant = null)
+		public string ReadAccessToken(TenantScheme tenant = default)
 		{
 			if (!tokenRepository.TryGetValue(tenant, out Tokens tokens))
 			{
@@ -29,7 +29,7 @@ namespace Lanlavik.ServiceModel.Security
 			return tokens.AccessToken;
 		}
 
-		internal Tokens ReadTokens(TenantScheme tenant = null)
+		internal Tokens ReadTokens(TenantScheme tenant = default)
 		{
 			if (!tokenRepository.TryGetValue(tenant, out Tokens tokens))
 			{
@@ -46,7 +46,7 @@ namespace Lanlavik.ServiceModel.Security
 		/// <summary>
 		/// Permet de supprimer les tokens d'un tenant.
 		/// </summary>
-		public void ClearTokens(TenantScheme tenant = null)
+		public void ClearTokens(TenantScheme tenant = default)
 		{
 			if (!tokenRepository.TryRemove(tenant, out Tokens tokens))
 			{
@@ -70,7 +70,7 @@ namespace Lanlavik.ServiceModel.Security
 		/// Ajoute les tokens de connexion dans le dictionnaire des Tokens de cette instances, où les met à jour si un token existe déjà.
 		/// </summary>
 		/// <param name="tenant">Tenant pour lequel on veut ajouter/modifier le token.</param>
-		public void SaveTokens(string accessToken, string refreshToken = "", TenantScheme tenant = null)
+		public void SaveTokens(string accessToken, string refreshToken = "", TenantScheme tenant = default)
 		{
 			Requires.NotNullOrEmpty(accessToken, nameof(accessToken));
 
@@ -83,7 +83,7 @@ namespace Lanlavik.ServiceModel.Security
 		/// <br/>Sans pré-déclaration d’association avec <see cref="DeclareCorrelation(TenantScheme, TenantScheme)"/>, il n'est pas possible de savoir si des tokens pour un tenant associé existent via un autre tenant. 
 		/// </summary>
 		/// <returns>Vrai si des tokens pour le tenant sont enregistrés, sinon Faux</returns>
-		public bool HasToken(TenantScheme tenant = null)
+		public bool HasToken(TenantScheme tenant = default)
 		{
 			return tokenRepository.ContainsKey(tenant);
 		}
@@ -92,7 +92,7 @@ namespace Lanlavik.ServiceModel.Security
 		{
 			if (!associatedTokensRepository.TryGetValue(tenant, out TenantScheme mainTenant))
 			{
-				Diagnostics.Trace.WriteLine($"Tentative de demande de corrélation d’un Tenant {tenant} sans lien d’association préalable.", Diagnostics.TraceLevel.Warn);
+				Diagnostics.Trace.WriteLine($"Tentative de demande de corrélation d’un Tenant {tenant} sans lien d’association préalable.", Diagnostics.TraceLevel.Warning);
 			}
 			return mainTenant;
 		}

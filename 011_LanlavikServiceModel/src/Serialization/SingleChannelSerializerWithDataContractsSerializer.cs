@@ -126,7 +126,7 @@ namespace Lanlavik.ServiceModel.Serialization
 			requestContent.Seek(0, SeekOrigin.Begin);
 			StreamHelper.Compress(requestContent, requestOut);
 
-			return Convert.ToBase64String(requestOut.GetBuffer());
+			return Convert.ToBase64String(requestOut.ToArray());
 		}
 
 		public SingleChannelCallRequest DeserializeRequest(string request)
@@ -190,7 +190,7 @@ namespace Lanlavik.ServiceModel.Serialization
 			responseContent.Seek(0, SeekOrigin.Begin);
 			StreamHelper.Compress(responseContent, responseOut);
 
-			return Convert.ToBase64String(responseOut.GetBuffer());
+			return Convert.ToBase64String(responseOut.ToArray());
 		}
 
 		public SingleChannelCallResponse DeserializeResponse(string response)

@@ -139,7 +139,7 @@ namespace Lanlavik.ServiceModel.SingleChannel
 				var exceptionDetail = new ExceptionDetail(exception);
 				logger?.LogError(exception, "{ExceptionMessage}", exception.Message);
 
-				SingleChannelCallResponse response = new SingleChannelCallResponse(null)
+				SingleChannelCallResponse response = new SingleChannelCallResponse(null, null)
 				{
 					Exception = exceptionDetail
 				};
@@ -168,7 +168,7 @@ namespace Lanlavik.ServiceModel.SingleChannel
 				// client.
 				logger?.LogError(exception, "{DetailMessage} {InnerException}", detailMessage, exception.InnerException);
 
-				SingleChannelCallResponse response = new SingleChannelCallResponse(null)
+				SingleChannelCallResponse response = new SingleChannelCallResponse(null, null)
 				{
 					Error = includeExceptionDetailInFaults ? "" : message,
 					Exception = includeExceptionDetailInFaults? exceptionDetail: null

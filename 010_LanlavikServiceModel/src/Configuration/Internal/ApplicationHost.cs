@@ -64,9 +64,9 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
             Protocol protocol = Communication.SchemeToProtocol(scheme);
             switch (protocol)
             {
-                case Protocol.HTTP:
+                case Protocol.Http:
                     throw new EndpointNotFoundException(FrameworkResources.Instance.GetString("Errors.HttpEndPointError"), e);
-                case Protocol.NetTCP:
+                case Protocol.NetTcp:
                     throw new EndpointNotFoundException(FrameworkResources.Instance.GetString("Errors.NetTcpEndPointError"), e);
                 default:
                     throw new EndpointNotFoundException(FrameworkResources.Instance.GetString("Errors.NetPipeEndPointError"), e);

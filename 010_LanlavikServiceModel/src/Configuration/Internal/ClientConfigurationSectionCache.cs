@@ -95,7 +95,8 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
                             item.Contract = channelEndpointElement.Contract;
                             item.Headers.Headers = channelEndpointElement.Headers.Headers;
                             // special case for httpFactory endpoint, add channelEndpointElement.Address can change address
-                            if (item.Headers.Headers.Count <= 0 || item.Headers.Headers[0].Name != "RequestAppDirectory")
+                            // Mono gives a null header collection to an endpoint without headers.
+                            if (!(item.Headers.Headers?.Count > 0) || item.Headers.Headers[0].Name != "RequestAppDirectory")
                             {
                                 item.Address = channelEndpointElement.Address; //Clone Endpoint
                             }

@@ -68,7 +68,8 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
             // A SpecificAddress header is followed by the application name and the deployment
             // group in headers 1 and 2. It must have at least three headers, or indexing throws.
             // The headers are then cleared so they are not sent with messages.
-            if (endpoint.Headers.Headers.Count > 0 && string.Equals(endpoint.Headers.Headers[0].Name, "SpecificAddress", StringComparison.Ordinal))
+            if (endpoint.Headers.Headers?.Count > 0 && // Mono gives a null header collection to an endpoint without headers.
+                 string.Equals(endpoint.Headers.Headers[0].Name, "SpecificAddress", StringComparison.Ordinal))
             {
                 ApplicationName = endpoint.Headers.Headers[1].Name;
                 DeploymentGroupName = endpoint.Headers.Headers[2].Name;
@@ -103,7 +104,7 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
 
             // Checked again after the SpecificAddress branch, which may already have cleared the
             // headers. A value other than "true" or "false" makes bool.Parse throw.
-            if (endpoint.Headers.Headers.Count > 0 && string.Equals(endpoint.Headers.Headers[0].Name, "RequestAppDirectory", StringComparison.Ordinal))
+            if (endpoint.Headers.Headers?.Count > 0 && string.Equals(endpoint.Headers.Headers[0].Name, "RequestAppDirectory", StringComparison.Ordinal))
             {
                 RequestAppDirectory = bool.Parse(endpoint.Headers.Headers[1].Name);
 

@@ -43,7 +43,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
                                     && !StandardContractsAndServicesHelper.IsStandardProxyName(item.FullNameType)
                                     && !StandardContractsAndServicesHelper.IsStandardStubName(item.FullNameType));
 
-                            Type innerInterfaceType = registerClassInfo != null
+                            Type innerInterfaceType = registerClassInfo.AlmostFullNameType != null
                                 ? Type.GetType(registerClassInfo.AlmostFullNameType)
                                 : null;
 

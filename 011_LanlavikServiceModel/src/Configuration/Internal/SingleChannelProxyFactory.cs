@@ -1,5 +1,6 @@
 using System;
 using Lanlavik.ServiceModel.Runtime;
+using Lanlavik.ServiceModel.Runtime.Proxies;
 using Lanlavik.ServiceModel.Serialization;
 using Lanlavik.ServiceModel.Security;
 

@@ -598,12 +598,12 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
                                            beforeCallStatement,
                                            tryStatementOfBlockMethod
                                        }));
-                    // "public override" compiles only if the base class declares an overridable
-                    // member with the same signature. Interface-only members would fail here.
+                    // The proxy bases declare none of the contract's members, so the generated
+                    // method implements the interface member ("public virtual").
                     methodSyntax = methodSyntax.WithModifiers(
                             SyntaxFactory.TokenList(new[]{
                                 SyntaxFactory.Token(SyntaxKind.PublicKeyword),
-                                SyntaxFactory.Token(SyntaxKind.OverrideKeyword)
+                                SyntaxFactory.Token(SyntaxKind.VirtualKeyword)
                             })).WithBody(blockMethodSyntax);
                 }
                 else
@@ -911,7 +911,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
         /// </summary>
         /// <param name="splittedNamespace">The type to make in namespace syntactic form.</param>
         /// <returns>The NameSyntax created from a String.</returns>
-        internal static NameSyntax GetNamespaceNameSyntax(string[] splittedNamespace)
+        internal static NameSyntax GetNamespaceNameSyntax(this string[] splittedNamespace)
         {
             // An empty array returns null, a single segment returns an identifier, and longer
             // input builds qualifiers left to right. For example, ["A","B","C"] becomes

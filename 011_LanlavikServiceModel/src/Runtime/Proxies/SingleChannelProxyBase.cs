@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Threading.Tasks;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using Lanlavik.ServiceModel;
@@ -61,7 +62,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
 
                 for (int i = 0; i < parameters.Count(); i++)
                 {
-                    if (parameters[i].Modifier != CallParameterModifier.In)
+                    if (parameters[i].Modifier != SingleChannelCallParameterModifier.In)
                     {
                         parameters[i].Value = response.RefParameters[j++].Value;
                     }

@@ -1,0 +1,51 @@
+using System;
+using System.Threading;
+using Lanlavik.Configuration;
+using Lanlavik.Runtime;
+using Lanlavik.ServiceModel.Activation;
+using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Runtime;
+
+namespace Lanlavik.ServicesHost
+{
+    /// <summary>
+    /// The services host: deploys this machine's WCF configuration from the application's service
+    /// model files beside the program, starts the service application, opens the service manager
+    /// and the persistent services, and serves until it is stopped (Enter or Ctrl+C).
+    /// </summary>
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            string binPath = AppDomain.CurrentDomain.BaseDirectory;
+            var stopped = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => stopped.Set();
+            // A line on the input stops the host; without an input (end of stream) only Ctrl+C does.
+            new Thread(() => { if (Console.In.ReadLine() != null) stopped.Set(); }) { IsBackground = true }.Start();
+
+            InitializerManager.Initialize();
+            ConfigDeployment.DeployServeurConfiguration(SetupParameters.Default.Service.ConfigFilePrefix, binPath, TypeHost.ServicesHostTools);
+            ServiceApplicationInitBase.InitServiceApplication(TypeHost.ServicesHostTools);
+
+            using (var serviceHostManager = new ServiceHostManager())
+            {
+                serviceHostManager.Log += (sender, e) => Console.WriteLine("{0:HH:mm:ss} {1}", e.Date, e.MessageLog);
+                serviceHostManager.OpenedService += (sender, e) => Console.WriteLine("Opened service {0}", e.ServiceParameter.ImplementationType);
+                serviceHostManager.ClosedService += (sender, e) => Console.WriteLine("Closed service {0}", e.ServiceParameter.ImplementationType);
+                serviceHostManager.LoadConfiguration(binPath);
+                Console.WriteLine("ServicesHost started.");
+
+                // Idle on-demand services are closed by CheckServiceHosts while the host serves.
+                while (!stopped.WaitOne(TimeSpan.FromSeconds(30)))
+                {
+                    serviceHostManager.CheckServiceHosts();
+                }
+            }
+
+            ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostTools);
+            Console.WriteLine("ServicesHost stopped.");
+            return 0;
+        }
+    }
+}
