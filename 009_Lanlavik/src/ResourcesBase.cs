@@ -23,7 +23,7 @@ namespace Lanlavik
         {
             Requires.NotNullOrEmpty(assemblyFile, nameof(assemblyFile));
             Requires.NotNullOrEmpty(baseName, nameof(baseName));
-            string path = Path.IsPathRooted(assemblyFile) ? assemblyFile : Path.Combine(Path.GetDirectoryName(typeof(ResourcesBase).Assembly.Location), assemblyFile);
+            string path = Path.IsPathRooted(assemblyFile) ? assemblyFile : Path.Combine(IO.PathUtils.GetCurrentAssemblyPath(), assemblyFile);
             if (!File.Exists(path))
             {
                 Diagnostics.Trace.WriteLine("Resources: assembly not found " + path, Diagnostics.TraceLevel.Verbose);

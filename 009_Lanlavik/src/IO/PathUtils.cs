@@ -6,11 +6,12 @@ namespace Lanlavik.IO
     public static class PathUtils
     {
         /// <summary>
-        /// The folder of the framework's assemblies (the application's bin folder).
+        /// The folder of the framework's assemblies (the application's bin folder), where they were loaded from even
+        /// when a runner shadow-copies them.
         /// </summary>
         public static string GetCurrentAssemblyPath()
         {
-            return Path.GetDirectoryName(typeof(PathUtils).Assembly.Location);
+            return Path.GetDirectoryName(new Uri(typeof(PathUtils).Assembly.CodeBase).LocalPath);
         }
 
         /// <summary>
