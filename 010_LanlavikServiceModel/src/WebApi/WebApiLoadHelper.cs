@@ -56,8 +56,15 @@ namespace Lanlavik.ServiceModel.WebApi
         {
             get
             {
-                if (ProjectAssemblyName != null && _derivedType == null)
+                // A type already loaded is kept; the directory is scanned only when no project
+                // assembly is named.
+                if (ProjectAssemblyName != null)
                 {
+                    if (_derivedType != null)
+                    {
+                        return _derivedType;
+                    }
+
                     try
                     {
                         string startingType = (string)CallContext.LogicalGetData("WebApiLoadHelper.StartingType");
