@@ -65,7 +65,9 @@ namespace Lanlavik
             int steps = 0;
             for (Type current = type; current != null; current = current.BaseType, steps++)
             {
-                if (current == baseType || (baseType.IsGenericTypeDefinition && current.IsGenericType && current.GetGenericTypeDefinition() == baseType))
+                // A type loaded for reflection only never equals the runtime type: the full names are compared too.
+                if (current == baseType || (current.FullName != null && current.FullName == baseType.FullName)
+                    || (baseType.IsGenericTypeDefinition && current.IsGenericType && current.GetGenericTypeDefinition() == baseType))
                 {
                     level = steps;
                     return true;
