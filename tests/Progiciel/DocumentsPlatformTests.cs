@@ -29,7 +29,6 @@ namespace Backend.Tests.Progiciel
         [Fact]
         public void ConnectorStoresADocumentOnThePlatformAndReadsItBack()
         {
-            AppContext.SetSwitch("Switch.Microsoft.IdentityModel.UnsafeRelaxHmacKeySizeValidation", true);
             using (var platform = new DocumentsPlatformServer())
             {
                 PlatformAddress.Current = platform.BaseAddress;
