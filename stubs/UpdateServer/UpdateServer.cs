@@ -24,6 +24,7 @@ namespace Stubs.UpdateServer
     public sealed class UpdateServer : IUpdateServiceV1, IDisposable
     {
         private const int SetupType = 0;
+        private const int UnknownPackage = 9108;
         private readonly string _folder;
         private readonly Uri _address;
         private readonly Uri _packages;
@@ -108,7 +109,7 @@ namespace Stubs.UpdateServer
         {
             PackageUpdateV1 package = ReadPackage(updateId);
             return package == null
-                ? new SimpleBusinessResult<PackageUpdateV1> { ErrorId = 1, ErrorMessage = "Unknown package " + updateId }
+                ? new SimpleBusinessResult<PackageUpdateV1> { ErrorId = UnknownPackage, ErrorMessage = "Unknown package " + updateId }
                 : new SimpleBusinessResult<PackageUpdateV1> { Value = package };
         }
 
