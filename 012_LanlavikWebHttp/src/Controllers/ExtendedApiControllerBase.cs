@@ -490,7 +490,7 @@ namespace Lanlavik.Web.Http.Controllers
 
         private static void Trace(HttpStatusCode code, string message)
         {
-            Lanlavik.Diagnostics.Trace.Write($"{code} : {message}", Lanlavik.Diagnostics.TraceLevel.Information);
+            Lanlavik.Diagnostics.Trace.Write($"{code} : {message}", Lanlavik.Diagnostics.TraceLevel.Info);
         }
         #endregion
 
