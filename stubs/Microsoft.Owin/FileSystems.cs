@@ -10,7 +10,6 @@ namespace Microsoft.Owin.FileSystems
     public interface IFileInfo
     {
         string Name { get; }
-        string PhysicalPath { get; }
         long Length { get; }
         DateTime LastModified { get; }
         bool IsDirectory { get; }
@@ -74,11 +73,10 @@ namespace Microsoft.Owin.FileSystems
             }
 
             public string Name => _info.Name;
-            public string PhysicalPath => _info.FullName;
             public long Length => (_info as FileInfo)?.Length ?? -1;
             public DateTime LastModified => _info.LastWriteTimeUtc;
             public bool IsDirectory => _info is DirectoryInfo;
-            public Stream CreateReadStream() => new FileStream(PhysicalPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            public Stream CreateReadStream() => new FileStream(_info.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         }
     }
 }

@@ -46,7 +46,6 @@ namespace Microsoft.Owin
     /// <summary>The OWIN environment of one request.</summary>
     public interface IOwinContext
     {
-        IDictionary<string, object> Environment { get; }
         OwinResponse Response { get; }
     }
 
@@ -54,11 +53,8 @@ namespace Microsoft.Owin
     {
         public OwinContext(IDictionary<string, object> environment)
         {
-            Environment = environment ?? throw new ArgumentNullException(nameof(environment));
-            Response = new OwinResponse(environment);
+            Response = new OwinResponse(environment ?? throw new ArgumentNullException(nameof(environment)));
         }
-
-        public IDictionary<string, object> Environment { get; }
 
         public OwinResponse Response { get; }
     }

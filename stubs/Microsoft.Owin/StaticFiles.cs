@@ -84,8 +84,6 @@ namespace Microsoft.Owin.StaticFiles
         }
 
         public IContentTypeProvider ContentTypeProvider { get; set; }
-        public string DefaultContentType { get; set; }
-        public bool ServeUnknownFileTypes { get; set; }
         public Action<StaticFileResponseContext> OnPrepareResponse { get; set; }
     }
 
@@ -135,7 +133,7 @@ namespace Microsoft.Owin.StaticFiles
             bool isHead = string.Equals(method, "HEAD", StringComparison.OrdinalIgnoreCase);
             if ((isHead || string.Equals(method, "GET", StringComparison.OrdinalIgnoreCase))
                 && _options.RequestPath.IsBaseOf((string)environment[OwinKeys.RequestPath], out string subpath)
-                && TryGetContentType(subpath, out string contentType)
+                && _options.ContentTypeProvider.TryGetContentType(subpath, out string contentType)
                 && _options.FileSystemOrDefault.TryGetFileInfo(subpath, out IFileInfo file))
             {
                 var headers = (IDictionary<string, string[]>)environment[OwinKeys.ResponseHeaders];
@@ -154,16 +152,6 @@ namespace Microsoft.Owin.StaticFiles
                 return;
             }
             await _next(environment);
-        }
-
-        private bool TryGetContentType(string subpath, out string contentType)
-        {
-            if (_options.ContentTypeProvider.TryGetContentType(subpath, out contentType))
-            {
-                return true;
-            }
-            contentType = _options.DefaultContentType;
-            return _options.ServeUnknownFileTypes;
         }
     }
 

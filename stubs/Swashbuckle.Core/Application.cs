@@ -22,27 +22,9 @@ namespace Swashbuckle.Application
     {
         internal readonly Dictionary<string, Info> Versions = new Dictionary<string, Info>(StringComparer.OrdinalIgnoreCase);
 
-        public InfoBuilder Version(string version, string title)
+        public void Version(string version, string title)
         {
-            var info = new Info { version = version, title = title };
-            Versions[version] = info;
-            return new InfoBuilder(info);
-        }
-    }
-
-    public class InfoBuilder
-    {
-        private readonly Info _info;
-
-        internal InfoBuilder(Info info)
-        {
-            _info = info;
-        }
-
-        public InfoBuilder Description(string description)
-        {
-            _info.description = description;
-            return this;
+            Versions[version] = new Info { version = version, title = title };
         }
     }
 

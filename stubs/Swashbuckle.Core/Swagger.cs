@@ -25,7 +25,6 @@ namespace Swashbuckle.Swagger
     {
         public string version;
         public string title;
-        public string description;
     }
 
     public class Operation
