@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Backend.Tests.CoreRest
 {
+    [Collection("Certificates")]
     public class PdfSignatureTests
     {
         private static void WritePdf(string path, int pages)

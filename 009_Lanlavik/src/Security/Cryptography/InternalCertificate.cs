@@ -7,6 +7,7 @@ using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
@@ -28,7 +29,12 @@ namespace Lanlavik.Security.Cryptography
             var random = new SecureRandom();
             var keyGenerator = new RsaKeyPairGenerator();
             keyGenerator.Init(new KeyGenerationParameters(random, 2048));
-            AsymmetricCipherKeyPair keyPair = keyGenerator.GenerateKeyPair();
+            AsymmetricCipherKeyPair keyPair;
+            do
+            {
+                keyPair = keyGenerator.GenerateKeyPair();
+            }
+            while (!HasFullLengthParameters((RsaPrivateCrtKeyParameters)keyPair.Private));
 
             var name = new X509Name("CN=" + Environment.UserName);
             var generator = new X509V3CertificateGenerator();
@@ -50,6 +56,17 @@ namespace Lanlavik.Security.Cryptography
                 store.Save(pfx, (contextGeneration.Password ?? string.Empty).ToCharArray(), random);
                 return pfx.ToArray();
             }
+        }
+
+        /// <summary>
+        /// Mono exporte mal en PFX une clef dont un paramètre privé commence par un octet nul (la clef est perdue à la
+        /// relecture) : une telle clef est tirée à nouveau.
+        /// </summary>
+        private static bool HasFullLengthParameters(RsaPrivateCrtKeyParameters key)
+        {
+            int size = key.Modulus.BitLength;
+            return key.Exponent.BitLength > size - 8 && key.P.BitLength > size / 2 - 8 && key.Q.BitLength > size / 2 - 8
+                && key.DP.BitLength > size / 2 - 8 && key.DQ.BitLength > size / 2 - 8 && key.QInv.BitLength > size / 2 - 8;
         }
 
         /// <summary>Le texte d'un mot de passe protégé (<c>null</c> pour <c>null</c>).</summary>
