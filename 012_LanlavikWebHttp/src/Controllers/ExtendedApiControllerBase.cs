@@ -23,7 +23,7 @@ namespace Lanlavik.Web.Http.Controllers
     {
         #region Fields
 
-        private const string _culturePattern = "(([A-z])+-([A-z])+)";
+        private const string _culturePattern = "(([A-Za-z])+-([A-Za-z])+)";
         private const string _errorSeparator = "\r\nin :\r\n";
 
         #endregion
@@ -490,7 +490,7 @@ namespace Lanlavik.Web.Http.Controllers
 
         private static void Trace(HttpStatusCode code, string message)
         {
-            Lanlavik.Diagnostics.Trace.Write($"{code} : {message}", TraceLevel.Information);
+            Lanlavik.Diagnostics.Trace.Write($"{code} : {message}", Lanlavik.Diagnostics.TraceLevel.Info);
         }
         #endregion
 
