@@ -65,7 +65,7 @@ namespace Lanlavik.ServiceModel.Activation
                     continue;
                 }
 
-                Assembly proxyAssembly = new StandardContractsAssembly(assembly.Location).ProxyAssembly;
+                _ = new StandardContractsAssembly(assembly.Location).ProxyAssembly;
             }
         }
 

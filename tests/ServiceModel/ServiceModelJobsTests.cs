@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Threading;
+using Lanlavik.ServiceModel;
+using Lanlavik.ServiceModel.Activation;
+using Lanlavik.ServiceModel.Compression;
+using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Configuration.Internal;
+using Lanlavik.ServiceModel.Runtime.Proxies;
+using Lanlavik.ServiceModel.Serialization;
+using Xunit;
+
+namespace Backend.Tests.ServiceModel
+{
+    [Collection("ServicesHost")]
+    public class ServiceModelJobsTests
+    {
+        private readonly ServicesHostFixture _host;
+
+        public ServiceModelJobsTests(ServicesHostFixture host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_stops_cleanly()
+        {
+            Assert.Contains("Les services sont ouverts.", _host.Output);
+            Assert.True(File.Exists(Path.Combine(_host.HostDirectory, "Params", "Wcf", "ServicesHost", Environment.UserName, "Wcf.Services.Config"))
+                || Directory.GetFiles(Path.Combine(_host.HostDirectory, "Params"), "Wcf.Services.Config", SearchOption.AllDirectories).Any());
+
+            _host.Stop();
+            Assert.Contains("ServicesHost stopped.", _host.Output);
+            Assert.Equal(0, _host.ExitCode);
+            _host.Start();
+        }
+
+        [Fact]
+        public void J2_A_client_opens_tests_and_closes_a_service_through_the_service_manager()
+        {
+            string address = ServicesHostFixture.ExternalServiceManagerAddress;
+            using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
+            using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.ClientConfiguration.HostManagerByNameCollection.Keys.Single(), ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
+            {
+                IServiceManager serviceManager = factory.CreateChannel();
+                applicationHost.OpenService(address);
+                Assert.True(serviceManager.IsOpenService(address));
+
+                applicationHost.CheckService(address);
+                applicationHost.CloseService(address);
+                applicationHost.CloseService(address);
+                _host.WaitFor("Closed service Lanlavik.ServiceModel.ExternalServiceManagerV1", TimeSpan.FromSeconds(30));
+                Assert.False(serviceManager.IsOpenService(address));
+            }
+        }
+
+        [Fact]
+        public void J3_J4_A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder_and_its_fault_comes_back_as_a_business_result()
+        {
+            using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
+            {
+                applicationHost.OpenService(ServicesHostFixture.ExternalServiceManagerAddress);
+                IExternalServiceManagerV1 proxy = ServiceProviderHelper<IExternalServiceManagerV1>.Instance;
+                Assert.IsAssignableFrom<IServiceProxyBase>(proxy);
+
+                var infos = proxy.GetApplicationHostInfos();
+                Assert.True(infos.IsSuccess);
+                Assert.Equal("ServicesHost", infos.Value.ApplicationName);
+
+                var addresses = proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.Local);
+                Assert.Equal(10001, addresses.ErrorId);
+                Assert.Null(addresses.Value);
+
+                // J4: the client endpoint's encoder is the GZip one of the binding configuration.
+                string endpointName = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
+                    .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IExternalServiceManagerV1).FullName).EndpointElement.Name;
+                using (var factory = new CustomChannelFactory<IExternalServiceManagerV1>(endpointName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
+                {
+                    var encoder = ((CustomBinding)factory.Endpoint.Binding).Elements.Find<MessageEncodingBindingElement>();
+                    Assert.IsType<CompressMessageEncodingBindingElement>(encoder);
+                    Assert.Equal("application/x-gzip", encoder.CreateMessageEncoderFactory().Encoder.ContentType);
+                }
+
+                applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
+            }
+        }
+
+        [Fact]
+        public void J5_A_single_channel_request_is_resolved_by_the_server_side()
+        {
+            var serializer = new SingleChannelSerializerWithDataContractsSerializer();
+            var request = new SingleChannelCallRequest(typeof(IExternalServiceManagerV1), nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0]);
+            EventHandler<ServiceProxyBaseInnerResolutionEventArgs> resolve = (sender, e) => e.InnerInstance = new ExternalServiceManagerV1();
+            ServiceResolverByEvent.NeedResolveInterface += resolve;
+            try
+            {
+                string serializedResponse = Lanlavik.ServiceModel.SingleChannel.SingleChannelCallResolver.Resolve(
+                    serializer.SerializeRequest(request), serializer, new ServiceResolverByEvent(), null, null, null);
+
+                var response = serializer.DeserializeResponse(serializedResponse);
+                Assert.Null(response.Error);
+                Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
+            }
+            finally
+            {
+                ServiceResolverByEvent.NeedResolveInterface -= resolve;
+            }
+        }
+
+        [Fact]
+        public void J6_Client_configuration_is_generated_from_the_application_files()
+        {
+            string destination = Path.Combine(Path.GetTempPath(), "svc-j6-" + Guid.NewGuid().ToString("N"));
+            ConfigDeployment.DeployClientConfiguration("ServicesHost", _host.HostDirectory, destination);
+
+            string client = File.ReadAllText(Path.Combine(destination, "Wcf.Client.Config"));
+            Assert.Contains("address=\"http://127.0.0.1:8731/ServicesHost_1.0/Tools/Lanlavik.ServiceModel.IExternalServiceManagerV1.svc\"", client);
+            Assert.True(File.Exists(Path.Combine(destination, "Wcf.Client.Keys.Config")));
+        }
+
+        [Fact]
+        public void J7_Under_IIS_the_service_manager_host_serves_the_IIS_service_manager()
+        {
+            ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
+            // IisServiceManagerHostFactory is a System.ServiceModel.Activation ServiceHostFactory; IIS calls it
+            // through its base, ServiceHostFactoryBase.
+            var factory = (System.ServiceModel.Activation.ServiceHostFactoryBase)Activator.CreateInstance(
+                typeof(ServiceManagerIIS).Assembly.GetType("Lanlavik.ServiceModel.Activation.IisServiceManagerHostFactory"));
+            ServiceHostBase host = factory.CreateServiceHost(string.Empty, new Uri[0]);
+
+            Assert.IsType<ServiceManagerIIS>(((ServiceHost)host).SingletonInstance);
+            Assert.Contains(host.Description.Endpoints, endpoint => endpoint.Contract.ContractType == typeof(IServiceManager));
+            Assert.True(((IServiceManager)((ServiceHost)host).SingletonInstance).IsOpenService("http://127.0.0.1/any.svc"));
+        }
+    }
+}

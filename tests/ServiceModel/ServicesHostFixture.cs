@@ -1,0 +1,156 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Lanlavik.Configuration;
+using Lanlavik.ServiceModel;
+using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Configuration.Internal;
+using Lanlavik.ServiceModel.Runtime;
+using Xunit;
+
+namespace Backend.Tests.ServiceModel
+{
+    /// <summary>
+    /// Runs the program's start, ServicesHost.exe, from its own output folder under Mono, and makes
+    /// this test process a client of it through ServicesHost's shipped configuration.
+    /// </summary>
+    public sealed class ServicesHostFixture : IDisposable
+    {
+        private readonly StringBuilder _output = new StringBuilder();
+        private Process _process;
+
+        public ServicesHostFixture()
+        {
+            // tests/bin/<Configuration>/net48 -> ServicesHost/bin/<Configuration>/net48
+            var testBin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            HostDirectory = Path.GetFullPath(Path.Combine(testBin.FullName, "..", "..", "..", "..", "ServicesHost", "bin", testBin.Parent.Name, testBin.Name));
+            Start();
+            try
+            {
+                InitializeClient();
+            }
+            catch
+            {
+                Stop();
+                throw;
+            }
+        }
+
+        public string HostDirectory { get; }
+
+        public string Output
+        {
+            get { lock (_output) { return _output.ToString(); } }
+        }
+
+        public int ExitCode { get; private set; }
+
+        public void Start()
+        {
+            lock (_output)
+            {
+                _output.Clear();
+            }
+
+            var startInfo = new ProcessStartInfo("mono", "ServicesHost.exe")
+            {
+                WorkingDirectory = HostDirectory,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+            };
+            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            _process = new Process { StartInfo = startInfo };
+            _process.OutputDataReceived += (sender, e) => { lock (_output) { _output.AppendLine(e.Data); } };
+            _process.ErrorDataReceived += (sender, e) => { lock (_output) { _output.AppendLine(e.Data); } };
+            _process.Start();
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            WaitFor("ServicesHost started.", TimeSpan.FromSeconds(90));
+        }
+
+        /// <summary>Stops the host as a line typed on its input does, and waits for its end.</summary>
+        public void Stop()
+        {
+            if (_process == null || _process.HasExited)
+            {
+                return;
+            }
+
+            _process.StandardInput.WriteLine();
+            if (!_process.WaitForExit(30000))
+            {
+                _process.Kill();
+            }
+
+            _process.WaitForExit();
+            ExitCode = _process.ExitCode;
+        }
+
+        public void WaitFor(string text, TimeSpan timeout)
+        {
+            var deadline = DateTime.UtcNow + timeout;
+            while (!Output.Contains(text))
+            {
+                Assert.True(DateTime.UtcNow < deadline && !_process.HasExited, "ServicesHost did not write '" + text + "':\n" + Output);
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>The client side, as a client application sets it up, on ServicesHost's shipped configuration.</summary>
+        private void InitializeClient()
+        {
+            SetupParameters.Default = SetupParameters.Load(Path.Combine(HostDirectory, SetupProvider.SetupConfigFileName));
+            Lanlavik.Runtime.InitializerManager.Initialize();
+            ConfigDeployment.DeployClientConfiguration("ServicesHost", HostDirectory);
+            if (!ServiceProvider.IsInitialized)
+            {
+                ServiceProvider.Initialize(new ServiceParametersBase(Side.Client));
+                ServiceProvider.CreateSingletonInstance(new ClientContextBase());
+            }
+
+            ServiceProvider.Instance.LoadDefaultConfig();
+        }
+
+        internal static WcfClientConfiguration ClientConfiguration
+        {
+            get { return (WcfClientConfiguration)ServiceProvider.Instance.ClientConfiguration[ProtocolType.WCF]; }
+        }
+
+        internal static string ExternalServiceManagerAddress
+        {
+            get
+            {
+                return ClientConfiguration.EndPointCollection.Values
+                    .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IExternalServiceManagerV1).FullName)
+                    .EndpointElement.Address.ToString();
+            }
+        }
+
+        /// <summary>The client's service manager access (ApplicationHost) for the services host.</summary>
+        internal static ApplicationHost CreateApplicationHost()
+        {
+            string wcfFile = WcfClientConfigurationFile;
+            return new ApplicationHost(ClientConfiguration.HostManagerByNameCollection.Keys.Single(), wcfFile, ServiceProvider.Instance);
+        }
+
+        internal static string WcfClientConfigurationFile
+        {
+            get { return Path.Combine(WcfConfigurationDeployment.WcfClientParamsDirectory, WcfConfigurationDeployment.FileApplicationConfig); }
+        }
+
+        public void Dispose()
+        {
+            Stop();
+        }
+    }
+
+    [CollectionDefinition("ServicesHost")]
+    public class ServicesHostCollection : ICollectionFixture<ServicesHostFixture>
+    {
+    }
+}
