@@ -144,6 +144,7 @@ namespace Lanlavik.Data
 
 				switch (GetResourcesSource(value))
 				{
+					case ResourcesSource.IWResources:
 					case ResourcesSource.Framework:
 						// With no parameters the plain lookup is used, so braces in the resource
 						// text are not treated as format placeholders.
