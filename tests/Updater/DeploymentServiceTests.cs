@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
@@ -12,6 +13,7 @@ using Lanlavik.Data.Deployment;
 using Lanlavik.Deployment;
 using Lanlavik.ServiceModel;
 using Lanlavik.UpdaterService;
+using Lanlavik.UpdaterService.UpdateManager;
 using Xunit;
 
 namespace Backend.Tests.Updater
@@ -83,6 +85,19 @@ namespace Backend.Tests.Updater
             ControllableUpdateDescriptionV1 update = Assert.Single(updates.Value);
             Assert.Equal(_environment.ServerParamsId, update.PackageDescription.PackageDescription.Id);
             Assert.Equal((int)ControllableUpdateState.Installed, update.UpdateState);
+        }
+
+        // J14: the update list of a registered application comes from the central server, each
+        // update tied to the application's path.
+        [Fact]
+        public void UpdateListOfARegisteredApplicationComesFromTheServer()
+        {
+            var provider = new IsaUpdatesListProvider { ApplicationsToUpdateFileName = new UpdaterRepositoryFolder(_environment.ParamsFolder).UpdaterParametersFileName };
+
+            Collection<UpdateDescription> updates = provider.GetUpdates(UpdaterEnvironment.Application, _environment.ApplicationPath);
+
+            Assert.Equal(new[] { _environment.ServerSetupId, _environment.ServerParamsId }.Select(id => id.ToString()).OrderBy(id => id), updates.Select(update => update.FileId).OrderBy(id => id));
+            Assert.All(updates, update => Assert.Equal(UpdaterEnvironment.Application, update.ApplicationPaths[_environment.ApplicationPath]));
         }
 
         // J13: a setup that differs from the package's is refused; the matching one reaches the
