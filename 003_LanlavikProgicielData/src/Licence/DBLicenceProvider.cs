@@ -12,7 +12,6 @@ using Lanlavik.Data.Internal;
 using Lanlavik.Data.SqlClient;
 using Lanlavik.Diagnostics;
 using Lanlavik.Progiciel.Data.Domain;
-using Lanlavik.Progiciel.Data.License;
 using Lanlavik.Progiciel.Data.Licence;
 using Lanlavik.Security;
 
@@ -80,7 +79,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             List<string> result = new List<string>();
 
             br = new BusinessResult();
-            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.Admin))
+            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
             {
                 try
                 {
@@ -131,7 +130,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             List<string> result = new List<string>();
 
             br = new BusinessResult();
-            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.Admin))
+            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
             {
                 try
                 {
@@ -212,7 +211,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             // a transaction the caller may have open.
             using (TransactionScopeHelper.GetNewTransactionScope(TransactionScopeOption.Suppress))
             {
-                using (Connect connection = new Connect(ConnectionType.Admin))
+                using (Connect connection = new Connect(ConnectionType.AdminIP))
                 {
                     try
                     {
@@ -350,7 +349,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             BusinessResult br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 try
                 {
@@ -417,7 +416,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             BusinessResult br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 try
                 {
@@ -569,7 +568,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             BusinessResult br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 try
                 {
@@ -674,7 +673,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             // Parsing moved the stream's position forward. It must be rewound before being passed
             // as the StreamLicence parameter, or the stored blob would be empty or cut short.
             stream.Seek(0, SeekOrigin.Begin);
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 try
                 {
@@ -741,7 +740,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             BusinessResult br = new BusinessResult();
             needBackwardCompatibility = false;
 
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 try
                 {
@@ -918,7 +917,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             // skips Complete, so nothing from this scope is committed on a rejection.
             using (TransactionScope scope = TransactionScopeHelper.GetNewTransactionScope(TransactionScopeOption.RequiresNew))
             {
-                using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.Admin))
+                using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
                 {
                     try
                     {
@@ -1063,7 +1062,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 try
                 {
@@ -1119,7 +1118,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             // This overload owns the connection and disposes it. The other overload leaves
             // disposal to its caller.
-            using (Connect connection = new Connect(ConnectionType.Admin))
+            using (Connect connection = new Connect(ConnectionType.AdminIP))
             {
                 SetUsedVolumes(clientId, domainId, applicationName, usedVolumes, connection, out br);
             }
@@ -1183,7 +1182,7 @@ namespace Lanlavik.Progiciel.Data.Licence
                 throw new ArgumentNullException("domainLocation");
             }
             string licenceId = null;
-            using (Connect connection = new Connect(domainLocation.DataSource, domainLocation.DataBaseName, string.Empty, string.Empty, ConnectionType.Admin))
+            using (Connect connection = new Connect(domainLocation.DataSource, domainLocation.DataBaseName, string.Empty, string.Empty, ConnectionType.AdminIP))
             {
                 try
                 {

@@ -3,7 +3,7 @@ using System.Globalization;
 using Lanlavik.Data;
 using Lanlavik.Data.Internal;
 using Lanlavik.Diagnostics;
-using Lanlavik.FrameworkResources;
+using static Lanlavik.FrameworkResources;
 using Lanlavik.IO;
 using Lanlavik.Progiciel.Data.Authentication;
 using Lanlavik.Progiciel.Data.Documents.Entities;
@@ -219,7 +219,7 @@ namespace Lanlavik.Progiciel.Data.Documents.PlatformConnector
             }
             catch (ArgumentOutOfRangeException ex)
             {
-                br.AddError(BusinessViolationErrorKind.ConnectorError, "Invalid Url : {0}", ex.Message);
+                br.AddError(BusinessErrorKinds.Rule.UrlFormat, "Invalid Url : {0}", ex.Message);
                 TraceErrors(br);
                 return br;
             }
@@ -230,7 +230,7 @@ namespace Lanlavik.Progiciel.Data.Documents.PlatformConnector
             BusinessResult<Stream> br = new BusinessResult<Stream>();
             // Runs the call on the thread pool and waits, so the caller's synchronization context
             // is not captured by the await.
-            Task.Run(async () =>
+            System.Threading.Tasks.Task.Run(async () =>
             {
                 br = await _documentApiCaller.GetStreamAsync(url);
             }).Wait();
