@@ -26,9 +26,10 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_stops_cleanly()
+        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly()
         {
             Assert.Contains("Les services sont ouverts.", _host.Output);
+            Assert.Contains("Opened service Lanlavik.UpdaterService.DeploymentService", _host.Output);
             Assert.True(File.Exists(Path.Combine(_host.HostDirectory, "Params", "Wcf", "ServicesHost", Environment.UserName, "Wcf.Services.Config"))
                 || Directory.GetFiles(Path.Combine(_host.HostDirectory, "Params"), "Wcf.Services.Config", SearchOption.AllDirectories).Any());
 
