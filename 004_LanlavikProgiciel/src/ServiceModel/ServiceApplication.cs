@@ -4,6 +4,7 @@ using System.Security.Principal;
 using Lanlavik.MicrosoftAzure;
 using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Security;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
 using Lanlavik.Diagnostics;

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Security.Claims;
-using ServiceModelContext = Lanlavik.ServiceModel.ServiceContext;
 
 namespace Lanlavik.Progiciel.ServiceModel.IdentityModel
 {

@@ -45,7 +45,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
 
             // Only the client side reads stored tokens; the service side always starts with no
             // value here.
-            if (StandardServiceParameters.StandardParameters.Side == Side.ClientSide)
+            if (StandardServiceParametersBase.StandardParameters.Side == Side.ClientSide)
             {
                 result.Value = this._tokenRepository.ReadAccessToken(BuildTenantFromClientContext());
             }
@@ -55,7 +55,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
                 // The context token is reused only when endpoint authentication is Implicit.
                 if (_securityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.Implicit)
                 {
-                    if (StandardServiceParameters.StandardParameters.Side == Side.ClientSide)
+                    if (StandardServiceParametersBase.StandardParameters.Side == Side.ClientSide)
                     {
                         if (!string.IsNullOrEmpty(ClientContext.Current?.AccessToken))
                         {
@@ -64,7 +64,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
                     }
                 }
 
-                if (StandardServiceParameters.StandardParameters.Side == Side.ClientSide)
+                if (StandardServiceParametersBase.StandardParameters.Side == Side.ClientSide)
                 {
                     // A token bound to another data set than the one requested is dropped, so the
                     // request is not sent against the wrong data set; a null label never triggers
@@ -118,7 +118,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
                 //on ne sauvegarde pas de token côté services, car :
                 //-- mauvaise gestion des réinitialisations de pool avec httpModule ASP.NET
                 //-- L'Impersonation implique de stocker les tokens d'authentification en mémoire et non dans un cookie
-                if ( StandardServiceParameters.StandardParameters.Side == Side.ClientSide )
+                if ( StandardServiceParametersBase.StandardParameters.Side == Side.ClientSide )
                 {
                     // Only the access token is stored; the second token argument is always an
                     // empty string.
@@ -131,7 +131,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
 
         private Credentials BuildCredentialsFromContext()
         {
-            if (StandardServiceParameters.StandardParameters.Side == Side.ClientSide)
+            if (StandardServiceParametersBase.StandardParameters.Side == Side.ClientSide)
             {
                 return this.BuildCredentialsFromClientContext();
             }
