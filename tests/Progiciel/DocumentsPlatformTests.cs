@@ -12,6 +12,7 @@ using Xunit;
 namespace Backend.Tests.Progiciel
 {
     /// <summary>J29: the documents platform client against the platform's stand-in on loopback.</summary>
+    [Collection("Progiciel shared settings")]
     public class DocumentsPlatformTests
     {
         private sealed class Identity : IIdentity

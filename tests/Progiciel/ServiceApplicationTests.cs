@@ -12,7 +12,7 @@ using Xunit;
 namespace Backend.Tests.Progiciel
 {
     /// <summary>J31: the Progiciel service application starts and serves its contexts.</summary>
-    [Collection("SetupParameters")]
+    [Collection("Progiciel shared settings")]
     public class ServiceApplicationTests
     {
         [Fact]

@@ -8,7 +8,7 @@ namespace Backend.Tests.Progiciel
 {
     /// <summary>J32: the task launcher's switch, kept in the application's parameter folder (the Windows Task
     /// Scheduler and services themselves are not here).</summary>
-    [Collection("SetupParameters")]
+    [Collection("Progiciel shared settings")]
     public class TaskLauncherTests
     {
         [Fact]

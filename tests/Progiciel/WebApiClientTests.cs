@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Lanlavik.Data;
+using Lanlavik.Progiciel.ServiceModel;
+using Lanlavik.Progiciel.ServiceModel.Runtime;
+using Lanlavik.Progiciel.ServiceModel.WebApiClient;
+using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Runtime;
+using Lanlavik.ServiceModel.Security;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Backend.Tests.Progiciel
+{
+    /// <summary>J30: the Web API client's get, post, put and delete, authenticated on a small Web API on loopback.</summary>
+    [Collection("Progiciel shared settings")]
+    public class WebApiClientTests
+    {
+        /// <summary>The application's Web API as the client sees it: a token route and an items route.</summary>
+        private sealed class ItemsApi : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly string BaseAddress;
+            public string LastDeleted;
+
+            public ItemsApi()
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                BaseAddress = "http://127.0.0.1:" + port + "/";
+                _listener.Prefixes.Add(BaseAddress);
+                _listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            private void Serve()
+            {
+                while (_listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = _listener.GetContext(); } catch (Exception) { return; }
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    string path = context.Request.Url.AbsolutePath;
+                    int status = 401;
+                    string answer = "";
+                    if (path == "/api/v1/access-tokens")
+                    {
+                        var credentials = JObject.Parse(body);
+                        if ((string)credentials["UserLogin"] == "alice" && (string)credentials["UserPassword"] == "Secret-42" && (string)credentials["ClientId"] == "C42")
+                        {
+                            status = 201;
+                            answer = "\"token-of-alice\"";
+                        }
+                    }
+                    else if (context.Request.Headers["Authorization"] == "Bearer token-of-alice")
+                    {
+                        switch (context.Request.HttpMethod)
+                        {
+                            case "GET": status = 200; answer = "{\"Id\":1,\"Name\":\"first\"}"; break;
+                            case "POST": status = 201; answer = "{\"Id\":2,\"Name\":" + JObject.Parse(body)["Name"].ToString(Newtonsoft.Json.Formatting.None) + "}"; break;
+                            case "PUT": status = 200; break;
+                            case "DELETE": status = 200; LastDeleted = path; break;
+                        }
+                    }
+                    byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }
+
+            public void Dispose() { _listener.Close(); }
+        }
+
+        public class Item
+        {
+            public int Id { get; set; }
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void ClientAuthenticatesThenGetsPostsPutsAndDeletes()
+        {
+            StandardServiceParametersBase previous = StandardServiceParametersBase.StandardParameters;
+            StandardServiceParametersBase.StandardParameters = new ServiceParameters(Side.Server);
+            ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
+            TokensContextAccessor.Instance.TokensContext = new TokensContext();
+            try
+            {
+                using (var api = new ItemsApi())
+                {
+                    var helper = new WebApiRequestHelper(new WebApiRequestHelperParameter { UserLogon = "alice", UserPassword = "Secret-42" });
+                    string items = api.BaseAddress + "api/v1/items";
+
+                    BusinessResult<Item> got = helper.LaunchGetRequest<Item>(items + "/1");
+                    Assert.True(got.IsSuccess, got.GetAllViolationMessages());
+                    Assert.Equal("first", got.Value.Name);
+                    Assert.Equal(2, helper.LaunchPostRequest<Item, Item>(items, new Item { Name = "second" }).Value.Id);
+                    Assert.True(helper.LaunchPutRequest(items + "/2", new Item { Id = 2, Name = "renamed" }).IsSuccess);
+                    Assert.True(helper.LaunchDeleteRequest<Item>(items + "/2", null).IsSuccess);
+                    Assert.Equal("/api/v1/items/2", api.LastDeleted);
+
+                    var intruder = new WebApiRequestHelper(new WebApiRequestHelperParameter { UserLogon = "alice", UserPassword = "wrong" });
+                    Assert.False(intruder.LaunchGetRequest<Item>(items + "/1").IsSuccess);
+                }
+            }
+            finally
+            {
+                ServiceContext.TestContext = null;
+                StandardServiceParametersBase.StandardParameters = previous;
+            }
+        }
+    }
+}
