@@ -20,6 +20,7 @@ namespace Backend.Tests.Progiciel
             string setup = Path.Combine(Path.GetTempPath(), "ip-rule-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(setup, "<SetupParameters><Service><add key=\"DBConnectionWorkLoadMode\" value=\"Single\" /><add key=\"ClearDataSourceInDefaultConnectionString\" value=\"false\" />"
                 + "<add key=\"Default_DBConnectionString\" value=\"Data Source=.;Initial Catalog=master;Integrated Security=True\" /></Service></SetupParameters>");
+            SetupParameters previous = SetupParameters.Default;
             SetupParameters.Default = SetupParameters.Load(setup);
             ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
             try
@@ -40,7 +41,7 @@ namespace Backend.Tests.Progiciel
             finally
             {
                 ServiceContext.TestContext = null;
-                SetupParameters.Default = null;
+                SetupParameters.Default = previous;
             }
         }
     }

@@ -18,6 +18,7 @@ namespace Backend.Tests.Progiciel
             Directory.CreateDirectory(folder);
             string setup = Path.Combine(folder, "setup.xml");
             File.WriteAllText(setup, "<Setup><Client><add key=\"ApplicationParamsDirectoryPath\" value=\"" + folder + "\" /></Client></Setup>");
+            SetupParameters previous = SetupParameters.Default;
             SetupParameters.Default = SetupParameters.Load(setup);
             try
             {
@@ -30,7 +31,7 @@ namespace Backend.Tests.Progiciel
             }
             finally
             {
-                SetupParameters.Default = null;
+                SetupParameters.Default = previous;
             }
         }
     }

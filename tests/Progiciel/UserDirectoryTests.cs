@@ -20,6 +20,7 @@ namespace Backend.Tests.Progiciel
             Directory.CreateDirectory(folder);
             string setup = Path.Combine(folder, "setup.xml");
             File.WriteAllText(setup, "<Setup><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></Setup>");
+            SetupParameters previous = SetupParameters.Default;
             SetupParameters.Default = SetupParameters.Load(setup);
 
             BusinessResult br;
@@ -39,7 +40,7 @@ namespace Backend.Tests.Progiciel
             Assert.False(PasswordRulesHelper.CheckPasswordValue("abc").IsSuccess);
             Assert.True(PasswordRulesHelper.CheckPasswordValue(PasswordRulesHelper.GeneratePasswordValue()).IsSuccess);
 
-            SetupParameters.Default = null;
+            SetupParameters.Default = previous;
         }
     }
 }
