@@ -8,7 +8,7 @@ namespace Backend.Tests.Progiciel
 {
     /// <summary>J32: the task launcher's switch, kept in the application's parameter folder (the Windows Task
     /// Scheduler and services themselves are not here).</summary>
-    [Collection("SetupParameters")]
+    [Collection("Progiciel shared settings")]
     public class TaskLauncherTests
     {
         [Fact]
@@ -18,6 +18,7 @@ namespace Backend.Tests.Progiciel
             Directory.CreateDirectory(folder);
             string setup = Path.Combine(folder, "setup.xml");
             File.WriteAllText(setup, "<Setup><Client><add key=\"ApplicationParamsDirectoryPath\" value=\"" + folder + "\" /></Client></Setup>");
+            SetupParameters previous = SetupParameters.Default;
             SetupParameters.Default = SetupParameters.Load(setup);
             try
             {
@@ -30,7 +31,7 @@ namespace Backend.Tests.Progiciel
             }
             finally
             {
-                SetupParameters.Default = null;
+                SetupParameters.Default = previous;
             }
         }
     }
