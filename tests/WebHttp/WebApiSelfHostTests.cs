@@ -43,9 +43,14 @@ namespace Backend.Tests.WebHttp
         }
     }
 
-    public class Address : SerializableEntity
+    public class Place : SerializableEntity
     {
         public string City { get; set; }
+    }
+
+    /// <summary>Two levels below SerializableEntity: its own fields are selected like the others.</summary>
+    public class Address : Place
+    {
         public string Street { get; set; }
     }
 
