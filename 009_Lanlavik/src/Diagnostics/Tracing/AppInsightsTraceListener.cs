@@ -12,7 +12,7 @@ namespace Lanlavik.Diagnostics.Tracing
     /// events, metrics, exceptions and operations. Nothing is sent unless IsAppInsightsTraceLogEnabled is set, an
     /// instrumentation key is known and CurrentTraceLevel is not Disable.
     /// </summary>
-    public class AppInsightsTraceListener : System.Diagnostics.TraceListener
+    public class AppInsightsTraceListener : LevelTraceListenerBase
     {
         /// <summary>
         /// Name of the event that carries the persistent diagnostic informations.
@@ -70,6 +70,11 @@ namespace Lanlavik.Diagnostics.Tracing
                     return _configuration;
                 }
             }
+        }
+
+        public AppInsightsTraceListener()
+            : base("AppInsights")
+        {
         }
 
         public string ApplicationName { get; private set; }
@@ -263,28 +268,11 @@ namespace Lanlavik.Diagnostics.Tracing
             _client?.StopOperation(holder);
         }
 
-        public override void Write(string message)
-        {
-            WriteLine(message);
-        }
-
-        public override void WriteLine(string message)
-        {
-            WriteLine(message, TraceLevel.Info.ToString());
-        }
-
         /// <summary>
-        /// Lines written by Trace carry their level as category: only errors are sent at the Error notification
-        /// level.
+        /// Only errors are sent at the Error notification level.
         /// </summary>
-        public override void WriteLine(string message, string category)
+        protected override void WriteLine(string message, TraceLevel level)
         {
-            TraceLevel level;
-            if (!Enum.TryParse(category, out level))
-            {
-                level = TraceLevel.Info;
-            }
-
             var client = GetClient(level <= TraceLevel.Error ? AppInsightsNotificationTraceLevel.Error : AppInsightsNotificationTraceLevel.Informational);
             if (client == null)
             {

@@ -8,7 +8,7 @@ namespace Lanlavik.Diagnostics.Tracing
     /// <summary>
     /// Writes the trace lines as structured events (compact JSON, one file a day) through Serilog.
     /// </summary>
-    public class SerilogTraceListener : System.Diagnostics.TraceListener
+    public class SerilogTraceListener : LevelTraceListenerBase
     {
         public const string FileNameService = "LogService.json";
         public const string FileNameWeb = "LogWebApi.json";
@@ -28,27 +28,8 @@ namespace Lanlavik.Diagnostics.Tracing
 
         public string FileName { get; private set; }
 
-        public override void Write(string message)
+        protected override void WriteLine(string message, TraceLevel level)
         {
-            WriteLine(message);
-        }
-
-        public override void WriteLine(string message)
-        {
-            WriteLine(message, TraceLevel.Info.ToString());
-        }
-
-        /// <summary>
-        /// Lines written by Trace carry their level as category.
-        /// </summary>
-        public override void WriteLine(string message, string category)
-        {
-            TraceLevel level;
-            if (!Enum.TryParse(category, out level))
-            {
-                level = TraceLevel.Info;
-            }
-
             switch (level)
             {
                 case TraceLevel.Critical: _logger.Fatal("{Message}", message); break;
