@@ -1,16 +1,21 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.Activation;
 using Lanlavik.ServiceModel.Compression;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Configuration.Internal;
 using Lanlavik.ServiceModel.Runtime.Proxies;
+using Lanlavik.ServiceModel.Security;
 using Lanlavik.ServiceModel.Serialization;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Backend.Tests.ServiceModel
@@ -90,24 +95,47 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J5_A_single_channel_request_is_resolved_by_the_server_side()
+        public void J5_A_single_channel_call_goes_over_http_and_is_resolved_by_the_server_side()
         {
+            // The single-channel controller of the server (an ASP.NET Core controller) is not in the
+            // tree: this listener stands for it and hands each request to SingleChannelCallResolver.
+            const string address = "http://127.0.0.1:8736/ServicesHost_1.0_WebCore/api/singleChannel";
             var serializer = new SingleChannelSerializerWithDataContractsSerializer();
-            var request = new SingleChannelCallRequest(typeof(IExternalServiceManagerV1), nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0]);
             EventHandler<ServiceProxyBaseInnerResolutionEventArgs> resolve = (sender, e) => e.InnerInstance = new ExternalServiceManagerV1();
-            ServiceResolverByEvent.NeedResolveInterface += resolve;
-            try
+            var overload = new SingleChannelOverloadContractAddress(typeof(IExternalServiceManagerV1).FullName, address);
+            using (var listener = new HttpListener())
             {
-                string serializedResponse = Lanlavik.ServiceModel.SingleChannel.SingleChannelCallResolver.Resolve(
-                    serializer.SerializeRequest(request), serializer, new ServiceResolverByEvent(), null, null, null);
+                listener.Prefixes.Add("http://127.0.0.1:8736/ServicesHost_1.0_WebCore/");
+                listener.Start();
+                var server = Task.Run(() =>
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    string request = (string)JsonConvert.DeserializeObject(new StreamReader(context.Request.InputStream).ReadToEnd());
+                    string response = Lanlavik.ServiceModel.SingleChannel.SingleChannelCallResolver.Resolve(
+                        request, serializer, new ServiceResolverByEvent(), null, null, context.Request.Headers["Authorization"]);
+                    byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(response));
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                });
 
-                var response = serializer.DeserializeResponse(serializedResponse);
-                Assert.Null(response.Error);
-                Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
-            }
-            finally
-            {
-                ServiceResolverByEvent.NeedResolveInterface -= resolve;
+                ServiceResolverByEvent.NeedResolveInterface += resolve;
+                ServiceProvider.Instance.RegisterManagementEvents(overload);
+                try
+                {
+                    var caller = new SingleChannelCaller(new HttpSingleChannelCaller(), serializer, TokensContextAccessor.Instance);
+                    SingleChannelCallResponse response = caller.Call(ServiceProvider.Instance, typeof(IExternalServiceManagerV1),
+                        nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0], new ClientContextBase()).Result;
+                    server.Wait();
+
+                    Assert.Null(response.Error);
+                    Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
+                }
+                finally
+                {
+                    ServiceProvider.Instance.UnRegisterManagementEvents(overload);
+                    ServiceResolverByEvent.NeedResolveInterface -= resolve;
+                }
             }
         }
 

@@ -50,6 +50,24 @@ namespace Backend.Tests.ServiceModel
 
         public void Start()
         {
+            // Another test run on this machine may hold the host's port for a while: wait for it.
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    StartOnce();
+                    return;
+                }
+                catch (Exception) when (attempt < 30 && Output.Contains("Address already in use"))
+                {
+                    _process.WaitForExit();
+                    Thread.Sleep(10000);
+                }
+            }
+        }
+
+        private void StartOnce()
+        {
             lock (_output)
             {
                 _output.Clear();
