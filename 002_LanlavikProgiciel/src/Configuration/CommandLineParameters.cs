@@ -1,48 +1,53 @@
 using System;
+using Lanlavik.Configuration;
 
 namespace Lanlavik.Progiciel.Configuration
 {
     /// <summary>
-    /// Options of the Progiciel layer given on the command line of the process, such as
-    /// "/InitDomainInOldVersion" or "/InitDomainInOldVersion:false".
+    /// The Progiciel parameters of the command line of this process, such as
+    /// "/DomainInitialization.InitDomainInOldVersion=true".
     /// </summary>
-    public sealed class CommandLineParameters
+    public sealed class CommandLineParameters : CommandLineParametersBase
     {
         private static readonly Lazy<CommandLineParameters> _default =
-            new Lazy<CommandLineParameters>(() => new CommandLineParameters(System.Environment.GetCommandLineArgs()));
+            new Lazy<CommandLineParameters>(() => new CommandLineParameters(Environment.GetCommandLineArgs()));
 
-        public static CommandLineParameters Default
+        public CommandLineParameters(string[] arguments) : base(arguments)
+        {
+            DomainInitialization = new DomainInitializationParameters(this);
+        }
+
+        public static new CommandLineParameters Default
         {
             get { return _default.Value; }
         }
 
-        public CommandLineParameters(string[] args)
+        public DomainInitializationParameters DomainInitialization { get; private set; }
+
+        /// <summary>
+        /// What the command line says about the creation of domains.
+        /// </summary>
+        public sealed class DomainInitializationParameters
         {
-            DomainInitialization = new DomainInitializationParameters { InitDomainInOldVersion = false };
-            foreach (string arg in args ?? new string[0])
+            private readonly CommandLineParameters _owner;
+
+            internal DomainInitializationParameters(CommandLineParameters owner)
             {
-                string option = arg.TrimStart('/', '-');
-                string name = option.Split(':', '=')[0];
-                if (string.Equals(name, "InitDomainInOldVersion", StringComparison.OrdinalIgnoreCase))
+                _owner = owner;
+            }
+
+            /// <summary>
+            /// True to create the domain databases for the older SQL Server version; false when not given.
+            /// </summary>
+            public bool? InitDomainInOldVersion
+            {
+                get
                 {
                     bool value;
-                    string text = option.Length > name.Length ? option.Substring(name.Length + 1) : null;
-                    DomainInitialization.InitDomainInOldVersion = text == null || (bool.TryParse(text, out value) && value);
+                    string text = _owner["DomainInitialization.InitDomainInOldVersion"];
+                    return text != null && (text.Length == 0 || (bool.TryParse(text, out value) && value));
                 }
             }
         }
-
-        public DomainInitializationParameters DomainInitialization { get; private set; }
-    }
-
-    /// <summary>
-    /// Command-line options about the creation of domains.
-    /// </summary>
-    public sealed class DomainInitializationParameters
-    {
-        /// <summary>
-        /// True to create the domain databases for the older SQL Server version; false by default.
-        /// </summary>
-        public bool? InitDomainInOldVersion { get; set; }
     }
 }
