@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Security.Principal;
 using Lanlavik.Configuration;
+using Lanlavik.Configuration.ExtensionMethods;
 using Lanlavik.Data;
 using Lanlavik.Data.Deployment;
 using Lanlavik.Deployment;
@@ -30,7 +31,7 @@ namespace Lanlavik.UpdaterService
         private const string PatchManifestName = "LayerDescription.xml";
 
         private static readonly bool _isActiveDebugModeRegistry = DebugSetting.IsActiveDebugModeRegistry;
-        internal static string DeploymentRootFolder = SetupParameters.Default.Service.ServicesParamsDirectoryPath ?? string.Empty;
+        internal static string DeploymentRootFolder = SetupParameters.Default.Service.GetServicesParamsDirectoryAbsolutePath();
         internal static string UpdaterFolder = Path.Combine(DeploymentRootFolder, DeploymentConst.UpdaterFolder);
         internal static string ParamsFolder = Path.Combine(DeploymentRootFolder, DeploymentConst.ParamsFolder);
         internal static string RepositoryFolder = Path.Combine(DeploymentRootFolder, DeploymentConst.RepositoryFolder);
@@ -58,7 +59,7 @@ namespace Lanlavik.UpdaterService
             {
                 if (_updaterRepositoryFolder == null)
                 {
-                    _updaterRepositoryFolder = new UpdaterRepositoryFolder(SetupParameters.Default.Service.ServicesParamsDirectoryPath);
+                    _updaterRepositoryFolder = new UpdaterRepositoryFolder(SetupParameters.Default.Service.GetServicesParamsDirectoryAbsolutePath());
                 }
                 return _updaterRepositoryFolder;
             }
@@ -896,7 +897,7 @@ namespace Lanlavik.UpdaterService
 
         internal static UpdaterParametersItem GetUpdaterParameters(string applicationName, string applicationPath)
         {
-            var repositoryFolder = new UpdaterRepositoryFolder(SetupParameters.Default.Service.ServicesParamsDirectoryPath);
+            var repositoryFolder = new UpdaterRepositoryFolder(SetupParameters.Default.Service.GetServicesParamsDirectoryAbsolutePath());
             var updaterParameters = new UpdaterParameters(repositoryFolder.UpdaterParametersFileName);
             UpdaterParametersItem settings = null;
             try

@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Lanlavik.Configuration;
+using Lanlavik.Configuration.ExtensionMethods;
 using Lanlavik.Data;
 using Lanlavik.Data.Deployment;
 using Lanlavik.Diagnostics;
@@ -185,7 +186,7 @@ namespace Lanlavik.UpdaterService {
         internal static void SetCommonValues(DeploymentProviderInfos deploymentInfos, InstallationFeedback feedback) {
             Requires.NotNull(deploymentInfos, "deploymentInfos");
             Requires.NotNull(feedback, "feedback");
-            string[] xmlFiles = Directory.GetFiles(SetupParameters.Default.Service.ServicesParamsDirectoryPath, DeploymentConst.AutoInst, SearchOption.TopDirectoryOnly);
+            string[] xmlFiles = Directory.GetFiles(SetupParameters.Default.Service.GetServicesParamsDirectoryAbsolutePath(), DeploymentConst.AutoInst, SearchOption.TopDirectoryOnly);
             // The model GUID is read only when exactly one file matches; with none or several,
             // ApplicationModel stays unset.
             if(xmlFiles.Length == 1) {

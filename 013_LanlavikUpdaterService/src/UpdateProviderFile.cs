@@ -12,6 +12,7 @@ using System.Xml;
 using System.Xml.XPath;
 
 using Lanlavik.Configuration;
+using Lanlavik.Configuration.ExtensionMethods;
 using Lanlavik.Data.Deployment;
 using Lanlavik.IO;
 using Lanlavik.UpdaterService.Data;
@@ -138,7 +139,7 @@ namespace Lanlavik.UpdaterService
                     // default path again.
                     if (_repositoryFolder == null)
                     {
-                        _repositoryFolder = Path.Combine(SetupParameters.Default.Service.ServicesParamsDirectoryPath, DeploymentConst.RepositoryFolder);
+                        _repositoryFolder = Path.Combine(SetupParameters.Default.Service.GetServicesParamsDirectoryAbsolutePath(), DeploymentConst.RepositoryFolder);
                     }
 
                     return _repositoryFolder;

@@ -37,19 +37,6 @@ namespace Backend.Tests.Updater
             _environment = environment;
         }
 
-        // J10: the server's 2.0 setup wins over the 1.5 one of the local repository, fetched by
-        // stream from the server's download service.
-        [Fact]
-        public void MostRelevantUpdateIsTheServersNewerSetup()
-        {
-            SimpleBusinessResult<SetupDescriptionV1> result = _environment.Service.GetMostRelevantUpdateDescription(_environment.Infos, UpdateKindFiltersV1.Setup);
-
-            Assert.True(result.IsSuccess, result.ErrorMessage);
-            Assert.Equal(_environment.ServerSetupId, result.Value.Id);
-            Assert.Equal("2.0.0.0", result.Value.Version);
-            Assert.Equal("Stream:" + _environment.ServerAddress.AbsoluteUri, result.Value.FileLocationServiceDeployment);
-        }
-
         // J11: the finished download is imported (Index.xml, {Id}.dplx, {Id}.dplx.sha1) and
         // streamed back with its checksum.
         [Fact]
@@ -163,17 +150,26 @@ namespace Backend.Tests.Updater
 
         public DeploymentService Service { get; }
 
-        public DeploymentProviderInfosV1 Infos => new DeploymentProviderInfosV1
+        public ApplicationUpdaterSettingsV1 Settings => CreateSettings(ApplicationPath, ModelId);
+
+        /// <summary>
+        /// What the application says of itself when it asks for updates: version 1.0, client and
+        /// services layers, a LocalConnectionTest file in its folder.
+        /// </summary>
+        internal static DeploymentProviderInfosV1 CreateInfos(string applicationPath, Guid modelId) => new DeploymentProviderInfosV1
         {
-            ApplicationInfos = new ApplicationDescriptionV1(Application, ApplicationPath) { Version = "1.0.0.0" },
-            SetupInfos = new SetupInfosV1(true, true, false, 1, 1, 0, 0, 1, 0, ModelId,
-                new OSInformationV1 { NumVersion = "10.0" }, Path.Combine(ApplicationPath, "LocalConnectionTest.txt"), false)
+            ApplicationInfos = new ApplicationDescriptionV1(Application, applicationPath) { Version = "1.0.0.0" },
+            SetupInfos = new SetupInfosV1(true, true, false, 1, 1, 0, 0, 1, 0, modelId,
+                new OSInformationV1 { NumVersion = "10.0" }, Path.Combine(applicationPath, "LocalConnectionTest.txt"), false)
         };
 
-        public ApplicationUpdaterSettingsV1 Settings => new ApplicationUpdaterSettingsV1(Application, ApplicationPath)
+        /// <summary>
+        /// The application registered for centralized updates.
+        /// </summary>
+        internal static ApplicationUpdaterSettingsV1 CreateSettings(string applicationPath, Guid modelId) => new ApplicationUpdaterSettingsV1(Application, applicationPath)
         {
             ClientIds = new Collection<string> { "CLIENT1" },
-            ModelIds = new Collection<string> { ModelId.ToString() },
+            ModelIds = new Collection<string> { modelId.ToString() },
             IsUsingCentralizedServer = true,
             CurrentVersion = new Version(1, 0, 0, 0),
             BinaryName = "AppTest",
@@ -194,7 +190,7 @@ namespace Backend.Tests.Updater
         /// <summary>
         /// A package of one Setup.exe holding setupText.
         /// </summary>
-        private string CreatePackage(Guid id, SetupPackageType type, string version, string setupText, string folder)
+        internal static string CreatePackage(Guid id, SetupPackageType type, string version, string setupText, string folder)
         {
             string content = NewFolder("content");
             File.WriteAllText(Path.Combine(content, "Setup.exe"), setupText);
@@ -207,7 +203,7 @@ namespace Backend.Tests.Updater
             return package;
         }
 
-        private static void WriteServerDescription(string folder, Guid id, SetupPackageType type, string version)
+        internal static void WriteServerDescription(string folder, Guid id, SetupPackageType type, string version)
         {
             var package = new PackageUpdateV1
             {

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using Backend.Tests.ServiceModel;
+using Lanlavik.Data;
+using Lanlavik.Data.Deployment;
+using Lanlavik.Deployment;
+using Lanlavik.ServiceModel;
+using Xunit;
+
+namespace Backend.Tests.Updater
+{
+    [Collection("ServicesHost")]
+    public class UpdaterHostTests
+    {
+        /// <summary>
+        /// The central update server's address in ServicesHost's shipped configuration (deployment
+        /// group ToolsIsaUpdate).
+        /// </summary>
+        private static readonly Uri UpdateServerAddress = new Uri("http://127.0.0.1:8735/UpdateServer/");
+
+        private readonly ServicesHostFixture _host;
+
+        public UpdaterHostTests(ServicesHostFixture host)
+        {
+            _host = host;
+        }
+
+        // J10: a client of the DeploymentService that ServicesHost hosts gets the server's 2.0 setup
+        // rather than the 1.5 one of the local repository, fetched by stream from the server's
+        // download service.
+        [Fact]
+        public void HostedServiceOffersTheServersNewerSetup()
+        {
+            Guid modelId = Guid.NewGuid();
+            Guid serverSetupId = Guid.NewGuid();
+            string applicationPath = UpdaterEnvironment.NewFolder("app");
+            File.WriteAllText(Path.Combine(applicationPath, "LocalConnectionTest.txt"), string.Empty);
+            string serverFolder = UpdaterEnvironment.NewFolder("server");
+            UpdaterEnvironment.CreatePackage(serverSetupId, SetupPackageType.Setup, "2.0.0.0", "setup 2.0", serverFolder);
+            UpdaterEnvironment.WriteServerDescription(serverFolder, serverSetupId, SetupPackageType.Setup, "2.0.0.0");
+            string downloaded = Directory.CreateDirectory(Path.Combine(_host.HostDirectory, "Params", DeploymentConst.UpdaterFolder)).FullName;
+            UpdaterEnvironment.CreatePackage(Guid.NewGuid(), SetupPackageType.Setup, "1.5.0.0", "setup 1.5", downloaded);
+
+            using (StartUpdateServer(serverFolder))
+            {
+                IDeploymentServiceV2 service = ServiceProviderHelper<IDeploymentServiceV2>.Instance;
+                Assert.True(service.SetUpdaterSettings(UpdaterEnvironment.CreateSettings(applicationPath, modelId)).IsSuccess);
+                SimpleBusinessResult<SetupDescriptionV1> result = service.GetMostRelevantUpdateDescription(UpdaterEnvironment.CreateInfos(applicationPath, modelId), UpdateKindFiltersV1.Setup);
+
+                Assert.True(result.IsSuccess, result.ErrorMessage);
+                Assert.Equal(serverSetupId, result.Value.Id);
+                Assert.Equal("2.0.0.0", result.Value.Version);
+                Assert.Equal("Stream:" + UpdateServerAddress.AbsoluteUri, result.Value.FileLocationServiceDeployment);
+            }
+        }
+
+        /// <summary>
+        /// Another test run on this machine may hold the stand-in's port for a while: wait for it.
+        /// </summary>
+        private static IDisposable StartUpdateServer(string folder)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    return Stubs.UpdateServer.UpdateServer.Start(folder, UpdateServerAddress);
+                }
+                catch (Exception exception) when (attempt < 30 && (exception is SocketException || exception.InnerException is SocketException || exception is AddressAlreadyInUseException))
+                {
+                    Thread.Sleep(10000);
+                }
+            }
+        }
+    }
+}
