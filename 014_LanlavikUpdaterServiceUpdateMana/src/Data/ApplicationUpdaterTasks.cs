@@ -95,7 +95,7 @@ namespace Lanlavik.UpdaterService.UpdateManager.Data
             }
             catch (Exception ex)
             {
-                Diagnostics.Trace.WriteLine($"{Thread.CurrentThread.ManagedThreadId} : Erreur pendant la replanification de la tâche {taskName} : {ex}", TraceLevel.Fatal);
+                Diagnostics.Trace.WriteLine($"{Thread.CurrentThread.ManagedThreadId} : Erreur pendant la replanification de la tâche {taskName} : {ex}", TraceLevel.Critical);
                 // Rethrown after tracing, so the caller's ref task and token may already be
                 // replaced when the error surfaces.
                 throw;
@@ -155,7 +155,7 @@ namespace Lanlavik.UpdaterService.UpdateManager.Data
             {
                 if (task.IsFaulted)
                 {
-                    Trace.WriteLine($"{Thread.CurrentThread?.ManagedThreadId} : Erreur sur la reprogrammation d'une tâche: {task.Exception?.GetBaseException().ToString() ?? "Null"}", TraceLevel.Fatal);
+                    Trace.WriteLine($"{Thread.CurrentThread?.ManagedThreadId} : Erreur sur la reprogrammation d'une tâche: {task.Exception?.GetBaseException().ToString() ?? "Null"}", TraceLevel.Critical);
                 }
             });
         }
