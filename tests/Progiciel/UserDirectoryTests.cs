@@ -28,7 +28,7 @@ namespace Backend.Tests.Progiciel
             var directory = new XmlUserDirectory(false) { EncryptsPassword = true };
             directory.CreateDomain(domain, out br);
             Assert.True(br.IsSuccess);
-            directory.CreateUser(new User { Login = "alice", Password = "Secret-42", Domain = domain }, out br);
+            Guid aliceId = directory.CreateUser(new User { Login = "alice", Password = "Secret-42", Domain = domain }, out br);
             Assert.True(br.IsSuccess);
 
             var reloaded = new XmlUserDirectory(true) { EncryptsPassword = true };
@@ -36,6 +36,10 @@ namespace Backend.Tests.Progiciel
             Assert.Equal("alice", alice.Login);
             Assert.Null(reloaded.AuthenticateUser(new AuthenticationInfo { DomainId = 7, UserLogin = "alice", UserPass = "secret-42" }, out br));
             Assert.False(br.IsSuccess);
+
+            // An empty Domains.xml does not stop the users from being read.
+            File.WriteAllText(Path.Combine(folder, "Domains.xml"), string.Empty);
+            Assert.Equal("alice", new XmlUserDirectory(true).GetUser(aliceId, out br).Login);
 
             Assert.False(PasswordRulesHelper.CheckPasswordValue("abc").IsSuccess);
             Assert.True(PasswordRulesHelper.CheckPasswordValue(PasswordRulesHelper.GeneratePasswordValue()).IsSuccess);

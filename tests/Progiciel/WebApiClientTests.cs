@@ -117,5 +117,15 @@ namespace Backend.Tests.Progiciel
                 StandardServiceParametersBase.StandardParameters = previous;
             }
         }
+
+        [Theory]
+        [InlineData("http://h/app/api/v2/items/1?x=1", "http://h/app/api/v2/access-tokens")]
+        [InlineData("http://h/app/api/items/1", "http://h/app/api/authentication")]
+        [InlineData("http://h/app/", "http://h/app/api/authentication")]
+        public void TokenIsAskedAtTheAuthenticationRouteOfTheRequestedApi(string request, string authentication)
+        {
+            var authenticationClient = new Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal.WebApiAuthentication(request, new WebApiRequestHelperParameter(), TokensContextAccessor.Instance);
+            Assert.Equal(authentication, authenticationClient.BuildAuthenticateWebApiUrl());
+        }
     }
 }
