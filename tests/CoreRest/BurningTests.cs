@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Backend.Tests.CoreRest
 {
+    [Collection("AppInsights")]
     public class BurningTests
     {
         // J40 (disc burning needs Windows IMAPI2: here the burner is absent and the media list is checked)

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Backend.Tests.CoreRest
 {
+    [Collection("Certificates")]
     public class CertificateTests
     {
         internal static SecureString Secure(string text)
