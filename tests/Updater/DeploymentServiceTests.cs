@@ -37,6 +37,26 @@ namespace Backend.Tests.Updater
             _environment = environment;
         }
 
+        // J10's fallback: with the update server out of reach, the local repository's setup is
+        // offered, from the service's disk that the application sees.
+        [Fact]
+        public void UnreachableServerLeavesTheLocalSetup()
+        {
+            ServiceProviderHelperBase.TestServiceProvider = new UpdaterEnvironment.UpdateServerProvider(new Uri("http://127.0.0.1:9/UpdateServer/"));
+            try
+            {
+                SimpleBusinessResult<SetupDescriptionV1> result = _environment.Service.GetMostRelevantUpdateDescription(UpdaterEnvironment.CreateInfos(_environment.ApplicationPath, _environment.ModelId), UpdateKindFiltersV1.Setup);
+
+                Assert.Equal(_environment.LocalSetupId, result.Value.Id);
+                Assert.StartsWith("File:", result.Value.FileLocationServiceDeployment);
+                Assert.EndsWith(_environment.LocalSetupId + DeploymentConst.SetupPackageExtention, result.Value.FileLocationServiceDeployment);
+            }
+            finally
+            {
+                ServiceProviderHelperBase.TestServiceProvider = new UpdaterEnvironment.UpdateServerProvider(_environment.ServerAddress);
+            }
+        }
+
         // J11: the finished download is imported (Index.xml, {Id}.dplx, {Id}.dplx.sha1) and
         // streamed back with its checksum.
         [Fact]
@@ -223,7 +243,7 @@ namespace Backend.Tests.Updater
         /// <summary>
         /// The service model's test provider: the service's client channels go to the stand-in.
         /// </summary>
-        private sealed class UpdateServerProvider : Lanlavik.ServiceModel.IServiceProvider
+        internal sealed class UpdateServerProvider : Lanlavik.ServiceModel.IServiceProvider
         {
             private readonly Uri _address;
 
