@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lanlavik.Data.Deployment;
 using Lanlavik.UpdaterService.UpdateManager;
+using Lanlavik.UpdaterService.UpdateManager.Data;
 using Xunit;
 
 namespace Backend.Tests.Updater
@@ -34,6 +35,27 @@ namespace Backend.Tests.Updater
             Assert.True(reloaded.AlreadyDownloaded(update));
             Assert.Empty(reloaded.AllRunningDownloads);
             Assert.Equal(jobId, reloaded.AllDownloads.Single().JobId);
+        }
+
+        // J14: unreadable state files are set aside (state.xml to .old, UpdaterParameters.xml
+        // deleted) and the repository starts empty instead of failing.
+        [Fact]
+        public void CorruptStateFilesAreSetAside()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "upd-j14-" + Guid.NewGuid().ToString("N"));
+            string stateFile = new UpdaterRepositoryFolder(root).DownloadStateFileName;
+            string parametersFile = new UpdaterRepositoryFolder(root).UpdaterParametersFileName;
+            File.WriteAllText(stateFile, "<not xml");
+            File.WriteAllText(parametersFile, "<not xml");
+
+            var repository = new UpdaterRepositoryFolder(root);
+            var parameters = new UpdaterParameters(parametersFile);
+            parameters.Load();
+
+            Assert.Empty(repository.AllDownloads);
+            Assert.True(File.Exists(stateFile + ".old"));
+            Assert.Empty(parameters.RegisteredApplications);
+            Assert.False(File.Exists(parametersFile));
         }
 
         // J14: the periodic task runs again after a failing pass (the error goes to the callback)
