@@ -190,6 +190,7 @@ namespace Lanlavik.Data
                               }
                               break;
                          case ConnectionAccess.ReadWrite:
+                         case ConnectionAccess.DataBase:
                               connectionString = GetDefaultConnectionString(connectionType);
                               break;
                      }
@@ -219,6 +220,9 @@ namespace Lanlavik.Data
                     connectionString = BackgroundWorker_DBConnectionString;
                     break;
                 case ConnectionType.AdminIP:
+                case ConnectionType.Admin:
+                case ConnectionType.Administration:
+                case ConnectionType.MachineSql:
                     connectionString = AdminIP_DBConnectionString;
                     break;
                 // ConnectionType values not listed above use the Default connection.

@@ -8,13 +8,35 @@ namespace Lanlavik.Data
     internal enum ConnectionAccess
     {
         ReadOnly,
-        ReadWrite
+        ReadWrite,
+        // Accès à la base (en écriture), comme ReadWrite.
+        DataBase
     }
     public enum ConnectionType
     {
         Default = 0,
         BackgroundWorker,
-        AdminIP
+        AdminIP,
+        // Connexions d'administration, construites comme AdminIP.
+        Admin,
+        Administration,
+        MachineSql,
+        // Connexions directes, construites comme Default.
+        DirectConnection,
+        Single,
+        SqlConnection
+    }
+
+    internal static class ConnectionTypeExtensions
+    {
+        /// <summary>
+        /// Vrai pour une connexion d'administration : le compte d'installation et la chaîne AdminIP la servent.
+        /// </summary>
+        internal static bool IsAdministration(this ConnectionType connectionType)
+        {
+            return connectionType == ConnectionType.AdminIP || connectionType == ConnectionType.Admin
+                || connectionType == ConnectionType.Administration || connectionType == ConnectionType.MachineSql;
+        }
     }
     public enum WorkLoadMode
     {

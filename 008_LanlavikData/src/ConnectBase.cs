@@ -517,12 +517,12 @@ namespace Lanlavik.Data
         {
             string initialConnectionString = GetInitialConnectionString();
 
-            if (_connectionType == ConnectionType.AdminIP && String.IsNullOrEmpty(_initLoginName))
+            if (_connectionType.IsAdministration() && String.IsNullOrEmpty(_initLoginName))
                 _initLoginName = SqlHelper.LoginInstall;
 
             SqlConnectionStringBuilder connectionStringBuilder = CompleteConnectionString(initialConnectionString, _initDataSource, _initBaseConnexion, _initLoginName, _initPassWord, _initTimeOut);
 
-            if (_connectionType == ConnectionType.AdminIP)
+            if (_connectionType.IsAdministration())
                 CompleteConnectionStringWithAdminIPConnexionType(ref connectionStringBuilder);
 
             return connectionStringBuilder.ConnectionString;

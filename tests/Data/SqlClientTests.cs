@@ -59,12 +59,17 @@ namespace Backend.Tests.Data
                 SqlExceptionHandler handler = SqlExceptionHandler.Analyze(exception, br);
 
                 SqlBusinessViolation key = handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 2627);
-                Assert.Equal(SqlExceptionKind.PrimaryKey, key.Kind);
+                Assert.Equal(SqlExceptionKind.UniqueConstraintViolation, key.Kind);
                 Assert.Equal("PK_Customer", key.ConstraintName);
                 Assert.Equal("dbo.Customer", key.TableName);
-                Assert.Equal(SqlExceptionKind.CustomError, handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 50001).Kind);
+                Assert.Equal(SqlExceptionKind.BusinessError, handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 50001).Kind);
                 Assert.False(br.IsSuccess);
                 Assert.Equal(BusinessErrorKinds.DatabaseRef.DeadLock, br.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
+
+                // The common handler reports a unique-constraint violation as a primary-key error.
+                var reported = new BusinessResult();
+                new Lanlavik.DataAccessCommonExceptionHandler().OnAnalyze(new DataAccessViolation { Kind = key.Kind, TableName = key.TableName, ConstraintName = key.ConstraintName }, reported);
+                Assert.Equal(BusinessErrorKinds.DatabaseRef.PrimaryKeyError, reported.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
 
                 Assert.Throws<SqlCriticalException>(() => SqlExceptionHandler.Analyze(NewSqlException(Tuple.Create(824, (byte)24, "I/O error.")), new BusinessResult()));
             }

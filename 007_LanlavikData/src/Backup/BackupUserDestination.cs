@@ -18,5 +18,9 @@ namespace Lanlavik.Data.Backup
         /// ou de la télémaintenance.
         /// </summary>
         Supports = 1,
+        /// <summary>
+        /// Destination locale (même valeur que <see cref="Client"/>).
+        /// </summary>
+        Local = Client,
     }
 }

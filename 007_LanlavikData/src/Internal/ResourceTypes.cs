@@ -38,5 +38,10 @@ namespace Lanlavik.Data.Internal
 		/// Même valeur que <see cref="Application"/>.
 		/// </summary>
 		ApplicationResources = Application,
+		// Noms donnés aux ressources du framework (identifiants "Errors.*") : lues comme Framework.
+		UserError = Framework,
+		ServerMessage = Framework,
+		Function = Framework,
+		errors = Framework,
 	}
 }

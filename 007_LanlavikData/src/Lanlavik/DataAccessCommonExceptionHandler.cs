@@ -37,10 +37,12 @@ namespace Lanlavik
             switch (violation.Kind)
             {
                 case SqlExceptionKind.PrimaryKey:
+                case SqlExceptionKind.UniqueConstraintViolation:
                     br.Violations.Add(BusinessErrorKinds.DatabaseRef.PrimaryKeyError, BusinessViolationLevel.Error, ResourceTypes.Framework, "Errors.DatabasePrimaryKeyError", violation.TableName, violation.ConstraintName, violation.ColumnName);
                     handled = true;
                     break;
                 case SqlExceptionKind.ForeignKey:
+                case SqlExceptionKind.ForeignKeyConstraintViolation:
                     br.Violations.Add(BusinessErrorKinds.DatabaseRef.ForeignKeyError, BusinessViolationLevel.Error, ResourceTypes.Framework, "Errors.DatabaseForeignKeyError", violation.TableName, violation.ConstraintName, violation.ColumnName);
                     handled = true;
                     break;

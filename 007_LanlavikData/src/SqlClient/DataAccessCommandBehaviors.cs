@@ -13,6 +13,10 @@ namespace Lanlavik.Data.SqlClient
 		/// </summary>
 		None = 0x00,
 		/// <summary>
+		/// Comportement par défaut (même valeur que <see cref="None"/>).
+		/// </summary>
+		Default = None,
+		/// <summary>
 		/// Single Result
 		/// NOT FOR MD5GENERATION
 		/// </summary>

@@ -10,6 +10,10 @@ namespace Lanlavik.Data.SqlClient
 		/// </summary>
 		Unknown = -1,
 		/// <summary>
+		/// Etat non lu (même valeur que <see cref="Unknown"/>).
+		/// </summary>
+		Error = Unknown,
+		/// <summary>
 		/// Mode multi-utilisateur (normal)
 		/// </summary>
 		MultiUser = 0,

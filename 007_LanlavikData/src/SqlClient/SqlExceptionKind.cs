@@ -30,6 +30,22 @@ namespace Lanlavik.Data.SqlClient
 		/// <summary>
 		/// Le domaine de la base n'est pas celui attendu.
 		/// </summary>
-		BadDomain
+		BadDomain,
+		/// <summary>
+		/// Violation d'une contrainte d'unicité (clé primaire ou index unique).
+		/// </summary>
+		UniqueConstraintViolation,
+		/// <summary>
+		/// Violation d'une contrainte de clé étrangère.
+		/// </summary>
+		ForeignKeyConstraintViolation,
+		/// <summary>
+		/// Objet ou colonne inconnu, ou valeur nulle refusée.
+		/// </summary>
+		NakedClassName,
+		/// <summary>
+		/// Erreur métier levée par le code SQL (numéro 50000 et plus).
+		/// </summary>
+		BusinessError
 	}
 }

@@ -112,7 +112,7 @@ namespace Lanlavik.Data.Backup
 			Timeout = 600;
 			this.Monitor = null;
 			this.RestoreNewDomain = false;
-            UserDestination = BackupUserDestination.Client;
+            UserDestination = BackupUserDestination.Local;
             // -1 means no domain chosen.
             DomainId = -1;
             ClientId = null;

@@ -501,7 +501,7 @@ namespace Lanlavik.Data.SqlClient
 
 		public DataAccessReaderResult ExecuteReader()
 		{
-			DataAccessReaderResult dataAccessResult = this.ExecuteReader(DataAccessCommandBehaviors.None);
+			DataAccessReaderResult dataAccessResult = this.ExecuteReader(DataAccessCommandBehaviors.Default);
 			return dataAccessResult;
 		}
 

@@ -69,8 +69,8 @@ namespace Lanlavik.Data.SqlClient
             new SqlCriticalError(926),
 
             // Known user errors
-            new SqlDataError(2601, SqlExceptionKind.PrimaryKey, true),
-            new SqlDataError(2627, SqlExceptionKind.PrimaryKey, true),
+            new SqlDataError(2601, SqlExceptionKind.UniqueConstraintViolation, true),
+            new SqlDataError(2627, SqlExceptionKind.UniqueConstraintViolation, true),
             new SqlCriticalError(18456),
             new SqlCriticalError(18458),
             new SqlCriticalError(102),
@@ -81,8 +81,8 @@ namespace Lanlavik.Data.SqlClient
             new SqlBusyError(1047, BusinessErrorKinds.DatabaseRef.DeadLock),
             new SqlCriticalError(541),
             new SqlCriticalError(542),
-            new SqlDataError(547, SqlExceptionKind.ForeignKey, true),
-            new SqlDataError(681, SqlExceptionKind.Constraint),
+            new SqlDataError(547, SqlExceptionKind.ForeignKeyConstraintViolation, true),
+            new SqlDataError(681, SqlExceptionKind.NakedClassName),
             new SqlCriticalError(1033),
             new SqlBusyError(1222, BusinessErrorKinds.DatabaseRef.Timeout),
             new SqlCriticalError(1801),
@@ -91,7 +91,7 @@ namespace Lanlavik.Data.SqlClient
             new SqlCriticalError(2702),
             new SqlCriticalError(3049),
             new SqlCriticalError(3623),
-            new SqlDataError(3726, SqlExceptionKind.ForeignKey),
+            new SqlDataError(3726, SqlExceptionKind.ForeignKeyConstraintViolation),
             new SqlCriticalError(3902),
             new SqlCriticalError(3903),
             new SqlCriticalError(3970),
@@ -123,13 +123,13 @@ namespace Lanlavik.Data.SqlClient
             new SqlCriticalError(9002),
 
             // Known t-sql errors Invalid object/Type/Column name: what caused the update/delete/select to fail?
-            new SqlDataError(10055, SqlExceptionKind.Constraint),
-            new SqlDataError(10065, SqlExceptionKind.Constraint),
-            new SqlDataError(11011, SqlExceptionKind.Constraint),
-            new SqlDataError(11040, SqlExceptionKind.Constraint),
+            new SqlDataError(10055, SqlExceptionKind.NakedClassName),
+            new SqlDataError(10065, SqlExceptionKind.NakedClassName),
+            new SqlDataError(11011, SqlExceptionKind.NakedClassName),
+            new SqlDataError(11040, SqlExceptionKind.NakedClassName),
 
             // t-sql syntax error
-            new SqlDataError(515, SqlExceptionKind.Constraint),
+            new SqlDataError(515, SqlExceptionKind.NakedClassName),
         };
 
         #endregion
@@ -169,7 +169,7 @@ namespace Lanlavik.Data.SqlClient
                         handler.SqlBusinessViolations.Add(
                            new SqlBusinessViolation()
                            {
-                               Kind = SqlExceptionKind.CustomError,
+                               Kind = SqlExceptionKind.BusinessError,
                                ErrorNumber = err.Number,
                                ErrorMessage = err.Message
                            }
@@ -239,7 +239,7 @@ namespace Lanlavik.Data.SqlClient
                             br.Violations.Add(
                                 ((SqlBusyError)cErr).BusyErrorKind
                                 , BusinessViolationLevel.Error
-                                , ResourceTypes.Framework
+                                , ResourceTypes.UserError
                                 , "Errors.SqlBusyError");
                         }
 

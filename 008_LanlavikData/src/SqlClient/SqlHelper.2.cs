@@ -334,7 +334,7 @@ DROP TABLE #SVer";
 
         private readonly string _paramLevelOfCompatibility = "@eCompatibilityLevel";
         private readonly string _paramDataBaseName = "@eDataBaseName";
-        private readonly string _resEnableSQL2016Compatibility = "IW.PSDatabaseCompatibilityLevelChange";
+        private readonly string _resEnableSQL2016Compatibility = "ZALNETRO.PSDatabaseCompatibilityLevelChange";
         private readonly string _paramCacheDBExclusionAction = "@eAction";
         private readonly string _paramCacheDBExclusionDataBaseName = "@eBdD";
 
@@ -381,10 +381,10 @@ DROP TABLE #SVer";
         {
             int result = 0;
             SqlParameter[] parameters = new SqlParameter[] { SqlParameterHelper.GetParameter("Databases", baseName) };
-            string ProcedureName = "[IW-Master].[IW].[DatabaseIntegrityCheck]";
+            string ProcedureName = "[ZALNETRO-Master].[ZALNETRO].[DatabaseIntegrityCheck]";
 
             // The connection opens on the checked database itself, while the procedure is called
-            // by its three-part name in IW-Master.
+            // by its three-part name in ZALNETRO-Master.
             using (ConnectBase connect = new ConnectBase(DataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
             {
                 connect.Open();
@@ -483,11 +483,11 @@ DROP TABLE #SVer";
             // success is tested afterwards.
             BusinessResult result = new BusinessResult();
             // Connects to tempdb, where the temporary tables live, while calling the procedure by
-            // its three-part name in IW-Master.
+            // its three-part name in ZALNETRO-Master.
             using (ConnectBase cbIntern = new ConnectBase(dataSource, "tempdb", ConnectionType.AdminIP))
             using (DataAccessInternalSession session = new DataAccessInternalSession(cbIntern, TransactionScopeOption.Required, result, ConnectionAccess.ReadWrite))
             {
-                using (DataAccessCommand command = session.CreateStoredProcCommand("[IW-Master].[IW].[PSTempDBCleanUp]"))
+                using (DataAccessCommand command = session.CreateStoredProcCommand("[ZALNETRO-Master].[ZALNETRO].[PSTempDBCleanUp]"))
                 {
                     // The defaults are '%' for every name, 'U' for user tables, an age of 2 and
                     // debug off. The meaning of the age unit belongs to the procedure.
@@ -653,7 +653,7 @@ DROP TABLE #SVer";
             {
                 connect.Open();
 
-                using (SqlCommand command = connect.CreateStoredProcCommand("IW.GetAlerteBdD"))
+                using (SqlCommand command = connect.CreateStoredProcCommand("ZALNETRO.GetAlerteBdD"))
                 {
                     SqlParameter param = command.CreateParameter();
 
@@ -861,7 +861,7 @@ DROP TABLE #SVer";
                     // The function in the target database returns the properties. Both columns are
                     // cast to varchar(50), so longer names or values come back cut to 50
                     // characters. The ']' doubling keeps the name inside brackets.
-                    using (SqlCommand cmd = coTmp.CreateSqlCommand("SELECT cast(name as varchar(50)), cast(value as varchar(50)) from [" + baseName.Replace("]", "]]") + "].[IW].[ftListExtendedProperty](null, null, null, null, null, null, null)"))
+                    using (SqlCommand cmd = coTmp.CreateSqlCommand("SELECT cast(name as varchar(50)), cast(value as varchar(50)) from [" + baseName.Replace("]", "]]") + "].[ZALNETRO].[ftListExtendedProperty](null, null, null, null, null, null, null)"))
                     {
                         try
                         {
@@ -912,7 +912,7 @@ DROP TABLE #SVer";
                         }
                         catch (SqlException sqlEx)
                         {
-                            // A database without the IW function falls back to reading
+                            // A database without the ZALNETRO function falls back to reading
                             // sys.extended_properties directly through the Core method.
                             if (IsCouldNotFindStoredProcedureOrFunctionError(sqlEx))
                             {

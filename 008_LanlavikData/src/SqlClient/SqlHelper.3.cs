@@ -299,7 +299,7 @@ namespace Lanlavik.Data.SqlClient
                         if (localBase.CurrentConnection != null && !string.IsNullOrEmpty(localBase.CurrentConnection.DataSource))
                         {
                             localBase.Open();
-                            using (SqlCommand cmd = localBase.CreateStoredProcCommand("IW.PSCacheDbListUpdate"))
+                            using (SqlCommand cmd = localBase.CreateStoredProcCommand("ZALNETRO.PSCacheDbListUpdate"))
                             {
                                 cmd.ExecuteNonQuery();
                             }
@@ -311,7 +311,7 @@ namespace Lanlavik.Data.SqlClient
                     // On ne remonte pas l'exception.
                     Lanlavik.Diagnostics.Trace.Write(
                         ex,
-                        string.Format(CultureInfo.InvariantCulture, "Error on IW.PSCacheDbListUpdate after DetachDataBase. DatabaseName: '{0}', dropConnections: {1}", baseName, dropConnections.ToString()
+                        string.Format(CultureInfo.InvariantCulture, "Error on ZALNETRO.PSCacheDbListUpdate after DetachDataBase. DatabaseName: '{0}', dropConnections: {1}", baseName, dropConnections.ToString()
                         ),
                         Lanlavik.Diagnostics.TraceLevel.Error,
                         Lanlavik.Diagnostics.ExceptionUserImpact.None);
@@ -388,7 +388,7 @@ namespace Lanlavik.Data.SqlClient
                 if (localBase.CurrentConnection != null && !string.IsNullOrEmpty(localBase.CurrentConnection.DataSource))
                 {
                     localBase.Open();
-                    using (SqlCommand cmd = localBase.CreateStoredProcCommand("IW.DatabaseCheckpoint"))
+                    using (SqlCommand cmd = localBase.CreateStoredProcCommand("ZALNETRO.DatabaseCheckpoint"))
                     {
                         // With a null or empty name, no parameter is sent, and the stored
                         // procedure falls back to its own default.
@@ -527,7 +527,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 SqlParameterHelper.GetParameter("eDataBaseName", baseName)
             };
-            ExecuteStoredProcedure(_lanlavikCommonBaseName, "[IW].[PSSetRCSI]", parameters);
+            ExecuteStoredProcedure(_lanlavikCommonBaseName, "[ZALNETRO].[PSSetRCSI]", parameters);
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 SqlParameterHelper.GetParameter("databaseName", baseName)
             };
-            ExecuteStoredProcedure(_lanlavikCommonBaseName, "[IW].[SetFixedGrowth]", parameters);
+            ExecuteStoredProcedure(_lanlavikCommonBaseName, "[ZALNETRO].[SetFixedGrowth]", parameters);
         }
 
         /// <summary>
@@ -746,7 +746,7 @@ namespace Lanlavik.Data.SqlClient
                     if (localBase.CurrentConnection != null && !string.IsNullOrEmpty(localBase.CurrentConnection.DataSource))
                     {
                         localBase.Open();
-                        using (SqlCommand cmd = localBase.CreateStoredProcCommand("IW.PSCacheDbListUpdate"))
+                        using (SqlCommand cmd = localBase.CreateStoredProcCommand("ZALNETRO.PSCacheDbListUpdate"))
                         {
                             // A fixed 120-second timeout goes through GetCommandTimeout.
                             cmd.CommandTimeout = GetCommandTimeout(null, 120);
@@ -872,7 +872,7 @@ namespace Lanlavik.Data.SqlClient
         {
             ExecuteStoredProcedure(
                 baseName,
-                "[IW].[DBIndexDelete]",
+                "[ZALNETRO].[DBIndexDelete]",
                 null);
         }
 
@@ -890,7 +890,7 @@ namespace Lanlavik.Data.SqlClient
             };
             ExecuteStoredProcedure(
                 baseName,
-                "[IW].[DBIndexRebuild]",
+                "[ZALNETRO].[DBIndexRebuild]",
                 parameters,
                 600);
         }
@@ -913,7 +913,7 @@ namespace Lanlavik.Data.SqlClient
             };
             ExecuteStoredProcedure(
                 baseName,
-                "[IW].[DBIndexRebuild]",
+                "[ZALNETRO].[DBIndexRebuild]",
                 parameters,
                 600);
         }
@@ -931,7 +931,7 @@ namespace Lanlavik.Data.SqlClient
 
             // The procedure is called with a three-part name, so it runs in that master base
             // whatever the common base connection is.
-            ExecuteStoredProcedure(_lanlavikCommonBaseName, "[IW-Master].[IW].[IndexRebuildAll]", parameters, 600);
+            ExecuteStoredProcedure(_lanlavikCommonBaseName, "[ZALNETRO-Master].[ZALNETRO].[IndexRebuildAll]", parameters, 600);
         }
 
         /// <summary>
@@ -959,7 +959,7 @@ namespace Lanlavik.Data.SqlClient
                 SqlParameterHelper.GetParameter("eMode", "TIME"),
                 SqlParameterHelper.GetParameter("eModeParam", 30)
             };
-            ExecuteStoredProcedure(databaseName, "[IW].[DBIndexRebuild]", parameters, 600);
+            ExecuteStoredProcedure(databaseName, "[ZALNETRO].[DBIndexRebuild]", parameters, 600);
         }
 
         /// <summary>

@@ -308,7 +308,7 @@ namespace Lanlavik.Data.SqlClient
                     };
 
             // Nom de la procedure stockée
-            string procedureStockeeName = "[IW-Master].[IW].[DatabaseBackup]";
+            string procedureStockeeName = "[ZALNETRO-Master].[ZALNETRO].[DatabaseBackup]";
 
             // Paramètres de la connexion.
             ConnectBase connect;
@@ -430,7 +430,7 @@ namespace Lanlavik.Data.SqlClient
             long fileLength = -2;
             if (connect != null)
             {
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.ReadFileLength"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.ReadFileLength"))
                 {
                     cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -479,7 +479,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.CopyFile"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.CopyFile"))
                 {
                     // 600 seconds allows for large backup files copied between servers.
                     cmd.CommandTimeout = GetCommandTimeout(connect, 600);
@@ -532,7 +532,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.ExistFile"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.ExistFile"))
                 {
                     cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -579,7 +579,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.ExistDirectory"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.ExistDirectory"))
                 {
                     cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -628,7 +628,7 @@ namespace Lanlavik.Data.SqlClient
                 {
                     connect.Open();
 
-                    using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.GetAccessFile"))
+                    using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.GetAccessFile"))
                     {
                         cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -683,7 +683,7 @@ namespace Lanlavik.Data.SqlClient
                 {
                     connect.Open();
 
-                    using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.GetAccessDirectory"))
+                    using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.GetAccessDirectory"))
                     {
                         cmd.CommandTimeout = GetCommandTimeout(connect, 60);
 
@@ -745,7 +745,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 connect.Open();
 
-                using (SqlCommand cmd = connect.CreateStoredProcCommand("IW.GetFreeSpace"))
+                using (SqlCommand cmd = connect.CreateStoredProcCommand("ZALNETRO.GetFreeSpace"))
                 {
                     // 240 seconds, longer than the other checks, because the procedure may have to
                     // reach the target drive.
@@ -1095,7 +1095,7 @@ namespace Lanlavik.Data.SqlClient
             }
             else
             {
-                checkResult.Violations.Add(BusinessErrorKinds.DatabaseRef.DataBaseRefBase, BusinessViolationLevel.Error, ResourceTypes.Framework, "Errors.UpdateCommonBaseImpossibleMessage");
+                checkResult.Violations.Add(BusinessErrorKinds.DatabaseRef.DataBaseRefBase, BusinessViolationLevel.Error, ResourceTypes.errors, "Errors.UpdateCommonBaseImpossibleMessage");
             }
 
             // checkResult, including any added violation, is merged into a plain BusinessResult

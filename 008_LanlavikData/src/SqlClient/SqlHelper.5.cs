@@ -925,7 +925,7 @@ EXECUTE sp_executesql @SQLString, @ParmDefinition, @fileGroupName = @fileGroupNa
             }
             catch (Exception exception)
             {
-                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Framework,
+                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Function,
                     exception.Message);
             }
 
@@ -955,7 +955,7 @@ EXECUTE sp_executesql @SQLString, @ParmDefinition, @fileGroupName = @fileGroupNa
             }
             catch (Exception exception)
             {
-                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Framework,
+                result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Function,
                     exception.Message);
             }
             return result;

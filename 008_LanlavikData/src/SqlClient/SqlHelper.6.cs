@@ -215,7 +215,7 @@ namespace Lanlavik.Data.SqlClient
         /// <returns>data Base Access Mode</returns>
         public DataBaseAccessStatus GetDataBaseAccessMode(string dataBaseName)
         {
-            DataBaseAccessStatus status = DataBaseAccessStatus.Unknown;
+            DataBaseAccessStatus status = DataBaseAccessStatus.Error;
             if (!string.IsNullOrEmpty(dataBaseName))
             {
                 // The transaction is suppressed so this read does not enlist in an ambient

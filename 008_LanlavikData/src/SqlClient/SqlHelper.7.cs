@@ -261,7 +261,7 @@ namespace Lanlavik.Data.SqlClient
 
                 if (result.IsSuccess)
                 {
-                    result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.Framework, "Errors.HandleResourceError", args);
+                    result.AddError(BusinessErrorKinds.DatabaseRef.SqlExecutionError, ResourceTypes.ServerMessage, "Errors.HandleResourceError", args);
                 }
             }
 
@@ -637,7 +637,7 @@ namespace Lanlavik.Data.SqlClient
 
                     if (blResult != null && !string.Equals(blResult, "OK", StringComparison.Ordinal))
                     {
-                        result.AddError(BusinessErrorKinds.DatabaseRef.DeleteCascadeError, ResourceTypes.Framework, "Errors.DeleteCascadeError", filterTables.First().TableName, filterTables.First().FilterClause, blResult);
+                        result.AddError(BusinessErrorKinds.DatabaseRef.DeleteCascadeError, ResourceTypes.ServerMessage, "Errors.DeleteCascadeError", filterTables.First().TableName, filterTables.First().FilterClause, blResult);
                         break;
                     }
                 }

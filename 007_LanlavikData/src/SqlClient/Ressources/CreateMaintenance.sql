@@ -1,19 +1,19 @@
--- Creates (or replaces) the maintenance procedures in the common database IW-Master, schema IW:
+-- Creates (or replaces) the maintenance procedures where SqlHelper calls them, database ZALNETRO-Master, schema ZALNETRO:
 -- DatabaseBackup, DatabaseIntegrityCheck, IndexRebuildAll, and records their version (VersionProc, the
--- value of SqlHelper._proceduresVersion) as an extended property of IW-Master.
-IF DB_ID(N'IW-Master') IS NULL
-    CREATE DATABASE [IW-Master];
+-- value of SqlHelper._proceduresVersion) as an extended property of ZALNETRO-Master.
+IF DB_ID(N'ZALNETRO-Master') IS NULL
+    CREATE DATABASE [ZALNETRO-Master];
 GO
-USE [IW-Master];
+USE [ZALNETRO-Master];
 GO
-IF SCHEMA_ID(N'IW') IS NULL
-    EXEC (N'CREATE SCHEMA [IW]');
+IF SCHEMA_ID(N'ZALNETRO') IS NULL
+    EXEC (N'CREATE SCHEMA [ZALNETRO]');
 GO
-IF OBJECT_ID(N'[IW].[SplitDatabases]', N'IF') IS NOT NULL
-    DROP FUNCTION [IW].[SplitDatabases];
+IF OBJECT_ID(N'[ZALNETRO].[SplitDatabases]', N'IF') IS NOT NULL
+    DROP FUNCTION [ZALNETRO].[SplitDatabases];
 GO
 -- The databases named by a comma-separated list; USER_DATABASES stands for every online user database.
-CREATE FUNCTION [IW].[SplitDatabases] (@Databases nvarchar(max))
+CREATE FUNCTION [ZALNETRO].[SplitDatabases] (@Databases nvarchar(max))
 RETURNS TABLE
 AS
 RETURN
@@ -23,17 +23,17 @@ RETURN
         CROSS APPLY t.doc.nodes(N'/d') AS n(x))
     SELECT d.[name] AS DatabaseName
     FROM sys.databases AS d
-    JOIN items AS i ON i.item = d.[name] OR (i.item = N'USER_DATABASES' AND d.database_id > 4 AND d.[name] <> N'IW-Master')
+    JOIN items AS i ON i.item = d.[name] OR (i.item = N'USER_DATABASES' AND d.database_id > 4 AND d.[name] NOT IN (N'IW-Master', N'ZALNETRO-Master'))
     WHERE d.state = 0;
 GO
-IF OBJECT_ID(N'[IW].[DatabaseBackup]', N'P') IS NOT NULL
-    DROP PROCEDURE [IW].[DatabaseBackup];
+IF OBJECT_ID(N'[ZALNETRO].[DatabaseBackup]', N'P') IS NOT NULL
+    DROP PROCEDURE [ZALNETRO].[DatabaseBackup];
 GO
 -- Backs up databases into a folder and returns the paths of the files written (column CurrentFilePath).
 -- BackupType: FULL, DIFF or LOG. FileName: the file name to use (one database). UseDataBaseNameOnlyForBackupName:
 -- Y names the file <database>.bak, N adds the type and the time. CleanupTime: .bak files of the folder older than
 -- this number of hours are deleted.
-CREATE PROCEDURE [IW].[DatabaseBackup]
+CREATE PROCEDURE [ZALNETRO].[DatabaseBackup]
     @Databases nvarchar(max),
     @Directory nvarchar(4000),
     @FileName nvarchar(4000) = NULL,
@@ -46,7 +46,7 @@ BEGIN
     DECLARE @files TABLE (CurrentFilePath nvarchar(4000));
     DECLARE @database sysname, @file nvarchar(4000), @sql nvarchar(max);
     IF RIGHT(@Directory, 1) <> N'\' SET @Directory = @Directory + N'\';
-    DECLARE databases CURSOR LOCAL FAST_FORWARD FOR SELECT DatabaseName FROM [IW].[SplitDatabases](@Databases);
+    DECLARE databases CURSOR LOCAL FAST_FORWARD FOR SELECT DatabaseName FROM [ZALNETRO].[SplitDatabases](@Databases);
     OPEN databases;
     FETCH NEXT FROM databases INTO @database;
     WHILE @@FETCH_STATUS = 0
@@ -72,18 +72,18 @@ BEGIN
     RETURN 0;
 END
 GO
-IF OBJECT_ID(N'[IW].[DatabaseIntegrityCheck]', N'P') IS NOT NULL
-    DROP PROCEDURE [IW].[DatabaseIntegrityCheck];
+IF OBJECT_ID(N'[ZALNETRO].[DatabaseIntegrityCheck]', N'P') IS NOT NULL
+    DROP PROCEDURE [ZALNETRO].[DatabaseIntegrityCheck];
 GO
 -- Checks the integrity of databases (DBCC CHECKDB); returns one row, [Return Value]: 0 when every check
 -- passed, else the number of the first error met.
-CREATE PROCEDURE [IW].[DatabaseIntegrityCheck]
+CREATE PROCEDURE [ZALNETRO].[DatabaseIntegrityCheck]
     @Databases nvarchar(max)
 AS
 BEGIN
     SET NOCOUNT ON;
     DECLARE @result int = 0, @database sysname, @sql nvarchar(max);
-    DECLARE databases CURSOR LOCAL FAST_FORWARD FOR SELECT DatabaseName FROM [IW].[SplitDatabases](@Databases);
+    DECLARE databases CURSOR LOCAL FAST_FORWARD FOR SELECT DatabaseName FROM [ZALNETRO].[SplitDatabases](@Databases);
     OPEN databases;
     FETCH NEXT FROM databases INTO @database;
     WHILE @@FETCH_STATUS = 0
@@ -103,17 +103,17 @@ BEGIN
     RETURN @result;
 END
 GO
-IF OBJECT_ID(N'[IW].[IndexRebuildAll]', N'P') IS NOT NULL
-    DROP PROCEDURE [IW].[IndexRebuildAll];
+IF OBJECT_ID(N'[ZALNETRO].[IndexRebuildAll]', N'P') IS NOT NULL
+    DROP PROCEDURE [ZALNETRO].[IndexRebuildAll];
 GO
 -- Rebuilds every index of every user table of the databases.
-CREATE PROCEDURE [IW].[IndexRebuildAll]
+CREATE PROCEDURE [ZALNETRO].[IndexRebuildAll]
     @eDatabases nvarchar(max)
 AS
 BEGIN
     SET NOCOUNT ON;
     DECLARE @database sysname, @statements nvarchar(max), @sql nvarchar(max);
-    DECLARE databases CURSOR LOCAL FAST_FORWARD FOR SELECT DatabaseName FROM [IW].[SplitDatabases](@eDatabases);
+    DECLARE databases CURSOR LOCAL FAST_FORWARD FOR SELECT DatabaseName FROM [ZALNETRO].[SplitDatabases](@eDatabases);
     OPEN databases;
     FETCH NEXT FROM databases INTO @database;
     WHILE @@FETCH_STATUS = 0

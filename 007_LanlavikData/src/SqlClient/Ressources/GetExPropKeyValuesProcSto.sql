@@ -1,4 +1,4 @@
--- The application databases (those holding the IW schema and its procedures) with their database-level
+-- The application databases (those holding procedures in the IW or ZALNETRO schema) with their database-level
 -- extended properties: one row per database, the first
 -- column its name, then one column per property name (NULL when a database has no such property).
 SET NOCOUNT ON;
@@ -15,7 +15,7 @@ BEGIN
     DECLARE @hasProcedures bit = 0;
     DECLARE @check nvarchar(max) =
         N'SELECT @has = CASE WHEN EXISTS (SELECT 1 FROM ' + QUOTENAME(@database) + N'.sys.procedures AS p JOIN '
-        + QUOTENAME(@database) + N'.sys.schemas AS s ON s.schema_id = p.schema_id WHERE s.[name] = N''IW'') THEN 1 ELSE 0 END;';
+        + QUOTENAME(@database) + N'.sys.schemas AS s ON s.schema_id = p.schema_id WHERE s.[name] IN (N''IW'', N''ZALNETRO'')) THEN 1 ELSE 0 END;';
     EXEC sys.sp_executesql @check, N'@has bit OUTPUT', @has = @hasProcedures OUTPUT;
     IF @hasProcedures = 0
     BEGIN
