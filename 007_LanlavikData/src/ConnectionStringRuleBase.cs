@@ -179,7 +179,7 @@ namespace Lanlavik.Data
                 case WorkLoadMode.MasterAndMultiReadOnlySlave:
                      switch (ConnectionAccessHelper.CurrentAccess)
                      {
-                         case ConnectionAccess.ReadOnly:
+                         case ConnectionAccess.Read:
                               if (connectionType == ConnectionType.BackgroundWorker)
                               {
                                   connectionString = ReadOnlyBackgroundWorker_DBConnectionString;

@@ -18,6 +18,11 @@ namespace Lanlavik.Data
         /// <summary>
         /// Electronic Speed Unit.
         /// </summary>
-        ElectronicSpeedUnit
+        ElectronicSpeedUnit,
+
+        /// <summary>
+        /// Data Storage Unit (même valeur que <see cref="ElectronicSpaceUnit"/>).
+        /// </summary>
+        DataStorageUnit = ElectronicSpaceUnit
     }
 }

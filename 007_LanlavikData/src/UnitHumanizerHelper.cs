@@ -109,7 +109,7 @@ namespace Lanlavik.Data
         public static String GetUnitOfCulture(UnitHumanizer unit, CultureInfo culture)
         {
             String unitString = String.Empty;
-            if (unit == UnitHumanizer.ElectronicSpaceUnit || unit == UnitHumanizer.ElectronicSpeedUnit)
+            if (unit == UnitHumanizer.DataStorageUnit || unit == UnitHumanizer.ElectronicSpeedUnit)
             {
                 // Only an exact match with the fr-FR culture gives "o" (octet); every other
                 // culture, including other French ones, gets "B".
@@ -138,7 +138,7 @@ namespace Lanlavik.Data
         {
             // 1000 for plain quantities; storage and speed units scale by 1024.
             int multipleOfUnit = 1000;
-            if (unit == UnitHumanizer.ElectronicSpaceUnit || unit == UnitHumanizer.ElectronicSpeedUnit)
+            if (unit == UnitHumanizer.DataStorageUnit || unit == UnitHumanizer.ElectronicSpeedUnit)
             {
                 multipleOfUnit = 1024;
             }

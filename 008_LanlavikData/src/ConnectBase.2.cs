@@ -10,7 +10,9 @@ namespace Lanlavik.Data
         ReadOnly,
         ReadWrite,
         // Accès à la base (en écriture), comme ReadWrite.
-        DataBase
+        DataBase,
+        // Lecture seule (même valeur que ReadOnly).
+        Read = ReadOnly
     }
     public enum ConnectionType
     {
