@@ -28,6 +28,7 @@ namespace Backend.Tests.ServiceModel
         public ServiceModelJobsTests(ServicesHostFixture host)
         {
             _host = host;
+            ServicesHostFixture.UseClientConfiguration();
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Lanlavik.Configuration;
@@ -122,15 +123,34 @@ namespace Backend.Tests.ServiceModel
         /// <summary>The client side, as a client application sets it up, on ServicesHost's shipped configuration.</summary>
         private void InitializeClient()
         {
-            SetupParameters.Default = SetupParameters.Load(Path.Combine(HostDirectory, SetupProvider.SetupConfigFileName));
             Lanlavik.Runtime.InitializerManager.Initialize();
+            SetupParameters.Default = SetupParameters.Load(Path.Combine(HostDirectory, SetupProvider.SetupConfigFileName));
             ConfigDeployment.DeployClientConfiguration("ServicesHost", HostDirectory);
-            if (!ServiceProvider.IsInitialized)
-            {
-                ServiceProvider.Initialize(new ServiceParametersBase(Side.Client));
-                ServiceProvider.CreateSingletonInstance(new ClientContextBase());
-            }
+            // The service provider is set up once per process; another part's test may have set it
+            // up with other parameters (a Web API application's server side), which this client
+            // set-up replaces.
+            typeof(ServiceProvider).GetProperty(nameof(ServiceProvider.IsInitialized), BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, false);
+            ServiceProvider.Initialize(new ServiceParametersBase(Side.Client));
+            Assert.Equal("Client", ServiceProvider.DefaultClientConfigurationName);
 
+            try
+            {
+                UseClientConfiguration();
+            }
+            catch (InitializeServiceProviderException)
+            {
+                ServiceProvider.CreateSingletonInstance(new ClientContextBase());
+                UseClientConfiguration();
+            }
+        }
+
+        /// <summary>
+        /// Loads the client configuration into the service provider of the calling thread (each
+        /// thread has its own, which may have been loaded by an earlier test with another one).
+        /// </summary>
+        public static void UseClientConfiguration()
+        {
             ServiceProvider.Instance.LoadDefaultConfig();
         }
 
