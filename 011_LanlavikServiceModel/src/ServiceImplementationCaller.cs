@@ -39,7 +39,7 @@ namespace Lanlavik.ServiceModel
             this._logger = logger;
             this._tokenRepositoryAccessor = tokenRepositoryAccessor;
 
-            // Falls back to the shared instance only when endpoint authentication is Active;
+            // Falls back to the shared instance only when endpoint authentication is ActivatedByToken;
             // otherwise a null accessor is kept and reaching the authorization check would throw
             // NullReferenceException.
             if (this._tokenRepositoryAccessor == null && this._serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.ActivatedByToken)

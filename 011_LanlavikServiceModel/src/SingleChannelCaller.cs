@@ -241,7 +241,7 @@ namespace Lanlavik.ServiceModel
         /// <param name="scParameters">paramètres</param>
         private void TraceUnauthenticateCall(Type contractType, string methodName, SingleChannelCallParameter[] scParameters)
         {
-            // Tracing happens only when endpoint security is set to EndpointWarning; in every
+            // Tracing happens only when endpoint security is set to Warning; in every
             // other mode, unauthenticated calls go untraced.
             if (_serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.Warning)
             {

@@ -71,7 +71,7 @@ namespace Lanlavik.ServiceModel.Security
             {
                 // Check token validity.
                 Trace.WriteLine("ServiceAuthenticationChecker : Demande de validation du jeton.", TraceLevel.Debug);
-                // In NotifyOnly mode the error handler only traces, so execution goes on and an
+                // In Warning mode the error handler only traces, so execution goes on and an
                 // invalid token is still stored below.
                 if (!JsonWebTokenHelper.IsTokenValid(accessToken))
                 {
@@ -126,8 +126,8 @@ namespace Lanlavik.ServiceModel.Security
         }
 
         /// <summary>
-        /// In Authenticate mode, and in any mode value not listed, the call is rejected with an
-        /// exception; NoAuthentication is a no-op.
+        /// In ActivatedByToken mode, and in any mode value not listed, the call is rejected with an
+        /// exception; Disabled is a no-op.
         /// </summary>
         private void HandleAuthenticationError(MethodInfo methodInfo)
         {
