@@ -98,6 +98,15 @@ namespace Lanlavik.ServiceModel.Dispatcher
             Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(ServiceContext.Language.Name);
             Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(ServiceContext.Language.Name);
             SqlQueriesListenerForCurrentOperation queriesListener = null;
+            // A client that asks for SQL tracing gets the operation's SQL traces and queries back
+            // in the reply headers (BeforeSendReply).
+            if (ServiceContextBase.Current.IsSqlTracingEnabled)
+            {
+                SqlTraceListenerForCurrentOperation.StartTracingCurrentOperation();
+                queriesListener = new SqlQueriesListenerForCurrentOperation();
+                queriesListener.StartCollectingSqlQueries();
+            }
+
             var clock = OperationContext.Current.Host as CustomServiceHost;
             clock.Chrono.Reset();
             clock.Chrono.Start();
@@ -117,6 +126,17 @@ namespace Lanlavik.ServiceModel.Dispatcher
         /// <param name="correlationState">The correlation object returned from the <see cref="AfterReceiveRequest"/> method.</param>
         public void BeforeSendReply(ref Message reply, object correlationState)
         {
+            var correlationDatas = correlationState as CorrelationDatas;
+            if (correlationDatas != null && correlationDatas.SqlQueriesListener != null)
+            {
+                correlationDatas.SqlQueriesListener.StopCollectingSqlQueries();
+                if (reply != null)
+                {
+                    reply.Headers.Add(MessageHeader.CreateHeader(ContextNamesBase.SqlTraces, ContextBase.ContextHeaderNamespace, ServiceContextBase.Current.SqlTraces));
+                    reply.Headers.Add(MessageHeader.CreateHeader(ContextNamesBase.SqlQueries, ContextBase.ContextHeaderNamespace, correlationDatas.SqlQueriesListener.SqlQueries));
+                }
+            }
+
             OperationContext currentOperationContext = System.ServiceModel.OperationContext.Current;
             currentOperationContext.OperationCompleted += new EventHandler(delegate (object sender, EventArgs e)
             {
