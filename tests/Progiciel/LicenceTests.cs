@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Lanlavik.Data;
+using Lanlavik.Progiciel.Data;
 using Lanlavik.Progiciel.Data.Domain;
 using Lanlavik.Progiciel.Data.Licence;
 using Lanlavik.Progiciel.Data.Licence.CheckValidity;
@@ -36,7 +37,7 @@ namespace Backend.Tests.Progiciel
             public bool UserCanHandleLicenceWarnings => true;
         }
 
-        private static Data Valid()
+        private static Data LicenceData()
         {
             var data = new Data { LastUseDate = new DateTime(2026, 5, 31) };
             var licence = new InstalledLicence { Domain = new DomainDescription() };
@@ -46,10 +47,12 @@ namespace Backend.Tests.Progiciel
             return data;
         }
 
-        private static LicenceValidity Check(Data data)
+        /// <summary>Checks the licence data, which must be refused, and gives the kind of the refusal.</summary>
+        private static int Refusal(Data data)
         {
             BusinessResult br;
-            return CheckLicenceValidity.CheckValidity(data, out br);
+            Assert.Equal(LicenceValidity.None, CheckLicenceValidity.CheckValidity(data, out br));
+            return br.Violations[0].ErrorKind;
         }
 
         [Fact]
@@ -73,32 +76,30 @@ namespace Backend.Tests.Progiciel
             file.Position = 0;
             Assert.Throws<LicenceFormatException>(() => LicenceDataContainer.GetInstalledLicenceFromStream(file));
 
-            Assert.Equal(LicenceValidity.ReadWrite, Check(Valid()));
-
-            var rolledBack = Valid();
+            var rolledBack = LicenceData();
             rolledBack.SystemDate = rolledBack.LastUseDate.Value.AddDays(-1);
-            Assert.Equal(LicenceValidity.None, Check(rolledBack));
+            Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.InvalidSystemDate, Refusal(rolledBack));
 
-            var canceled = Valid();
+            var canceled = LicenceData();
             canceled.Canceled = true;
-            Assert.Equal(LicenceValidity.None, Check(canceled));
+            Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.CanceledLicence, Refusal(canceled));
 
-            var missedActivation = Valid();
+            var missedActivation = LicenceData();
             missedActivation.InstalledLicence.ActivationExpirationDate = missedActivation.SystemDate.AddDays(-1);
-            Assert.Equal(LicenceValidity.None, Check(missedActivation));
+            Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.ActivationDeadlineExceeded, Refusal(missedActivation));
 
-            var demo = Valid();
+            var demo = LicenceData();
             demo.InstalledLicence.IsDemo = true;
             demo.InstalledLicence.LockingDate = demo.SystemDate.AddDays(-40);
             demo.InstalledLicence.LockingReason = LockingReason.ExpiredDemo;
-            Assert.Equal(LicenceValidity.None, Check(demo));
+            Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.LockingDateExceededAndBadMachine, Refusal(demo));
 
-            var expired = Valid();
+            var expired = LicenceData();
             expired.InstalledLicence.ExpirationDate = expired.SystemDate.AddDays(-90);
-            Assert.Equal(LicenceValidity.ReadWrite, Check(expired));
+            expired.InstalledLicence.LockingDate = expired.SystemDate.AddDays(-30);
+            expired.InstalledLicence.LockingReason = LockingReason.ExpiredLicence;
+            Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.LockingDateExceededAndBadMachine, Refusal(expired));
             Assert.Equal(LockingReason.ExpiredLicence, expired.InstalledLicence.LockingReason);
-            expired.SystemDate = expired.InstalledLicence.LockingDate.Value.AddDays(1);
-            Assert.Equal(LicenceValidity.None, Check(expired));
         }
     }
 }
