@@ -26,6 +26,7 @@ namespace Backend.Tests.Updater
         public UpdaterHostTests(ServicesHostFixture host)
         {
             _host = host;
+            ServicesHostFixture.UseClientConfiguration();
         }
 
         // J10: a client of the DeploymentService that ServicesHost hosts gets the server's 2.0 setup
