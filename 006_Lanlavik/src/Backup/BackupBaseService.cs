@@ -1,0 +1,137 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using Lanlavik.Data;
+using Lanlavik.Data.Backup;
+using Lanlavik.Data.Internal;
+using Lanlavik.Data.Package;
+using Lanlavik.Data.Process;
+using Lanlavik.ServiceModel;
+
+namespace Lanlavik.Backup
+{
+    /// <summary>
+    /// Backup operations of the server, handed on to <see cref="WorkSpaceManager"/> for folder
+    /// locations. The server's location is its backup work folder
+    /// (<see cref="WorkSpaceManager.GetBackupWorkPath"/>); web storage and the process register have
+    /// no class that does their work, and their operations say so.
+    /// </summary>
+    public class BackupBaseService : ServiceBase, IBackupBaseService
+    {
+        private const string NoWebStorage = "No class of the back end reaches a web backup storage.";
+        private const string NoProcessRegister = "No class of the back end keeps the backup processes.";
+
+        /// <summary>
+        /// The server location of the given work folder id; an empty id gives the work folder root.
+        /// </summary>
+        internal static BackupLocation GetServerLocation(Guid id, string workId)
+        {
+            return new BackupLocation(id, BackupLocationKind.Server, new BackupLocationDescriptionPath(Environment.MachineName, BackupLocationDescriptionPath.CurrentComputer, WorkSpaceManager.GetBackupWorkPath(workId)));
+        }
+
+        public BusinessResult<PackageFileInfoCollection> ResearchPackagesFromServer(BackupLocation location, PackageFilter packageFilter)
+        {
+            return ResearchMatchPackagesFromServer(location, packageFilter, string.Empty);
+        }
+
+        public BusinessResult<PackageFileInfoCollection> ResearchMatchPackagesFromServer(BackupLocation location, PackageFilter packageFilter, string matchFileName)
+        {
+            var br = new BusinessResult<PackageFileInfoCollection>();
+            try
+            {
+                br.Value = new WorkSpaceManager().ResearchMatchBackupsFrom(location, packageFilter, matchFileName);
+            }
+            catch (WorkSpaceException exception)
+            {
+                Diagnostics.Trace.Write(exception);
+                br.Violations.Add(BusinessErrorKinds.BackupServices.WorkSpaceServeurError, BusinessViolationLevel.Error, ResourceTypes.Framework, "Backup.ServerErrors.ResearchError_Location");
+            }
+            return br;
+        }
+
+        public BusinessResult<PackageFileInfoCollection> ResearchPackagesFromWeb(BackupLocation location, PackageFilter packageFilter)
+        {
+            throw new NotSupportedException(NoWebStorage);
+        }
+
+        public BusinessResult<PackageFileInfoCollection> ResearchMatchPackagesFromWeb(BackupLocation location, PackageFilter packageFilter, string matchFileName)
+        {
+            throw new NotSupportedException(NoWebStorage);
+        }
+
+        public BusinessResult<bool> DeletePackagesFromServer(Collection<PackageFileInfo> backups)
+        {
+            var br = new BusinessResult<bool>();
+            new WorkSpaceManager().RemoveBackupsFrom(backups, br);
+            br.Value = br.IsSuccess;
+            return br;
+        }
+
+        public BusinessResult<bool> DeletePackagesFromWeb(Collection<PackageFileInfo> backups)
+        {
+            throw new NotSupportedException(NoWebStorage);
+        }
+
+        public BusinessResult<Collection<BackupLocation>> GetLocations()
+        {
+            return new BusinessResult<Collection<BackupLocation>> { Value = new Collection<BackupLocation> { GetServerLocation(Guid.NewGuid(), null) } };
+        }
+
+        public BusinessResult<long> GetAvailableSpaceFromServer(BackupLocation location)
+        {
+            var br = new BusinessResult<long>();
+            br.Value = WorkSpaceManager.GetFreeSpace(location, br);
+            return br;
+        }
+
+        public BusinessResult<long> GetAvailableSpaceFromWeb(BackupLocation location)
+        {
+            throw new NotSupportedException(NoWebStorage);
+        }
+
+        /// <summary>
+        /// The work folder of the package must hold its uncompressed size.
+        /// </summary>
+        public BusinessResult<bool> ControlFreeSpaceForWorking(ContainerRootDescription description)
+        {
+            var br = new BusinessResult<bool>();
+            long freeSpace = WorkSpaceManager.GetFreeSpace(GetServerLocation(Guid.NewGuid(), description.Id.ToString()), br);
+            br.Value = br.IsSuccess && freeSpace >= description.UncompressSize;
+            return br;
+        }
+
+        public BusinessResult CreateGenerateProcess(Guid idProcess)
+        {
+            throw new NotSupportedException(NoProcessRegister);
+        }
+
+        public BusinessResult CreateRestoreProcess(Guid idProcess, ContextConnection contextConnection)
+        {
+            throw new NotSupportedException(NoProcessRegister);
+        }
+
+        public BusinessResult<ProcessStatus> GetGenerateProcessStatus(Guid idProcess)
+        {
+            throw new NotSupportedException(NoProcessRegister);
+        }
+
+        public BusinessResult<ProcessStatus> GetRestoreProcessStatus(Guid idProcess, ContextConnection contextConnection)
+        {
+            throw new NotSupportedException(NoProcessRegister);
+        }
+
+        public BusinessResult<bool> CancelProcess(Guid idProcess)
+        {
+            throw new NotSupportedException(NoProcessRegister);
+        }
+
+        /// <summary>
+        /// A new work folder of the server, where a package can be uploaded or generated.
+        /// </summary>
+        public BusinessResult<BackupLocation> CreateLocationServer()
+        {
+            Guid id = Guid.NewGuid();
+            return new BusinessResult<BackupLocation> { Value = GetServerLocation(id, id.ToString()) };
+        }
+    }
+}

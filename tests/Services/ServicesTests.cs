@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using Backend.Tests.ServiceModel;
+using Lanlavik;
+using Lanlavik.Backup;
+using Lanlavik.Data;
+using Lanlavik.Data.Backup;
+using Lanlavik.Data.Package;
+using Lanlavik.Progiciel;
+using Lanlavik.Progiciel.ParameterStorage;
+using Xunit;
+
+namespace Backend.Tests.Services
+{
+    /// <summary>
+    /// J34: each proxy of 006 calls its service hosted by ServicesHost, started by the ServicesHost fixture.
+    /// </summary>
+    [Collection("ServicesHost")]
+    public class ServicesTests
+    {
+        private const string RootProviderId = "E423AF7C-FC2D-11d2-B126-00805FC73204";
+
+        private readonly ServicesHostFixture _host;
+
+        public ServicesTests(ServicesHostFixture host)
+        {
+            _host = host;
+            ServicesHostFixture.UseClientConfiguration();
+        }
+
+        private static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "svc11-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        private static BackupLocation FolderLocation(string folder)
+        {
+            return new BackupLocation(Guid.NewGuid(), BackupLocationKind.Local, new BackupLocationDescriptionPath("folder", BackupLocationDescriptionPath.CurrentComputer, folder));
+        }
+
+        /// <summary>A package of the root provider alone, generated in the folder.</summary>
+        private static string NewPackage(string folder)
+        {
+            var providers = new Dictionary<string, string> { { RootProviderId, typeof(ContainerRootProvider).AssemblyQualifiedName } };
+            var description = new ContainerRootDescription { IdProvider = new Guid(RootProviderId) };
+            string package = new ContainerProviderManager(providers) { ProviderContext = new object() }.GenerateContainer(description, folder);
+            string named = Path.Combine(folder, "Package_test.svgx");
+            File.Move(package, named);
+            return named;
+        }
+
+        [Fact]
+        public void Backup_service_lists_the_locations_the_packages_of_a_folder_and_its_free_space()
+        {
+            string folder = NewFolder();
+            try
+            {
+                string package = NewPackage(folder);
+                IBackupBaseService service = BackupBaseServiceProxy.Instance;
+
+                BackupLocation server = service.GetLocations().Value.Single();
+                Assert.Equal(BackupLocationKind.Server, server.LocationKind);
+
+                BusinessResult<PackageFileInfoCollection> packages = service.ResearchPackagesFromServer(FolderLocation(folder), null);
+                Assert.True(packages.IsSuccess);
+                Assert.Equal(package, packages.Value.Single().FileName);
+
+                BusinessResult<long> space = service.GetAvailableSpaceFromServer(FolderLocation(folder));
+                Assert.True(space.IsSuccess);
+                Assert.True(space.Value > 0);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void Streaming_service_uploads_a_package_to_a_server_location_and_downloads_it_back()
+        {
+            string folder = NewFolder();
+            try
+            {
+                byte[] content = File.ReadAllBytes(NewPackage(folder));
+                Guid idProcess = Guid.NewGuid();
+                IBackupBaseStreamingService service = BackupBaseStreamingServiceProxy.Instance;
+
+                ResponseTransfertFromLocalParameters upload;
+                using (var stream = new MemoryStream(content))
+                {
+                    upload = service.TransfertBackupFromLocal(new RequestTransfertFromLocalParameters { IdProcess = idProcess, FileName = "Package_up.svgx", CompleteLength = content.Length, InStream = stream });
+                }
+                Assert.True(upload.Br.IsSuccess);
+                Assert.Equal(BackupLocationKind.Server, upload.StoredBackupLocation.LocationKind);
+
+                ResponseTransfertToLocalParameters download = service.TransfertBackupToLocal(new RequestTransfertToLocalParameters { IdProcess = idProcess });
+                using (var received = new MemoryStream())
+                {
+                    download.Stream.CopyTo(received);
+                    Assert.Equal(content, received.ToArray());
+                }
+                Assert.Equal(content.Length, download.CompleteLength);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void One_way_service_generates_a_package_and_stores_it_in_the_requested_folder()
+        {
+            string folder = NewFolder();
+            try
+            {
+                var args = new GenerateArgs
+                {
+                    ContainerRootDescription = new ContainerRootDescription { IdProvider = new Guid(RootProviderId) },
+                    LocationToStoreBackup = FolderLocation(folder),
+                };
+                BackupOneWayServiceBaseProxy.Instance.Generate(args);
+
+                for (int wait = 0; wait < 100 && Directory.GetFiles(folder, "*.svgx").Length == 0; wait++)
+                {
+                    Thread.Sleep(200);
+                }
+                Assert.NotNull(ContainerRootHelper.LoadDescriptionFromPackage(Directory.GetFiles(folder, "*.svgx").Single()));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Under Mono a service's fault reaches the client as an error of the reply's reading (see README), not as a
+        /// communication error: the call went through to the hosted service, which failed.
+        /// </summary>
+        private static void AssertFaultOfTheHostedService(Action call)
+        {
+            Exception error = Record.Exception(call);
+            Assert.NotNull(error);
+            Assert.IsNotType<EndpointNotFoundException>(error);
+            Assert.False(error is CommunicationException && !(error is FaultException), error.ToString());
+        }
+
+        private string ReadHostErrorLog()
+        {
+            using (var log = new FileStream(Path.Combine(_host.HostDirectory, "Params", "ErrLogService.isa"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var reader = new StreamReader(log))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void Sql_management_service_reaches_the_sql_client_of_the_configured_server()
+        {
+            int logged = ReadHostErrorLog().Length;
+            BusinessResult br;
+            AssertFaultOfTheHostedService(() => SqlManagementServiceProxy.Instance.CreateCheckpoint(out br));
+
+            // SQL Server is not here: the SQL client's connection error is analysed and traced by the service.
+            string log = ReadHostErrorLog().Substring(logged);
+            Assert.Contains("DataSource : 127.0.0.1", log);
+            Assert.Contains("SqlError Detail", log);
+        }
+
+        [Fact]
+        public void Maintenance_service_is_hosted_and_has_no_planning_storage()
+        {
+            AssertFaultOfTheHostedService(() => MaintenanceServiceProxy.Instance.GetActiveMaintenance());
+        }
+
+        [Fact]
+        public void Parameters_service_is_hosted_and_has_no_parameter_storage()
+        {
+            AssertFaultOfTheHostedService(() => ParametersServiceProxy.Instance.GetParametersId("concept"));
+        }
+    }
+}
