@@ -29,7 +29,7 @@ namespace Lanlavik.Progiciel.Data.Backup
         {
             string baseName = string.Empty;
 
-            string cs = ConnectBase.ConnectionStringRule.GetConnectionString(ConnectionType.Default, true);
+            string cs = ConnectBase.ConnectionStringRule.GetConnectionString(ConnectionType.SqlConnection, true);
             if (!string.IsNullOrEmpty(cs))
             {
                 SqlConnectionStringBuilder scsb = null;
@@ -67,7 +67,7 @@ namespace Lanlavik.Progiciel.Data.Backup
         {
             string instance = string.Empty;
 
-            string cs = ConnectBase.ConnectionStringRule.GetConnectionString(ConnectionType.Default, true);
+            string cs = ConnectBase.ConnectionStringRule.GetConnectionString(ConnectionType.SqlConnection, true);
             if (!string.IsNullOrEmpty(cs))
             {
                 SqlConnectionStringBuilder scsb = null;

@@ -71,7 +71,7 @@ namespace Lanlavik.Progiciel.Data.Cache
 
 			// Suppress keeps the notification query out of any ambient transaction, so the
 			// subscription is registered even if the caller's transaction rolls back.
-			using (var internalAdminSession = new DataAccessInternalAdminSession(System.Transactions.TransactionScopeOption.Suppress, new BusinessResult(), ConnectionAccess.ReadWrite))
+			using (var internalAdminSession = new DataAccessInternalAdminSession(System.Transactions.TransactionScopeOption.Suppress, new BusinessResult(), ConnectionAccess.DataBase))
 			{
 				// SqlDependency.Start must run for this connection string before a dependency can
 				// receive notifications; repeated calls for the same string are allowed by

@@ -50,7 +50,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         {
             // Opens a Single-type connection with empty credentials before switching the database
             // to multi-user.
-            using (ConnectBase database = new ConnectBase(instanceName, baseName, String.Empty, String.Empty, ConnectionType.Default))
+            using (ConnectBase database = new ConnectBase(instanceName, baseName, String.Empty, String.Empty, ConnectionType.Single))
             {
                 database.Open();
                 new Lanlavik.Data.SqlClient.SqlHelper().SetMultiUserDataBase(database, baseName);

@@ -69,7 +69,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
 
                 // With no connection string, the configured administration connection is used.
                 // Otherwise the given string provides the server and database.
-                using (Connect connect = string.IsNullOrEmpty(connectionString) ? new Connect(ConnectionType.AdminIP) : BuildAdminConnection(connectionString))
+                using (Connect connect = string.IsNullOrEmpty(connectionString) ? new Connect(ConnectionType.Administration) : BuildAdminConnection(connectionString))
                 {
                     connect.Open();
                     // Each run stages into its own table in tempDB. The GUID without dashes keeps
@@ -303,7 +303,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
             // The administration credentials come from configuration. Only the server and database
             // are taken from the given string, so the caller's login is never used.
             SqlConnectionStringBuilder userConStrBuilder = new SqlConnectionStringBuilder(connectionString);
-            Connect connect = new Connect(ConnectionType.AdminIP, connectionString);
+            Connect connect = new Connect(ConnectionType.Administration, connectionString);
             SqlConnectionStringBuilder confBuilder = new SqlConnectionStringBuilder(connect.CurrentConnection.ConnectionString);
             confBuilder.InitialCatalog = userConStrBuilder.InitialCatalog;
             confBuilder.DataSource = userConStrBuilder.DataSource;

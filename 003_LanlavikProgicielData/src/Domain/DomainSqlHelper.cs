@@ -293,7 +293,7 @@ namespace Lanlavik.Progiciel.Data.Domain
         {
             return GetProviderClientIdInternal(domainLocation.Id, applicationName, () =>
             {
-                using (Connect dbConnection = new Connect(domainLocation.DataSource, domainLocation.DataBaseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+                using (Connect dbConnection = new Connect(domainLocation.DataSource, domainLocation.DataBaseName, string.Empty, string.Empty, ConnectionType.DirectConnection))
                 {
                     return GetProviderClientIdExecuteSqlCommand(dbConnection, domainLocation.Id, applicationName);
                 }
@@ -311,7 +311,7 @@ namespace Lanlavik.Progiciel.Data.Domain
         {
             return GetProviderClientIdInternal(domainId, applicationName, () =>
             {
-                using (Connect dbConnection = new Connect(ConnectionType.AdminIP))
+                using (Connect dbConnection = new Connect(ConnectionType.DirectConnection))
                 {
                     // Rechercher le domaine dans la database
                     return GetProviderClientIdExecuteSqlCommand(dbConnection, domainId, applicationName);
@@ -924,11 +924,11 @@ namespace Lanlavik.Progiciel.Data.Domain
                 sqlh.AttachBase(logicalBaseName, logicalBaseName, referenceFilesDirectoryPath, sqlh.DatabaseDirectoryLogPath, logBaseFileName, null);
 
                 // La collation de la database doit être Latin1_General_CI_AS.
-                System.Data.SqlClient.SqlConnection.ClearPool(new Lanlavik.Data.ConnectBase(dataSource, logicalBaseName, string.Empty, string.Empty, ConnectionType.AdminIP).CurrentConnection);
+                System.Data.SqlClient.SqlConnection.ClearPool(new Lanlavik.Data.ConnectBase(dataSource, logicalBaseName, string.Empty, string.Empty, ConnectionType.DirectConnection).CurrentConnection);
 
                 // A failed collation check is only traced and does not fail the creation.
                 try {
-                    using (Lanlavik.Data.ConnectBase connectBase = new Lanlavik.Data.ConnectBase(dataSource, logicalBaseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+                    using (Lanlavik.Data.ConnectBase connectBase = new Lanlavik.Data.ConnectBase(dataSource, logicalBaseName, string.Empty, string.Empty, ConnectionType.DirectConnection))
                     {
                         connectBase.Open();
 
@@ -1010,7 +1010,7 @@ namespace Lanlavik.Progiciel.Data.Domain
         /// <param name="domainInfo">Description du domaine à ajouter.</param>
         public static void AddDomainToApplicationDataBase(string dataSource, string baseName, DomainDescription domainInfo)
         {
-            using (ConnectBase connect = new ConnectBase(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+            using (ConnectBase connect = new ConnectBase(dataSource, baseName, string.Empty, string.Empty, ConnectionType.DirectConnection))
             {
                 connect.Open();
                 // Always inserts the domain as activated. A duplicate id fails with a SqlException
@@ -1052,7 +1052,7 @@ namespace Lanlavik.Progiciel.Data.Domain
 
             Collection<DomainDescription> clientList = new Collection<DomainDescription>();
 
-            using (Lanlavik.Progiciel.Data.Connect connect = new Lanlavik.Progiciel.Data.Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+            using (Lanlavik.Progiciel.Data.Connect connect = new Lanlavik.Progiciel.Data.Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.DirectConnection))
             {
                 connect.Open();
 

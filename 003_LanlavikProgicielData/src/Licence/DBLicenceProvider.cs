@@ -79,7 +79,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             List<string> result = new List<string>();
 
             br = new BusinessResult();
-            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.Admin))
             {
                 try
                 {
@@ -130,7 +130,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             List<string> result = new List<string>();
 
             br = new BusinessResult();
-            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+            using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.Admin))
             {
                 try
                 {
@@ -211,7 +211,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             // a transaction the caller may have open.
             using (TransactionScopeHelper.GetNewTransactionScope(TransactionScopeOption.Suppress))
             {
-                using (Connect connection = new Connect(ConnectionType.AdminIP))
+                using (Connect connection = new Connect(ConnectionType.Admin))
                 {
                     try
                     {
@@ -349,7 +349,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             BusinessResult br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 try
                 {
@@ -416,7 +416,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             BusinessResult br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 try
                 {
@@ -568,7 +568,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             BusinessResult br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 try
                 {
@@ -673,7 +673,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             // Parsing moved the stream's position forward. It must be rewound before being passed
             // as the StreamLicence parameter, or the stored blob would be empty or cut short.
             stream.Seek(0, SeekOrigin.Begin);
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 try
                 {
@@ -740,7 +740,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             BusinessResult br = new BusinessResult();
             needBackwardCompatibility = false;
 
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 try
                 {
@@ -917,7 +917,7 @@ namespace Lanlavik.Progiciel.Data.Licence
             // skips Complete, so nothing from this scope is committed on a rejection.
             using (TransactionScope scope = TransactionScopeHelper.GetNewTransactionScope(TransactionScopeOption.RequiresNew))
             {
-                using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+                using (Connect connection = new Connect(dataSource, baseName, string.Empty, string.Empty, ConnectionType.Admin))
                 {
                     try
                     {
@@ -1062,7 +1062,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             br = new BusinessResult();
 
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 try
                 {
@@ -1118,7 +1118,7 @@ namespace Lanlavik.Progiciel.Data.Licence
         {
             // This overload owns the connection and disposes it. The other overload leaves
             // disposal to its caller.
-            using (Connect connection = new Connect(ConnectionType.AdminIP))
+            using (Connect connection = new Connect(ConnectionType.Admin))
             {
                 SetUsedVolumes(clientId, domainId, applicationName, usedVolumes, connection, out br);
             }
@@ -1182,7 +1182,7 @@ namespace Lanlavik.Progiciel.Data.Licence
                 throw new ArgumentNullException("domainLocation");
             }
             string licenceId = null;
-            using (Connect connection = new Connect(domainLocation.DataSource, domainLocation.DataBaseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+            using (Connect connection = new Connect(domainLocation.DataSource, domainLocation.DataBaseName, string.Empty, string.Empty, ConnectionType.Admin))
             {
                 try
                 {

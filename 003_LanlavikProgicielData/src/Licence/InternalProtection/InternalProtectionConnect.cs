@@ -11,7 +11,7 @@ namespace Lanlavik.Progiciel.Data.Licence.InternalProtection {
   /// </summary>
   internal class InternalProtectionConnect : Connect {
     internal InternalProtectionConnect ()
-      : this(SqlHelper.MasterBaseName, ConnectionType.AdminIP) {
+      : this(SqlHelper.MasterBaseName, ConnectionType.MachineSql) {
     }
 
     internal InternalProtectionConnect (string databaseName, ConnectionType connectionType)
