@@ -104,6 +104,8 @@ namespace Backend.Tests.Services
                     Assert.Equal(content, received.ToArray());
                 }
                 Assert.Equal(content.Length, download.CompleteLength);
+                download.Dispose();
+                Directory.Delete(((BackupLocationDescriptionPath)upload.StoredBackupLocation.LocationDescription).Path, true);
             }
             finally
             {
