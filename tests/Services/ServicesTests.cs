@@ -139,15 +139,14 @@ namespace Backend.Tests.Services
         }
 
         /// <summary>
-        /// Under Mono a service's fault reaches the client as an error of the reply's reading (see README), not as a
-        /// communication error: the call went through to the hosted service, which failed.
+        /// The call went through to the hosted service, which failed: its fault comes back, and under Mono (see README)
+        /// as an error of the reading of the fault reply.
         /// </summary>
         private static void AssertFaultOfTheHostedService(Action call)
         {
             Exception error = Record.Exception(call);
             Assert.NotNull(error);
-            Assert.IsNotType<EndpointNotFoundException>(error);
-            Assert.False(error is CommunicationException && !(error is FaultException), error.ToString());
+            Assert.True(error is FaultException || error.StackTrace.Contains("DeserializeReply"), error.ToString());
         }
 
         private string ReadHostErrorLog()
