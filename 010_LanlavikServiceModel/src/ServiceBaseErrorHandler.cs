@@ -119,7 +119,10 @@ namespace Lanlavik.ServiceModel
                     faultMessage = FrameworkResources.Instance.GetString("Errors.UnhandledServiceException");
                 }
 
-                FaultCode code = new FaultCode(_uniqueCode.ToString());
+                // The code is written as an XML name: Mono rejects a GUID that starts with a digit
+                // (the client then gets no fault at all), so that character is escaped
+                // (XmlConvert.DecodeName gives the GUID back).
+                FaultCode code = new FaultCode(System.Xml.XmlConvert.EncodeLocalName(_uniqueCode.ToString()));
                 FaultReason faultReason = new FaultReason(faultMessage);
 
                 bool includeExceptionDetail = ServiceApplicationBase.IsDebugModeActivate();

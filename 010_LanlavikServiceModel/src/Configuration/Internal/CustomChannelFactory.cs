@@ -58,6 +58,14 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
                 }
             }
 
+            // Mono does not take contract behaviours from the contract's attributes: without
+            // [StandardFaults] the client would not know the fault that the service sends.
+            if (Endpoint.Contract.ContractType.IsDefined(typeof(StandardFaultsAttribute), true)
+                && Endpoint.Contract.Behaviors.Find<StandardFaultsAttribute>() == null)
+            {
+                Endpoint.Contract.Behaviors.Add(new StandardFaultsAttribute());
+            }
+
             if (Endpoint.Contract.ContractType != typeof(IServiceManager))
             {
                 Endpoint.Binding = ApplyBindingConfiguration(Endpoint.Binding, endpointElement.BindingConfiguration, _serviceProvider);
