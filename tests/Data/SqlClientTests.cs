@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
 using Xunit;
@@ -17,23 +18,28 @@ namespace Backend.Tests.Data
         [Fact]
         public void ConnectionStringsComeFromTheRuleCompletedByTheConnectionParameters()
         {
-            ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=srv1;Initial Catalog=Sales;User ID=app;Password=secret");
-            try
+            // On a thread of its own: the connection reads the ambient transaction of its thread, which
+            // another test may have left behind.
+            OnFreshThread(() =>
             {
-                using (var onOtherBase = new ConnectBase("Stock", ConnectionType.Default))
+                ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=srv1;Initial Catalog=Sales;User ID=app;Password=secret");
+                try
                 {
-                    var built = new SqlConnectionStringBuilder(onOtherBase.CurrentConnection.ConnectionString);
-                    Assert.Equal("srv1", built.DataSource);
-                    Assert.Equal("Stock", built.InitialCatalog);
-                    Assert.Equal("app", built.UserID);
-                    Assert.Equal("secret", built.Password);
-                    Assert.Equal(ConnectionStringRuleBase.WorkStationId, built.WorkstationID);
+                    using (var onOtherBase = new ConnectBase("Stock", ConnectionType.Default))
+                    {
+                        var built = new SqlConnectionStringBuilder(onOtherBase.CurrentConnection.ConnectionString);
+                        Assert.Equal("srv1", built.DataSource);
+                        Assert.Equal("Stock", built.InitialCatalog);
+                        Assert.Equal("app", built.UserID);
+                        Assert.Equal("secret", built.Password);
+                        Assert.Equal(ConnectionStringRuleBase.WorkStationId, built.WorkstationID);
+                    }
                 }
-            }
-            finally
-            {
-                ConnectBase.ThreadConnectionStringRule = null;
-            }
+                finally
+                {
+                    ConnectBase.ThreadConnectionStringRule = null;
+                }
+            });
         }
 
         [Fact]
@@ -47,36 +53,41 @@ namespace Backend.Tests.Data
         [Fact]
         public void SqlErrorsBecomeViolations()
         {
-            ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=nowhere;Integrated Security=true");
-            try
+            // On a thread of its own: the connection reads the ambient transaction of its thread, which
+            // another test may have left behind.
+            OnFreshThread(() =>
             {
-                var br = new BusinessResult();
-                SqlException exception = NewSqlException(
-                    Tuple.Create(2627, (byte)14, "Violation of PRIMARY KEY constraint 'PK_Customer'. Cannot insert duplicate key in object 'dbo.Customer'."),
-                    Tuple.Create(1205, (byte)13, "Transaction was deadlocked and has been chosen as the deadlock victim."),
-                    Tuple.Create(50001, (byte)16, "The customer is locked."));
+                ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=nowhere;Integrated Security=true");
+                try
+                {
+                    var br = new BusinessResult();
+                    SqlException exception = NewSqlException(
+                        Tuple.Create(2627, (byte)14, "Violation of PRIMARY KEY constraint 'PK_Customer'. Cannot insert duplicate key in object 'dbo.Customer'."),
+                        Tuple.Create(1205, (byte)13, "Transaction was deadlocked and has been chosen as the deadlock victim."),
+                        Tuple.Create(50001, (byte)16, "The customer is locked."));
 
-                SqlExceptionHandler handler = SqlExceptionHandler.Analyze(exception, br);
+                    SqlExceptionHandler handler = SqlExceptionHandler.Analyze(exception, br);
 
-                SqlBusinessViolation key = handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 2627);
-                Assert.Equal(SqlExceptionKind.UniqueConstraintViolation, key.Kind);
-                Assert.Equal("PK_Customer", key.ConstraintName);
-                Assert.Equal("dbo.Customer", key.TableName);
-                Assert.Equal(SqlExceptionKind.BusinessError, handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 50001).Kind);
-                Assert.False(br.IsSuccess);
-                Assert.Equal(BusinessErrorKinds.DatabaseRef.DeadLock, br.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
+                    SqlBusinessViolation key = handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 2627);
+                    Assert.Equal(SqlExceptionKind.UniqueConstraintViolation, key.Kind);
+                    Assert.Equal("PK_Customer", key.ConstraintName);
+                    Assert.Equal("dbo.Customer", key.TableName);
+                    Assert.Equal(SqlExceptionKind.BusinessError, handler.SqlBusinessViolations.Single(v => v.ErrorNumber == 50001).Kind);
+                    Assert.False(br.IsSuccess);
+                    Assert.Equal(BusinessErrorKinds.DatabaseRef.DeadLock, br.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
 
-                // The common handler reports a unique-constraint violation as a primary-key error.
-                var reported = new BusinessResult();
-                new Lanlavik.DataAccessCommonExceptionHandler().OnAnalyze(new DataAccessViolation { Kind = key.Kind, TableName = key.TableName, ConstraintName = key.ConstraintName }, reported);
-                Assert.Equal(BusinessErrorKinds.DatabaseRef.PrimaryKeyError, reported.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
+                    // The common handler reports a unique-constraint violation as a primary-key error.
+                    var reported = new BusinessResult();
+                    new Lanlavik.DataAccessCommonExceptionHandler().OnAnalyze(new DataAccessViolation { Kind = key.Kind, TableName = key.TableName, ConstraintName = key.ConstraintName }, reported);
+                    Assert.Equal(BusinessErrorKinds.DatabaseRef.PrimaryKeyError, reported.AllErrors().Cast<Lanlavik.Data.Internal.BusinessViolation>().Single().ErrorKind);
 
-                Assert.Throws<SqlCriticalException>(() => SqlExceptionHandler.Analyze(NewSqlException(Tuple.Create(824, (byte)24, "I/O error.")), new BusinessResult()));
-            }
-            finally
-            {
-                ConnectBase.ThreadConnectionStringRule = null;
-            }
+                    Assert.Throws<SqlCriticalException>(() => SqlExceptionHandler.Analyze(NewSqlException(Tuple.Create(824, (byte)24, "I/O error.")), new BusinessResult()));
+                }
+                finally
+                {
+                    ConnectBase.ThreadConnectionStringRule = null;
+                }
+            });
         }
 
         [Fact]
@@ -90,6 +101,28 @@ namespace Backend.Tests.Data
 
             string connectionString = new SqlConnectionStringBuilder { DataSource = "srv1", UserID = "app", Password = obfuscated }.ConnectionString;
             Assert.Equal("S3cret!", new SqlConnectionStringBuilder(connectionString.DeobfuscateConnectionString()).Password);
+        }
+
+        private static void OnFreshThread(Action body)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    body();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+            {
+                throw new AggregateException(failure);
+            }
         }
 
         /// <summary>SqlException has no public constructor: it is built as SqlClient builds it.</summary>
