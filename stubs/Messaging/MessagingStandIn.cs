@@ -5,8 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using Lanlavik.Messaging;
 
@@ -95,18 +93,13 @@ namespace Stubs.Messaging
         /// <summary>The address it answers on, once started.</summary>
         public Uri Address { get; private set; }
 
-        /// <summary>Starts answering on http://localhost:&lt;free port&gt;/IsafilNet_V2.asmx.</summary>
-        public Uri Start()
+        /// <summary>Starts answering on the address (e.g. http://127.0.0.1:8737/IsafilNet_V2.asmx).</summary>
+        public void Start(Uri address)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Address = new Uri("http://localhost:" + port + "/IsafilNet_V2.asmx");
+            Address = address;
             _host = new ServiceHost(this, Address);
             _host.AddServiceEndpoint(typeof(IsafilNet_V2Soap), CreateBinding(), string.Empty);
             _host.Open();
-            return Address;
         }
 
         public static BasicHttpBinding CreateBinding()

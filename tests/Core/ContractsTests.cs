@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using Backend.Tests.ServiceModel;
 using Lanlavik;
 using Lanlavik.Backup;
 using Lanlavik.Data.Messaging;
@@ -81,11 +82,17 @@ namespace Backend.Tests.Core
     }
 
     /// <summary>
-    /// J33: a message to two recipients with an attachment, sent by BulkMessenger to the messaging stand-in.
+    /// J33: a message to two recipients with an attachment, sent by BulkMessenger to the messaging stand-in at the
+    /// address of ServicesHost's shipped client configuration (deployment group IW_MessagingDeployment).
     /// </summary>
-    [Collection("ServiceProviderTestHook")]
+    [Collection("ServicesHost")]
     public class BulkMessengerTests
     {
+        public BulkMessengerTests(ServicesHostFixture host)
+        {
+            ServicesHostFixture.UseClientConfiguration();
+        }
+
         private static MailingContext Context(string password) => new MailingContext
         {
             ChannelToUse = MailingChannels.Email,
@@ -101,9 +108,11 @@ namespace Backend.Tests.Core
             File.WriteAllBytes(attachment, new byte[] { 1, 2, 3 });
             try
             {
+                Uri address = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
+                    .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IsafilNet_V2Soap).FullName).EndpointElement.Address;
                 using (var standIn = new MessagingStandIn("account", "secret"))
-                using (new ChannelServiceProvider(standIn.Start()))
                 {
+                    standIn.Start(address);
                     Assert.False(BulkMessenger.CanSend(Context("wrong")).IsSuccess);
                     Assert.True(BulkMessenger.CanSend(Context("secret")).IsSuccess);
 

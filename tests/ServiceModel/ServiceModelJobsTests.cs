@@ -50,7 +50,7 @@ namespace Backend.Tests.ServiceModel
         {
             string address = ServicesHostFixture.ExternalServiceManagerAddress;
             using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
-            using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.ClientConfiguration.HostManagerByNameCollection.Keys.Single(), ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
+            using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.HostManagerName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
             {
                 IServiceManager serviceManager = factory.CreateChannel();
                 applicationHost.OpenService(address);

@@ -173,7 +173,17 @@ namespace Backend.Tests.ServiceModel
         internal static ApplicationHost CreateApplicationHost()
         {
             string wcfFile = WcfClientConfigurationFile;
-            return new ApplicationHost(ClientConfiguration.HostManagerByNameCollection.Keys.Single(), wcfFile, ServiceProvider.Instance);
+            return new ApplicationHost(HostManagerName, wcfFile, ServiceProvider.Instance);
+        }
+
+        /// <summary>The client's service manager endpoint for the services host (the messaging service has another).</summary>
+        internal static string HostManagerName
+        {
+            get
+            {
+                string authority = new Uri(ExternalServiceManagerAddress).Authority;
+                return ClientConfiguration.HostManagerByNameCollection.Single(manager => manager.Value.Address.Authority == authority).Key;
+            }
         }
 
         internal static string WcfClientConfigurationFile
