@@ -108,11 +108,9 @@ namespace Backend.Tests.Core
             File.WriteAllBytes(attachment, new byte[] { 1, 2, 3 });
             try
             {
-                Uri address = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
-                    .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IsafilNet_V2Soap).FullName).EndpointElement.Address;
                 using (var standIn = new MessagingStandIn("account", "secret"))
                 {
-                    standIn.Start(address);
+                    standIn.Start(ServicesHostFixture.EndpointAddress<IsafilNet_V2Soap>());
                     Assert.False(BulkMessenger.CanSend(Context("wrong")).IsSuccess);
                     Assert.True(BulkMessenger.CanSend(Context("secret")).IsSuccess);
 

@@ -161,12 +161,15 @@ namespace Backend.Tests.ServiceModel
 
         internal static string ExternalServiceManagerAddress
         {
-            get
-            {
-                return ClientConfiguration.EndPointCollection.Values
-                    .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IExternalServiceManagerV1).FullName)
-                    .EndpointElement.Address.ToString();
-            }
+            get { return EndpointAddress<IExternalServiceManagerV1>().ToString(); }
+        }
+
+        /// <summary>The address of the client endpoint for the contract.</summary>
+        internal static Uri EndpointAddress<TContract>()
+        {
+            return ClientConfiguration.EndPointCollection.Values
+                .Single(endPoint => endPoint.EndpointElement.Contract == typeof(TContract).FullName)
+                .EndpointElement.Address;
         }
 
         /// <summary>The client's service manager access (ApplicationHost) for the services host.</summary>
