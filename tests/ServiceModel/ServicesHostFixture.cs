@@ -147,11 +147,11 @@ namespace Backend.Tests.ServiceModel
 
         /// <summary>
         /// Loads the client configuration into the service provider of the calling thread (each
-        /// thread has its own, which may have been loaded by an earlier test with another one).
+        /// thread has its own, which may have been created by an earlier test with another default).
         /// </summary>
         public static void UseClientConfiguration()
         {
-            ServiceProvider.Instance.LoadDefaultConfig();
+            ServiceProvider.Instance.ChangeConfig(ServiceProvider.DefaultClientConfigurationName, ServiceProvider.DefaultClientConfigurationType);
         }
 
         internal static WcfClientConfiguration ClientConfiguration
