@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Lanlavik.Data;
@@ -29,11 +28,7 @@ namespace Backend.Tests.Progiciel
 
             public ItemsApi()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                BaseAddress = "http://127.0.0.1:" + port + "/";
+                BaseAddress = "http://127.0.0.1:" + Loopback.FreePort() + "/";
                 _listener.Prefixes.Add(BaseAddress);
                 _listener.Start();
                 new Thread(Serve) { IsBackground = true }.Start();

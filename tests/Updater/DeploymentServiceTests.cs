@@ -265,10 +265,7 @@ namespace Backend.Tests.Updater
         {
             while (true)
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
+                int port = Loopback.FreePort();
                 try
                 {
                     var next = new TcpListener(IPAddress.Loopback, port + 1);

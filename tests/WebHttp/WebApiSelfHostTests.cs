@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Security.Claims;
 using System.Text;
 using System.Runtime.Remoting.Messaging;
@@ -97,8 +96,8 @@ namespace Backend.Tests.WebHttp
 
         public SelfHostFixture()
         {
-            string baseAddress = "http://127.0.0.1:" + FreePort() + "/";
-            string directoryAddress = "http://127.0.0.1:" + FreePort() + "/";
+            string baseAddress = "http://127.0.0.1:" + Loopback.FreePort() + "/";
+            string directoryAddress = "http://127.0.0.1:" + Loopback.FreePort() + "/";
             Directory.CreateDirectory(Path.Combine(_webFolder, "app"));
             File.WriteAllText(Path.Combine(_webFolder, "app", "index.html"), "<html>spa</html>");
 
@@ -145,15 +144,6 @@ namespace Backend.Tests.WebHttp
             var marshal = new WebApiMarshalByRefType();
             _host = marshal.Start();
             Client.BaseAddress = new Uri(marshal.GetServerUrl());
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()
