@@ -7,6 +7,7 @@ using System.ServiceModel.Channels;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Lanlavik.Configuration;
 using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.Activation;
 using Lanlavik.ServiceModel.Compression;
@@ -154,16 +155,30 @@ namespace Backend.Tests.ServiceModel
         [Fact]
         public void J7_Under_IIS_the_service_manager_host_serves_the_IIS_service_manager()
         {
-            ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
-            // IisServiceManagerHostFactory is a System.ServiceModel.Activation ServiceHostFactory; IIS calls it
-            // through its base, ServiceHostFactoryBase.
-            var factory = (System.ServiceModel.Activation.ServiceHostFactoryBase)Activator.CreateInstance(
-                typeof(ServiceManagerIIS).Assembly.GetType("Lanlavik.ServiceModel.Activation.IisServiceManagerHostFactory"));
-            ServiceHostBase host = factory.CreateServiceHost(string.Empty, new Uri[0]);
+            // An IIS application has a services folder of its own: so has the test, and the host configuration
+            // that other tests have deployed for ServicesHost stays out of its way.
+            string folder = Path.Combine(Path.GetTempPath(), "iis-app-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "setup.xml"), "<SetupParameters><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></SetupParameters>");
+            SetupParameters hostSetup = SetupParameters.Default;
+            SetupParameters.Default = SetupParameters.Load(Path.Combine(folder, "setup.xml"));
+            try
+            {
+                ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
+                // IisServiceManagerHostFactory is a System.ServiceModel.Activation ServiceHostFactory; IIS calls it
+                // through its base, ServiceHostFactoryBase.
+                var factory = (System.ServiceModel.Activation.ServiceHostFactoryBase)Activator.CreateInstance(
+                    typeof(ServiceManagerIIS).Assembly.GetType("Lanlavik.ServiceModel.Activation.IisServiceManagerHostFactory"));
+                ServiceHostBase host = factory.CreateServiceHost(string.Empty, new Uri[0]);
 
-            Assert.IsType<ServiceManagerIIS>(((ServiceHost)host).SingletonInstance);
-            Assert.Contains(host.Description.Endpoints, endpoint => endpoint.Contract.ContractType == typeof(IServiceManager));
-            Assert.True(((IServiceManager)((ServiceHost)host).SingletonInstance).IsOpenService("http://127.0.0.1/any.svc"));
+                Assert.IsType<ServiceManagerIIS>(((ServiceHost)host).SingletonInstance);
+                Assert.Contains(host.Description.Endpoints, endpoint => endpoint.Contract.ContractType == typeof(IServiceManager));
+                Assert.True(((IServiceManager)((ServiceHost)host).SingletonInstance).IsOpenService("http://127.0.0.1/any.svc"));
+            }
+            finally
+            {
+                SetupParameters.Default = hostSetup;
+            }
         }
     }
 }
