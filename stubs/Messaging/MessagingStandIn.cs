@@ -90,14 +90,10 @@ namespace Stubs.Messaging
         public IReadOnlyList<MessagingDocument> Documents => _documents;
         public IReadOnlyList<Mailing> Mailings => _mailings;
 
-        /// <summary>The address it answers on, once started.</summary>
-        public Uri Address { get; private set; }
-
         /// <summary>Starts answering on the address (e.g. http://127.0.0.1:8737/IsafilNet_V2.asmx).</summary>
         public void Start(Uri address)
         {
-            Address = address;
-            _host = new ServiceHost(this, Address);
+            _host = new ServiceHost(this, address);
             _host.AddServiceEndpoint(typeof(IsafilNet_V2Soap), CreateBinding(), string.Empty);
             _host.Open();
         }
