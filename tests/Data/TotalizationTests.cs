@@ -52,5 +52,43 @@ namespace Backend.Tests.Data
             Assert.Equal(28m, total.GetCalculator("Amount", new object[0]).GetTotalValue());
             Assert.Contains(changes, e => e.TotalName == "Amount" && e.Criterias == null && Equals(e.NewValue, 28m));
         }
+
+        public class Sale
+        {
+            public string Region { get; set; }
+            public string Product { get; set; }
+            public decimal Amount { get; set; }
+        }
+
+        [Fact]
+        public void GroupLinesTakeTheirTotalsFromTheirSubLines()
+        {
+            var moved = new Sale { Region = "South", Product = "Tea", Amount = 50m };
+            var total = new DataTotal();
+            total.AddSum("Amount");
+            total.InitTree("Region", "Product");
+            total.InitTotals(new[]
+            {
+                new Sale { Region = "North", Product = "Tea", Amount = 100m },
+                new Sale { Region = "South", Product = "Tea", Amount = 200m },
+                new Sale { Region = "South", Product = "Coffee", Amount = 80m },
+                moved,
+            });
+
+            moved.Region = "North";
+            total.NotifyDataModified(moved, "Region", "South", "North");
+            Assert.Equal(280m, total.GetCalculator("Amount", new object[] { "South" }).GetTotalValue());
+            Assert.Equal(150m, total.GetCalculator("Amount", new object[] { "North" }).GetTotalValue());
+            Assert.Equal(430m, total.GetCalculator("Amount", new object[0]).GetTotalValue());
+
+            // The only line of a group removed: the grand total keeps the other groups.
+            var west = new Sale { Region = "West", Amount = 5m };
+            var regions = new DataTotal();
+            regions.AddSum("Amount");
+            regions.InitTree("Region");
+            regions.InitTotals(new[] { new Sale { Region = "East", Amount = 10m }, west });
+            regions.NotifyDataRemoved(west);
+            Assert.Equal(10m, regions.GetCalculator("Amount", new object[0]).GetTotalValue());
+        }
     }
 }

@@ -92,7 +92,8 @@ namespace Lanlavik.Data.Totalization
 
         private void FillLine(TotalLine line, IList datas, int level)
         {
-            // Les lignes filles sont calculées avant leur mère, dont le compte n'est fixé qu'ensuite.
+            // Seules les lignes du dernier niveau comptent leurs données ; une ligne de groupe prend
+            // ses totaux de ses lignes filles et ne tient pas de compte (son total suit ajouts et retraits).
             if (_treeInformations != null && level < _treeInformations.Count)
             {
                 TreeInformation tree = _treeInformations[level];
@@ -101,7 +102,14 @@ namespace Lanlavik.Data.Totalization
                     FillLine(line.GetOrCreateSubTotalLine(group.Key, true), group.ToList(), level + 1);
                 }
             }
-            line.BulkSetTotals(datas);
+            if (line.HasSubLines)
+            {
+                line.BulkSetTotalsFromSublines();
+            }
+            else
+            {
+                line.BulkSetTotals(datas);
+            }
         }
 
         private TotalLine GetLine(object data, bool create)
