@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Lanlavik.Data.Deployment;
 using Xunit;
 
@@ -33,6 +34,35 @@ namespace Backend.Tests.Data
                 SetupPackageHelper.ExtractPackage(package, target);
                 Assert.Equal("[setup]\r\nname=demo", File.ReadAllText(Path.Combine(target, "setup.ini")));
                 Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(Path.Combine(target, "bin", "tool.dll")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void ASelfExtractingPackageIsReadAfterItsStub()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid().ToString("N"));
+            string content = Directory.CreateDirectory(Path.Combine(root, "content")).FullName;
+            File.WriteAllText(Path.Combine(content, "setup.ini"), "[setup]");
+            string stub = Path.Combine(root, "stub.exe");
+            byte[] stubBytes = new byte[3000];
+            stubBytes[0] = (byte)'M';
+            stubBytes[1] = (byte)'Z';
+            File.WriteAllBytes(stub, stubBytes);
+            string package = Path.Combine(root, "demo.exe");
+            try
+            {
+                var infos = new PackageExecutionInfos { CommandLine = "setup.exe /quiet", Version = "1.0" };
+                SetupPackageHelper.CreatePackage(new SetupDescription { Title = "Demo", Version = "2.0" }, content, package, stub, infos);
+                Assert.Equal(stubBytes, File.ReadAllBytes(package).Take(stubBytes.Length));
+
+                Assert.Equal("2.0", SetupPackageHelper.GetDescription(package).Version);
+                string target = Path.Combine(root, "out");
+                SetupPackageHelper.ExtractPackage(package, target);
+                Assert.Equal("[setup]", File.ReadAllText(Path.Combine(target, "setup.ini")));
             }
             finally
             {

@@ -221,16 +221,17 @@ namespace Lanlavik.IO
             private void Write(string stubPath)
             {
                 // The archive is built aside first: the entries read from the stream are still read from it.
+                // The stub goes first, so that the archive's offsets count it.
                 var content = new MemoryStream();
-                _zip.Save(content);
-                _stream.Seek(0, SeekOrigin.Begin);
-                _stream.SetLength(0);
                 if (!string.IsNullOrEmpty(stubPath))
                 {
                     byte[] stub = File.ReadAllBytes(stubPath);
-                    _stream.Write(stub, 0, stub.Length);
+                    content.Write(stub, 0, stub.Length);
                 }
 
+                _zip.Save(content);
+                _stream.Seek(0, SeekOrigin.Begin);
+                _stream.SetLength(0);
                 content.WriteTo(_stream);
                 _stream.Flush();
                 _zip.Dispose();
