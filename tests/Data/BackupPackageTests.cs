@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -94,6 +95,31 @@ namespace Backend.Tests.Data
             {
                 Directory.Delete(root, true);
             }
+        }
+
+        [Fact]
+        public void AnUnregisteredProviderIsRefused()
+        {
+            string work = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "backup-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var manager = new ContainerProviderManager(new Dictionary<string, string>()) { ProviderContext = new NotesContext() };
+                var exception = Assert.Throws<PackageException>(() => manager.GenerateContainer(new ContainerRootDescription { IdProvider = Guid.NewGuid() }, work));
+                Assert.StartsWith("Provider is not found", exception.Message);
+            }
+            finally
+            {
+                Directory.Delete(work, true);
+            }
+        }
+
+        [Fact]
+        public void PackageNamesCarryTheTimeOfDay()
+        {
+            DateTime before = DateTime.Now.AddSeconds(-1);
+            string name = new ContainerRootDescription().FinalName;
+            DateTime named = DateTime.ParseExact(name, "'Package_'yyyy.MM.dd_HH.mm.ss'.svgx'", CultureInfo.InvariantCulture);
+            Assert.InRange(named, before, DateTime.Now);
         }
     }
 }

@@ -462,11 +462,9 @@ namespace Lanlavik.Data.Package
         {
             get
             {
-                // Uses the current local time at each read, so two reads can give different names;
-                // "hh" is a 12-hour clock without AM/PM, so morning and afternoon times share
-                // names.
+                // Uses the current local time at each read, so two reads can give different names.
                 return String.Format(CultureInfo.InvariantCulture, "Package_{0}.svgx", 
-                    DateTime.Now.ToString("yyyy.MM.dd_hh.mm.ss", CultureInfo.InvariantCulture));
+                    DateTime.Now.ToString("yyyy.MM.dd_HH.mm.ss", CultureInfo.InvariantCulture));
             }
         }
         #endregion

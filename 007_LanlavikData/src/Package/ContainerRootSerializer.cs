@@ -395,7 +395,8 @@ namespace Lanlavik.Data.Package
         {
             try
             {
-                if (WasModified)
+                // Without a root (its provider refused it), nothing is written and the refusal is kept.
+                if (WasModified && ContainerRoot != null)
                 {
                     // A package opened for reading has no writer, so modifying it makes Close
                     // throw.
