@@ -83,7 +83,8 @@ namespace Backend.Tests.Core
 
     /// <summary>
     /// J33: a message to two recipients with an attachment, sent by BulkMessenger to the messaging stand-in at the
-    /// address of ServicesHost's shipped client configuration (deployment group IW_MessagingDeployment).
+    /// address of ServicesHost's shipped client configuration (deployment group IW_MessagingDeployment); inside a
+    /// service, through the shipped global configuration ConfigToolsMessaging.
     /// </summary>
     [Collection("ServicesHost")]
     public class BulkMessengerTests
@@ -134,6 +135,18 @@ namespace Backend.Tests.Core
                     Assert.Equal("Harvest", mailing.Subject);
                     Assert.Equal("The harvest starts on Monday.", mailing.Html);
                     Assert.Equal(new byte[] { 1, 2, 3 }, Assert.Single(mailing.Documents).Content);
+
+                    ServiceContextBase.OverrideCurrentServiceContextBase(new ServiceContextBase("http"));
+                    try
+                    {
+                        result = BulkMessenger.Send(message, Context("secret"));
+                    }
+                    finally
+                    {
+                        ServiceContextBase.OverrideCurrentServiceContextBase(null);
+                    }
+                    Assert.True(result.IsSuccess, string.Join(" | ", result.Violations.Select(v => v.Message)));
+                    Assert.Equal(2, standIn.Mailings.Count());
                 }
             }
             finally

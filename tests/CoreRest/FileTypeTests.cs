@@ -17,6 +17,17 @@ namespace Backend.Tests.CoreRest
             }
         }
 
+        private static byte[] OfficePackage(string partName, string contentType)
+        {
+            var content = new MemoryStream();
+            using (Package package = Package.Open(content, FileMode.Create))
+            using (var writer = new StreamWriter(package.CreatePart(new System.Uri(partName, System.UriKind.Relative), contentType).GetStream()))
+            {
+                writer.Write("<w/>");
+            }
+            return content.ToArray();
+        }
+
         // J37
         [Fact]
         public void PdfZipAndTextAreSniffed()
@@ -36,17 +47,8 @@ namespace Backend.Tests.CoreRest
         [Fact]
         public void XmlOfficePackagesAndBadPdfVersionsAreTold()
         {
-            var docx = new MemoryStream();
-            using (Package package = Package.Open(docx, FileMode.Create))
-            {
-                PackagePart part = package.CreatePart(new System.Uri("/word/document.xml", System.UriKind.Relative), "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml");
-                using (var writer = new StreamWriter(part.GetStream()))
-                {
-                    writer.Write("<w/>");
-                }
-            }
-
-            Assert.Equal(FileContentTypes.Word, Sniff(docx.ToArray()));
+            Assert.Equal(FileContentTypes.Word, Sniff(OfficePackage("/word/document.xml", "application/vnd.openxmlformats-officedocument.wordprocessingml.document.main+xml")));
+            Assert.Equal(FileContentTypes.Excel, Sniff(OfficePackage("/xl/workbook.xml", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml")));
             Assert.Equal(FileContentTypes.Xml, Sniff(Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><root><a/></root>")));
             Assert.Equal(FileContentTypes.Unknown, Sniff(Encoding.ASCII.GetBytes("%PDF-x.y and more bytes")));
             using (var positioned = new MemoryStream(Encoding.ASCII.GetBytes("%PDF-1.4\n more bytes")))

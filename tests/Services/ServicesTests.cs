@@ -10,6 +10,7 @@ using Lanlavik.Backup;
 using Lanlavik.Data;
 using Lanlavik.Data.Backup;
 using Lanlavik.Data.Package;
+using Lanlavik.Data.Process;
 using Lanlavik.Progiciel;
 using Lanlavik.Progiciel.ParameterStorage;
 using Xunit;
@@ -114,23 +115,29 @@ namespace Backend.Tests.Services
         }
 
         [Fact]
-        public void One_way_service_generates_a_package_and_stores_it_in_the_requested_folder()
+        public void One_way_service_generates_the_package_of_a_created_process_and_stores_it_in_the_requested_folder()
         {
             string folder = NewFolder();
             try
             {
+                Guid idProcess = Guid.NewGuid();
                 var args = new GenerateArgs
                 {
-                    ContainerRootDescription = new ContainerRootDescription { IdProvider = new Guid(RootProviderId) },
+                    ContainerRootDescription = new ContainerRootDescription { IdProvider = new Guid(RootProviderId), Id = idProcess },
                     LocationToStoreBackup = FolderLocation(folder),
                 };
+                IBackupBaseService service = BackupBaseServiceProxy.Instance;
+                Assert.True(service.CreateGenerateProcess(idProcess).IsSuccess);
+                Assert.Equal(WorkStateProcessus.Pending, service.GetGenerateProcessStatus(idProcess).Value.State);
                 BackupOneWayServiceBaseProxy.Instance.Generate(args);
 
-                for (int wait = 0; wait < 100 && Directory.GetFiles(folder, "*.svgx").Length == 0; wait++)
+                for (int wait = 0; wait < 100 && service.GetGenerateProcessStatus(idProcess).Value.State != WorkStateProcessus.InSuccess; wait++)
                 {
                     Thread.Sleep(200);
                 }
+                Assert.Equal(WorkStateProcessus.InSuccess, service.GetGenerateProcessStatus(idProcess).Value.State);
                 Assert.NotNull(ContainerRootHelper.LoadDescriptionFromPackage(Directory.GetFiles(folder, "*.svgx").Single()));
+                Assert.False(service.GetGenerateProcessStatus(Guid.NewGuid()).IsSuccess);
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.IO;
 using Lanlavik.Data;
@@ -13,13 +14,47 @@ namespace Lanlavik.Backup
     /// <summary>
     /// Backup operations of the server, handed on to <see cref="WorkSpaceManager"/> for folder
     /// locations. The server's location is its backup work folder
-    /// (<see cref="WorkSpaceManager.GetBackupWorkPath"/>); web storage and the process register have
-    /// no class that does their work, and their operations say so.
+    /// (<see cref="WorkSpaceManager.GetBackupWorkPath"/>). The processes that clients create are kept
+    /// here, and the generate and restore work reads and writes them through its provider context
+    /// (<see cref="CreateProviderContext"/>). Web storage has no class that does its work, and its
+    /// operations say so.
     /// </summary>
     public class BackupBaseService : ServiceBase, IBackupBaseService
     {
         private const string NoWebStorage = "No class of the back end reaches a web backup storage.";
-        private const string NoProcessRegister = "No class of the back end keeps the backup processes.";
+
+        /// <summary>
+        /// The processes created by the clients, by id.
+        /// </summary>
+        private static readonly ConcurrentDictionary<Guid, ProcessStatus> Processes = new ConcurrentDictionary<Guid, ProcessStatus>();
+
+        /// <summary>
+        /// The provider context of the generate or restore work, whose handlers load and update the
+        /// process of the register.
+        /// </summary>
+        internal static BackupProviderContext CreateProviderContext(BackupProviderContext context)
+        {
+            context.LoadProcess = (sender, e) => e.ProcessStatus = GetProcess(e.IdProcess, e.BR).Value;
+            context.UpdateProcess = (sender, e) => Processes[e.ProcessStatus.IdProcess] = e.ProcessStatus;
+            return context;
+        }
+
+        private static BusinessResult<ProcessStatus> GetProcess(Guid idProcess, BusinessResult br = null)
+        {
+            var result = new BusinessResult<ProcessStatus>();
+            ProcessStatus process;
+            if (Processes.TryGetValue(idProcess, out process))
+                result.Value = process;
+            else
+                (br ?? result).Violations.Add(BusinessErrorKinds.DatabaseRef.AccessorProcessLoadError, BusinessViolationLevel.Error, "Backup.Common.ProcessLoadedBycontextUndefined");
+            return result;
+        }
+
+        private static BusinessResult CreateProcess(Guid idProcess)
+        {
+            Processes[idProcess] = new ProcessStatus { IdProcess = idProcess, State = WorkStateProcessus.Pending, StartingDate = DateTime.Now };
+            return new BusinessResult();
+        }
 
         /// <summary>
         /// The server location of the given work folder id; an empty id gives the work folder root.
@@ -102,27 +137,35 @@ namespace Lanlavik.Backup
 
         public BusinessResult CreateGenerateProcess(Guid idProcess)
         {
-            throw new NotSupportedException(NoProcessRegister);
+            return CreateProcess(idProcess);
         }
 
         public BusinessResult CreateRestoreProcess(Guid idProcess, ContextConnection contextConnection)
         {
-            throw new NotSupportedException(NoProcessRegister);
+            return CreateProcess(idProcess);
         }
 
         public BusinessResult<ProcessStatus> GetGenerateProcessStatus(Guid idProcess)
         {
-            throw new NotSupportedException(NoProcessRegister);
+            return GetProcess(idProcess);
         }
 
         public BusinessResult<ProcessStatus> GetRestoreProcessStatus(Guid idProcess, ContextConnection contextConnection)
         {
-            throw new NotSupportedException(NoProcessRegister);
+            return GetProcess(idProcess);
         }
 
         public BusinessResult<bool> CancelProcess(Guid idProcess)
         {
-            throw new NotSupportedException(NoProcessRegister);
+            BusinessResult<ProcessStatus> process = GetProcess(idProcess);
+            var br = new BusinessResult<bool>();
+            br.Merge(process);
+            if (process.Value != null)
+            {
+                process.Value.State = WorkStateProcessus.Canceled;
+                br.Value = true;
+            }
+            return br;
         }
 
         /// <summary>

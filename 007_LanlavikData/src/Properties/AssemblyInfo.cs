@@ -11,4 +11,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("IP.Data")]
 [assembly: InternalsVisibleTo("IP.ServiceModel")]
 [assembly: InternalsVisibleTo("IW.Web.Http")]
+[assembly: InternalsVisibleTo("Lanlavik.Contracts")]
 [assembly: InternalsVisibleTo("Backend.Tests")]

@@ -29,7 +29,7 @@ namespace Lanlavik.IO {
 
         private const string PartContentTypeZipOpc = "[Content_Types].xml";
         private const string PartContentTypeWordDocument = "application/vnd.openxmlformats-officedocument.wordprocessingml"; // xmlns:pkg="http://schemas.microsoft.com/office/2006/xmlPackage"
-        private const string PartContentTypeExcelDocument = "application/vnd.ms-excel.sheet";
+        private const string PartContentTypeExcelDocument = "application/vnd.openxmlformats-officedocument.spreadsheetml";
         private const string PartContentTypePptDocument = "application/vnd.openxmlformats-officedocument.presentationml";
         private const string PartContentTypeXpsDocument = "application/vnd.ms-package.xps";
 
