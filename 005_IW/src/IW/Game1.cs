@@ -469,11 +469,12 @@ namespace IW
                         case (1):
                             Menu.menuState = 0;
                             break;
-                        // Backing out of hero selection returns to level selection, which is the
-                        // screen that led here in story mode.
+                        // Backing out of hero selection returns to the screen that led here: level
+                        // selection in story mode, the mode menu in survival.
                         case (2):
                             Menu.menuState = 1;
-                            GameState = 1;
+                            if (!Survival)
+                                GameState = 1;
                             break;
                     }
                 }
@@ -610,6 +611,8 @@ namespace IW
                 {
                     MenuEsc = false;
                     GameState = -1;
+                    // Back to the mode menu, also when a finished level led here from hero selection.
+                    Menu.menuState = 1;
                 }
                 else if (KeyState.IsKeyUp(Keys.Escape))
                     MenuEsc = true;
