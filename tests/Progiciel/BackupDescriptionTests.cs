@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
+using System.Threading;
+using Backend.Tests.ServiceModel;
 using Lanlavik;
+using Lanlavik.Backup;
 using Lanlavik.Data;
+using Lanlavik.Data.Backup;
 using Lanlavik.Data.Package;
 using Lanlavik.Progiciel.Data.Backup;
 using Lanlavik.Progiciel.Data.Domain;
@@ -11,37 +14,50 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J28: backup descriptions and filters, as Data's backup finds them by type name.</summary>
+    /// <summary>J28: backup descriptions and filters, as Data's backup finds them by type name, through ServicesHost.</summary>
+    [Collection("ServicesHost")]
     public class BackupDescriptionTests
     {
-        [Fact]
-        public void DataLoadsTheDescriptionAndFilterByNameAndTheFilterWarnsOnAnotherDomain()
+        public BackupDescriptionTests(ServicesHostFixture host)
         {
-            Type descriptionType = ContainerRootDescription.GetKnownTypes().Single(t => t.Name == "BackupDescription");
-            Type filterType = PackageFilter.KnownTypes().Single(t => t.Name == "BackupFilter");
+            ServicesHostFixture.UseClientConfiguration();
+        }
 
-            var domainFilter = new DomainFilter(RadicalApplication.IW, new Version(5, 2, 10), "C42", 7, "Main", new Version(13, 0));
-            var description = (BackupDescription)Activator.CreateInstance(descriptionType, domainFilter, BackupTriggerType.User, BackupContentType.Domain);
-            description.VersionSqlServer = new Version(12, 0);
+        [Fact]
+        public void ServicesHost_stores_backups_of_domains_and_its_search_runs_the_backup_filter()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ip-backup-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                var location = new BackupLocation(Guid.NewGuid(), BackupLocationKind.Local, new BackupLocationDescriptionPath("folder", BackupLocationDescriptionPath.CurrentComputer, folder));
+                foreach (int domain in new[] { 7, 8 })
+                {
+                    var description = new BackupDescription(new DomainFilter(RadicalApplication.IW, new Version(5, 2), "C42", domain, "Main"), BackupTriggerType.User, BackupContentType.Domain)
+                    {
+                        IdProvider = new Guid("E423AF7C-FC2D-11d2-B126-00805FC73204"),
+                        VersionSqlServer = new Version(12, 0),
+                    };
+                    int stored = Directory.GetFiles(folder, "*.svgx").Length;
+                    BackupOneWayServiceBaseProxy.Instance.Generate(new GenerateArgs { ContainerRootDescription = description, LocationToStoreBackup = location });
+                    for (int wait = 0; wait < 100 && Directory.GetFiles(folder, "*.svgx").Length == stored; wait++)
+                    {
+                        Thread.Sleep(200);
+                    }
+                }
 
-            var serializer = new DataContractSerializer(typeof(ContainerRootDescription), ContainerRootDescription.GetKnownTypes());
-            var stream = new MemoryStream();
-            serializer.WriteObject(stream, description);
-            stream.Position = 0;
-            var read = (BackupDescription)serializer.ReadObject(stream);
-            Assert.Equal(RadicalApplication.IW, read.RadicalApplication);
-            Assert.Equal(7, read.IdDomain);
-            Assert.Equal("C42", read.ClientIdentity);
-
-            var filter = (BackupFilter)Activator.CreateInstance(filterType);
-            filter.DomainFilter = domainFilter;
-            BusinessResult same = filter.PassFilter(read);
-            Assert.True(same.IsSuccess);
-            Assert.Empty(same.Violations);
-
-            var other = new BackupDescription(new DomainFilter(RadicalApplication.IW, new Version(5, 3), "C42", 8, "Main"), BackupTriggerType.User, BackupContentType.Domain);
-            other.VersionSqlServer = new Version(14, 0);
-            Assert.Equal(3, filter.PassFilter(other).Violations.Count);
+                var filter = new BackupFilter { DomainFilter = new DomainFilter(RadicalApplication.IW, new Version(5, 2), "C42", 7, "Main", new Version(13, 0)) };
+                BusinessResult<PackageFileInfoCollection> found = BackupBaseServiceProxy.Instance.ResearchPackagesFromServer(location, filter);
+                Assert.True(found.IsSuccess);
+                var byDomain = found.Value.ToDictionary(package => ((BackupDescription)package.ContainerRootDescription).IdDomain);
+                Assert.Equal(new[] { 7, 8 }, byDomain.Keys.OrderBy(domain => domain));
+                Assert.True(string.IsNullOrEmpty(byDomain[7].FilterResult));
+                Assert.Equal("C42", ((BackupDescription)byDomain[7].ContainerRootDescription).ClientIdentity);
+                Assert.False(string.IsNullOrEmpty(byDomain[8].FilterResult));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }

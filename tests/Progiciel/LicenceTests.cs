@@ -76,6 +76,19 @@ namespace Backend.Tests.Progiciel
             file.Position = 0;
             Assert.Throws<LicenceFormatException>(() => LicenceDataContainer.GetInstalledLicenceFromStream(file));
 
+            // A pack of licence files gives them back one by one, each with its id.
+            var pack = new LicencesFilerBase();
+            file.Position = 0;
+            pack.WriteLicence(1, file);
+            pack.WriteLicence(2, new MemoryStream(cipher));
+            var packRead = new LicencesFilerBase(pack.GetStream());
+            int id;
+            Assert.Equal(file.ToArray(), ((MemoryStream)packRead.GetNextLicence(out id)).ToArray());
+            Assert.Equal(1, id);
+            Assert.Equal(cipher, ((MemoryStream)packRead.GetNextLicence(out id)).ToArray());
+            Assert.Equal(2, id);
+            Assert.Null(packRead.GetNextLicence(out id));
+
             var rolledBack = LicenceData();
             rolledBack.SystemDate = rolledBack.LastUseDate.Value.AddDays(-1);
             Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.InvalidSystemDate, Refusal(rolledBack));

@@ -1,59 +1,50 @@
 using System;
-using System.IO;
-using Lanlavik;
-using Lanlavik.Configuration;
-using Lanlavik.Progiciel.Data.Authentication;
+using System.ServiceModel;
+using Backend.Tests.ServiceModel;
 using Lanlavik.Progiciel.ServiceModel;
 using Lanlavik.ServiceModel;
-using Lanlavik.ServiceModel.Configuration;
+using Lanlavik.ServiceModel.Configuration.Internal;
+using Lanlavik.ServiceModel.Runtime.Proxies;
 using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J31: the Progiciel service application starts and serves its contexts.</summary>
-    [Collection("Progiciel shared settings")]
+    /// <summary>J31: ServicesHost starts the Progiciel service application, which checks the contexts of its clients.</summary>
+    [Collection("ServicesHost")]
     public class ServiceApplicationTests
     {
-        [Fact]
-        public void ServiceApplicationStartsAndItsIdentityFollowsTheServiceContext()
+        private readonly ServicesHostFixture _host;
+
+        public ServiceApplicationTests(ServicesHostFixture host)
         {
-            // A host process has one service application and one service provider: the application is started
-            // in an application domain of its own, as a host would start it.
-            AppDomain host = AppDomain.CreateDomain("ServiceApplicationHost", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                host.DoCallBack(StartServiceApplication);
-                Assert.Equal("IW|7|IP|Other|C43|bob", (string)host.GetData("result"));
-            }
-            finally
-            {
-                AppDomain.Unload(host);
-            }
+            _host = host;
+            ServicesHostFixture.UseClientConfiguration();
         }
 
-        private static void StartServiceApplication()
+        [Fact]
+        public void ServicesHost_starts_the_service_application_whose_context_check_looks_the_domain_up_in_SQL_Server()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "ip-app-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string setup = Path.Combine(folder, "setup.xml");
-            File.WriteAllText(setup, "<SetupParameters><Service><add key=\"ForceDefaultDBConnectionStrings\" value=\"true\" /><add key=\"ConfigFilePrefix\" value=\"ServicesHost\" />"
-                + "<add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service>"
-                + "<Diagnostic><add key=\"AppInsightsNotificationLevel\" value=\"0\" /></Diagnostic></SetupParameters>");
-            SetupParameters.Default = SetupParameters.Load(setup);
-            // The service model files that ServicesHost ships, deployed as the host deploys them before it starts the application.
-            var testBin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            string hostBin = Path.GetFullPath(Path.Combine(testBin.FullName, "..", "..", "..", "..", "ServicesHost", "bin", testBin.Parent.Name, testBin.Name));
-            ConfigDeployment.DeployServeurConfiguration("ServicesHost", hostBin, TypeHost.ServicesHostTools);
+            using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
+            {
+                applicationHost.OpenService(ServicesHostFixture.ExternalServiceManagerAddress);
+                IExternalServiceManagerV1 proxy = ServiceProviderHelper<IExternalServiceManagerV1>.Instance;
+                var infos = proxy.GetApplicationHostInfos();
+                Assert.True(infos.IsSuccess);
+                Assert.Equal("ServicesHost", infos.Value.ApplicationName);
 
-            ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main", RadicalApplication = "IW" };
-            ServiceApplicationBase.StartingType = typeof(ServiceApplication);
-            ServiceApplicationBase.Instance.Start(TypeHost.ServicesHostTools);
+                // A call without a context is not checked; a domain's context is looked up on the SQL Server of the
+                // shipped configuration (its default connection string), where no SQL Server answers here: the service's
+                // fault comes back (under Mono as an error of the reading of its detail).
+                Assert.True(proxy.GetExternalEndPointList(null).IsSuccess);
+                int logged = _host.ReadErrorLog().Length;
+                Exception error = Record.Exception(() => proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" }));
+                Assert.True(error is FaultException || error.Message.Contains("ApplicationFault"), error?.ToString());
+                string log = _host.ReadErrorLog().Substring(logged);
+                Assert.Contains("SqlException", log);
+                Assert.Contains("DomainSqlHelper.GetApplicationDomain", log);
 
-            ServiceContext context = ServiceContext.Current;
-            string before = context.RadicalApplication + "|" + context.DomainId;
-            context.CopyFromExternalContext(new ExternalContextV1 { ClientId = "C43", DomainId = 8, DataSetLabel = "Other", Language = "fr-FR", RadicalApplication = "IP", UserId = "bob" });
-            IIdentity identity = IdentityFactory.Instance.CreateInstance();
-            AppDomain.CurrentDomain.SetData("result", string.Join("|", before, context.RadicalApplication, context.DataSetLabel, identity.ClientId, identity.UserLogin));
+                applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Lanlavik;
 using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Progiciel.Authentication;
@@ -40,6 +41,10 @@ namespace Backend.Tests.Progiciel
             // An empty Domains.xml does not stop the users from being read.
             File.WriteAllText(Path.Combine(folder, "Domains.xml"), string.Empty);
             Assert.Equal("alice", new XmlUserDirectory(true).GetUser(aliceId, out br).Login);
+
+            // A secret of a data set (login and password) is read back with the key derived from its domain and radical.
+            string secret = AuthenticationHelper.CryptSecret("sa;Secret-42", 7, RadicalApplication.IW);
+            Assert.Equal("sa;Secret-42", AuthenticationHelper.DecryptSecret(secret, 7, RadicalApplication.IW));
 
             Assert.False(PasswordRulesHelper.CheckPasswordValue("abc").IsSuccess);
             Assert.True(PasswordRulesHelper.CheckPasswordValue(PasswordRulesHelper.GeneratePasswordValue()).IsSuccess);

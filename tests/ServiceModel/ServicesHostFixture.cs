@@ -120,6 +120,16 @@ namespace Backend.Tests.ServiceModel
             }
         }
 
+        /// <summary>What the host has written so far to its error log (Params/ErrLogService.isa).</summary>
+        public string ReadErrorLog()
+        {
+            using (var log = new FileStream(Path.Combine(HostDirectory, "Params", "ErrLogService.isa"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var reader = new StreamReader(log))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         /// <summary>The client side, as a client application sets it up, on ServicesHost's shipped configuration.</summary>
         private void InitializeClient()
         {

@@ -149,24 +149,15 @@ namespace Backend.Tests.Services
             Assert.True(error is FaultException || error.StackTrace.Contains("DeserializeReply"), error.ToString());
         }
 
-        private string ReadHostErrorLog()
-        {
-            using (var log = new FileStream(Path.Combine(_host.HostDirectory, "Params", "ErrLogService.isa"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (var reader = new StreamReader(log))
-            {
-                return reader.ReadToEnd();
-            }
-        }
-
         [Fact]
         public void Sql_management_service_reaches_the_sql_client_of_the_configured_server()
         {
-            int logged = ReadHostErrorLog().Length;
+            int logged = _host.ReadErrorLog().Length;
             BusinessResult br;
             AssertFaultOfTheHostedService(() => SqlManagementServiceProxy.Instance.CreateCheckpoint(out br));
 
             // SQL Server is not here: the SQL client's connection error is analysed and traced by the service.
-            string log = ReadHostErrorLog().Substring(logged);
+            string log = _host.ReadErrorLog().Substring(logged);
             Assert.Contains("DataSource : 127.0.0.1", log);
             Assert.Contains("SqlError Detail", log);
         }

@@ -13,14 +13,25 @@ namespace Lanlavik.IO
         /// </summary>
         public static void CopyStream(Stream source, Stream destination)
         {
-            CopyStream(source, destination, DefaultBufferSize);
+            Requires.NotNull(source, nameof(source));
+            Requires.NotNull(destination, nameof(destination));
+            source.CopyTo(destination, DefaultBufferSize);
         }
 
-        public static void CopyStream(Stream source, Stream destination, int bufferSize)
+        /// <summary>
+        /// Copies the next count bytes of the source into the destination; fewer when the source ends.
+        /// </summary>
+        public static void CopyStream(Stream source, Stream destination, int count)
         {
             Requires.NotNull(source, nameof(source));
             Requires.NotNull(destination, nameof(destination));
-            source.CopyTo(destination, bufferSize);
+            var buffer = new byte[DefaultBufferSize];
+            int read;
+            while (count > 0 && (read = source.Read(buffer, 0, System.Math.Min(count, buffer.Length))) > 0)
+            {
+                destination.Write(buffer, 0, read);
+                count -= read;
+            }
         }
 
         /// <summary>

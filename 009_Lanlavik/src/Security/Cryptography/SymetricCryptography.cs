@@ -6,8 +6,9 @@ using System.Text;
 namespace Lanlavik.Security.Cryptography
 {
     /// <summary>
-    /// AES-256 encryption of texts, given in base 64 with their random IV first. The key is derived (SHA-256) from
-    /// the key bytes given, or from the framework's own key for EncryptString/DecryptString.
+    /// AES-256 encryption of texts, given in base 64 with their IV first. The key is derived (SHA-256) from
+    /// the key bytes given, or from the framework's own key for EncryptString/DecryptString. The IV is random, but
+    /// EncryptString's is fixed: the same text gives the same result, as the keys derived from it need.
     /// </summary>
     public static class SymetricCryptography
     {
@@ -15,7 +16,7 @@ namespace Lanlavik.Security.Cryptography
 
         public static string EncryptString(string value)
         {
-            return EncryptWithAesToString(value, _frameworkKey);
+            return EncryptWithAesToString(value, _frameworkKey, new byte[16]);
         }
 
         public static string DecryptString(string value)
@@ -25,6 +26,11 @@ namespace Lanlavik.Security.Cryptography
 
         public static string EncryptWithAesToString(string value, byte[] key)
         {
+            return EncryptWithAesToString(value, key, null);
+        }
+
+        private static string EncryptWithAesToString(string value, byte[] key, byte[] iv)
+        {
             if (value == null)
             {
                 return null;
@@ -32,7 +38,15 @@ namespace Lanlavik.Security.Cryptography
 
             using (Aes aes = CreateAes(key))
             {
-                aes.GenerateIV();
+                if (iv == null)
+                {
+                    aes.GenerateIV();
+                }
+                else
+                {
+                    aes.IV = iv;
+                }
+
                 using (var output = new MemoryStream())
                 {
                     output.Write(aes.IV, 0, aes.IV.Length);
