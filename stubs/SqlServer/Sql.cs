@@ -1,0 +1,415 @@
+// Stand-in for SQL Server: what a batch or an RPC does. Server-level statements that the back end sends are
+// recognised by their shape and done on the data folder (databases created, dropped, backed up, restored; the
+// instance's registry values and properties read from the settings; procedure and function definitions kept by
+// name). Everything else is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+
+namespace Stubs.SqlServer
+{
+    internal sealed class Sql : IDisposable
+    {
+        private const RegexOptions I = RegexOptions.IgnoreCase;
+        private const string Name = @"(?:\[[^\]]+\]|[\w\-#@]+)";
+        private static readonly string Qualified = $@"(?<name>{Name}(?:\s*\.\s*{Name}?)*)";
+        private readonly Server _server;
+        private readonly Session _session;
+        private SqliteConnection _connection;
+        private string _connectedTo;
+        private SqliteTransaction _transaction;
+
+        public Sql(Server server, Session session)
+        {
+            _server = server;
+            _session = session;
+        }
+
+        /// <summary>Creates the SQLite file of a database, with its table of procedure and function definitions.</summary>
+        public static void Create(Server server, string database)
+        {
+            using (var connection = Open(server.FileOf(database)))
+            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS __objects (name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT)", connection))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private static SqliteConnection Open(string file)
+        {
+            var connection = new SqliteConnection($"Data Source={file};Pooling=False");
+            connection.Open();
+            using (var command = new SqliteCommand("PRAGMA foreign_keys = ON", connection)) command.ExecuteNonQuery();
+            return connection;
+        }
+
+        private SqliteConnection Connection
+        {
+            get
+            {
+                if (_connection == null || (_connectedTo != _session.Database && _transaction == null))
+                {
+                    _connection?.Dispose();
+                    _connection = Open(_server.FileOf(_session.Database));
+                    _connectedTo = _session.Database;
+                }
+                return _connection;
+            }
+        }
+
+        public void Begin() => _transaction = _transaction ?? Connection.BeginTransaction();
+
+        public void Commit()
+        {
+            _transaction?.Commit();
+            _transaction = null;
+        }
+
+        public void Rollback()
+        {
+            _transaction?.Rollback();
+            _transaction = null;
+        }
+
+        /// <summary>Runs a batch (or the statement of sp_executesql) with its parameters: one outcome per
+        /// result set (ResultSet) or count of rows (long).</summary>
+        public List<object> Execute(string text, Dictionary<string, object> parameters)
+        {
+            text = Regex.Replace(text, @"--[^\n]*|/\*.*?\*/", "", RegexOptions.Singleline);
+            Match use = Regex.Match(text, $@"^\s*USE\s+(?<db>{Name})\s*;?", I);
+            if (use.Success)
+            {
+                string database = Unquote(use.Groups["db"].Value);
+                if (!_server.Exists(database)) throw new SqlError(911, $"Database '{database}' does not exist. Make sure that the name is entered correctly.");
+                _session.Database = _server.Canonical(database);
+                text = text.Substring(use.Length);
+                if (text.Trim().Length == 0) return new List<object>();
+            }
+            var none = new List<object>();
+            if (Regex.IsMatch(text, @"xp_instance_regread", I)) return Registry(text, parameters);
+            if (Regex.IsMatch(text, @"xp_msver", I)) return MsVer();
+            if (Regex.IsMatch(text, @"\bCREATE\s+DATABASE\b", I)) { CreateDatabase(DatabaseName(text, "CREATE DATABASE", parameters)); return none; }
+            if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I)) { DropDatabase(DatabaseName(text, "DROP DATABASE", parameters)); return none; }
+            Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
+            if (backup.Success) { Backup(Unquote(backup.Groups["db"].Value), backup.Groups["file"].Value); return none; }
+            Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
+            if (restore.Success) { Restore(Unquote(restore.Groups["db"].Value), restore.Groups["file"].Value); return none; }
+            Match define = Regex.Match(text, $@"\b(?<verb>CREATE|ALTER)(\s+OR\s+ALTER)?\s+(?<type>PROCEDURE|PROC|FUNCTION)\s+{Qualified}", I);
+            if (define.Success) { Define(define.Groups["name"].Value, define.Groups["type"].Value.ToUpperInvariant(), text); return none; }
+            Match drop = Regex.Match(text, $@"\bDROP\s+(PROCEDURE|PROC|FUNCTION)\s+(IF\s+EXISTS\s+)?{Qualified}", I);
+            if (drop.Success) { Drop(drop.Groups["name"].Value); return none; }
+            Match exec = Regex.Match(text, $@"^\s*EXEC(UTE)?\s+(@\w+\s*=\s*)?{Qualified}\s*(?<arguments>[^;]*);?\s*$", I);
+            if (exec.Success && !exec.Groups["name"].Value.EndsWith("sp_executesql", StringComparison.OrdinalIgnoreCase))
+            {
+                var arguments = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                foreach (Match a in Regex.Matches(exec.Groups["arguments"].Value, @"(?<key>@\w+)\s*=\s*(N?'(?<text>(''|[^'])*)'|(?<value>[^,\s]+))"))
+                    arguments[a.Groups["key"].Value] = a.Groups["text"].Success ? a.Groups["text"].Value.Replace("''", "'") : parameters.TryGetValue(a.Groups["value"].Value, out object v) ? v : a.Groups["value"].Value;
+                return Call(exec.Groups["name"].Value, arguments, out _);
+            }
+            return OnSqlite(Translate(text, parameters), parameters);
+        }
+
+        /// <summary>An RPC of a procedure: the maintenance backup is done here; a procedure whose definition is
+        /// kept answers its return status 0.</summary>
+        public List<object> Call(string name, Dictionary<string, object> parameters, out int status)
+        {
+            status = 0;
+            string[] parts = Parts(name);
+            string procedure = parts[parts.Length - 1];
+            if (procedure.Equals("DatabaseBackup", StringComparison.OrdinalIgnoreCase))
+            {
+                return new List<object> { DatabaseBackup(parameters) };
+            }
+            string database = parts.Length == 3 && parts[0].Length > 0 ? parts[0] : _session.Database;
+            if (_server.Exists(database))
+            {
+                using (var connection = Open(_server.FileOf(database)))
+                using (var command = new SqliteCommand("SELECT COUNT(*) FROM __objects WHERE name = @name", connection))
+                {
+                    command.Parameters.AddWithValue("@name", procedure);
+                    if ((long)command.ExecuteScalar() > 0) return new List<object>();
+                }
+            }
+            throw new SqlError(2812, $"Could not find stored procedure '{name}'.");
+        }
+
+        private List<object> Registry(string text, Dictionary<string, object> parameters)
+        {
+            string key = parameters.TryGetValue("@SqlKeyName", out object k) ? k as string : null;
+            string value = parameters.TryGetValue("@SqlParameterName", out object v) ? v as string : null;
+            Match literal = Regex.Match(text, @"xp_instance_regread\s+N?'[^']*'\s*,\s*N?'(?<key>[^']*)'\s*,\s*N?'(?<value>[^']*)'", I);
+            if (literal.Success)
+            {
+                key = literal.Groups["key"].Value.Split('\\').Last();
+                value = literal.Groups["value"].Value;
+            }
+            string folder = _server.Folder($@"{key}\{value}");
+            return new List<object> { Single("", ColumnKind.String, folder) };
+        }
+
+        private List<object> MsVer()
+        {
+            var result = new ResultSet { Names = { "Name", "Value" }, Kinds = { ColumnKind.String, ColumnKind.String } };
+            foreach (var setting in _server.Settings.Where(s => s.Key.StartsWith("msver.", StringComparison.OrdinalIgnoreCase)))
+                result.Rows.Add(new object[] { setting.Key.Substring(6), setting.Value });
+            return new List<object> { result };
+        }
+
+        private string DatabaseName(string text, string verb, Dictionary<string, object> parameters)
+        {
+            Match literal = Regex.Match(text, verb.Replace(" ", @"\s+") + $@"\s+(?<db>{Name})", I);
+            if (literal.Success) return Unquote(literal.Groups["db"].Value);
+            if (parameters.TryGetValue("@SqlDatabaseName", out object name)) return (string)name;
+            Match declared = Regex.Match(text, @"DECLARE\s+@\w+\s+sysname\s*=\s*N?'(?<db>(''|[^'])*)'", I);
+            if (declared.Success) return declared.Groups["db"].Value.Replace("''", "'");
+            throw new SqlError(102, $"Incorrect syntax near '{verb}'.");
+        }
+
+        private void CreateDatabase(string database)
+        {
+            if (_server.Exists(database)) throw new SqlError(1801, $"Database '{database}' already exists. Choose a different database name.");
+            Create(_server, database);
+        }
+
+        private void DropDatabase(string database)
+        {
+            if (!_server.Exists(database)) throw new SqlError(3701, $"Cannot drop the database '{database}', because it does not exist or you do not have permission.", 11);
+            if (string.Equals(_connectedTo, database, StringComparison.OrdinalIgnoreCase)) Dispose();
+            File.Delete(_server.FileOf(database));
+        }
+
+        /// <summary>[ZALNETRO].[DatabaseBackup]: a full backup of each database named, one CurrentFilePath row per file.</summary>
+        private ResultSet DatabaseBackup(Dictionary<string, object> parameters)
+        {
+            string Text(string key) => parameters.TryGetValue(key, out object v) ? v as string : null;
+            string directory = Text("@Directory");
+            if (string.IsNullOrEmpty(directory)) directory = _server.Folder(@"MSSQLServer\BackupDirectory");
+            directory = directory.Replace("''", "'");
+            var result = new ResultSet { Names = { "CurrentFilePath" }, Kinds = { ColumnKind.String } };
+            foreach (string database in (Text("@Databases") ?? "").Split(',').Select(d => Unquote(d.Trim())).Where(d => d.Length > 0))
+            {
+                if (!_server.Exists(database)) throw new SqlError(50000, $"The database {database} does not exist.");
+                string file = Text("@FileName");
+                if (string.IsNullOrEmpty(file))
+                    file = Text("@UseDataBaseNameOnlyForBackupName") == "Y" ? database + ".bak" : $"{database}_FULL_{DateTime.Now:yyyyMMdd_HHmmss}.bak";
+                string path = Path.Combine(PathOf(directory), file);
+                Backup(database, path);
+                result.Rows.Add(new object[] { path });
+            }
+            return result;
+        }
+
+        private void Backup(string database, string file)
+        {
+            if (!_server.Exists(database)) throw new SqlError(911, $"Database '{database}' does not exist. Make sure that the name is entered correctly.");
+            file = PathOf(file);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            File.Delete(file);
+            using (var source = Open(_server.FileOf(database)))
+            using (var target = Open(file))
+            {
+                source.BackupDatabase(target);
+            }
+        }
+
+        private void Restore(string database, string file)
+        {
+            file = PathOf(file);
+            if (!File.Exists(file)) throw new SqlError(3201, $"Cannot open backup device '{file}'. Operating system error 2(The system cannot find the file specified.).");
+            if (string.Equals(_connectedTo, database, StringComparison.OrdinalIgnoreCase)) Dispose();
+            File.Copy(file, Path.Combine(_server.DataFolder, database + ".db"), true);
+        }
+
+        private void Define(string name, string type, string text)
+        {
+            string[] parts = Parts(name);
+            using (var command = new SqliteCommand("INSERT OR REPLACE INTO __objects (name, type, definition) VALUES (@name, @type, @definition)", Connection, _transaction))
+            {
+                command.Parameters.AddWithValue("@name", parts[parts.Length - 1]);
+                command.Parameters.AddWithValue("@type", type.StartsWith("PROC") ? "P" : "FN");
+                command.Parameters.AddWithValue("@definition", text);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private void Drop(string name)
+        {
+            string[] parts = Parts(name);
+            using (var command = new SqliteCommand("DELETE FROM __objects WHERE name = @name", Connection, _transaction))
+            {
+                command.Parameters.AddWithValue("@name", parts[parts.Length - 1]);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>Puts the T-SQL forms that SQLite does not know in its words; server functions become their values.</summary>
+        private string Translate(string text, Dictionary<string, object> parameters)
+        {
+            string Quote(string s) => s == null ? "NULL" : "'" + s.Replace("'", "''") + "'";
+            string Argument(Match m) => m.Groups["text"].Success ? m.Groups["text"].Value : m.Groups["parameter"].Success && parameters.TryGetValue(m.Groups["parameter"].Value, out object v) ? v as string : null;
+            const string argument = @"\(\s*(N?'(?<text>[^']*)'|(?<parameter>@\w+))?\s*\)";
+            string[] databases = _server.Databases;
+            text = Regex.Replace(text, @"SERVERPROPERTY\s*" + argument, m => Quote(_server.Settings.TryGetValue(Argument(m) ?? "", out string v) ? v : null), I);
+            text = Regex.Replace(text, @"\bDB_ID\s*" + argument, m =>
+            {
+                int index = Array.FindIndex(databases, d => string.Equals(d, m.Groups[1].Success ? Argument(m) : _session.Database, StringComparison.OrdinalIgnoreCase));
+                return index < 0 ? "NULL" : (index + 1).ToString();
+            }, I);
+            text = Regex.Replace(text, @"\bDB_NAME\s*\(\s*\)", Quote(_session.Database), I);
+            text = Regex.Replace(text, @"@@VERSION\b", Quote($"Microsoft SQL Server {_server.Version} (SQL Server stand-in on SQLite)"), I);
+            text = Regex.Replace(text, @"@@SERVERNAME\b", Quote(_server.Name), I);
+            text = Regex.Replace(text, @"@@TRANCOUNT\b", _transaction == null ? "0" : "1", I);
+            text = Regex.Replace(text, @"(SCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b)", "last_insert_rowid()", I);
+            text = Regex.Replace(text, @"@@ROWCOUNT\b", "changes()", I);
+            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {i + 1} AS database_id, 0 AS state, 'ONLINE' AS state_desc, 'Latin1_General_CI_AS' AS collation_name"));
+            text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?sys\]?\s*\.\s*\[?databases\]?|\[?dbo\]?\s*\.\s*\[?sysdatabases\]?|\.\s*\.\s*\[?sysdatabases\]?)", $"({list})", I);
+            text = Regex.Replace(text, @"\bSET\s+(NOCOUNT|XACT_ABORT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS)\s+(ON|OFF)\s*;?", "", I);
+            text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);
+            text = Regex.Replace(text, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", I);
+            text = Regex.Replace(text, @"(\[dbo\]|\bdbo)\s*\.\s*(?=[\[\w])", "", I);
+            text = Regex.Replace(text, @"\b(INT|BIGINT)\s+((NOT\s+NULL\s+)?)IDENTITY\s*(\(\s*\d+\s*,\s*\d+\s*\))?", "INTEGER $2", I);
+            text = Regex.Replace(text, @"\(\s*MAX\s*\)", "", I);
+            text = Regex.Replace(text, @"\bIF\s+OBJECT_ID\s*\(\s*N?'[^']*'(\s*,\s*N?'U')?\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", I);
+            text = Regex.Replace(text, @"\bGETDATE\s*\(\s*\)|\bSYSDATETIME\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')", I);
+            text = Regex.Replace(text, @"\bGETUTCDATE\s*\(\s*\)|\bSYSUTCDATETIME\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f', 'now')", I);
+            text = Regex.Replace(text, @"\bISNULL\s*\(", "IFNULL(", I);
+            text = Regex.Replace(text, @"\bLEN\s*\(", "LENGTH(", I);
+            text = Regex.Replace(text, @"(?<![\w'])N'", "'");
+            Match top = Regex.Match(text, @"^\s*SELECT\s+(DISTINCT\s+)?TOP\s*\(?\s*(?<count>\d+|@\w+)\s*\)?", I);
+            if (top.Success && text.IndexOf(';', top.Length) < 0)
+                text = Regex.Replace(text.Substring(0, top.Length), @"TOP\s*\(?\s*(\d+|@\w+)\s*\)?", "", I) + text.Substring(top.Length) + " LIMIT " + top.Groups["count"].Value;
+            return text;
+        }
+
+        private List<object> OnSqlite(string text, Dictionary<string, object> parameters)
+        {
+            var outcomes = new List<object>();
+            try
+            {
+                using (var command = new SqliteCommand(text, Connection, _transaction))
+                {
+                    foreach (var parameter in parameters)
+                    {
+                        string name = parameter.Key.StartsWith("@") ? parameter.Key : "@" + parameter.Key;
+                        if (Regex.IsMatch(text, Regex.Escape(name) + @"\b", I)) command.Parameters.AddWithValue(name, parameter.Value ?? DBNull.Value);
+                    }
+                    using (SqliteDataReader reader = command.ExecuteReader())
+                    {
+                        do
+                        {
+                            if (reader.FieldCount > 0) outcomes.Add(Read(reader));
+                        }
+                        while (reader.NextResult());
+                        if (reader.RecordsAffected >= 0 && !Regex.IsMatch(text, @"^\s*(CREATE|DROP|ALTER)\b", I)) outcomes.Add((long)reader.RecordsAffected);
+                    }
+                }
+            }
+            catch (SqliteException e)
+            {
+                throw Error(e.Message);
+            }
+            catch (InvalidOperationException e) when (e.Message.Contains("parameters"))
+            {
+                throw new SqlError(137, $"Must declare the scalar variable \"{Regex.Match(e.Message, @"@\w+").Value}\".", 15);
+            }
+            return outcomes;
+        }
+
+        private static ResultSet Read(SqliteDataReader reader)
+        {
+            var result = new ResultSet();
+            var types = new string[reader.FieldCount];
+            while (reader.Read())
+            {
+                var row = new object[reader.FieldCount];
+                for (int i = 0; i < row.Length; i++)
+                {
+                    row[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+                    if (types[i] == null && row[i] != null) types[i] = reader.GetDataTypeName(i);
+                }
+                result.Rows.Add(row);
+            }
+            for (int i = 0; i < types.Length; i++)
+            {
+                string name = reader.GetName(i);
+                result.Names.Add(Regex.IsMatch(name, @"^[\w ]+$") ? name : "");
+                if (types[i] == null)
+                {
+                    try { types[i] = reader.GetDataTypeName(i); } catch (Exception) { types[i] = "text"; }
+                }
+                string type = Regex.Replace(types[i].ToLowerInvariant(), @"\s*\(.*", "");
+                ColumnKind kind =
+                    type == "int" || type == "integer" ? (result.Rows.All(r => r[i] == null || r[i] is long l && l >= int.MinValue && l <= int.MaxValue) ? ColumnKind.Int : ColumnKind.BigInt) :
+                    type == "bigint" ? ColumnKind.BigInt :
+                    type == "smallint" ? ColumnKind.SmallInt :
+                    type == "tinyint" ? ColumnKind.TinyInt :
+                    type == "bit" ? ColumnKind.Bit :
+                    type == "float" || type == "real" || type == "double" ? ColumnKind.Float :
+                    type == "decimal" || type == "numeric" || type == "money" || type == "smallmoney" ? ColumnKind.Decimal :
+                    type.StartsWith("date") || type == "smalldatetime" ? ColumnKind.DateTime :
+                    type == "uniqueidentifier" ? ColumnKind.Guid :
+                    type.Contains("binary") || type == "image" || type == "blob" || type == "rowversion" || type == "timestamp" ? ColumnKind.Binary :
+                    ColumnKind.String;
+                result.Kinds.Add(kind);
+                foreach (object[] row in result.Rows)
+                {
+                    if (row[i] != null) row[i] = Convert(kind, row[i]);
+                }
+            }
+            return result;
+        }
+
+        private static object Convert(ColumnKind kind, object value)
+        {
+            CultureInfo c = CultureInfo.InvariantCulture;
+            switch (kind)
+            {
+                case ColumnKind.Decimal: return System.Convert.ToDecimal(value, c);
+                case ColumnKind.Float: return System.Convert.ToDouble(value, c);
+                case ColumnKind.DateTime: return value is string s ? DateTime.Parse(s, c) : value;
+                case ColumnKind.Guid: return value is byte[] b ? new Guid(b) : Guid.Parse(value.ToString());
+                case ColumnKind.String: return System.Convert.ToString(value, c);
+                case ColumnKind.Binary: return value as byte[] ?? System.Text.Encoding.UTF8.GetBytes(value.ToString());
+                default: return value is string t ? long.Parse(t, c) : value;
+            }
+        }
+
+        /// <summary>SQLite's error in SQL Server's numbers and words.</summary>
+        private static SqlError Error(string message)
+        {
+            Match m;
+            if ((m = Regex.Match(message, @"no such table: (?<t>[\w\.]+)")).Success) return new SqlError(208, $"Invalid object name '{m.Groups["t"].Value}'.");
+            if ((m = Regex.Match(message, @"no such column: (?<c>[\w\.]+)")).Success) return new SqlError(207, $"Invalid column name '{m.Groups["c"].Value}'.");
+            if ((m = Regex.Match(message, @"UNIQUE constraint failed: (?<t>\w+)\.")).Success)
+                return new SqlError(2627, $"Violation of PRIMARY KEY constraint 'PK_{m.Groups["t"].Value}'. Cannot insert duplicate key in object 'dbo.{m.Groups["t"].Value}'.", 14);
+            if ((m = Regex.Match(message, @"NOT NULL constraint failed: (?<t>\w+)\.(?<c>\w+)")).Success)
+                return new SqlError(515, $"Cannot insert the value NULL into column '{m.Groups["c"].Value}', table 'dbo.{m.Groups["t"].Value}'; column does not allow nulls. INSERT fails.");
+            if (message.Contains("FOREIGN KEY constraint failed")) return new SqlError(547, "The statement conflicted with a FOREIGN KEY constraint.");
+            if ((m = Regex.Match(message, @"table (?<t>\S+) already exists")).Success) return new SqlError(2714, $"There is already an object named '{m.Groups["t"].Value}' in the database.");
+            if ((m = Regex.Match(message, @"near ""(?<near>[^""]*)"": syntax error")).Success) return new SqlError(102, $"Incorrect syntax near '{m.Groups["near"].Value}'.", 15);
+            return new SqlError(50000, message);
+        }
+
+        private static ResultSet Single(string name, ColumnKind kind, object value) =>
+            new ResultSet { Names = { name }, Kinds = { kind }, Rows = { new[] { value } } };
+
+        private static string Unquote(string name) => name.Trim().Trim('[', ']');
+
+        private static string[] Parts(string name) => Regex.Split(name, @"\s*\.\s*").Select(Unquote).ToArray();
+
+        /// <summary>A path that the client wrote for Windows, on this machine.</summary>
+        private static string PathOf(string path) => path.Replace("''", "'").Replace('\\', Path.DirectorySeparatorChar);
+
+        public void Dispose()
+        {
+            _transaction = null;
+            _connection?.Dispose();
+            _connection = null;
+            _connectedTo = null;
+        }
+    }
+}
