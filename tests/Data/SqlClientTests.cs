@@ -1,8 +1,11 @@
 using System;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Transactions;
+using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
 using Xunit;
@@ -10,11 +13,76 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J24 without a SQL Server: connection strings built by the rules, scripts split on GO, SQL errors turned
-    /// into violations, password obfuscation. The rule is set for the test thread only.
+    /// J24: a database created, a session's command and query, a backup, through the SQL Server stand-in; then
+    /// connection strings built by the rules, scripts split on GO, SQL errors turned into violations, password
+    /// obfuscation. The rule is set for the test thread only.
     /// </summary>
     public class SqlClientTests
     {
+        [Fact]
+        public void DatabaseIsCreatedWrittenAndReadInSessionsAndBackedUp()
+        {
+            using (var server = new SqlServerStandIn())
+            {
+                OnFreshThread(() =>
+                {
+                    SetupParameters.Default.Service["Default_DBConnectionString"] = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
+                    ConnectBase.ThreadConnectionStringRule = new ConnectionStringRuleBase();
+                    try
+                    {
+                        var helper = new SqlHelper();
+                        helper.CreateBase("Sales");
+
+                        var br = new BusinessResult();
+                        using (var connection = new ConnectBase("Sales", ConnectionType.Default))
+                        using (var session = new DataAccessSessionBase(connection, TransactionScopeOption.Required, br))
+                        {
+                            using (var create = new DataAccessCommand(connection, br, session) { CommandText = "CREATE TABLE [dbo].[Customer] (Id int NOT NULL PRIMARY KEY, Name nvarchar(50), Since datetime)" })
+                            {
+                                create.ExecuteNonQuery();
+                            }
+                            using (var insert = new DataAccessCommand(connection, br, session) { CommandText = "INSERT INTO [dbo].[Customer] (Id, Name, Since) VALUES (@id, @name, @since)" })
+                            {
+                                insert.SetParam("id", 7);
+                                insert.SetParam("name", "Dupont");
+                                insert.SetParam("since", new DateTime(2020, 5, 1));
+                                Assert.Equal(1, insert.ExecuteNonQuery().CommandResult);
+                            }
+                            session.Complete();
+                        }
+
+                        using (var connection = new ConnectBase("Sales", ConnectionType.Default))
+                        using (var session = new DataAccessSessionBase(connection, TransactionScopeOption.Required, br))
+                        {
+                            using (var query = new DataAccessCommand(connection, br, session) { CommandText = "SELECT Id, Name, Since FROM [dbo].[Customer] WHERE Id = @id" })
+                            {
+                                query.SetParam("id", 7);
+                                using (var reader = query.ExecuteReader())
+                                {
+                                    Assert.True(reader.Read());
+                                    Assert.Equal(7, reader.GetValue<int>("Id"));
+                                    Assert.Equal("Dupont", reader.GetStringValue("Name"));
+                                    Assert.Equal(new DateTime(2020, 5, 1), reader.GetValue<DateTime>("Since"));
+                                }
+                            }
+                            session.Complete();
+                        }
+                        Assert.True(br.IsSuccess);
+
+                        string backupFolder = Path.Combine(server.DataFolder, "Saves");
+                        string[] files = helper.BackupDatabase("Sales", backupFolder, true);
+                        Assert.Equal(new[] { Path.Combine(backupFolder, "Sales.bak") }, files);
+                        Assert.True(File.Exists(files[0]));
+                        Assert.Contains("DatabaseBackup", server.Log);
+                    }
+                    finally
+                    {
+                        ConnectBase.ThreadConnectionStringRule = null;
+                    }
+                });
+            }
+        }
+
         [Fact]
         public void ConnectionStringsComeFromTheRuleCompletedByTheConnectionParameters()
         {

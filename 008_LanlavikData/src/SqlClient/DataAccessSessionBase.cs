@@ -276,7 +276,13 @@ namespace Lanlavik.Data.SqlClient
 		protected override void DisposeManagedResources()
 		{
 			// Disposing without a prior Complete rolls the transaction back.
-			_innerTransactionScope.Dispose();
+			try {
+				_innerTransactionScope.Dispose();
+			} catch (Exception e) when ((e.InnerException ?? e) is ObjectDisposedException o && o.ObjectName == "SqlDelegatedTransaction") {
+				// Mono's SqlClient: once the server has committed (or rolled back) the transaction of an enlisted
+				// connection, detaching the connection disposes a clone of the transaction, which Mono rolls back
+				// again and finds SqlClient's enlistment disposed. The server's outcome stands.
+			}
 
 			base.DisposeManagedResources();
 		}

@@ -1,0 +1,42 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Backend.Tests
+{
+    /// <summary>The SQL Server stand-in (stubs/SqlServer, built by the solution), started on a free loopback port
+    /// with a data folder of its own.</summary>
+    internal sealed class SqlServerStandIn : IDisposable
+    {
+        private readonly Process _process;
+
+        public SqlServerStandIn()
+        {
+            int port = Loopback.FreePort();
+            DataSource = "127.0.0.1," + port;
+            DataFolder = Path.Combine(Path.GetTempPath(), "SqlServerStandIn-" + Guid.NewGuid().ToString("N"));
+            // tests/bin/<configuration>/net48 -> stubs/SqlServer/bin/<configuration>/net10.0
+            var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string program = Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "stubs", "SqlServer", "bin", output.Parent.Name, "net10.0", "SqlServer.dll");
+            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{program}\" {port} \"{DataFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            _process.StandardOutput.ReadLine();
+        }
+
+        /// <summary>The server as a connection string names it.</summary>
+        public string DataSource { get; }
+
+        public string DataFolder { get; }
+
+        /// <summary>What the stand-in was sent.</summary>
+        public string Log => File.ReadAllText(Path.Combine(DataFolder, "SqlServer.log"));
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+            }
+            _process.WaitForExit();
+        }
+    }
+}
