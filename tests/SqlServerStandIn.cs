@@ -4,15 +4,15 @@ using System.IO;
 
 namespace Backend.Tests
 {
-    /// <summary>The SQL Server stand-in (stubs/SqlServer, built by the solution), started on a free loopback port
-    /// with a data folder of its own.</summary>
+    /// <summary>The SQL Server stand-in (stubs/SqlServer, built by the solution), started on the given loopback port
+    /// (a free one by default) with a data folder of its own.</summary>
     internal sealed class SqlServerStandIn : IDisposable
     {
         private readonly Process _process;
 
-        public SqlServerStandIn()
+        public SqlServerStandIn(int port = 0)
         {
-            int port = Loopback.FreePort();
+            port = port == 0 ? Loopback.FreePort() : port;
             DataSource = "127.0.0.1," + port;
             DataFolder = Path.Combine(Path.GetTempPath(), "SqlServerStandIn-" + Guid.NewGuid().ToString("N"));
             // tests/bin/<configuration>/net48 -> stubs/SqlServer/bin/<configuration>/net10.0

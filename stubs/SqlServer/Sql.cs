@@ -265,7 +265,8 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"@@TRANCOUNT\b", _transaction == null ? "0" : "1", I);
             text = Regex.Replace(text, @"(SCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b)", "last_insert_rowid()", I);
             text = Regex.Replace(text, @"@@ROWCOUNT\b", "changes()", I);
-            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {i + 1} AS database_id, 0 AS state, 'ONLINE' AS state_desc, 'Latin1_General_CI_AS' AS collation_name"));
+            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {i + 1} AS database_id, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
+                + "0 AS is_read_only, 3 AS recovery_model, 'SIMPLE' AS recovery_model_desc, 130 AS compatibility_level, 'Latin1_General_CI_AS' AS collation_name"));
             text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?sys\]?\s*\.\s*\[?databases\]?|\[?dbo\]?\s*\.\s*\[?sysdatabases\]?|\.\s*\.\s*\[?sysdatabases\]?)", $"({list})", I);
             text = Regex.Replace(text, @"\bSET\s+(NOCOUNT|XACT_ABORT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS)\s+(ON|OFF)\s*;?", "", I);
             text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -7,6 +8,7 @@ using System.Threading;
 using Backend.Tests.ServiceModel;
 using Lanlavik;
 using Lanlavik.Backup;
+using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.Backup;
 using Lanlavik.Data.Package;
@@ -159,16 +161,34 @@ namespace Backend.Tests.Services
         }
 
         [Fact]
-        public void Sql_management_service_reaches_the_sql_client_of_the_configured_server()
+        public void Sql_management_service_creates_a_database_reads_a_setting_and_logs_the_server_it_is_configured_with()
         {
-            int logged = ReadHostErrorLog().Length;
-            BusinessResult br;
-            AssertFaultOfTheHostedService(() => SqlManagementServiceProxy.Instance.CreateCheckpoint(out br));
+            // The stand-in listens where the host's shipped connection string (Parameter.Setup.Config) points.
+            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
+            using (var server = new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433))
+            {
+                ISqlManagementService service = SqlManagementServiceProxy.Instance;
+                BusinessResult br;
+                service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br);
+                Assert.True(br.IsSuccess);
+                Assert.True(File.Exists(Path.Combine(server.DataFolder, "Shop.db")));
 
-            // SQL Server is not here: the SQL client's connection error is analysed and traced by the service.
-            string log = ReadHostErrorLog().Substring(logged);
-            Assert.Contains("DataSource : 127.0.0.1", log);
-            Assert.Contains("SqlError Detail", log);
+                // The database exists: SQL Server's error 1801, which SqlExceptionHandler analyses, traces and
+                // raises as critical.
+                int logged = ReadHostErrorLog().Length;
+                AssertFaultOfTheHostedService(() => service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br));
+                Assert.Contains("SqlError Detail :  [Number = 1801]", ReadHostErrorLog().Substring(logged));
+
+                Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
+                Assert.True(br.IsSuccess);
+
+                service.LogSqlServerInformations();
+                for (int wait = 0; wait < 100 && !server.Log.Contains("XP_msver"); wait++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.Contains("XP_msver", server.Log);
+            }
         }
 
         [Fact]
