@@ -11,6 +11,7 @@ using Lanlavik.Backup;
 using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.Backup;
+using Lanlavik.Data.Maintenance;
 using Lanlavik.Data.Package;
 using Lanlavik.Data.Process;
 using Lanlavik.Progiciel;
@@ -167,12 +168,17 @@ namespace Backend.Tests.Services
             }
         }
 
+        /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points.</summary>
+        private static SqlServerStandIn ShippedSqlServer()
+        {
+            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
+            return new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
+        }
+
         [Fact]
         public void Sql_management_service_creates_a_database_reads_a_setting_and_logs_the_server_it_is_configured_with()
         {
-            // The stand-in listens where the host's shipped connection string (Parameter.Setup.Config) points.
-            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
-            using (var server = new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433))
+            using (var server = ShippedSqlServer())
             {
                 ISqlManagementService service = SqlManagementServiceProxy.Instance;
                 BusinessResult br;
@@ -199,15 +205,77 @@ namespace Backend.Tests.Services
         }
 
         [Fact]
-        public void Maintenance_service_is_hosted_and_has_no_planning_storage()
+        public void Maintenance_service_shows_the_planning_not_ended_and_updates_its_state()
         {
-            AssertFaultOfTheHostedService(() => MaintenanceServiceProxy.Instance.GetActiveMaintenance());
+            using (var server = ShippedSqlServer())
+            {
+                IMaintenanceService service = MaintenanceServiceProxy.Instance;
+                // The first call creates the Maintenance table in the database of the shipped connection: no planning.
+                BusinessResult<MaintenancePlanning> none = service.GetActiveMaintenance();
+                Assert.True(none.IsSuccess);
+                Assert.Null(none.Value);
+
+                // Plannings are written by the application's tools: here into the table.
+                Guid ended = Guid.NewGuid(), planned = Guid.NewGuid();
+                var begin = new DateTime(2027, 1, 10, 22, 0, 0);
+                using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=test;Password=test;Enlist=false"))
+                {
+                    connection.Open();
+                    foreach (var planning in new[] { Tuple.Create(ended, MaintenanceState.Finished, begin.AddDays(-7)), Tuple.Create(planned, MaintenanceState.Default, begin) })
+                    {
+                        using (var insert = new SqlCommand("INSERT INTO [dbo].[Maintenance] ([Id], [State], [PlannedBegin], [PlannedEnd], [PlannedDuration], [Type]) VALUES (@id, @state, @begin, @end, 120, 1)", connection))
+                        {
+                            insert.Parameters.AddWithValue("@id", planning.Item1);
+                            insert.Parameters.AddWithValue("@state", (int)planning.Item2);
+                            insert.Parameters.AddWithValue("@begin", planning.Item3);
+                            insert.Parameters.AddWithValue("@end", planning.Item3.AddHours(2));
+                            insert.ExecuteNonQuery();
+                        }
+                    }
+                }
+
+                MaintenancePlanning active = service.GetActiveMaintenance().Value;
+                Assert.Equal(planned, active.Id);
+                Assert.Equal(new object[] { MaintenanceState.Default, begin, begin.AddHours(2), 120, MaintenanceType.Deployment },
+                    new object[] { active.State, active.PlannedBegin, active.PlannedEnd, active.PlannedDuration, active.Type });
+
+                Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Idle).IsSuccess);
+                Assert.Equal(MaintenanceState.Idle, service.GetActiveMaintenance().Value.State);
+                Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Finished).IsSuccess);
+                Assert.Null(service.GetActiveMaintenance().Value);
+            }
         }
 
         [Fact]
-        public void Parameters_service_is_hosted_and_has_no_parameter_storage()
+        public void Parameters_service_stores_sets_under_an_id_by_concept_replaces_and_deletes_them()
         {
-            AssertFaultOfTheHostedService(() => ParametersServiceProxy.Instance.GetParametersId("concept"));
+            using (ShippedSqlServer())
+            {
+                IParametersService service = ParametersServiceProxy.Instance;
+                var printer = new ApplicationParameters { ConceptProperty = "Printer", ConceptValue = "Office" };
+                printer.Properties.Add("Code", "P1");
+                printer.Properties.Add("Name", "Laser");
+                var tray = new ApplicationParameters { ConceptProperty = "Tray", ConceptValue = "A4" };
+                tray.Properties.Add("Sheets", "250");
+
+                Guid id = service.Create(printer).Value;
+                Assert.True(service.Insert(id, tray).IsSuccess);
+                Assert.Equal(new[] { id }, service.GetParametersId("Printer").Value);
+                ApplicationParameters read = service.GetAllParameters(id, "Printer").Value;
+                Assert.Equal("Office", read.ConceptValue);
+                Assert.Equal(printer.Properties, read.Properties);
+
+                // Update replaces the set of its concept; the other concept's set stays.
+                printer.Properties.Remove("Name");
+                printer.Properties["Code"] = "P2";
+                Assert.True(service.Update(id, printer).IsSuccess);
+                Assert.Equal(printer.Properties, service.GetAllParameters(id, "Printer").Value.Properties);
+                Assert.Equal(tray.Properties, service.GetAllParameters(id, "Tray").Value.Properties);
+
+                Assert.True(service.Delete(id).IsSuccess);
+                Assert.Empty(service.GetParametersId("Printer").Value);
+                Assert.Null(service.GetAllParameters(id, "Tray").Value);
+            }
         }
     }
 }
