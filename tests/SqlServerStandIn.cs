@@ -37,6 +37,7 @@ namespace Backend.Tests
                 _process.Kill();
             }
             _process.WaitForExit();
+            Directory.Delete(DataFolder, true);
         }
     }
 }

@@ -29,11 +29,13 @@ namespace Stubs.SqlServer
             _session = session;
         }
 
-        /// <summary>Creates the SQLite file of a database, with its table of procedure and function definitions.</summary>
+        /// <summary>Creates the SQLite file of a database, with its tables of procedure and function definitions and of
+        /// extended properties.</summary>
         public static void Create(Server server, string database)
         {
             using (var connection = Open(server.FileOf(database)))
-            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS __objects (name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT)", connection))
+            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS __objects (name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT); "
+                + "CREATE TABLE IF NOT EXISTS __properties (name TEXT PRIMARY KEY, value TEXT)", connection))
             {
                 command.ExecuteNonQuery();
             }
@@ -90,16 +92,24 @@ namespace Stubs.SqlServer
                 if (text.Trim().Length == 0) return new List<object>();
             }
             var none = new List<object>();
+            Match define = Regex.Match(text, $@"^\s*(?<verb>CREATE|ALTER)(\s+OR\s+ALTER)?\s+(?<type>PROCEDURE|PROC|FUNCTION)\s+{Qualified}", I);
+            if (define.Success) { Define(define.Groups["name"].Value, define.Groups["type"].Value.ToUpperInvariant(), text); return none; }
             if (Regex.IsMatch(text, @"xp_instance_regread", I)) return Registry(text, parameters);
             if (Regex.IsMatch(text, @"xp_msver", I)) return MsVer();
-            if (Regex.IsMatch(text, @"\bCREATE\s+DATABASE\b", I)) { CreateDatabase(DatabaseName(text, "CREATE DATABASE", parameters)); return none; }
+            if (Regex.IsMatch(text, @"\bCREATE\s+DATABASE\b", I))
+            {
+                string database = DatabaseName(text, "CREATE DATABASE", parameters);
+                if (!(_server.Exists(database) && Regex.IsMatch(text, @"^\s*IF\s+DB_ID\s*\(", I))) CreateDatabase(database);
+                return none;
+            }
             if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I)) { DropDatabase(DatabaseName(text, "DROP DATABASE", parameters)); return none; }
             Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
             if (backup.Success) { Backup(Unquote(backup.Groups["db"].Value), backup.Groups["file"].Value); return none; }
             Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
             if (restore.Success) { Restore(Unquote(restore.Groups["db"].Value), restore.Groups["file"].Value); return none; }
-            Match define = Regex.Match(text, $@"\b(?<verb>CREATE|ALTER)(\s+OR\s+ALTER)?\s+(?<type>PROCEDURE|PROC|FUNCTION)\s+{Qualified}", I);
-            if (define.Success) { Define(define.Groups["name"].Value, define.Groups["type"].Value.ToUpperInvariant(), text); return none; }
+            if (Regex.IsMatch(text, @"\bCREATE\s+SCHEMA\b", I)) return none;
+            Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?", I);
+            if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'")); return none; }
             Match drop = Regex.Match(text, $@"\bDROP\s+(PROCEDURE|PROC|FUNCTION)\s+(IF\s+EXISTS\s+)?{Qualified}", I);
             if (drop.Success) { Drop(drop.Groups["name"].Value); return none; }
             Match exec = Regex.Match(text, $@"^\s*EXEC(UTE)?\s+(@\w+\s*=\s*)?{Qualified}\s*(?<arguments>[^;]*);?\s*$", I);
@@ -113,17 +123,13 @@ namespace Stubs.SqlServer
             return OnSqlite(Translate(text, parameters), parameters);
         }
 
-        /// <summary>An RPC of a procedure: the maintenance backup is done here; a procedure whose definition is
-        /// kept answers its return status 0.</summary>
+        /// <summary>An RPC of a procedure whose definition is kept: the maintenance backup is done here; any other
+        /// answers its return status 0.</summary>
         public List<object> Call(string name, Dictionary<string, object> parameters, out int status)
         {
             status = 0;
             string[] parts = Parts(name);
             string procedure = parts[parts.Length - 1];
-            if (procedure.Equals("DatabaseBackup", StringComparison.OrdinalIgnoreCase))
-            {
-                return new List<object> { DatabaseBackup(parameters) };
-            }
             string database = parts.Length == 3 && parts[0].Length > 0 ? parts[0] : _session.Database;
             if (_server.Exists(database))
             {
@@ -131,7 +137,10 @@ namespace Stubs.SqlServer
                 using (var command = new SqliteCommand("SELECT COUNT(*) FROM __objects WHERE name = @name", connection))
                 {
                     command.Parameters.AddWithValue("@name", procedure);
-                    if ((long)command.ExecuteScalar() > 0) return new List<object>();
+                    if ((long)command.ExecuteScalar() > 0)
+                    {
+                        return procedure.Equals("DatabaseBackup", StringComparison.OrdinalIgnoreCase) ? new List<object> { DatabaseBackup(parameters) } : new List<object>();
+                    }
                 }
             }
             throw new SqlError(2812, $"Could not find stored procedure '{name}'.");
@@ -236,6 +245,18 @@ namespace Stubs.SqlServer
             }
         }
 
+        /// <summary>A database-level extended property (sp_addextendedproperty, sp_updateextendedproperty; null: sp_dropextendedproperty).</summary>
+        private void Property(string name, string value)
+        {
+            string sql = value == null ? "DELETE FROM __properties WHERE name = @name" : "INSERT OR REPLACE INTO __properties (name, value) VALUES (@name, @value)";
+            using (var command = new SqliteCommand(sql, Connection, _transaction))
+            {
+                command.Parameters.AddWithValue("@name", name);
+                command.Parameters.AddWithValue("@value", (object)value ?? DBNull.Value);
+                command.ExecuteNonQuery();
+            }
+        }
+
         private void Drop(string name)
         {
             string[] parts = Parts(name);
@@ -268,6 +289,7 @@ namespace Stubs.SqlServer
             string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {i + 1} AS database_id, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
                 + "0 AS is_read_only, 3 AS recovery_model, 'SIMPLE' AS recovery_model_desc, 130 AS compatibility_level, 'Latin1_General_CI_AS' AS collation_name"));
             text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?sys\]?\s*\.\s*\[?databases\]?|\[?dbo\]?\s*\.\s*\[?sysdatabases\]?|\.\s*\.\s*\[?sysdatabases\]?)", $"({list})", I);
+            text = Regex.Replace(text, @"(\[?sys\]?\s*\.\s*)?\[?extended_properties\]?", "(SELECT 0 AS class, 0 AS major_id, 0 AS minor_id, name, value FROM __properties)", I);
             text = Regex.Replace(text, @"\bSET\s+(NOCOUNT|XACT_ABORT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS)\s+(ON|OFF)\s*;?", "", I);
             text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);
             text = Regex.Replace(text, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", I);

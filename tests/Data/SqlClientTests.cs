@@ -69,6 +69,8 @@ namespace Backend.Tests.Data
                         }
                         Assert.True(br.IsSuccess);
 
+                        // The backup procedure ([ZALNETRO-Master].[ZALNETRO].[DatabaseBackup]) is created by the maintenance plan.
+                        helper.CreateMaintenancePlan();
                         string backupFolder = Path.Combine(server.DataFolder, "Saves");
                         string[] files = helper.BackupDatabase("Sales", backupFolder, true);
                         Assert.Equal(new[] { Path.Combine(backupFolder, "Sales.bak") }, files);
