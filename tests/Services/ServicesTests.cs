@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -7,8 +8,10 @@ using System.Threading;
 using Backend.Tests.ServiceModel;
 using Lanlavik;
 using Lanlavik.Backup;
+using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.Backup;
+using Lanlavik.Data.Maintenance;
 using Lanlavik.Data.Package;
 using Lanlavik.Data.Process;
 using Lanlavik.Progiciel;
@@ -156,29 +159,114 @@ namespace Backend.Tests.Services
             Assert.True(error is FaultException || error.StackTrace.Contains("DeserializeReply"), error.ToString());
         }
 
-        [Fact]
-        public void Sql_management_service_reaches_the_sql_client_of_the_configured_server()
+        /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points.</summary>
+        private static SqlServerStandIn ShippedSqlServer()
         {
-            int logged = _host.ReadErrorLog().Length;
-            BusinessResult br;
-            AssertFaultOfTheHostedService(() => SqlManagementServiceProxy.Instance.CreateCheckpoint(out br));
-
-            // SQL Server is not here: the SQL client's connection error is analysed and traced by the service.
-            string log = _host.ReadErrorLog().Substring(logged);
-            Assert.Contains("DataSource : 127.0.0.1", log);
-            Assert.Contains("SqlError Detail", log);
+            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
+            return new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
         }
 
         [Fact]
-        public void Maintenance_service_is_hosted_and_has_no_planning_storage()
+        public void Sql_management_service_creates_a_database_reads_a_setting_and_logs_the_server_it_is_configured_with()
         {
-            AssertFaultOfTheHostedService(() => MaintenanceServiceProxy.Instance.GetActiveMaintenance());
+            using (var server = ShippedSqlServer())
+            {
+                ISqlManagementService service = SqlManagementServiceProxy.Instance;
+                BusinessResult br;
+                service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br);
+                Assert.True(br.IsSuccess);
+                Assert.True(File.Exists(Path.Combine(server.DataFolder, "Shop.db")));
+
+                // The database exists: SQL Server's error 1801, which SqlExceptionHandler analyses, traces and
+                // raises as critical.
+                int logged = _host.ReadErrorLog().Length;
+                AssertFaultOfTheHostedService(() => service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br));
+                Assert.Contains("SqlError Detail :  [Number = 1801]", _host.ReadErrorLog().Substring(logged));
+
+                Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
+                Assert.True(br.IsSuccess);
+
+                service.LogSqlServerInformations();
+                for (int wait = 0; wait < 100 && !server.Log.Contains("XP_msver"); wait++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.Contains("XP_msver", server.Log);
+            }
         }
 
         [Fact]
-        public void Parameters_service_is_hosted_and_has_no_parameter_storage()
+        public void Maintenance_service_shows_the_planning_not_ended_and_updates_its_state()
         {
-            AssertFaultOfTheHostedService(() => ParametersServiceProxy.Instance.GetParametersId("concept"));
+            using (var server = ShippedSqlServer())
+            {
+                IMaintenanceService service = MaintenanceServiceProxy.Instance;
+                // The first call creates the Maintenance table in the database of the shipped connection: no planning.
+                BusinessResult<MaintenancePlanning> none = service.GetActiveMaintenance();
+                Assert.True(none.IsSuccess);
+                Assert.Null(none.Value);
+
+                // Plannings are written by the application's tools: here into the table.
+                Guid ended = Guid.NewGuid(), planned = Guid.NewGuid();
+                var begin = new DateTime(2027, 1, 10, 22, 0, 0);
+                using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=test;Password=test;Enlist=false"))
+                {
+                    connection.Open();
+                    foreach (var planning in new[] { Tuple.Create(ended, MaintenanceState.Finished, begin.AddDays(-7)), Tuple.Create(planned, MaintenanceState.Default, begin) })
+                    {
+                        using (var insert = new SqlCommand("INSERT INTO [dbo].[Maintenance] ([Id], [State], [PlannedBegin], [PlannedEnd], [PlannedDuration], [Type]) VALUES (@id, @state, @begin, @end, 120, 1)", connection))
+                        {
+                            insert.Parameters.AddWithValue("@id", planning.Item1);
+                            insert.Parameters.AddWithValue("@state", (int)planning.Item2);
+                            insert.Parameters.AddWithValue("@begin", planning.Item3);
+                            insert.Parameters.AddWithValue("@end", planning.Item3.AddHours(2));
+                            insert.ExecuteNonQuery();
+                        }
+                    }
+                }
+
+                MaintenancePlanning active = service.GetActiveMaintenance().Value;
+                Assert.Equal(planned, active.Id);
+                Assert.Equal(new object[] { MaintenanceState.Default, begin, begin.AddHours(2), 120, MaintenanceType.Deployment },
+                    new object[] { active.State, active.PlannedBegin, active.PlannedEnd, active.PlannedDuration, active.Type });
+
+                Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Idle).IsSuccess);
+                Assert.Equal(MaintenanceState.Idle, service.GetActiveMaintenance().Value.State);
+                Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Finished).IsSuccess);
+                Assert.Null(service.GetActiveMaintenance().Value);
+            }
+        }
+
+        [Fact]
+        public void Parameters_service_stores_sets_under_an_id_by_concept_replaces_and_deletes_them()
+        {
+            using (ShippedSqlServer())
+            {
+                IParametersService service = ParametersServiceProxy.Instance;
+                var printer = new ApplicationParameters { ConceptProperty = "Printer", ConceptValue = "Office" };
+                printer.Properties.Add("Code", "P1");
+                printer.Properties.Add("Name", "Laser");
+                var tray = new ApplicationParameters { ConceptProperty = "Tray", ConceptValue = "A4" };
+                tray.Properties.Add("Sheets", "250");
+
+                Guid id = service.Create(printer).Value;
+                Assert.True(service.Insert(id, tray).IsSuccess);
+                Assert.Equal(new[] { id }, service.GetParametersId("Printer").Value);
+                ApplicationParameters read = service.GetAllParameters(id, "Printer").Value;
+                Assert.Equal("Office", read.ConceptValue);
+                Assert.Equal(printer.Properties, read.Properties);
+
+                // Update replaces the set of its concept; the other concept's set stays.
+                printer.Properties.Remove("Name");
+                printer.Properties["Code"] = "P2";
+                Assert.True(service.Update(id, printer).IsSuccess);
+                Assert.Equal(printer.Properties, service.GetAllParameters(id, "Printer").Value.Properties);
+                Assert.Equal(tray.Properties, service.GetAllParameters(id, "Tray").Value.Properties);
+
+                Assert.True(service.Delete(id).IsSuccess);
+                Assert.Empty(service.GetParametersId("Printer").Value);
+                Assert.Null(service.GetAllParameters(id, "Tray").Value);
+            }
         }
     }
 }
