@@ -5,6 +5,7 @@ using Lanlavik.Runtime;
 using Lanlavik.ServiceModel.Activation;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Runtime;
+using Lanlavik.UpdaterService;
 
 namespace Lanlavik.ServicesHost
 {
@@ -33,6 +34,8 @@ namespace Lanlavik.ServicesHost
                 serviceHostManager.Log += (sender, e) => Console.WriteLine("{0:HH:mm:ss} {1}", e.Date, e.MessageLog);
                 serviceHostManager.OpenedService += (sender, e) => Console.WriteLine("Opened service {0}", e.ServiceParameter.ImplementationType);
                 serviceHostManager.ClosedService += (sender, e) => Console.WriteLine("Closed service {0}", e.ServiceParameter.ImplementationType);
+                // The updater service's update manager starts with it and stops with the host.
+                serviceHostManager.OpenedService += (sender, e) => { if (e.ServiceParameter.ImplementationType == typeof(DeploymentService).FullName) DeploymentService.StartUpdateManager(); };
                 serviceHostManager.LoadConfiguration(binPath);
                 Console.WriteLine("ServicesHost started.");
 
@@ -43,6 +46,7 @@ namespace Lanlavik.ServicesHost
                 }
             }
 
+            DeploymentService.StopUpdateManager();
             ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostTools);
             Console.WriteLine("ServicesHost stopped.");
             return 0;

@@ -37,6 +37,7 @@ namespace Lanlavik.UpdaterService
         internal static string RepositoryFolder = Path.Combine(DeploymentRootFolder, DeploymentConst.RepositoryFolder);
         private static UpdaterRepositoryFolder _updaterRepositoryFolder = null;
         private static UpdaterParameters _updaterParameters = null;
+        private static ApplicationUpdater _applicationUpdater = null;
 
         private CompleteUpdateStatesDescriptor _completeUpdateStates;
         private IDownloadStatesProcessor _downloadStatesProcessor;
@@ -1606,6 +1607,35 @@ namespace Lanlavik.UpdaterService
                 settings.ServicesLayerRevision = -1;
             }
             return settings;
+        }
+
+        /// <summary>
+        /// Starts the update manager of the service's repository, once: the downloads of the
+        /// registered applications' updates, and at each of its passes the import of the finished
+        /// downloads into the repository and the repository's cleaning.
+        /// </summary>
+        public static void StartUpdateManager()
+        {
+            if (_applicationUpdater == null)
+            {
+                _applicationUpdater = new ApplicationUpdater(UpdaterRepositoryFolder, UpdateAndCleanRepository);
+                _applicationUpdater.Start();
+            }
+        }
+
+        public static void StopUpdateManager()
+        {
+            _applicationUpdater?.Dispose();
+            _applicationUpdater = null;
+        }
+
+        private static void UpdateAndCleanRepository()
+        {
+            using (TraceAggregator.InitializeTraceContext("Mise à jour et nettoyage du repository", TraceLevel.Info))
+            {
+                FileRepository.UpdateRepository();
+                CleanRepository();
+            }
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]

@@ -160,8 +160,9 @@ namespace Lanlavik.UpdaterService.UpdateManager
 
         private static void EnsureCurrentTraceLevelIsAvailable()
         {
-            // Petit passage en réflexion pour éviter les dépendances.
-            var iwAssembly = Assembly.Load("IW");
+            // Petit passage en réflexion pour éviter les dépendances. The listener is in the core
+            // assembly, named Lanlavik in this build.
+            var iwAssembly = Assembly.Load("Lanlavik");
             var appInsightTracerType = iwAssembly.GetType("Lanlavik.Diagnostics.Tracing.AppInsightsTraceListener");
             var traceLevelProp = appInsightTracerType.GetProperty("CurrentTraceLevel");
             traceLevelProp.SetValue(null, 1);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
@@ -11,9 +10,9 @@ using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.Deployment;
 using Lanlavik.Deployment;
+using Lanlavik.IO;
 using Lanlavik.ServiceModel;
 using Lanlavik.UpdaterService;
-using Lanlavik.UpdaterService.UpdateManager;
 using Xunit;
 
 namespace Backend.Tests.Updater
@@ -94,17 +93,20 @@ namespace Backend.Tests.Updater
             Assert.Equal((int)ControllableUpdateState.Installed, update.UpdateState);
         }
 
-        // J14: the update list of a registered application comes from the central server, each
-        // update tied to the application's path.
+        // J11: an import that failed (a patch whose layers can't be read) leaves a checksum beside
+        // its temporary copy; the next download of the same name is imported with its own checksum.
         [Fact]
-        public void UpdateListOfARegisteredApplicationComesFromTheServer()
+        public void NextImportOfTheSameNameHasItsOwnChecksum()
         {
-            var provider = new IsaUpdatesListProvider { ApplicationsToUpdateFileName = new UpdaterRepositoryFolder(_environment.ParamsFolder).UpdaterParametersFileName };
+            string downloaded = Path.Combine(_environment.ParamsFolder, DeploymentConst.UpdaterFolder, "same-" + Guid.NewGuid().ToString("N") + ".dplx");
+            Guid setupId = Guid.NewGuid();
+            File.Copy(UpdaterEnvironment.CreatePackage(Guid.NewGuid(), SetupPackageType.Patch, "1.2.0.0", "patch", UpdaterEnvironment.NewFolder("failed"), "Client.zip", "not a zip"), downloaded);
+            _environment.Service.GetRegisteredUpdates(UpdaterEnvironment.Application, _environment.ApplicationPath);
+            File.Copy(UpdaterEnvironment.CreatePackage(setupId, SetupPackageType.Setup, "1.2.0.0", "setup 1.2", UpdaterEnvironment.NewFolder("good")), downloaded);
+            _environment.Service.GetRegisteredUpdates(UpdaterEnvironment.Application, _environment.ApplicationPath);
 
-            Collection<UpdateDescription> updates = provider.GetUpdates(UpdaterEnvironment.Application, _environment.ApplicationPath);
-
-            Assert.Equal(new[] { _environment.ServerSetupId, _environment.ServerParamsId }.Select(id => id.ToString()).OrderBy(id => id), updates.Select(update => update.FileId).OrderBy(id => id));
-            Assert.All(updates, update => Assert.Equal(UpdaterEnvironment.Application, update.ApplicationPaths[_environment.ApplicationPath]));
+            string package = Path.Combine(_environment.ParamsFolder, DeploymentConst.RepositoryFolder, setupId + ".dplx");
+            Assert.Equal(FilesCompare.GenerateHashKey(package), File.ReadAllText(package + ".sha1"));
         }
 
         // J13: a setup that differs from the package's is refused; the matching one reaches the
@@ -208,12 +210,16 @@ namespace Backend.Tests.Updater
         }
 
         /// <summary>
-        /// A package of one Setup.exe holding setupText.
+        /// A package of one Setup.exe holding setupText, and of another file when one is named.
         /// </summary>
-        internal static string CreatePackage(Guid id, SetupPackageType type, string version, string setupText, string folder)
+        internal static string CreatePackage(Guid id, SetupPackageType type, string version, string setupText, string folder, string otherFile = null, string otherText = null)
         {
             string content = NewFolder("content");
             File.WriteAllText(Path.Combine(content, "Setup.exe"), setupText);
+            if (otherFile != null)
+            {
+                File.WriteAllText(Path.Combine(content, otherFile), otherText);
+            }
             string package = Path.Combine(folder, id + ".dplx");
             SetupPackageHelper.CreatePackage(new SetupDescription
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Net.Sockets;
 using System.ServiceModel;
@@ -56,6 +57,40 @@ namespace Backend.Tests.Updater
                 Assert.Equal("2.0.0.0", result.Value.Version);
                 Assert.Equal("Stream:" + UpdateServerAddress.AbsoluteUri, result.Value.FileLocationServiceDeployment);
             }
+        }
+
+        // J14: the update manager that ServicesHost starts with the updater service downloads by
+        // itself the setup that the update server publishes for an application registered with
+        // downloads every 0 minutes, and its next pass imports it into the repository.
+        [Fact]
+        public void HostedUpdateManagerDownloadsThePublishedSetup()
+        {
+            Guid modelId = Guid.NewGuid();
+            Guid setupId = Guid.NewGuid();
+            string serverFolder = UpdaterEnvironment.NewFolder("server");
+            UpdaterEnvironment.CreatePackage(setupId, SetupPackageType.Setup, "2.0.0.0", "setup 2.0", serverFolder, "App.modele", "Value={" + modelId + "}");
+            UpdaterEnvironment.WriteServerDescription(serverFolder, setupId, SetupPackageType.Setup, "2.0.0.0");
+            ApplicationUpdaterSettingsV1 settings = UpdaterEnvironment.CreateSettings(UpdaterEnvironment.NewFolder("app"), modelId);
+            settings.ModelIds = new Collection<string> { "{" + modelId + "}" };
+            settings.DownloadEnabled = true;
+            settings.PlanningSettings.UpdatePeriodicity = 0;
+            string package = Path.Combine(_host.HostDirectory, "Params", DeploymentConst.RepositoryFolder, setupId + ".dplx");
+
+            using (StartUpdateServer(serverFolder))
+            {
+                IDeploymentServiceV2 service = ServiceProviderHelper<IDeploymentServiceV2>.Instance;
+                Assert.True(service.SetUpdaterSettings(settings).IsSuccess);
+                DateTime deadline = DateTime.UtcNow.AddMinutes(3);
+                while (!File.Exists(package) && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(1000);
+                }
+                settings.DownloadEnabled = false;
+                service.SetUpdaterSettings(settings);
+            }
+
+            Assert.True(File.Exists(package), _host.Output);
+            Assert.Contains(setupId + ".dplx", File.ReadAllText(Path.Combine(_host.HostDirectory, "Params", "Deployment", "Updater", "State", "state.xml")));
         }
 
         /// <summary>

@@ -45,8 +45,9 @@ namespace Lanlavik.UpdaterService.Helpers
         }
 
         /// <summary>
-        /// Finds an update matching by file id (case-insensitive) or by hash. If none matches,
-        /// appends a new one so every saved download appears in the list.
+        /// Finds an update matching by file id (case-insensitive) or by hash. An update without a
+        /// hash (one logged by LogParameterUpdateState) matches by its file id only. If none
+        /// matches, appends a new one so every saved download appears in the list.
         /// </summary>
         private static ControllableUpdateDescription FindOrNew(List<ControllableUpdateDescription> updates, UpdateDescription download)
         {
@@ -58,8 +59,8 @@ namespace Lanlavik.UpdaterService.Helpers
                     return true;
                 }
 
-                // no hash for the update, or hash identical
-                if (u.DownloadDescription.Hash == null ||
+                // hash identical
+                if (u.DownloadDescription.Hash != null &&
                     String.Equals(u.DownloadDescription.Hash, download.Hash, StringComparison.Ordinal))
                 {
                     return true;

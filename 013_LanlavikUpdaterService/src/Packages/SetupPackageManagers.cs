@@ -14,6 +14,8 @@ namespace Lanlavik.UpdaterService.Packages
         {
             string packagePath = Path.Combine(Path.GetTempPath(), Path.GetFileName(filePath) + DeploymentConst.SetupPackageExtention);
             File.Copy(filePath, packagePath, true);
+            // The checksum that a failed import of a package of this name left beside the copy is not this one's.
+            File.Delete(packagePath + DeploymentConst.SetupCheckSumExtention);
             return packagePath;
         }
 

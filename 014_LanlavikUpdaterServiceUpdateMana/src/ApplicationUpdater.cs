@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Lanlavik.Data;
+using Lanlavik.Data.Deployment;
+using Lanlavik.UpdaterService.UpdateManager.Data;
+
+namespace Lanlavik.UpdaterService.UpdateManager
+{
+    /// <summary>
+    /// The update manager. Every minute it reads the applications registered in UpdaterParameters.xml
+    /// and, for each one whose downloads are enabled, schedules the download of its updates
+    /// UpdatePeriodicity minutes after the previous one (at once when the periodicity changes), then
+    /// runs its owner's repository work. A download goes from the update's address to Updater\Temp,
+    /// then with its .sha1 to Downloaded; its job is kept in state.xml, and a failure is notified to
+    /// the central server.
+    /// </summary>
+    public sealed class ApplicationUpdater : IDisposable
+    {
+        private static readonly TimeSpan _checkPeriod = TimeSpan.FromMinutes(1);
+        private readonly UpdaterRepositoryFolder _repository;
+        private readonly IsaUpdatesListProvider _updatesListProvider;
+        private readonly Action _repositoryWork;
+        private readonly Dictionary<string, ApplicationUpdaterTasks> _applicationsTasks = new Dictionary<string, ApplicationUpdaterTasks>(StringComparer.OrdinalIgnoreCase);
+        private readonly CancellationTokenSource _cancellation = new CancellationTokenSource();
+
+        public ApplicationUpdater(UpdaterRepositoryFolder repository, Action repositoryWork)
+        {
+            Requires.NotNull(repository, "repository");
+            _repository = repository;
+            _repositoryWork = repositoryWork;
+            _updatesListProvider = new IsaUpdatesListProvider { ApplicationsToUpdateFileName = repository.UpdaterParametersFileName, Log = repository.Log };
+        }
+
+        /// <summary>
+        /// Starts the periodic pass on the thread pool, its first run at once.
+        /// </summary>
+        public void Start()
+        {
+            Task.Run(() => PeriodicTask.Run(ScheduleDownloads, _checkPeriod, (e, name) => _repository.Log("Erreur de la tâche {0} : {1}", name, e), "Gestionnaire de mises à jour", _cancellation.Token));
+        }
+
+        /// <summary>
+        /// Stops the periodic pass and the scheduled downloads that have not started.
+        /// </summary>
+        public void Dispose()
+        {
+            _cancellation.Cancel();
+            lock (_applicationsTasks)
+            {
+                foreach (ApplicationUpdaterTasks tasks in _applicationsTasks.Values)
+                {
+                    tasks.DownloadTaskTokenSource?.Cancel();
+                }
+            }
+        }
+
+        private void ScheduleDownloads()
+        {
+            var parameters = new UpdaterParameters(_repository.UpdaterParametersFileName);
+            parameters.Load();
+            lock (_applicationsTasks)
+            {
+                foreach (UpdaterParametersItem application in parameters.RegisteredApplications)
+                {
+                    ApplicationUpdaterTasks tasks;
+                    if (!application.DownloadEnabled || _cancellation.IsCancellationRequested)
+                    {
+                        continue;
+                    }
+                    if (!_applicationsTasks.TryGetValue(application.ApplicationPath, out tasks))
+                    {
+                        tasks = new ApplicationUpdaterTasks { ApplicationName = application.ApplicationName, ApplicationPath = application.ApplicationPath };
+                        _applicationsTasks.Add(application.ApplicationPath, tasks);
+                    }
+                    // A download waiting for its delay is kept unless the periodicity changed.
+                    if (tasks.DownloadTask == null || tasks.DownloadTask.IsCompleted || tasks.UpdatePeriodicity != application.UpdatePeriodicity)
+                    {
+                        tasks.UpdatePeriodicity = application.UpdatePeriodicity;
+                        ApplicationUpdaterTasks.CreateOrRescheduleTask(ref tasks.DownloadTask, ref tasks.DownloadTaskTokenSource,
+                            applicationInfos => TimeSpan.FromMinutes(applicationInfos.UpdatePeriodicity), Download, application, "Téléchargement");
+                    }
+                }
+            }
+            _repositoryWork?.Invoke();
+        }
+
+        private void Download(string applicationName, string applicationPath)
+        {
+            foreach (UpdateDescription update in _updatesListProvider.GetUpdates(applicationName, applicationPath))
+            {
+                if (_repository.AlreadyDownloaded(update) || _repository.IsDownloading(update))
+                {
+                    continue;
+                }
+                Guid jobId = Guid.NewGuid();
+                if (_repository.AlreadyExist(update))
+                {
+                    _repository.SetUrlJobAndTransactionIds(update, jobId, update.TransactionId);
+                }
+                else
+                {
+                    _repository.AddJob(jobId, update);
+                }
+                Stopwatch duration = Stopwatch.StartNew();
+                try
+                {
+                    using (var client = new WebClient())
+                    {
+                        client.DownloadFile(update.Address, _repository.GetFullDownloadPath(update.FileName));
+                    }
+                    _repository.Complete(update.FileName, update.Hash);
+                    _repository.SetDownloadComplete(jobId);
+                }
+                catch (Exception e) when (e is WebException || e is IOException)
+                {
+                    _repository.SetDownloadError(jobId, e.Message);
+                    _updatesListProvider.Notify(update.TransactionId, new SimpleBusinessResult { ErrorId = e.HResult, ErrorMessage = e.ToString() });
+                    continue;
+                }
+                Tracing.TrackDownloadDuration(duration.Elapsed.TotalSeconds, jobId, update.FileName, applicationName, "DownloadDuration");
+            }
+        }
+    }
+}
