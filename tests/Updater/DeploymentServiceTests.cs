@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Net;
@@ -13,6 +14,7 @@ using Lanlavik.Deployment;
 using Lanlavik.IO;
 using Lanlavik.ServiceModel;
 using Lanlavik.UpdaterService;
+using Lanlavik.UpdaterService.UpdateManager;
 using Xunit;
 
 namespace Backend.Tests.Updater
@@ -76,7 +78,8 @@ namespace Backend.Tests.Updater
             Assert.Equal(File.ReadAllText(package + ".sha1"), response.Checksum);
         }
 
-        // J12: settings read back, a parameters install logged and listed as installed.
+        // J12: settings read back, a parameters install logged and listed as installed, and not
+        // replaced by the download job of another application (the logged one has no hash).
         [Fact]
         public void SettingsAndLoggedParametersUpdateAreReadBack()
         {
@@ -85,6 +88,11 @@ namespace Backend.Tests.Updater
             Assert.Equal(60, settings.PlanningSettings.UpdatePeriodicity);
 
             Assert.True(_environment.Service.LogParameterUpdateState(UpdaterEnvironment.Application, _environment.ApplicationPath, _environment.ServerParamsId, true, null).IsSuccess);
+            new UpdaterRepositoryFolder(_environment.ParamsFolder).AddJob(Guid.NewGuid(), new UpdateDescription
+            {
+                FileName = _environment.ServerSetupId + ".dplx", FileId = _environment.ServerSetupId.ToString(), Hash = "0A1B2C",
+                ApplicationPaths = new Dictionary<string, string> { { UpdaterEnvironment.NewFolder("other"), "OTHER" } }
+            });
             var updates = _environment.Service.GetRegisteredUpdates(UpdaterEnvironment.Application, _environment.ApplicationPath);
 
             Assert.True(updates.IsSuccess, updates.ErrorMessage);
