@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -37,10 +38,15 @@ namespace Lanlavik.UpdaterService.UpdateManager
         }
 
         /// <summary>
-        /// Starts the periodic pass on the thread pool, its first run at once.
+        /// Starts the periodic pass on the thread pool, its first run at once. The downloads that a
+        /// stop interrupted are set in error, to be downloaded again.
         /// </summary>
         public void Start()
         {
+            foreach (UpdateDescription download in _repository.AllRunningDownloads.ToList())
+            {
+                _repository.SetDownloadError(download.JobId, "Téléchargement interrompu par l'arrêt du service.");
+            }
             Task.Run(() => PeriodicTask.Run(ScheduleDownloads, _checkPeriod, (e, name) => _repository.Log("Erreur de la tâche {0} : {1}", name, e), "Gestionnaire de mises à jour", _cancellation.Token));
         }
 
@@ -68,11 +74,14 @@ namespace Lanlavik.UpdaterService.UpdateManager
                 foreach (UpdaterParametersItem application in parameters.RegisteredApplications)
                 {
                     ApplicationUpdaterTasks tasks;
+                    bool isKnown = _applicationsTasks.TryGetValue(application.ApplicationPath, out tasks);
                     if (!application.DownloadEnabled || _cancellation.IsCancellationRequested)
                     {
+                        // A download still waiting for its delay is cancelled.
+                        tasks?.DownloadTaskTokenSource?.Cancel();
                         continue;
                     }
-                    if (!_applicationsTasks.TryGetValue(application.ApplicationPath, out tasks))
+                    if (!isKnown)
                     {
                         tasks = new ApplicationUpdaterTasks { ApplicationName = application.ApplicationName, ApplicationPath = application.ApplicationPath };
                         _applicationsTasks.Add(application.ApplicationPath, tasks);
