@@ -15,8 +15,8 @@ namespace Lanlavik.UpdaterService.UpdateManager
     /// <summary>
     /// The update manager. Every minute it reads the applications registered in UpdaterParameters.xml
     /// and, for each one whose downloads are enabled, schedules the download of its updates
-    /// UpdatePeriodicity minutes after the previous one (at once when the periodicity changes), then
-    /// runs its owner's repository work. A download goes from the update's address to Updater\Temp,
+    /// UpdatePeriodicity minutes after the previous one (rescheduled when the periodicity changes),
+    /// then runs its owner's repository work. A download goes from the update's address to Updater\Temp,
     /// then with its .sha1 to Downloaded; its job is kept in state.xml, and a failure is notified to
     /// the central server.
     /// </summary>

@@ -60,8 +60,8 @@ namespace Backend.Tests.Updater
         }
 
         // J14: the update manager that ServicesHost starts with the updater service downloads by
-        // itself the setup that the update server publishes for an application registered with
-        // downloads every 0 minutes, and its next pass imports it into the repository.
+        // itself the setup that the update server publishes for an application registered with its
+        // downloads enabled every 0 minutes, and a next pass imports it into the repository.
         [Fact]
         public void HostedUpdateManagerDownloadsThePublishedSetup()
         {
