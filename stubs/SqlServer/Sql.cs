@@ -337,7 +337,8 @@ namespace Stubs.SqlServer
             }
             catch (InvalidOperationException e) when (e.Message.Contains("parameters"))
             {
-                throw new SqlError(137, $"Must declare the scalar variable \"{Regex.Match(e.Message, @"@\w+").Value}\".", 15);
+                string missing = Regex.Matches(text, @"(?<![@\w])@\w+").Select(m => m.Value).FirstOrDefault(n => !parameters.ContainsKey(n) && !parameters.ContainsKey(n.Substring(1)));
+                throw new SqlError(137, $"Must declare the scalar variable \"{missing}\".", 15);
             }
             return outcomes;
         }
