@@ -294,6 +294,7 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);
             text = Regex.Replace(text, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", I);
             text = Regex.Replace(text, @"(\[dbo\]|\bdbo)\s*\.\s*(?=[\[\w])", "", I);
+            text = Regex.Replace(text, @"\b(?<keyword>FROM|JOIN|INTO|UPDATE|TABLE|REFERENCES)\s+\[?(?<schema>\w+)\]?\s*\.\s*\[?(?<table>\w+)\]?(?!\s*\.)", "${keyword} [${schema}.${table}]", I);
             text = Regex.Replace(text, @"\b(INT|BIGINT)\s+((NOT\s+NULL\s+)?)IDENTITY\s*(\(\s*\d+\s*,\s*\d+\s*\))?", "INTEGER $2", I);
             text = Regex.Replace(text, @"\(\s*MAX\s*\)", "", I);
             text = Regex.Replace(text, @"\bIF\s+OBJECT_ID\s*\(\s*N?'[^']*'(\s*,\s*N?'U')?\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", I);
