@@ -103,10 +103,12 @@ namespace Stubs.SqlServer
                 return none;
             }
             if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I)) { DropDatabase(DatabaseName(text, "DROP DATABASE", parameters)); return none; }
-            Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
-            if (backup.Success) { Backup(Unquote(backup.Groups["db"].Value), backup.Groups["file"].Value); return none; }
-            Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
-            if (restore.Success) { Restore(Unquote(restore.Groups["db"].Value), restore.Groups["file"].Value); return none; }
+            string Value(Group g) => g.Value.StartsWith("@") ? parameters.TryGetValue(g.Value, out object v) ? v as string : null : Unquote(g.Value.TrimStart('N').Trim('\''));
+            const string file = @"(?<file>N?'[^']*'|@\w+)";
+            Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*{file}", I);
+            if (backup.Success) { Backup(Value(backup.Groups["db"]), Value(backup.Groups["file"])); return none; }
+            Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*{file}", I);
+            if (restore.Success) { Restore(Value(restore.Groups["db"]), Value(restore.Groups["file"])); return none; }
             if (Regex.IsMatch(text, @"\bCREATE\s+SCHEMA\b", I)) return none;
             Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?", I);
             if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'")); return none; }
