@@ -96,13 +96,20 @@ namespace Stubs.SqlServer
             if (define.Success) { Define(define.Groups["name"].Value, define.Groups["type"].Value.ToUpperInvariant(), text); return none; }
             if (Regex.IsMatch(text, @"xp_instance_regread", I)) return Registry(text, parameters);
             if (Regex.IsMatch(text, @"xp_msver", I)) return MsVer();
+            // IF DB_ID(...) IS [NOT] NULL: the creation or deletion is done only where it is due.
+            bool guarded = Regex.IsMatch(text, @"\bIF\s+DB_ID\s*\(", I);
             if (Regex.IsMatch(text, @"\bCREATE\s+DATABASE\b", I))
             {
                 string database = DatabaseName(text, "CREATE DATABASE", parameters);
-                if (!(_server.Exists(database) && Regex.IsMatch(text, @"^\s*IF\s+DB_ID\s*\(", I))) CreateDatabase(database);
+                if (!(_server.Exists(database) && guarded)) CreateDatabase(database);
                 return none;
             }
-            if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I)) { DropDatabase(DatabaseName(text, "DROP DATABASE", parameters)); return none; }
+            if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I))
+            {
+                string database = DatabaseName(text, "DROP DATABASE", parameters);
+                if (_server.Exists(database) || !guarded) DropDatabase(database);
+                return none;
+            }
             string Value(Group g) => g.Value.StartsWith("@") ? parameters.TryGetValue(g.Value, out object v) ? v as string : null : Unquote(g.Value.TrimStart('N').Trim('\''));
             const string file = @"(?<file>N?'[^']*'|@\w+)";
             Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*{file}", I);
