@@ -51,18 +51,27 @@ namespace Backend.Tests.Data
                             session.Complete();
                         }
 
+                        // A session left without Complete is rolled back.
+                        using (var connection = new ConnectBase("Sales", ConnectionType.Default))
+                        using (var session = new DataAccessSessionBase(connection, TransactionScopeOption.Required, br))
+                        using (var insert = new DataAccessCommand(connection, br, session) { CommandText = "INSERT INTO [dbo].[Customer] (Id, Name) VALUES (8, 'Martin')" })
+                        {
+                            insert.ExecuteNonQuery();
+                        }
+
                         using (var connection = new ConnectBase("Sales", ConnectionType.Default))
                         using (var session = new DataAccessSessionBase(connection, TransactionScopeOption.Required, br))
                         {
-                            using (var query = new DataAccessCommand(connection, br, session) { CommandText = "SELECT Id, Name, Since FROM [dbo].[Customer] WHERE Id = @id" })
+                            using (var query = new DataAccessCommand(connection, br, session) { CommandText = "SELECT Id, Name, Since FROM [dbo].[Customer] WHERE Id > @id" })
                             {
-                                query.SetParam("id", 7);
+                                query.SetParam("id", 0);
                                 using (var reader = query.ExecuteReader())
                                 {
                                     Assert.True(reader.Read());
                                     Assert.Equal(7, reader.GetValue<int>("Id"));
                                     Assert.Equal("Dupont", reader.GetStringValue("Name"));
                                     Assert.Equal(new DateTime(2020, 5, 1), reader.GetValue<DateTime>("Since"));
+                                    Assert.False(reader.Read());
                                 }
                             }
                             session.Complete();
