@@ -287,7 +287,7 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"\bDB_ID\s*" + argument, m =>
             {
                 int index = Array.FindIndex(databases, d => string.Equals(d, m.Groups[1].Success ? Argument(m) : _session.Database, StringComparison.OrdinalIgnoreCase));
-                return index < 0 ? "NULL" : (index + 1).ToString();
+                return index < 0 ? "NULL" : Id(index).ToString();
             }, I);
             text = Regex.Replace(text, @"\bDB_NAME\s*\(\s*\)", Quote(_session.Database), I);
             text = Regex.Replace(text, @"@@VERSION\b", Quote($"Microsoft SQL Server {_server.Version} (SQL Server stand-in on SQLite)"), I);
@@ -295,9 +295,9 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"@@TRANCOUNT\b", _transaction == null ? "0" : "1", I);
             text = Regex.Replace(text, @"(SCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b)", "last_insert_rowid()", I);
             text = Regex.Replace(text, @"@@ROWCOUNT\b", "changes()", I);
-            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {i + 1} AS database_id, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
+            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {Id(i)} AS database_id, {Id(i)} AS dbid, {Quote(_server.FileOf(d))} AS filename, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
                 + "0 AS is_read_only, 3 AS recovery_model, 'SIMPLE' AS recovery_model_desc, 130 AS compatibility_level, 'Latin1_General_CI_AS' AS collation_name"));
-            text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?sys\]?\s*\.\s*\[?databases\]?|\[?dbo\]?\s*\.\s*\[?sysdatabases\]?|\.\s*\.\s*\[?sysdatabases\]?)", $"({list})", I);
+            text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?(sys|dbo)\]?\s*\.\s*\[?(sys)?databases\]?|\.\s*\[?sysdatabases\]?)", $"({list})", I);
             text = Regex.Replace(text, @"(\[?sys\]?\s*\.\s*)?\[?extended_properties\]?", "(SELECT 0 AS class, 0 AS major_id, 0 AS minor_id, name, value FROM __properties)", I);
             text = Regex.Replace(text, @"\bSET\s+(NOCOUNT|XACT_ABORT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS)\s+(ON|OFF)\s*;?", "", I);
             text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);
@@ -427,6 +427,9 @@ namespace Stubs.SqlServer
             if ((m = Regex.Match(message, @"near ""(?<near>[^""]*)"": syntax error")).Success) return new SqlError(102, $"Incorrect syntax near '{m.Groups["near"].Value}'.", 15);
             return new SqlError(50000, message);
         }
+
+        /// <summary>The id of the i-th database (master first): master is 1, the others come after the system databases (1 to 4).</summary>
+        private static int Id(int index) => index == 0 ? 1 : index + 4;
 
         private static ResultSet Single(string name, ColumnKind kind, object value) =>
             new ResultSet { Names = { name }, Kinds = { kind }, Rows = { new[] { value } } };
