@@ -309,6 +309,7 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"\bIF\s+OBJECT_ID\s*\(\s*N?'[^']*'(\s*,\s*N?'U')?\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", I);
             text = Regex.Replace(text, @"\bGETDATE\s*\(\s*\)|\bSYSDATETIME\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')", I);
             text = Regex.Replace(text, @"\bGETUTCDATE\s*\(\s*\)|\bSYSUTCDATETIME\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f', 'now')", I);
+            text = Regex.Replace(text, @"\bOFFSET\s+(?<skip>\d+|@\w+)\s+ROWS?\s+FETCH\s+(NEXT|FIRST)\s+(?<take>\d+|@\w+)\s+ROWS?\s+ONLY", "LIMIT ${take} OFFSET ${skip}", I);
             text = Regex.Replace(text, @"\bISNULL\s*\(", "IFNULL(", I);
             text = Regex.Replace(text, @"\bLEN\s*\(", "LENGTH(", I);
             text = Regex.Replace(text, @"(?<![\w'])N'", "'");
