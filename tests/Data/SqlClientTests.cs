@@ -182,7 +182,7 @@ namespace Backend.Tests.Data
             Assert.Equal("S3cret!", new SqlConnectionStringBuilder(connectionString.DeobfuscateConnectionString()).Password);
         }
 
-        private static void OnFreshThread(Action body)
+        internal static void OnFreshThread(Action body)
         {
             Exception failure = null;
             var thread = new Thread(() =>

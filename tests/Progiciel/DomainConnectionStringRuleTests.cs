@@ -23,28 +23,33 @@ namespace Backend.Tests.Progiciel
                 string setup = Path.Combine(server.DataFolder, "Parameter.Setup.Config");
                 File.WriteAllText(setup, "<SetupParameters><Service><add key=\"DBConnectionWorkLoadMode\" value=\"Single\" /><add key=\"ForceDefaultDBConnectionStrings\" value=\"true\" /><add key=\"UseDomainCache\" value=\"false\" />"
                     + $"<add key=\"Default_DBConnectionString\" value=\"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret\" /></Service></SetupParameters>");
-                SetupParameters previous = SetupParameters.Default;
-                SetupParameters.Default = SetupParameters.Load(setup);
-                ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
-                try
+                // On a thread of its own: the connections read the ambient transaction of their thread, which
+                // another test may have left behind.
+                Data.SqlClientTests.OnFreshThread(() =>
                 {
-                    // A domain is looked up on the configured servers (IW.GetApplicationDomains in IW-Master, as the
-                    // rule does for a context without a location); creating one first checks its database there
-                    // (SqlHelper.ExistBase). IW-Master and its procedures come from the SQL CLR deploy script, which
-                    // is not in the tree: the server answers that the database cannot be opened (4060).
-                    var lookup = Assert.ThrowsAny<SqlException>(() => DomainSqlHelper.GetApplicationDomain(SqlHelper.GetDataSources(), "IW", "Main", 7));
-                    Assert.Equal(4060, lookup.Number);
-                    BusinessResult br;
-                    var creation = Assert.ThrowsAny<SqlHelperException>(() => DomainSqlHelper.CreateDomainInDataBase(server.DataSource, "IW_Domain7", new ApplicationDescription { ApplicationName = "IW" },
-                        new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", null, new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out br));
-                    Assert.Equal(4060, ((SqlException)creation.InnerException).Number);
-                    Assert.Contains("LOGIN IW-Master", server.Log);
-                }
-                finally
-                {
-                    ServiceContext.TestContext = null;
-                    SetupParameters.Default = previous;
-                }
+                    SetupParameters previous = SetupParameters.Default;
+                    SetupParameters.Default = SetupParameters.Load(setup);
+                    ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
+                    try
+                    {
+                        // A domain is looked up on the configured servers (IW.GetApplicationDomains in IW-Master, as the
+                        // rule does for a context without a location); creating one first checks its database there
+                        // (SqlHelper.ExistBase). IW-Master and its procedures come from the SQL CLR deploy script, which
+                        // is not in the tree: the server answers that the database cannot be opened (4060).
+                        var lookup = Assert.ThrowsAny<SqlException>(() => DomainSqlHelper.GetApplicationDomain(SqlHelper.GetDataSources(), "IW", "Main", 7));
+                        Assert.Equal(4060, lookup.Number);
+                        BusinessResult br;
+                        var creation = Assert.ThrowsAny<SqlHelperException>(() => DomainSqlHelper.CreateDomainInDataBase(server.DataSource, "IW_Domain7", new ApplicationDescription { ApplicationName = "IW" },
+                            new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", null, new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out br));
+                        Assert.Equal(4060, ((SqlException)creation.InnerException).Number);
+                        Assert.Contains("LOGIN IW-Master", server.Log);
+                    }
+                    finally
+                    {
+                        ServiceContext.TestContext = null;
+                        SetupParameters.Default = previous;
+                    }
+                });
             }
         }
 
