@@ -98,7 +98,7 @@ namespace Stubs.SqlServer
                     {
                         case 0: return null;
                         case 4: return Int() / 10000m;
-                        default: long high = (uint)Int(); long low = (uint)Int(); return ((high << 32) | low) / 10000m;
+                        default: long high = Int(); long low = (uint)Int(); return ((high << 32) | low) / 10000m;
                     }
                 case 0x6A: case 0x6C: // DECIMALN, NUMERICN
                     {
