@@ -182,12 +182,14 @@ namespace Backend.Tests.Services
                 Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
                 Assert.True(br.IsSuccess);
 
+                // The server's informations (its xp_msver rows) are traced by the service.
+                logged = ReadHostErrorLog().Length;
                 service.LogSqlServerInformations();
-                for (int wait = 0; wait < 100 && !server.Log.Contains("XP_msver"); wait++)
+                for (int wait = 0; wait < 100 && !ReadHostErrorLog().Substring(logged).Contains("ProductName: Microsoft SQL Server"); wait++)
                 {
                     Thread.Sleep(100);
                 }
-                Assert.Contains("XP_msver", server.Log);
+                Assert.Contains("ProductName: Microsoft SQL Server", ReadHostErrorLog().Substring(logged));
             }
         }
 
