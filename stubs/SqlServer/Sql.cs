@@ -96,17 +96,26 @@ namespace Stubs.SqlServer
             if (define.Success) { Define(define.Groups["name"].Value, define.Groups["type"].Value.ToUpperInvariant(), text); return none; }
             if (Regex.IsMatch(text, @"xp_instance_regread", I)) return Registry(text, parameters);
             if (Regex.IsMatch(text, @"xp_msver", I)) return MsVer();
+            // IF DB_ID(...) IS [NOT] NULL: the creation or deletion is done only where it is due.
+            bool guarded = Regex.IsMatch(text, @"\bIF\s+DB_ID\s*\(", I);
             if (Regex.IsMatch(text, @"\bCREATE\s+DATABASE\b", I))
             {
                 string database = DatabaseName(text, "CREATE DATABASE", parameters);
-                if (!(_server.Exists(database) && Regex.IsMatch(text, @"^\s*IF\s+DB_ID\s*\(", I))) CreateDatabase(database);
+                if (!(_server.Exists(database) && guarded)) CreateDatabase(database);
                 return none;
             }
-            if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I)) { DropDatabase(DatabaseName(text, "DROP DATABASE", parameters)); return none; }
-            Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
-            if (backup.Success) { Backup(Unquote(backup.Groups["db"].Value), backup.Groups["file"].Value); return none; }
-            Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*N?'(?<file>[^']*)'", I);
-            if (restore.Success) { Restore(Unquote(restore.Groups["db"].Value), restore.Groups["file"].Value); return none; }
+            if (Regex.IsMatch(text, @"\bDROP\s+DATABASE\b", I))
+            {
+                string database = DatabaseName(text, "DROP DATABASE", parameters);
+                if (_server.Exists(database) || !guarded) DropDatabase(database);
+                return none;
+            }
+            string Value(Group g) => g.Value.StartsWith("@") ? parameters.TryGetValue(g.Value, out object v) ? v as string : null : Unquote(g.Value.TrimStart('N').Trim('\''));
+            const string file = @"(?<file>N?'[^']*'|@\w+)";
+            Match backup = Regex.Match(text, $@"\bBACKUP\s+DATABASE\s+(?<db>{Name})\s+TO\s+DISK\s*=\s*{file}", I);
+            if (backup.Success) { Backup(Value(backup.Groups["db"]), Value(backup.Groups["file"])); return none; }
+            Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*{file}", I);
+            if (restore.Success) { Restore(Value(restore.Groups["db"]), Value(restore.Groups["file"])); return none; }
             if (Regex.IsMatch(text, @"\bCREATE\s+SCHEMA\b", I)) return none;
             Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?", I);
             if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'")); return none; }
@@ -278,7 +287,7 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"\bDB_ID\s*" + argument, m =>
             {
                 int index = Array.FindIndex(databases, d => string.Equals(d, m.Groups[1].Success ? Argument(m) : _session.Database, StringComparison.OrdinalIgnoreCase));
-                return index < 0 ? "NULL" : (index + 1).ToString();
+                return index < 0 ? "NULL" : Id(index).ToString();
             }, I);
             text = Regex.Replace(text, @"\bDB_NAME\s*\(\s*\)", Quote(_session.Database), I);
             text = Regex.Replace(text, @"@@VERSION\b", Quote($"Microsoft SQL Server {_server.Version} (SQL Server stand-in on SQLite)"), I);
@@ -286,19 +295,21 @@ namespace Stubs.SqlServer
             text = Regex.Replace(text, @"@@TRANCOUNT\b", _transaction == null ? "0" : "1", I);
             text = Regex.Replace(text, @"(SCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b)", "last_insert_rowid()", I);
             text = Regex.Replace(text, @"@@ROWCOUNT\b", "changes()", I);
-            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {i + 1} AS database_id, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
+            string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {Id(i)} AS database_id, {Id(i)} AS dbid, {Quote(_server.FileOf(d))} AS filename, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
                 + "0 AS is_read_only, 3 AS recovery_model, 'SIMPLE' AS recovery_model_desc, 130 AS compatibility_level, 'Latin1_General_CI_AS' AS collation_name"));
-            text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?sys\]?\s*\.\s*\[?databases\]?|\[?dbo\]?\s*\.\s*\[?sysdatabases\]?|\.\s*\.\s*\[?sysdatabases\]?)", $"({list})", I);
+            text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?(sys|dbo)\]?\s*\.\s*\[?(sys)?databases\]?|\.\s*\[?sysdatabases\]?)", $"({list})", I);
             text = Regex.Replace(text, @"(\[?sys\]?\s*\.\s*)?\[?extended_properties\]?", "(SELECT 0 AS class, 0 AS major_id, 0 AS minor_id, name, value FROM __properties)", I);
             text = Regex.Replace(text, @"\bSET\s+(NOCOUNT|XACT_ABORT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS)\s+(ON|OFF)\s*;?", "", I);
             text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);
             text = Regex.Replace(text, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", I);
             text = Regex.Replace(text, @"(\[dbo\]|\bdbo)\s*\.\s*(?=[\[\w])", "", I);
+            text = Regex.Replace(text, @"\b(?<keyword>FROM|JOIN|INTO|UPDATE|TABLE|REFERENCES)\s+\[?(?<schema>\w+)\]?\s*\.\s*\[?(?<table>\w+)\]?(?!\s*\.)", "${keyword} [${schema}.${table}]", I);
             text = Regex.Replace(text, @"\b(INT|BIGINT)\s+((NOT\s+NULL\s+)?)IDENTITY\s*(\(\s*\d+\s*,\s*\d+\s*\))?", "INTEGER $2", I);
             text = Regex.Replace(text, @"\(\s*MAX\s*\)", "", I);
             text = Regex.Replace(text, @"\bIF\s+OBJECT_ID\s*\(\s*N?'[^']*'(\s*,\s*N?'U')?\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", I);
             text = Regex.Replace(text, @"\bGETDATE\s*\(\s*\)|\bSYSDATETIME\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime')", I);
             text = Regex.Replace(text, @"\bGETUTCDATE\s*\(\s*\)|\bSYSUTCDATETIME\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f', 'now')", I);
+            text = Regex.Replace(text, @"\bOFFSET\s+(?<skip>\d+|@\w+)\s+ROWS?\s+FETCH\s+(NEXT|FIRST)\s+(?<take>\d+|@\w+)\s+ROWS?\s+ONLY", "LIMIT ${take} OFFSET ${skip}", I);
             text = Regex.Replace(text, @"\bISNULL\s*\(", "IFNULL(", I);
             text = Regex.Replace(text, @"\bLEN\s*\(", "LENGTH(", I);
             text = Regex.Replace(text, @"(?<![\w'])N'", "'");
@@ -337,7 +348,8 @@ namespace Stubs.SqlServer
             }
             catch (InvalidOperationException e) when (e.Message.Contains("parameters"))
             {
-                throw new SqlError(137, $"Must declare the scalar variable \"{Regex.Match(e.Message, @"@\w+").Value}\".", 15);
+                string missing = Regex.Matches(text, @"(?<![@\w])@\w+").Select(m => m.Value).FirstOrDefault(n => !parameters.ContainsKey(n) && !parameters.ContainsKey(n.Substring(1)));
+                throw new SqlError(137, $"Must declare the scalar variable \"{missing}\".", 15);
             }
             return outcomes;
         }
@@ -416,6 +428,9 @@ namespace Stubs.SqlServer
             if ((m = Regex.Match(message, @"near ""(?<near>[^""]*)"": syntax error")).Success) return new SqlError(102, $"Incorrect syntax near '{m.Groups["near"].Value}'.", 15);
             return new SqlError(50000, message);
         }
+
+        /// <summary>The id of the i-th database (master first): master is 1, the others come after the system databases (1 to 4).</summary>
+        private static int Id(int index) => index == 0 ? 1 : index + 4;
 
         private static ResultSet Single(string name, ColumnKind kind, object value) =>
             new ResultSet { Names = { name }, Kinds = { kind }, Rows = { new[] { value } } };

@@ -186,12 +186,14 @@ namespace Backend.Tests.Services
                 Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
                 Assert.True(br.IsSuccess);
 
+                // The server's informations (its xp_msver rows) are traced by the service.
+                logged = _host.ReadErrorLog().Length;
                 service.LogSqlServerInformations();
-                for (int wait = 0; wait < 100 && !server.Log.Contains("XP_msver"); wait++)
+                for (int wait = 0; wait < 100 && !_host.ReadErrorLog().Substring(logged).Contains("ProductName: Microsoft SQL Server"); wait++)
                 {
                     Thread.Sleep(100);
                 }
-                Assert.Contains("XP_msver", server.Log);
+                Assert.Contains("ProductName: Microsoft SQL Server", _host.ReadErrorLog().Substring(logged));
             }
         }
 
