@@ -5,6 +5,7 @@ using Lanlavik.Runtime;
 using Lanlavik.ServiceModel.Activation;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Runtime;
+using Lanlavik.ServiceModel.WebApi;
 
 namespace Lanlavik.ServicesHost
 {
@@ -27,6 +28,8 @@ namespace Lanlavik.ServicesHost
             InitializerManager.Initialize();
             ConfigDeployment.DeployServeurConfiguration(SetupParameters.Default.Service.ConfigFilePrefix, binPath, TypeHost.ServicesHostTools);
             ServiceApplicationInitBase.InitServiceApplication(TypeHost.ServicesHostTools);
+            // In debug web mode (/DebugWeb) the web server mounted at start answers its API explorer (api/explore).
+            WebHostManager.IsModeDev = CommandLineHelper.IsDebugWebMode();
 
             using (var serviceHostManager = new ServiceHostManager())
             {

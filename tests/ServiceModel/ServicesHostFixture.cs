@@ -21,13 +21,17 @@ namespace Backend.Tests.ServiceModel
     public sealed class ServicesHostFixture : IDisposable
     {
         private readonly StringBuilder _output = new StringBuilder();
+        private readonly string _arguments;
         private Process _process;
 
-        public ServicesHostFixture()
+        public ServicesHostFixture() : this(string.Empty)
         {
-            // tests/bin/<Configuration>/net48 -> ServicesHost/bin/<Configuration>/net48
-            var testBin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            HostDirectory = Path.GetFullPath(Path.Combine(testBin.FullName, "..", "..", "..", "..", "ServicesHost", "bin", testBin.Parent.Name, testBin.Name));
+        }
+
+        /// <summary>Runs ServicesHost with the given command line (e.g. "/DebugWeb").</summary>
+        internal ServicesHostFixture(string arguments)
+        {
+            _arguments = arguments;
             Start();
             try
             {
@@ -40,7 +44,17 @@ namespace Backend.Tests.ServiceModel
             }
         }
 
-        public string HostDirectory { get; }
+        public string HostDirectory => BuiltHostDirectory;
+
+        internal static string BuiltHostDirectory
+        {
+            get
+            {
+                // tests/bin/<Configuration>/net48 -> ServicesHost/bin/<Configuration>/net48
+                var testBin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+                return Path.GetFullPath(Path.Combine(testBin.FullName, "..", "..", "..", "..", "ServicesHost", "bin", testBin.Parent.Name, testBin.Name));
+            }
+        }
 
         public string Output
         {
@@ -74,7 +88,7 @@ namespace Backend.Tests.ServiceModel
                 _output.Clear();
             }
 
-            var startInfo = new ProcessStartInfo("mono", "ServicesHost.exe")
+            var startInfo = new ProcessStartInfo("mono", ("ServicesHost.exe " + _arguments).TrimEnd())
             {
                 WorkingDirectory = HostDirectory,
                 UseShellExecute = false,

@@ -35,7 +35,13 @@ namespace Lanlavik.ServiceModel.WebApi
 			setupInformation.ShadowCopyFiles = "false";
 
 			// app config gestion
-			string projectAssemblyname = WebApiLoadHelper.ProjectAssemblyName;
+			// Mono shares an assembly loaded from one file by several domains, with the references it resolved in
+			// the first: a scan of Web/Server in this domain would tie the web servers' domain to this domain's
+			// copies of the assemblies that both folders hold. The project assembly is looked for in a domain of its own.
+			var scanAppDomain = AppDomain.CreateDomain(WebConstants.WebServersAppDomainName + " scan", null, setupInformation);
+			scanAppDomain.DoCallBack(ScanDirectoryForProjectAssemblyName);
+			string projectAssemblyname = (string)scanAppDomain.GetData("WebApiLoadHelper.ProjectAssemblyName");
+			AppDomain.Unload(scanAppDomain);
             if (!string.IsNullOrEmpty(projectAssemblyname))
 			{
 				string filename = projectAssemblyname + ".dll.config";
@@ -59,6 +65,11 @@ namespace Lanlavik.ServiceModel.WebApi
 			ServerUrl = webApiServers.GetServerUrl();
 
 			return webApiServers.Start();
+		}
+
+		private static void ScanDirectoryForProjectAssemblyName()
+		{
+			AppDomain.CurrentDomain.SetData("WebApiLoadHelper.ProjectAssemblyName", WebApiLoadHelper.ProjectAssemblyName);
 		}
 
 		private static void ScanDirectoryForWebApiHost()
