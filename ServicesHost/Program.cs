@@ -6,6 +6,7 @@ using Lanlavik.ServiceModel.Activation;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Runtime;
 using Lanlavik.UpdaterService;
+using Lanlavik.ServiceModel.WebApi;
 
 namespace Lanlavik.ServicesHost
 {
@@ -28,6 +29,8 @@ namespace Lanlavik.ServicesHost
             InitializerManager.Initialize();
             ConfigDeployment.DeployServeurConfiguration(SetupParameters.Default.Service.ConfigFilePrefix, binPath, TypeHost.ServicesHostTools);
             ServiceApplicationInitBase.InitServiceApplication(TypeHost.ServicesHostTools);
+            // In debug web mode (/DebugWeb) the web server mounted at start answers its API explorer (api/explore).
+            WebHostManager.IsModeDev = CommandLineHelper.IsDebugWebMode();
 
             using (var serviceHostManager = new ServiceHostManager())
             {
