@@ -123,6 +123,7 @@ namespace Lanlavik.ServiceModel
 
     /// <summary>The service that each host exposes to other applications.</summary>
     [ServiceContract]
+    [StandardFaults]
     public interface IExternalServiceManagerV1
     {
         [OperationContract]

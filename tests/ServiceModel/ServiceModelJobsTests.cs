@@ -47,21 +47,32 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J2_A_client_opens_tests_and_closes_a_service_through_the_service_manager()
+        public void J2_A_call_to_a_closed_on_demand_service_opens_it_through_the_service_manager_which_closes_it_when_idle()
         {
             string address = ServicesHostFixture.ExternalServiceManagerAddress;
-            using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
             using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.HostManagerName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
             {
                 IServiceManager serviceManager = factory.CreateChannel();
-                applicationHost.OpenService(address);
+                // Another test's one-way close of the service may still be on its way.
+                WaitWhileOpen(serviceManager, address, TimeSpan.FromSeconds(10));
+                Assert.False(serviceManager.IsOpenService(address));
+
+                Assert.True(ServiceProviderHelper<IExternalServiceManagerV1>.Instance.GetApplicationHostInfos().IsSuccess);
                 Assert.True(serviceManager.IsOpenService(address));
 
-                applicationHost.CheckService(address);
-                applicationHost.CloseService(address);
-                applicationHost.CloseService(address);
-                _host.WaitFor("Closed service Lanlavik.ServiceModel.ExternalServiceManagerV1", TimeSpan.FromSeconds(30));
+                // The host closes it once it has been open twice its binding's send timeout (1 min), at its next check (30 s).
+                WaitWhileOpen(serviceManager, address, TimeSpan.FromSeconds(200));
                 Assert.False(serviceManager.IsOpenService(address));
+                Assert.Contains("CheckService : ExternalServiceManagerV1", _host.Output);
+            }
+        }
+
+        private static void WaitWhileOpen(IServiceManager serviceManager, string address, TimeSpan timeout)
+        {
+            var deadline = DateTime.UtcNow + timeout;
+            while (serviceManager.IsOpenService(address) && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(1000);
             }
         }
 
@@ -81,6 +92,10 @@ namespace Backend.Tests.ServiceModel
                 var addresses = proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.Local);
                 Assert.Equal(10001, addresses.ErrorId);
                 Assert.Null(addresses.Value);
+
+                // No SQL Server here: the service's fault reaches the client as its ApplicationFault.
+                var fault = Assert.IsType<FaultException<ApplicationFault>>(Record.Exception(() => proxy.GetDataBaseContextList()));
+                Assert.Equal("SqlHelperException", fault.Detail.OrigineExceptionType);
 
                 // J4: the client endpoint's encoder is the GZip one of the binding configuration.
                 string endpointName = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values

@@ -398,8 +398,8 @@ namespace Lanlavik.ServiceModel.Activation
         private static bool IsErrorOpeningNetworkServices(Exception e)
         {
             // A network error is a CommunicationException wrapping a SocketException, or an
-            // AddressAlreadyInUseException itself.
-            return e is CommunicationException && (e.InnerException is SocketException || e is AddressAlreadyInUseException);
+            // AddressAlreadyInUseException itself; Mono's HTTP listener raises a busy port as a bare SocketException.
+            return e is CommunicationException && (e.InnerException is SocketException || e is AddressAlreadyInUseException) || e is SocketException;
         }
 
         private Tuple<bool, CustomServiceHost> RetryWithoutNetTcpHost(CustomServiceHost serviceHost, int nbRetry, Exception e, Func<CustomServiceHost, CustomServiceHost> buildServiceHost)
@@ -547,10 +547,10 @@ namespace Lanlavik.ServiceModel.Activation
         /// </summary>
         public void CheckServiceHosts()
         {
-            foreach (var serviceHost in _serviceHostCollection.Values)
+            // Every idle host is looked at, over a copy since closing changes the dictionary: a
+            // persistent host is idle as well but InternalCloseService keeps it open.
+            foreach (var serviceHost in _serviceHostCollection.Values.ToList())
             {
-                // At most one service is closed per call (break after the first), which also
-                // avoids changing the dictionary while iterating it.
                 if (serviceHost.CanClose)
                 {
                     var serviceName = serviceHost.Description.Name ?? string.Empty;
@@ -559,7 +559,6 @@ namespace Lanlavik.ServiceModel.Activation
                     // InternalCloseService then removes the host from the dictionary.
                     String address = serviceHost.Description.Endpoints[0].Address.ToString();
                     InternalCloseService(_servicesConfiguration.FindService(address));
-                    break;
                 }
             }
         }

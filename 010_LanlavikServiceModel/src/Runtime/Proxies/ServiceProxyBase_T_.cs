@@ -265,8 +265,10 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
             }
 
             //gestion plus fine des exceptions
+            // Mono answers a call to a closed http endpoint with a WebException (400 or 404)
+            // where .NET raises EndpointNotFoundException.
             if (_applicationHost != null && !_needServiceManager &&
-                (ex is EndpointNotFoundException || ex is ServerTooBusyException))
+                (ex is EndpointNotFoundException || ex is ServerTooBusyException || ex is WebException))
             {
                 try
                 {
