@@ -34,6 +34,8 @@ namespace Lanlavik.ServicesHost
                 serviceHostManager.OpenedService += (sender, e) => Console.WriteLine("Opened service {0}", e.ServiceParameter.ImplementationType);
                 serviceHostManager.ClosedService += (sender, e) => Console.WriteLine("Closed service {0}", e.ServiceParameter.ImplementationType);
                 serviceHostManager.LoadConfiguration(binPath);
+                // Beside the services, which hold the port by now.
+                var singleChannelServer = new SingleChannelServer();
                 Console.WriteLine("ServicesHost started.");
 
                 // Idle on-demand services are closed by CheckServiceHosts while the host serves.
@@ -41,6 +43,8 @@ namespace Lanlavik.ServicesHost
                 {
                     serviceHostManager.CheckServiceHosts();
                 }
+
+                singleChannelServer.Dispose();
             }
 
             ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostTools);

@@ -112,48 +112,15 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J5_A_single_channel_call_goes_over_http_and_is_resolved_by_the_server_side()
+        public void J5_A_single_channel_call_goes_over_http_and_is_resolved_by_the_services_host()
         {
-            // The single-channel controller of the server (an ASP.NET Core controller) is not in the
-            // tree: this listener stands for it and hands each request to SingleChannelCallResolver.
-            const string address = "http://127.0.0.1:8736/ServicesHost_1.0_WebCore/api/singleChannel";
-            var serializer = new SingleChannelSerializerWithDataContractsSerializer();
-            EventHandler<ServiceProxyBaseInnerResolutionEventArgs> resolve = (sender, e) => e.InnerInstance = new ExternalServiceManagerV1();
-            var overload = new SingleChannelOverloadContractAddress(typeof(IExternalServiceManagerV1).FullName, address);
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:8736/ServicesHost_1.0_WebCore/");
-                listener.Start();
-                var server = Task.Run(() =>
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    string request = (string)JsonConvert.DeserializeObject(new StreamReader(context.Request.InputStream).ReadToEnd());
-                    string response = Lanlavik.ServiceModel.SingleChannel.SingleChannelCallResolver.Resolve(
-                        request, serializer, new ServiceResolverByEvent(), null, null, context.Request.Headers["Authorization"]);
-                    byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(response));
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                });
+            // With the shipped configuration the caller posts to http://127.0.0.1:8731/ServicesHost_1.0_WebCore/api/singleChannel.
+            var caller = new SingleChannelCaller(new HttpSingleChannelCaller(), new SingleChannelSerializerWithDataContractsSerializer(), TokensContextAccessor.Instance);
+            SingleChannelCallResponse response = caller.Call(ServiceProvider.Instance, typeof(IExternalServiceManagerV1),
+                nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0], new ClientContextBase()).Result;
 
-                ServiceResolverByEvent.NeedResolveInterface += resolve;
-                ServiceProvider.Instance.RegisterManagementEvents(overload);
-                try
-                {
-                    var caller = new SingleChannelCaller(new HttpSingleChannelCaller(), serializer, TokensContextAccessor.Instance);
-                    SingleChannelCallResponse response = caller.Call(ServiceProvider.Instance, typeof(IExternalServiceManagerV1),
-                        nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0], new ClientContextBase()).Result;
-                    server.Wait();
-
-                    Assert.Null(response.Error);
-                    Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
-                }
-                finally
-                {
-                    ServiceProvider.Instance.UnRegisterManagementEvents(overload);
-                    ServiceResolverByEvent.NeedResolveInterface -= resolve;
-                }
-            }
+            Assert.Null(response.Error);
+            Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
         }
 
         [Fact]
