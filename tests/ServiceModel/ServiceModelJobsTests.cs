@@ -135,31 +135,62 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J7_Under_IIS_the_service_manager_host_serves_the_IIS_service_manager()
+        public void J7_Under_IIS_a_client_reaches_the_IIS_service_manager_and_the_services_it_activates()
         {
-            // An IIS application has a services folder of its own: so has the test, and the host configuration
-            // that other tests have deployed for ServicesHost stays out of its way.
-            string folder = Path.Combine(Path.GetTempPath(), "iis-app-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "setup.xml"), "<SetupParameters><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></SetupParameters>");
-            SetupParameters hostSetup = SetupParameters.Default;
-            SetupParameters.Default = SetupParameters.Load(Path.Combine(folder, "setup.xml"));
+            // IIS is not here: the test plays its part, on the services host's addresses (the host stands down meanwhile).
+            Uri managerAddress = ServicesHostFixture.ClientConfiguration.HostManagerByNameCollection[ServicesHostFixture.HostManagerName].Address;
+            string address = ServicesHostFixture.ExternalServiceManagerAddress;
+            _host.Stop();
+            ServiceHostBase managerHost = null, serviceHost = null;
             try
             {
-                ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
-                // IisServiceManagerHostFactory is a System.ServiceModel.Activation ServiceHostFactory; IIS calls it
-                // through its base, ServiceHostFactoryBase.
-                var factory = (System.ServiceModel.Activation.ServiceHostFactoryBase)Activator.CreateInstance(
-                    typeof(ServiceManagerIIS).Assembly.GetType("Lanlavik.ServiceModel.Activation.IisServiceManagerHostFactory"));
-                ServiceHostBase host = factory.CreateServiceHost(string.Empty, new Uri[0]);
+                // An IIS application has a services folder of its own: so has the test, and the host configuration
+                // that other tests have deployed for ServicesHost stays out of its way.
+                string folder = Path.Combine(Path.GetTempPath(), "iis-app-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "setup.xml"), "<SetupParameters><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></SetupParameters>");
+                SetupParameters hostSetup = SetupParameters.Default;
+                SetupParameters.Default = SetupParameters.Load(Path.Combine(folder, "setup.xml"));
+                try
+                {
+                    ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
+                    // A request to a .svc address makes IIS call the factory that the .svc names with that address.
+                    managerHost = new IisServiceManagerHostFactory().CreateServiceHost(ConstClass.ServiceManagerImplementationIIS, new[] { managerAddress });
+                    serviceHost = new IisFactory().CreateServiceHost(typeof(ExternalServiceManagerV1), new Uri(address));
+                }
+                finally
+                {
+                    SetupParameters.Default = hostSetup;
+                }
 
-                Assert.IsType<ServiceManagerIIS>(((ServiceHost)host).SingletonInstance);
-                Assert.Contains(host.Description.Endpoints, endpoint => endpoint.Contract.ContractType == typeof(IServiceManager));
-                Assert.True(((IServiceManager)((ServiceHost)host).SingletonInstance).IsOpenService("http://127.0.0.1/any.svc"));
+                managerHost.Open();
+                serviceHost.Open();
+                using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.HostManagerName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
+                {
+                    IServiceManager serviceManager = factory.CreateChannel();
+                    Assert.True(serviceManager.IsOpenService(address));
+                    Assert.Equal("ServicesHost", ServiceProviderHelper<IExternalServiceManagerV1>.Instance.GetApplicationHostInfos().Value.ApplicationName);
+
+                    serviceManager.CloseService(address);
+                    WaitWhileOpen(serviceManager, address, TimeSpan.FromSeconds(10));
+                    Assert.Equal(CommunicationState.Closed, serviceHost.State);
+                    Assert.False(serviceManager.IsOpenService(address));
+                }
             }
             finally
             {
-                SetupParameters.Default = hostSetup;
+                managerHost?.Abort();
+                serviceHost?.Abort();
+                _host.Start();
+            }
+        }
+
+        /// <summary>IIS's call of the factory: Mono's ServiceHostFactory does not find the service type by its name.</summary>
+        private sealed class IisFactory : IisHostFactory
+        {
+            public ServiceHost CreateServiceHost(Type serviceType, Uri baseAddress)
+            {
+                return CreateServiceHost(serviceType, new[] { baseAddress });
             }
         }
     }

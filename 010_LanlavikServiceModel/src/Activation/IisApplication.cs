@@ -17,6 +17,7 @@ namespace Lanlavik.ServiceModel.Activation
     public class IisApplication : System.Web.HttpApplication
     {
         const string _svcModel = "<%@ ServiceHost Factory=\"Lanlavik.ServiceModel.Activation.IisHostFactory\" Service=\"{0}\"%>";
+        const string _svcModelServiceManager = "<%@ ServiceHost Factory=\"Lanlavik.ServiceModel.Activation.IisServiceManagerHostFactory\" Service=\"{0}\"%>";
 
         #region Other function
 
@@ -94,7 +95,8 @@ namespace Lanlavik.ServiceModel.Activation
         {
             Directory.CreateDirectory(Path.GetDirectoryName(fileName));
             StreamWriter streamWriter = File.CreateText(fileName);
-            streamWriter.WriteLine(_svcModel, implementationClass);
+            // The service manager's host serves the one service manager instance of its factory.
+            streamWriter.WriteLine(implementationClass == ConstClass.ServiceManagerImplementationIIS ? _svcModelServiceManager : _svcModel, implementationClass);
             streamWriter.Flush();
             streamWriter.Close();
         }

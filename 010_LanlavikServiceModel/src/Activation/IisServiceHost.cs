@@ -8,6 +8,9 @@ namespace Lanlavik.ServiceModel.Activation
     /// </summary>
     internal class IisServiceHost : CustomServiceHost
     {
-        public IisServiceHost(Type t, Uri[] baseAddresses) : base(t, baseAddresses) { }
+        public IisServiceHost(Type t, Uri[] baseAddresses) : base(t, baseAddresses)
+        {
+            ServiceManagerIIS.AddActivatedHost(this);
+        }
     }
 }
