@@ -33,7 +33,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly()
+        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly_and_waits_for_a_busy_port()
         {
             Assert.Contains("Les services sont ouverts.", _host.Output);
             Assert.Contains("Opened service Lanlavik.UpdaterService.DeploymentService", _host.Output);
@@ -43,7 +43,19 @@ namespace Backend.Tests.ServiceModel
             _host.Stop();
             Assert.Contains("ServicesHost stopped.", _host.Output);
             Assert.Equal(0, _host.ExitCode);
+
+            // Started while another program holds its port, it retries until the port is free.
+            var busy = new System.Net.Sockets.TcpListener(IPAddress.Loopback, new Uri(ServicesHostFixture.ExternalServiceManagerAddress).Port);
+            busy.Start();
+            var release = Task.Run(() =>
+            {
+                SpinWait.SpinUntil(() => _host.Output.Contains("Une nouvelle tentative va être effectuée"), TimeSpan.FromSeconds(60));
+                busy.Stop();
+            });
             _host.Start();
+            release.Wait();
+            Assert.Contains("Address already in use", _host.Output);
+            Assert.Contains("Les services sont ouvert après plusieurs tentatives.", _host.Output);
         }
 
         [Fact]
