@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanlavik.Configuration;
@@ -16,7 +15,6 @@ using Lanlavik.ServiceModel.Configuration.Internal;
 using Lanlavik.ServiceModel.Runtime.Proxies;
 using Lanlavik.ServiceModel.Security;
 using Lanlavik.ServiceModel.Serialization;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Backend.Tests.ServiceModel
@@ -197,7 +195,7 @@ namespace Backend.Tests.ServiceModel
             }
         }
 
-        /// <summary>IIS's call of the factory: Mono's ServiceHostFactory does not find the service type by its name.</summary>
+        /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
         private sealed class IisFactory : IisHostFactory
         {
             public ServiceHost CreateServiceHost(Type serviceType, Uri baseAddress)
