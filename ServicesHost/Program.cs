@@ -40,6 +40,8 @@ namespace Lanlavik.ServicesHost
                 // The updater service's update manager starts with it and stops with the host.
                 serviceHostManager.OpenedService += (sender, e) => { if (e.ServiceParameter.ImplementationType == typeof(DeploymentService).FullName) DeploymentService.StartUpdateManager(); };
                 serviceHostManager.LoadConfiguration(binPath);
+                // Beside the services, which hold the port by now.
+                var singleChannelServer = new SingleChannelServer();
                 Console.WriteLine("ServicesHost started.");
 
                 // Idle on-demand services are closed by CheckServiceHosts while the host serves.
@@ -47,6 +49,8 @@ namespace Lanlavik.ServicesHost
                 {
                     serviceHostManager.CheckServiceHosts();
                 }
+
+                singleChannelServer.Dispose();
             }
 
             DeploymentService.StopUpdateManager();

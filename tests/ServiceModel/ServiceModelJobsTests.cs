@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanlavik.Configuration;
@@ -16,7 +15,6 @@ using Lanlavik.ServiceModel.Configuration.Internal;
 using Lanlavik.ServiceModel.Runtime.Proxies;
 using Lanlavik.ServiceModel.Security;
 using Lanlavik.ServiceModel.Serialization;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Backend.Tests.ServiceModel
@@ -33,7 +31,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly()
+        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly_and_waits_for_a_busy_port()
         {
             Assert.Contains("Les services sont ouverts.", _host.Output);
             Assert.Contains("Opened service Lanlavik.UpdaterService.DeploymentService", _host.Output);
@@ -43,25 +41,48 @@ namespace Backend.Tests.ServiceModel
             _host.Stop();
             Assert.Contains("ServicesHost stopped.", _host.Output);
             Assert.Equal(0, _host.ExitCode);
+
+            // Started while another program holds its port, it retries until the port is free.
+            var busy = new System.Net.Sockets.TcpListener(IPAddress.Loopback, new Uri(ServicesHostFixture.ExternalServiceManagerAddress).Port);
+            busy.Start();
+            var release = Task.Run(() =>
+            {
+                SpinWait.SpinUntil(() => _host.Output.Contains("Une nouvelle tentative va être effectuée"), TimeSpan.FromSeconds(60));
+                busy.Stop();
+            });
             _host.Start();
+            release.Wait();
+            Assert.Contains("Address already in use", _host.Output);
+            Assert.Contains("Les services sont ouvert après plusieurs tentatives.", _host.Output);
         }
 
         [Fact]
-        public void J2_A_client_opens_tests_and_closes_a_service_through_the_service_manager()
+        public void J2_A_call_to_a_closed_on_demand_service_opens_it_through_the_service_manager_which_closes_it_when_idle()
         {
             string address = ServicesHostFixture.ExternalServiceManagerAddress;
-            using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
             using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.HostManagerName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
             {
                 IServiceManager serviceManager = factory.CreateChannel();
-                applicationHost.OpenService(address);
+                // Another test's one-way close of the service may still be on its way.
+                WaitWhileOpen(serviceManager, address, TimeSpan.FromSeconds(10));
+                Assert.False(serviceManager.IsOpenService(address));
+
+                Assert.True(ServiceProviderHelper<IExternalServiceManagerV1>.Instance.GetApplicationHostInfos().IsSuccess);
                 Assert.True(serviceManager.IsOpenService(address));
 
-                applicationHost.CheckService(address);
-                applicationHost.CloseService(address);
-                applicationHost.CloseService(address);
-                _host.WaitFor("Closed service Lanlavik.ServiceModel.ExternalServiceManagerV1", TimeSpan.FromSeconds(30));
+                // The host closes it once it has been open twice its binding's send timeout (1 min), at its next check (30 s).
+                WaitWhileOpen(serviceManager, address, TimeSpan.FromSeconds(200));
                 Assert.False(serviceManager.IsOpenService(address));
+                Assert.Contains("CheckService : ExternalServiceManagerV1", _host.Output);
+            }
+        }
+
+        private static void WaitWhileOpen(IServiceManager serviceManager, string address, TimeSpan timeout)
+        {
+            var deadline = DateTime.UtcNow + timeout;
+            while (serviceManager.IsOpenService(address) && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(1000);
             }
         }
 
@@ -82,6 +103,10 @@ namespace Backend.Tests.ServiceModel
                 Assert.Equal(10001, addresses.ErrorId);
                 Assert.Null(addresses.Value);
 
+                // No SQL Server here: the service's fault reaches the client as its ApplicationFault.
+                var fault = Assert.IsType<FaultException<ApplicationFault>>(Record.Exception(() => proxy.GetDataBaseContextList()));
+                Assert.Equal("SqlHelperException", fault.Detail.OrigineExceptionType);
+
                 // J4: the client endpoint's encoder is the GZip one of the binding configuration.
                 string endpointName = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
                     .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IExternalServiceManagerV1).FullName).EndpointElement.Name;
@@ -97,48 +122,15 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J5_A_single_channel_call_goes_over_http_and_is_resolved_by_the_server_side()
+        public void J5_A_single_channel_call_goes_over_http_and_is_resolved_by_the_services_host()
         {
-            // The single-channel controller of the server (an ASP.NET Core controller) is not in the
-            // tree: this listener stands for it and hands each request to SingleChannelCallResolver.
-            const string address = "http://127.0.0.1:8736/ServicesHost_1.0_WebCore/api/singleChannel";
-            var serializer = new SingleChannelSerializerWithDataContractsSerializer();
-            EventHandler<ServiceProxyBaseInnerResolutionEventArgs> resolve = (sender, e) => e.InnerInstance = new ExternalServiceManagerV1();
-            var overload = new SingleChannelOverloadContractAddress(typeof(IExternalServiceManagerV1).FullName, address);
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:8736/ServicesHost_1.0_WebCore/");
-                listener.Start();
-                var server = Task.Run(() =>
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    string request = (string)JsonConvert.DeserializeObject(new StreamReader(context.Request.InputStream).ReadToEnd());
-                    string response = Lanlavik.ServiceModel.SingleChannel.SingleChannelCallResolver.Resolve(
-                        request, serializer, new ServiceResolverByEvent(), null, null, context.Request.Headers["Authorization"]);
-                    byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(response));
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                });
+            // With the shipped configuration the caller posts to http://127.0.0.1:8731/ServicesHost_1.0_WebCore/api/singleChannel.
+            var caller = new SingleChannelCaller(new HttpSingleChannelCaller(), new SingleChannelSerializerWithDataContractsSerializer(), TokensContextAccessor.Instance);
+            SingleChannelCallResponse response = caller.Call(ServiceProvider.Instance, typeof(IExternalServiceManagerV1),
+                nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0], new ClientContextBase()).Result;
 
-                ServiceResolverByEvent.NeedResolveInterface += resolve;
-                ServiceProvider.Instance.RegisterManagementEvents(overload);
-                try
-                {
-                    var caller = new SingleChannelCaller(new HttpSingleChannelCaller(), serializer, TokensContextAccessor.Instance);
-                    SingleChannelCallResponse response = caller.Call(ServiceProvider.Instance, typeof(IExternalServiceManagerV1),
-                        nameof(IExternalServiceManagerV1.GetApplicationHostInfos), new SingleChannelCallParameter[0], new ClientContextBase()).Result;
-                    server.Wait();
-
-                    Assert.Null(response.Error);
-                    Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
-                }
-                finally
-                {
-                    ServiceProvider.Instance.UnRegisterManagementEvents(overload);
-                    ServiceResolverByEvent.NeedResolveInterface -= resolve;
-                }
-            }
+            Assert.Null(response.Error);
+            Assert.Equal("ServicesHost", ((Lanlavik.Data.SimpleBusinessResult<ServiceApplicationDescriptionV1>)response.Response).Value.ApplicationName);
         }
 
         [Fact]
@@ -153,31 +145,62 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J7_Under_IIS_the_service_manager_host_serves_the_IIS_service_manager()
+        public void J7_Under_IIS_a_client_reaches_the_IIS_service_manager_and_the_services_it_activates()
         {
-            // An IIS application has a services folder of its own: so has the test, and the host configuration
-            // that other tests have deployed for ServicesHost stays out of its way.
-            string folder = Path.Combine(Path.GetTempPath(), "iis-app-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "setup.xml"), "<SetupParameters><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></SetupParameters>");
-            SetupParameters hostSetup = SetupParameters.Default;
-            SetupParameters.Default = SetupParameters.Load(Path.Combine(folder, "setup.xml"));
+            // IIS is not here: the test plays its part, on the services host's addresses (the host stands down meanwhile).
+            Uri managerAddress = ServicesHostFixture.ClientConfiguration.HostManagerByNameCollection[ServicesHostFixture.HostManagerName].Address;
+            string address = ServicesHostFixture.ExternalServiceManagerAddress;
+            _host.Stop();
+            ServiceHostBase managerHost = null, serviceHost = null;
             try
             {
-                ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
-                // IisServiceManagerHostFactory is a System.ServiceModel.Activation ServiceHostFactory; IIS calls it
-                // through its base, ServiceHostFactoryBase.
-                var factory = (System.ServiceModel.Activation.ServiceHostFactoryBase)Activator.CreateInstance(
-                    typeof(ServiceManagerIIS).Assembly.GetType("Lanlavik.ServiceModel.Activation.IisServiceManagerHostFactory"));
-                ServiceHostBase host = factory.CreateServiceHost(string.Empty, new Uri[0]);
+                // An IIS application has a services folder of its own: so has the test, and the host configuration
+                // that other tests have deployed for ServicesHost stays out of its way.
+                string folder = Path.Combine(Path.GetTempPath(), "iis-app-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "setup.xml"), "<SetupParameters><Service><add key=\"ServicesParamsDirectoryPath\" value=\"" + folder + "\" /></Service></SetupParameters>");
+                SetupParameters hostSetup = SetupParameters.Default;
+                SetupParameters.Default = SetupParameters.Load(Path.Combine(folder, "setup.xml"));
+                try
+                {
+                    ConfigDeployment.DeployServeurConfiguration("ServicesHost", _host.HostDirectory, TypeHost.ServicesHostIIS);
+                    // A request to a .svc address makes IIS call the factory that the .svc names with that address.
+                    managerHost = new IisServiceManagerHostFactory().CreateServiceHost(ConstClass.ServiceManagerImplementationIIS, new[] { managerAddress });
+                    serviceHost = new IisFactory().CreateServiceHost(typeof(ExternalServiceManagerV1), new Uri(address));
+                }
+                finally
+                {
+                    SetupParameters.Default = hostSetup;
+                }
 
-                Assert.IsType<ServiceManagerIIS>(((ServiceHost)host).SingletonInstance);
-                Assert.Contains(host.Description.Endpoints, endpoint => endpoint.Contract.ContractType == typeof(IServiceManager));
-                Assert.True(((IServiceManager)((ServiceHost)host).SingletonInstance).IsOpenService("http://127.0.0.1/any.svc"));
+                managerHost.Open();
+                serviceHost.Open();
+                using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.HostManagerName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
+                {
+                    IServiceManager serviceManager = factory.CreateChannel();
+                    Assert.True(serviceManager.IsOpenService(address));
+                    Assert.Equal("ServicesHost", ServiceProviderHelper<IExternalServiceManagerV1>.Instance.GetApplicationHostInfos().Value.ApplicationName);
+
+                    serviceManager.CloseService(address);
+                    WaitWhileOpen(serviceManager, address, TimeSpan.FromSeconds(10));
+                    Assert.Equal(CommunicationState.Closed, serviceHost.State);
+                    Assert.False(serviceManager.IsOpenService(address));
+                }
             }
             finally
             {
-                SetupParameters.Default = hostSetup;
+                managerHost?.Abort();
+                serviceHost?.Abort();
+                _host.Start();
+            }
+        }
+
+        /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
+        private sealed class IisFactory : IisHostFactory
+        {
+            public ServiceHost CreateServiceHost(Type serviceType, Uri baseAddress)
+            {
+                return CreateServiceHost(serviceType, new[] { baseAddress });
             }
         }
     }
