@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanlavik.Configuration;
+using Lanlavik.Deployment;
 using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.Activation;
 using Lanlavik.ServiceModel.Compression;
@@ -66,7 +67,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J3_J4_A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder_and_its_fault_comes_back_as_a_business_result()
+        public void J3_J4_A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder()
         {
             using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
             {
@@ -78,10 +79,6 @@ namespace Backend.Tests.ServiceModel
                 Assert.True(infos.IsSuccess);
                 Assert.Equal("ServicesHost", infos.Value.ApplicationName);
 
-                var addresses = proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.Local);
-                Assert.Equal(10001, addresses.ErrorId);
-                Assert.Null(addresses.Value);
-
                 // J4: the client endpoint's encoder is the GZip one of the binding configuration.
                 string endpointName = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
                     .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IExternalServiceManagerV1).FullName).EndpointElement.Name;
@@ -92,6 +89,56 @@ namespace Backend.Tests.ServiceModel
                     Assert.Equal("application/x-gzip", encoder.CreateMessageEncoderFactory().Encoder.ContentType);
                 }
 
+                applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
+            }
+        }
+
+        [Fact]
+        public void J3_J7_ServicesHost_registers_with_the_application_directory_where_it_finds_another_application_for_its_clients()
+        {
+            // A second ServicesHost, of another application: the same program with that application's configuration.
+            string otherDirectory = Path.Combine(Path.GetTempPath(), "other-host-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(otherDirectory);
+            foreach (string file in Directory.GetFiles(_host.HostDirectory))
+            {
+                File.Copy(file, Path.Combine(otherDirectory, Path.GetFileName(file)), true);
+            }
+            foreach (string file in Directory.GetFiles(Path.Combine(_host.HostDirectory, "..", "..", "..", "OtherApplication")))
+            {
+                File.Copy(file, Path.Combine(otherDirectory, Path.GetFileName(file)), true);
+            }
+
+            using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
+            {
+                applicationHost.OpenService(ServicesHostFixture.ExternalServiceManagerAddress);
+                IExternalServiceManagerV1 proxy = ServiceProviderHelper<IExternalServiceManagerV1>.Instance;
+                Assert.Contains(proxy.GetLocalCartography().Value.ServiceHostApplications,
+                    host => host.ApplicationName == "ServicesHost" && host.PointsOfAccess.Single().Address == ServicesHostFixture.ExternalServiceManagerAddress);
+
+                using (var other = new ServicesHostFixture(otherDirectory))
+                {
+                    var addresses = proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.FAH);
+                    for (int wait = 0; addresses.Value.Count == 0 && wait < 100; wait++)
+                    {
+                        Thread.Sleep(300);
+                        addresses = proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.FAH);
+                    }
+                    string otherManager = Assert.Single(addresses.Value);
+                    Assert.StartsWith("http://127.0.0.1:8741/OtherApplication_1.0/", otherManager);
+
+                    // The client configuration's group for the other application (requestAppDirectory) takes its address from there.
+                    using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))
+                    {
+                        var settings = client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory);
+                        Assert.True(settings.IsSuccess, settings.ErrorMessage);
+                        Uri address = ((WcfClientConfiguration)client.ClientConfiguration[ProtocolType.WCF]).EndPointCollection.Values
+                            .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IDeploymentServiceV2).FullName).EndpointElement.Address;
+                        Assert.Equal(8741, address.Port);
+                    }
+                }
+
+                // Stopped, the other host has unregistered itself.
+                Assert.Empty(proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.FAH).Value);
                 applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
             }
         }

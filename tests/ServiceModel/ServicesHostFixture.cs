@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using Lanlavik.Configuration;
 using Lanlavik.ServiceModel;
+using Lanlavik.ServiceModel.ApplicationDirectory;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Configuration.Internal;
 using Lanlavik.ServiceModel.Runtime;
@@ -21,6 +22,7 @@ namespace Backend.Tests.ServiceModel
     public sealed class ServicesHostFixture : IDisposable
     {
         private readonly StringBuilder _output = new StringBuilder();
+        private readonly IDisposable _applicationDirectory;
         private Process _process;
 
         public ServicesHostFixture()
@@ -28,16 +30,26 @@ namespace Backend.Tests.ServiceModel
             // tests/bin/<Configuration>/net48 -> ServicesHost/bin/<Configuration>/net48
             var testBin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             HostDirectory = Path.GetFullPath(Path.Combine(testBin.FullName, "..", "..", "..", "..", "ServicesHost", "bin", testBin.Parent.Name, testBin.Name));
-            Start();
+            InitializeClient();
+            // The application directory that the shipped configuration names (stubs/ApplicationDirectory):
+            // ServicesHost registers with it at start.
+            _applicationDirectory = Stubs.ApplicationDirectory.ApplicationDirectory.Start(EndpointAddress<IApplicationDirectoryServiceV1>());
             try
             {
-                InitializeClient();
+                Start();
             }
             catch
             {
-                Stop();
+                Dispose();
                 throw;
             }
+        }
+
+        /// <summary>Another ServicesHost, run from the folder given (no client set-up).</summary>
+        internal ServicesHostFixture(string hostDirectory)
+        {
+            HostDirectory = hostDirectory;
+            Start();
         }
 
         public string HostDirectory { get; }
@@ -197,6 +209,7 @@ namespace Backend.Tests.ServiceModel
         public void Dispose()
         {
             Stop();
+            _applicationDirectory?.Dispose();
         }
     }
 

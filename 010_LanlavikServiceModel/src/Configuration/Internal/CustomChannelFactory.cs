@@ -32,14 +32,16 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
         protected override void ApplyConfiguration(string configurationName)
         {
             ServiceModelSectionGroup sectionGroup = ClientConfigurationSectionCache.GetServiceModelSectionGroup(_wcfFileConfig);
-            // A service manager endpoint is not in the file: the client configuration derives it
-            // from the base address of the services' endpoints.
-            ChannelEndpointElement endpointElement = ClientConfigurationSectionCache.GetClientSection(_wcfFileConfig).Endpoints
-                .OfType<ChannelEndpointElement>()
-                .Concat(new[] { ProtocolType.WCF, ProtocolType.WCFStandard }
-                    .Select(protocolType => _serviceProvider?.ClientConfiguration?[protocolType] as WcfClientConfiguration)
-                    .Where(clientConfiguration => clientConfiguration != null)
-                    .SelectMany(clientConfiguration => clientConfiguration.HostManagerByNameCollection.Values))
+            // The client configuration's own endpoints come first: they carry the addresses set at
+            // run time (overloads, addresses found through the application directory). A service
+            // manager endpoint is not in the file: the client configuration derives it from the base
+            // address of the services' endpoints.
+            ChannelEndpointElement endpointElement = new[] { ProtocolType.WCF, ProtocolType.WCFStandard }
+                .Select(protocolType => _serviceProvider?.ClientConfiguration?[protocolType] as WcfClientConfiguration)
+                .Where(clientConfiguration => clientConfiguration != null)
+                .SelectMany(clientConfiguration => clientConfiguration.EndPointCollection.Values.Select(endPoint => endPoint.EndpointElement)
+                    .Concat(clientConfiguration.HostManagerByNameCollection.Values))
+                .Concat(ClientConfigurationSectionCache.GetClientSection(_wcfFileConfig).Endpoints.OfType<ChannelEndpointElement>())
                 .FirstOrDefault(element => string.Equals(element.Name, configurationName, StringComparison.Ordinal));
             if (endpointElement == null)
             {
