@@ -104,9 +104,20 @@ public class MiscWorldSaveData
 public class DeathPersistentSaveData
 {
     public List<string> unrecognizedSaveStrings = new List<string>();
-    public void FromString(string s) => On.DeathPersistentSaveData.Wrap_FromString((self, str) => { })(this, s);
+    // The game keeps the pieces ("key<dpB>data<dpA>") that it does not know and writes them back; CustomSaveTx's
+    // treatments are handed theirs.
+    public void FromString(string s) => On.DeathPersistentSaveData.Wrap_FromString((self, str) =>
+    {
+        foreach (string piece in str.Split(new[] { "<dpA>" }, System.StringSplitOptions.RemoveEmptyEntries).Where(x => x.Trim().Length > 0))
+        {
+            string[] parts = piece.Split(new[] { "<dpB>" }, System.StringSplitOptions.None);
+            if (parts.Length < 2 || !CustomSaveTx.DeathPersistentSaveDataRx.LoadDatas(parts[0], parts[1]))
+                self.unrecognizedSaveStrings.Add(piece);
+        }
+    })(this, s);
     public string SaveToString(bool saveAsIfPlayerDied, bool saveAsIfPlayerQuit) =>
-        On.DeathPersistentSaveData.Wrap_SaveToString((self, died, quit) => string.Concat(self.unrecognizedSaveStrings.Select(x => x + "<dpA>")))(this, saveAsIfPlayerDied, saveAsIfPlayerQuit);
+        On.DeathPersistentSaveData.Wrap_SaveToString((self, died, quit) => string.Concat(self.unrecognizedSaveStrings.Select(x => x + "<dpA>"))
+            + CustomSaveTx.DeathPersistentSaveDataRx.SaveToString(died, quit))(this, saveAsIfPlayerDied, saveAsIfPlayerQuit);
 }
 
 public class SaveState

@@ -155,7 +155,7 @@ namespace Backend.Tests.Mod
         }
 
         [Fact]
-        public void Swallowed_pearl_is_read_and_recorded_once()
+        public void Swallowed_pearl_is_read_recorded_once_and_kept_through_a_save()
         {
             var session = CustomSaveTx.DeathPersistentSaveDataRx.GetTreatmentOfType<PearlReadSession>();
             session.pearlList.Clear();
@@ -171,6 +171,13 @@ namespace Backend.Tests.Mod
             Assert.Equal(IWEnums.Doll_HI, reading.currentConversation.id);
             Assert.Equal("HI", session.SaveToString(false, false));
             Assert.Same(inRoom, Module(p).indicator.pearl);
+
+            // The record goes out with the game's save data and comes back when the game reads it again.
+            string saved = p.room.game.GetStorySession.saveState.deathPersistentSaveData.SaveToString(false, false);
+            Assert.Contains("PEARREADRECORD<dpB>HI<dpA>", saved);
+            session.pearlList.Clear();
+            new SaveState(new SlugcatStats.Name("IW"), null).deathPersistentSaveData.FromString(saved);
+            Assert.Equal("HI", session.SaveToString(false, false));
 
             p.objectInStomach = null;
             p.Update(false);
