@@ -41,9 +41,12 @@ namespace Lanlavik.ServicesHost
                 {
                     serviceHostManager.CheckServiceHosts();
                 }
+
+                // The application stops (unregisters from the application directory) while its hosts still serve:
+                // under Mono, a process that goes on after its hosts are aborted may crash in their listener loop.
+                ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostTools);
             }
 
-            ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostTools);
             Console.WriteLine("ServicesHost stopped.");
             return 0;
         }
