@@ -141,6 +141,7 @@ namespace Backend.Tests.ServiceModel
                 Assert.Empty(proxy.GetAddressesOfTheThirdPartyApplication("OtherApplication", ConfigurationType.FAH).Value);
                 applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
             }
+            Directory.Delete(otherDirectory, true);
         }
 
         [Fact]
