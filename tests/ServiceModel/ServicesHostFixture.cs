@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using Lanlavik.Configuration;
 using Lanlavik.ServiceModel;
+using Lanlavik.ServiceModel.ApplicationDirectory;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Configuration.Internal;
 using Lanlavik.ServiceModel.Runtime;
@@ -32,19 +33,33 @@ namespace Backend.Tests.ServiceModel
         internal ServicesHostFixture(string arguments)
         {
             _arguments = arguments;
-            Start();
+            HostDirectory = BuiltHostDirectory;
+            InitializeClient();
+            // The application directory that the shipped configuration names (stubs/ApplicationDirectory):
+            // ServicesHost registers with it at start.
+            ApplicationDirectoryStandIn = Stubs.ApplicationDirectory.ApplicationDirectory.Start(EndpointAddress<IApplicationDirectoryServiceV1>());
             try
             {
-                InitializeClient();
+                Start();
             }
             catch
             {
-                Stop();
+                Dispose();
                 throw;
             }
         }
 
-        public string HostDirectory => BuiltHostDirectory;
+        /// <summary>Another ServicesHost, run from the folder given (no client set-up).</summary>
+        internal ServicesHostFixture(DirectoryInfo hostDirectory)
+        {
+            HostDirectory = hostDirectory.FullName;
+            Start();
+        }
+
+        public string HostDirectory { get; }
+
+        /// <summary>The application directory stand-in that the host registers with.</summary>
+        internal Stubs.ApplicationDirectory.ApplicationDirectory ApplicationDirectoryStandIn { get; }
 
         internal static string BuiltHostDirectory
         {
@@ -221,6 +236,7 @@ namespace Backend.Tests.ServiceModel
         public void Dispose()
         {
             Stop();
+            ApplicationDirectoryStandIn?.Dispose();
         }
     }
 

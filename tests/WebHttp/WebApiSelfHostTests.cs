@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading;
 using System.Threading.Tasks;
 using Backend.Tests.ServiceModel;
 using Lanlavik.Configuration;
@@ -14,17 +15,15 @@ namespace Backend.Tests.WebHttp
 {
     /// <summary>
     /// ServicesHost started as the README says, in debug web mode (/DebugWeb), with the README's example application
-    /// (Example.Web.Http.dll and its .dll.config, tests/WebHttp/Example) dropped in its Web/Server, and a loopback
-    /// listener at the Application Directory address of the web server's shipped parameters.
+    /// (Example.Web.Http.dll and its .dll.config, tests/WebHttp/Example) dropped in its Web/Server; the web server
+    /// registers its endpoints with the application directory stand-in that the host fixture starts.
     /// </summary>
     public sealed class WebServerFixture : IDisposable
     {
         public readonly HttpClient Client = new HttpClient();
-        public readonly Task<string> Registration;
         public readonly string WebClientDirectory = Path.Combine(ServicesHostFixture.BuiltHostDirectory, "Web", "ClientWeb");
-        private readonly HttpListener _directory = new HttpListener();
         private readonly string[] _example;
-        private readonly ServicesHostFixture _host;
+        internal readonly ServicesHostFixture Host;
 
         public WebServerFixture()
         {
@@ -39,22 +38,10 @@ namespace Backend.Tests.WebHttp
 
             SetupParameters web = SetupParameters.Load(Path.Combine(webServer, "Parameter.Setup.Config"));
             Client.BaseAddress = new Uri(web.Client.WebApiBaseAddress);
-            _directory.Prefixes.Add(web.Client.ApplicationDirectoryBaseAddress + "WebApi/");
-            _directory.Start();
-            Registration = _directory.GetContextAsync().ContinueWith(t =>
-            {
-                using (var reader = new StreamReader(t.Result.Request.InputStream))
-                {
-                    string body = reader.ReadToEnd();
-                    t.Result.Response.StatusCode = 204;
-                    t.Result.Response.Close();
-                    return t.Result.Request.Url.AbsolutePath + " " + body;
-                }
-            });
 
             try
             {
-                _host = new ServicesHostFixture("/DebugWeb");
+                Host = new ServicesHostFixture("/DebugWeb");
             }
             catch
             {
@@ -65,8 +52,7 @@ namespace Backend.Tests.WebHttp
 
         public void Dispose()
         {
-            _host?.Dispose();
-            _directory.Close();
+            Host?.Dispose();
             Client.Dispose();
             foreach (string file in _example)
             {
@@ -125,9 +111,13 @@ namespace Backend.Tests.WebHttp
             Assert.Equal("Bearer", refused.Headers.WwwAuthenticate.Single().Scheme);
             Assert.Equal(HttpStatusCode.Unauthorized, Send("api/v1/persons/7", HttpMethod.Delete, "not-a-token").StatusCode);
 
-            Assert.True(_fixture.Registration.Wait(TimeSpan.FromSeconds(30)));
-            Assert.StartsWith("/WebApi/webapihost ", _fixture.Registration.Result);
-            Assert.Contains("persons/{id}", _fixture.Registration.Result);
+            Func<bool> registered = () => _fixture.Host.ApplicationDirectoryStandIn.GetFullCartography().Value.ServiceHostApplications
+                .Any(host => host.PointsOfAccess.Any(point => point.Address.Contains("persons/{id}")));
+            for (int wait = 0; wait < 100 && !registered(); wait++)
+            {
+                Thread.Sleep(300);
+            }
+            Assert.True(registered());
         }
 
         [Fact]
