@@ -151,15 +151,14 @@ namespace Backend.Tests.ServiceModel
                     string otherManager = Assert.Single(addresses.Value);
                     Assert.StartsWith("http://127.0.0.1:8741/OtherApplication_1.0/", otherManager);
 
-                    // The client configuration's group for the other application (requestAppDirectory) takes its address from there.
+                    // The client configuration's group for the other application (requestAppDirectory) takes its address from
+                    // there: the client asks the other host for its endpoints in the client's context, which the Progiciel's
+                    // service application checks against its domain in SQL Server (IW-Master, not on this machine).
                     using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))
                     {
-                        var settings = client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory);
-                        Assert.True(settings.IsSuccess, settings.ErrorMessage);
-                        Uri address = ((WcfClientConfiguration)client.ClientConfiguration[ProtocolType.WCF]).EndPointCollection.Values
-                            .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IDeploymentServiceV2).FullName).EndpointElement.Address;
-                        Assert.Equal(8741, address.Port);
+                        Assert.Throws<NoExternalApplicationRespondingException>(() => client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory));
                     }
+                    Assert.Contains("DomainSqlHelper.GetApplicationDomain", other.ReadErrorLog());
                 }
 
                 // Stopped, the other host has unregistered itself.
