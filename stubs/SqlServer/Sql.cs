@@ -1,7 +1,7 @@
 // Stand-in for SQL Server: what a batch or an RPC does. Server-level statements that the back end sends are
 // recognised by their shape and done on the data folder (databases created, dropped, backed up, restored; the
 // instance's registry values and properties read from the settings; procedure and function definitions kept by
-// name). Everything else is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
+// name; IF ... [ELSE ...] on EXISTS, OBJECT_ID or SCHEMA_ID evaluated, the due statement run). Everything else is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -116,6 +116,10 @@ namespace Stubs.SqlServer
             if (backup.Success) { Backup(Value(backup.Groups["db"]), Value(backup.Groups["file"])); return none; }
             Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*{file}", I);
             if (restore.Success) { Restore(Value(restore.Groups["db"]), Value(restore.Groups["file"])); return none; }
+            Match branch = Regex.Match(text, $@"^\s*IF\s+({Condition})\s*", I);
+            if (branch.Success) return If(branch, text.Substring(branch.Length), parameters);
+            Match dynamic = Regex.Match(text, @"^\s*EXEC(UTE)?\s*\(\s*N?'(?<sql>(''|[^'])*)'\s*\)\s*;?\s*$", I);
+            if (dynamic.Success) return Execute(dynamic.Groups["sql"].Value.Replace("''", "'"), parameters);
             if (Regex.IsMatch(text, @"\bCREATE\s+SCHEMA\b", I)) return none;
             Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?", I);
             if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'")); return none; }
@@ -130,6 +134,74 @@ namespace Stubs.SqlServer
                 return Call(exec.Groups["name"].Value, arguments, out _);
             }
             return OnSqlite(Translate(text, parameters), parameters);
+        }
+
+        /// <summary>The conditions of IF that are evaluated here: [NOT] EXISTS (select), OBJECT_ID / SCHEMA_ID (...) IS [NOT] NULL.</summary>
+        private const string Condition = @"(?<not>NOT\s+)?EXISTS\s*(?<select>\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\))|(?<function>OBJECT_ID|SCHEMA_ID)\s*\(\s*N?'(?<name>[^']*)'(\s*,\s*N?'\w+')?\s*\)\s+IS\s+(?<not>NOT\s+)?NULL";
+
+        /// <summary>IF condition statement [ELSE statement], then the rest of the batch: the statement that is due runs on its own.</summary>
+        private List<object> If(Match branch, string rest, Dictionary<string, object> parameters)
+        {
+            bool holds;
+            if (branch.Groups["select"].Success)
+            {
+                var result = (ResultSet)OnSqlite(Translate("SELECT EXISTS " + branch.Groups["select"].Value, parameters), parameters)[0];
+                holds = System.Convert.ToInt64(result.Rows[0][0], CultureInfo.InvariantCulture) != 0;
+            }
+            else
+            {
+                // Schemas are the prefix of the table names ([IP].[Licence] is the table "IP.Licence"); procedures and
+                // functions are kept by their last name.
+                string[] parts = Parts(branch.Groups["name"].Value);
+                string name = string.Join(".", parts.Length == 2 && parts[0].Equals("dbo", StringComparison.OrdinalIgnoreCase) ? parts.Skip(1) : parts);
+                string sql = branch.Groups["function"].Value.ToUpperInvariant() == "SCHEMA_ID"
+                    ? "SELECT @name IN ('dbo', 'sys') OR EXISTS (SELECT 1 FROM sqlite_master WHERE name LIKE @name || '.%')"
+                    : "SELECT EXISTS (SELECT 1 FROM sqlite_master WHERE name = @name COLLATE NOCASE) OR EXISTS (SELECT 1 FROM __objects WHERE name = @last)";
+                using (var command = new SqliteCommand(sql, Connection, _transaction))
+                {
+                    command.Parameters.AddWithValue("@name", name);
+                    command.Parameters.AddWithValue("@last", parts[parts.Length - 1]);
+                    holds = (long)command.ExecuteScalar() == 0; // IS NULL
+                }
+            }
+            if (branch.Groups["not"].Success) holds = !holds;
+            string then = Statement(ref rest);
+            string otherwise = null;
+            Match @else = Regex.Match(rest, @"^\s*ELSE\b", I);
+            if (@else.Success)
+            {
+                rest = rest.Substring(@else.Length);
+                otherwise = Statement(ref rest);
+            }
+            var outcomes = new List<object>();
+            if (holds || otherwise != null) outcomes.AddRange(Execute(holds ? then : otherwise, parameters));
+            if (rest.Trim().Length > 0) outcomes.AddRange(Execute(rest, parameters));
+            return outcomes;
+        }
+
+        /// <summary>Takes one statement off the batch: up to its ';' or an ELSE, outside quotes, brackets, parentheses and CASE ... END.</summary>
+        private static string Statement(ref string batch)
+        {
+            int depth = 0;
+            for (int i = 0; i < batch.Length; i++)
+            {
+                char c = batch[i];
+                if (c == '\'' || c == '[') i = batch.IndexOf(c == '[' ? ']' : '\'', i + 1) is int end && end < 0 ? batch.Length : end;
+                else if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (char.IsLetter(c) && (i == 0 || !char.IsLetterOrDigit(batch[i - 1]) && batch[i - 1] != '_'))
+                {
+                    string word = Regex.Match(batch.Substring(i), @"^\w+").Value.ToUpperInvariant();
+                    if (word == "CASE") depth++;
+                    else if (word == "END") depth--;
+                    else if (word == "ELSE" && depth == 0) { string statement = batch.Substring(0, i); batch = batch.Substring(i); return statement; }
+                    i += word.Length - 1;
+                }
+                else if (c == ';' && depth == 0) { string statement = batch.Substring(0, i + 1); batch = batch.Substring(i + 1); return statement; }
+            }
+            string last = batch;
+            batch = "";
+            return last;
         }
 
         /// <summary>An RPC of a procedure whose definition is kept: the maintenance backup is done here; any other

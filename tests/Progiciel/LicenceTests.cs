@@ -1,5 +1,8 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
+using Backend.Tests.Data;
+using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Progiciel.Data;
 using Lanlavik.Progiciel.Data.Domain;
@@ -113,6 +116,68 @@ namespace Backend.Tests.Progiciel
             expired.InstalledLicence.LockingReason = LockingReason.ExpiredLicence;
             Assert.Equal(FrameworkBusinessErrorKinds.ProtectionRef.LockingDateExceededAndBadMachine, Refusal(expired));
             Assert.Equal(LockingReason.ExpiredLicence, expired.InstalledLicence.LockingReason);
+        }
+
+        /// <summary>J25: a licence row stored by the installer's script (twice: inserted, then replaced) gets its used
+        /// volumes from SetUsedVolumes, in SQL Server (the stand-in).</summary>
+        [Fact]
+        public void UsedVolumesAreStoredOnTheInstalledLicenceRow()
+        {
+            using (var server = new SqlServerStandIn())
+            {
+                SqlClientTests.OnFreshThread(() =>
+                {
+                    string connectionString = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
+                    string shipped = SetupParameters.Default.Service.AdminIP_DBConnectionString;
+                    SetupParameters.Default.Service["AdminIP_DBConnectionString"] = connectionString;
+                    ConnectBase.ThreadConnectionStringRule = new ConnectionStringRuleBase();
+                    try
+                    {
+                        // InstallLicence stores only a licence that a shipped key opens: its script stores the row here.
+                        using (var connection = new SqlConnection(connectionString))
+                        {
+                            connection.Open();
+                            foreach (string licenceId in new[] { "L1", "L2" })
+                            {
+                                using (var install = new SqlCommand(DBLicenceProvider.LoadSqlFromResource("Lanlavik.Progiciel.Data.Licence.Ressources.InstallLicence.sql"), connection))
+                                {
+                                    install.Parameters.AddWithValue("@ApplicationName", "Compta");
+                                    install.Parameters.AddWithValue("@DomainId", 3);
+                                    install.Parameters.AddWithValue("@ClientId", "C1");
+                                    install.Parameters.AddWithValue("@ProviderClientId", DBNull.Value);
+                                    install.Parameters.AddWithValue("@StreamLicence", new byte[] { 1, 2, 3 });
+                                    install.Parameters.AddWithValue("@CLSID", Guid.NewGuid().ToString("B"));
+                                    install.Parameters.AddWithValue("@DomainName", "Domain");
+                                    install.Parameters.AddWithValue("@LicenceId", licenceId);
+                                    install.ExecuteNonQuery();
+                                }
+                            }
+                        }
+
+                        BusinessResult br;
+                        DBLicenceProvider.SetUsedVolumes("C1", 3, "Compta", new MemoryStream(new byte[] { 9, 8, 7 }), out br);
+                        Assert.True(br.IsSuccess);
+
+                        using (var connection = new SqlConnection(connectionString))
+                        using (var read = new SqlCommand("SELECT LicenceId, ExtendedInfos FROM [IP].[Licence]", connection))
+                        {
+                            connection.Open();
+                            using (SqlDataReader reader = read.ExecuteReader())
+                            {
+                                Assert.True(reader.Read());
+                                Assert.Equal("L2", reader.GetString(0));
+                                Assert.Equal(new byte[] { 9, 8, 7 }, (byte[])reader[1]);
+                                Assert.False(reader.Read());
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        SetupParameters.Default.Service["AdminIP_DBConnectionString"] = shipped;
+                        ConnectBase.ThreadConnectionStringRule = null;
+                    }
+                });
+            }
         }
     }
 }
