@@ -1,7 +1,8 @@
 // Stand-in for SQL Server: what a batch or an RPC does. Server-level statements that the back end sends are
 // recognised by their shape and done on the data folder (databases created, dropped, backed up, restored; the
 // instance's registry values and properties read from the settings; procedure and function definitions kept by
-// name; IF ... [ELSE ...] on EXISTS, OBJECT_ID or SCHEMA_ID evaluated, the due statement run). Everything else is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
+// name; IF ... [ELSE ...] on EXISTS, OBJECT_ID or SCHEMA_ID evaluated, the due statement run). Everything else
+// is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
