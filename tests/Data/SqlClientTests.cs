@@ -26,6 +26,7 @@ namespace Backend.Tests.Data
             {
                 OnFreshThread(() =>
                 {
+                    SetupParameters.Default.Service["DBConnectionWorkLoadMode"] = "Single";
                     SetupParameters.Default.Service["Default_DBConnectionString"] = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
                     ConnectBase.ThreadConnectionStringRule = new ConnectionStringRuleBase();
                     try

@@ -129,6 +129,7 @@ namespace Backend.Tests.Progiciel
                 {
                     string connectionString = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
                     string shipped = SetupParameters.Default.Service.AdminIP_DBConnectionString;
+                    SetupParameters.Default.Service["DBConnectionWorkLoadMode"] = "Single";
                     SetupParameters.Default.Service["AdminIP_DBConnectionString"] = connectionString;
                     ConnectBase.ThreadConnectionStringRule = new ConnectionStringRuleBase();
                     try
