@@ -40,7 +40,8 @@ namespace Backend.Tests.ServiceModel
                 || Directory.GetFiles(Path.Combine(_host.HostDirectory, "Params"), "Wcf.Services.Config", SearchOption.AllDirectories).Any());
 
             _host.Stop();
-            Assert.Contains("ServicesHost stopped.", _host.Output);
+            // The whole output, should the host have ended otherwise.
+            Assert.True(_host.Output.Contains("ServicesHost stopped."), _host.Output);
             Assert.Equal(0, _host.ExitCode);
 
             // Started while another program holds its port, it retries until the port is free.
