@@ -34,19 +34,24 @@ namespace Lanlavik.Backup
         /// </summary>
         internal static BackupProviderContext CreateProviderContext(BackupProviderContext context)
         {
-            context.LoadProcess = (sender, e) => e.ProcessStatus = GetProcess(e.IdProcess, e.BR).Value;
+            context.LoadProcess = (sender, e) =>
+            {
+                BusinessResult<ProcessStatus> process = GetProcess(e.IdProcess);
+                e.BR.Merge(process);
+                e.ProcessStatus = process.Value;
+            };
             context.UpdateProcess = (sender, e) => Processes[e.ProcessStatus.IdProcess] = e.ProcessStatus;
             return context;
         }
 
-        private static BusinessResult<ProcessStatus> GetProcess(Guid idProcess, BusinessResult br = null)
+        private static BusinessResult<ProcessStatus> GetProcess(Guid idProcess)
         {
             var result = new BusinessResult<ProcessStatus>();
             ProcessStatus process;
             if (Processes.TryGetValue(idProcess, out process))
                 result.Value = process;
             else
-                (br ?? result).Violations.Add(BusinessErrorKinds.DatabaseRef.AccessorProcessLoadError, BusinessViolationLevel.Error, "Backup.Common.ProcessLoadedBycontextUndefined");
+                result.Violations.Add(BusinessErrorKinds.DatabaseRef.AccessorProcessLoadError, BusinessViolationLevel.Error, "Backup.Common.ProcessLoadedBycontextUndefined");
             return result;
         }
 
