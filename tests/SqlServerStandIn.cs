@@ -19,7 +19,10 @@ namespace Backend.Tests
             var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             string program = Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "stubs", "SqlServer", "bin", output.Parent.Name, "net10.0", "SqlServer.dll");
             _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{program}\" {port} \"{DataFolder}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            _process.StandardOutput.ReadLine();
+            if (_process.StandardOutput.ReadLine() == null)
+            {
+                throw new InvalidOperationException("The SQL Server stand-in did not start: " + program);
+            }
         }
 
         /// <summary>The server as a connection string names it.</summary>

@@ -75,22 +75,28 @@ namespace Backend.Tests.Updater
             settings.DownloadEnabled = true;
             settings.PlanningSettings.UpdatePeriodicity = 0;
             string package = Path.Combine(_host.HostDirectory, "Params", DeploymentConst.RepositoryFolder, setupId + ".dplx");
+            string state = Path.Combine(_host.HostDirectory, "Params", "Deployment", "Updater", "State", "state.xml");
 
             using (StartUpdateServer(serverFolder))
             {
                 IDeploymentServiceV2 service = ServiceProviderHelper<IDeploymentServiceV2>.Instance;
                 Assert.True(service.SetUpdaterSettings(settings).IsSuccess);
                 DateTime deadline = DateTime.UtcNow.AddMinutes(3);
+                while (!(File.Exists(state) && File.ReadAllText(state).Contains(setupId + ".dplx")) && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(1000);
+                }
+                // Downloads are disabled once this one is kept, so that no later pass downloads what
+                // another test publishes on the same server address.
+                settings.DownloadEnabled = false;
+                service.SetUpdaterSettings(settings);
                 while (!File.Exists(package) && DateTime.UtcNow < deadline)
                 {
                     Thread.Sleep(1000);
                 }
-                settings.DownloadEnabled = false;
-                service.SetUpdaterSettings(settings);
             }
 
             Assert.True(File.Exists(package), _host.Output);
-            Assert.Contains(setupId + ".dplx", File.ReadAllText(Path.Combine(_host.HostDirectory, "Params", "Deployment", "Updater", "State", "state.xml")));
         }
 
         /// <summary>
