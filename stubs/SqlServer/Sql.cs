@@ -1,8 +1,9 @@
 // Stand-in for SQL Server: what a batch or an RPC does. Server-level statements that the back end sends are
 // recognised by their shape and done on the data folder (databases created, dropped, backed up, restored; the
 // instance's registry values and properties read from the settings; procedure and function definitions kept by
-// name; IF ... [ELSE ...] on EXISTS, OBJECT_ID or SCHEMA_ID evaluated, the due statement run). Everything else
-// is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
+// name; IF ... [ELSE ...] on EXISTS, OBJECT_ID, SCHEMA_ID or COL_LENGTH evaluated, the due statement or BEGIN ... END
+// block run; local variables declared and set from literals; sp_executesql of a variable's statement). Everything
+// else is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -117,10 +118,33 @@ namespace Stubs.SqlServer
             if (backup.Success) { Backup(Value(backup.Groups["db"]), Value(backup.Groups["file"])); return none; }
             Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*{file}", I);
             if (restore.Success) { Restore(Value(restore.Groups["db"]), Value(restore.Groups["file"])); return none; }
+            // Local variables (DECLARE without a value, SET from a literal) are kept among the parameters.
+            Match declare = Regex.Match(text, @"^\s*DECLARE\s+(?<variable>@\w+)\s+(AS\s+)?\w+\b(\s*\(\s*(\d+|MAX)\s*\))?(?!\s*[=(,])\s*;?", I);
+            Match set = Regex.Match(text, @"^\s*SET\s+(?<variable>@\w+)\s*=\s*N?'(?<text>(''|[^'])*)'(?!\s*\+)\s*;?", I);
+            if (declare.Success || set.Success)
+            {
+                Match m = declare.Success ? declare : set;
+                parameters[m.Groups["variable"].Value] = set.Success ? m.Groups["text"].Value.Replace("''", "'") : null;
+                text = text.Substring(m.Length);
+                return text.Trim().Length == 0 ? none : Execute(text, parameters);
+            }
+            Match block = Regex.Match(text, $@"^\s*BEGIN\b{NotTransaction}(?<body>.*)\bEND\s*;?\s*$", I | RegexOptions.Singleline);
+            if (block.Success) return Execute(block.Groups["body"].Value, parameters);
             Match branch = Regex.Match(text, $@"^\s*IF\s+({Condition})\s*", I);
             if (branch.Success) return If(branch, text.Substring(branch.Length), parameters);
             Match dynamic = Regex.Match(text, @"^\s*EXEC(UTE)?\s*\(\s*N?'(?<sql>(''|[^'])*)'\s*\)\s*;?\s*$", I);
             if (dynamic.Success) return Execute(dynamic.Groups["sql"].Value.Replace("''", "'"), parameters);
+            object Argument(Match a) => a.Groups["text"].Success ? a.Groups["text"].Value.Replace("''", "'") : parameters.TryGetValue(a.Groups["value"].Value, out object v) ? v : a.Groups["value"].Value;
+            // sp_executesql @statement, N'@inner type, ...', argument, ...: the arguments go by position to the inner names.
+            Match nested = Regex.Match(text, @"^\s*EXEC(UTE)?\s+(\S*\.)?sp_executesql\s+(?<statement>@\w+)\s*(,\s*N?'(?<declared>[^']*)'(?<arguments>.*?))?;?\s*$", I | RegexOptions.Singleline);
+            if (nested.Success)
+            {
+                string[] names = Regex.Matches(nested.Groups["declared"].Value, @"@\w+").Select(n => n.Value).ToArray();
+                Match[] values = Regex.Matches(nested.Groups["arguments"].Value, @",\s*(N?'(?<text>(''|[^'])*)'|(?<value>[^,\s]+))").ToArray();
+                var inner = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                for (int i = 0; i < names.Length && i < values.Length; i++) inner[names[i]] = Argument(values[i]);
+                return Execute((string)parameters[nested.Groups["statement"].Value], inner);
+            }
             if (Regex.IsMatch(text, @"\bCREATE\s+SCHEMA\b", I)) return none;
             Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?", I);
             if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'")); return none; }
@@ -131,14 +155,17 @@ namespace Stubs.SqlServer
             {
                 var arguments = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 foreach (Match a in Regex.Matches(exec.Groups["arguments"].Value, @"(?<key>@\w+)\s*=\s*(N?'(?<text>(''|[^'])*)'|(?<value>[^,\s]+))"))
-                    arguments[a.Groups["key"].Value] = a.Groups["text"].Success ? a.Groups["text"].Value.Replace("''", "'") : parameters.TryGetValue(a.Groups["value"].Value, out object v) ? v : a.Groups["value"].Value;
+                    arguments[a.Groups["key"].Value] = Argument(a);
                 return Call(exec.Groups["name"].Value, arguments, out _);
             }
             return OnSqlite(Translate(text, parameters), parameters);
         }
 
-        /// <summary>The conditions of IF that are evaluated here: [NOT] EXISTS (select), OBJECT_ID / SCHEMA_ID (...) IS [NOT] NULL.</summary>
-        private const string Condition = @"(?<not>NOT\s+)?EXISTS\s*(?<select>\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\))|(?<function>OBJECT_ID|SCHEMA_ID)\s*\(\s*N?'(?<name>[^']*)'(\s*,\s*N?'\w+')?\s*\)\s+IS\s+(?<not>NOT\s+)?NULL";
+        /// <summary>The conditions of IF that are evaluated here: [NOT] EXISTS (select), OBJECT_ID / SCHEMA_ID / COL_LENGTH (...) IS [NOT] NULL.</summary>
+        private const string Condition = @"(?<not>NOT\s+)?EXISTS\s*(?<select>\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\))|(?<function>OBJECT_ID|SCHEMA_ID|COL_LENGTH)\s*\(\s*N?'(?<name>[^']*)'(\s*,\s*N?'(?<second>\w+)')?\s*\)\s+IS\s+(?<not>NOT\s+)?NULL";
+
+        /// <summary>After BEGIN: not BEGIN TRANSACTION, which opens no block.</summary>
+        private const string NotTransaction = @"(?!\s+(DISTRIBUTED\s+)?TRAN)";
 
         /// <summary>IF condition statement [ELSE statement], then the rest of the batch: the statement that is due runs on its own.</summary>
         private List<object> If(Match branch, string rest, Dictionary<string, object> parameters)
@@ -152,16 +179,18 @@ namespace Stubs.SqlServer
             else
             {
                 // Schemas are the prefix of the table names ([IP].[Licence] is the table "IP.Licence"); procedures and
-                // functions are kept by their last name.
+                // functions are kept by their last name; COL_LENGTH looks for the column among the table's.
                 string[] parts = Parts(branch.Groups["name"].Value);
                 string name = string.Join(".", parts.Length == 2 && parts[0].Equals("dbo", StringComparison.OrdinalIgnoreCase) ? parts.Skip(1) : parts);
-                string sql = branch.Groups["function"].Value.ToUpperInvariant() == "SCHEMA_ID"
-                    ? "SELECT @name IN ('dbo', 'sys') OR EXISTS (SELECT 1 FROM sqlite_master WHERE name LIKE @name || '.%')"
+                string function = branch.Groups["function"].Value.ToUpperInvariant();
+                string sql = function == "SCHEMA_ID" ? "SELECT @name IN ('dbo', 'sys') OR EXISTS (SELECT 1 FROM sqlite_master WHERE name LIKE @name || '.%')"
+                    : function == "COL_LENGTH" ? "SELECT EXISTS (SELECT 1 FROM pragma_table_info(@name) WHERE name = @second COLLATE NOCASE)"
                     : "SELECT EXISTS (SELECT 1 FROM sqlite_master WHERE name = @name COLLATE NOCASE) OR EXISTS (SELECT 1 FROM __objects WHERE name = @last)";
                 using (var command = new SqliteCommand(sql, Connection, _transaction))
                 {
                     command.Parameters.AddWithValue("@name", name);
                     command.Parameters.AddWithValue("@last", parts[parts.Length - 1]);
+                    command.Parameters.AddWithValue("@second", branch.Groups["second"].Value);
                     holds = (long)command.ExecuteScalar() == 0; // IS NULL
                 }
             }
@@ -180,10 +209,12 @@ namespace Stubs.SqlServer
             return outcomes;
         }
 
-        /// <summary>Takes one statement off the batch: up to its ';' or an ELSE, outside quotes, brackets, parentheses and CASE ... END.</summary>
+        /// <summary>Takes one statement off the batch: up to its ';' or an ELSE, outside quotes, brackets, parentheses and
+        /// CASE or BEGIN ... END; a block, up to its END.</summary>
         private static string Statement(ref string batch)
         {
             int depth = 0;
+            bool block = Regex.IsMatch(batch, $@"^\s*BEGIN\b{NotTransaction}", I);
             for (int i = 0; i < batch.Length; i++)
             {
                 char c = batch[i];
@@ -193,8 +224,8 @@ namespace Stubs.SqlServer
                 else if (char.IsLetter(c) && (i == 0 || !char.IsLetterOrDigit(batch[i - 1]) && batch[i - 1] != '_'))
                 {
                     string word = Regex.Match(batch.Substring(i), @"^\w+").Value.ToUpperInvariant();
-                    if (word == "CASE") depth++;
-                    else if (word == "END") depth--;
+                    if (word == "CASE" || word == "BEGIN" && Regex.IsMatch(batch.Substring(i), $"^BEGIN{NotTransaction}", I)) depth++;
+                    else if (word == "END" && --depth == 0 && block) { string statement = batch.Substring(0, i + 3); batch = batch.Substring(i + 3); return statement; }
                     else if (word == "ELSE" && depth == 0) { string statement = batch.Substring(0, i); batch = batch.Substring(i); return statement; }
                     i += word.Length - 1;
                 }
@@ -450,6 +481,8 @@ namespace Stubs.SqlServer
                     try { types[i] = reader.GetDataTypeName(i); } catch (Exception) { types[i] = "text"; }
                 }
                 string type = Regex.Replace(types[i].ToLowerInvariant(), @"\s*\(.*", "");
+                // Text whose values are all dates as GETDATE() writes them is a datetime (an expression has no declared type).
+                if (type == "text" && result.Rows.Any(r => r[i] != null) && result.Rows.All(r => r[i] == null || Regex.IsMatch(r[i] as string ?? "", @"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d+$"))) type = "datetime";
                 ColumnKind kind =
                     type == "int" || type == "integer" ? (result.Rows.All(r => r[i] == null || r[i] is long l && l >= int.MinValue && l <= int.MaxValue) ? ColumnKind.Int : ColumnKind.BigInt) :
                     type == "bigint" ? ColumnKind.BigInt :

@@ -119,7 +119,7 @@ namespace Backend.Tests.Progiciel
         }
 
         /// <summary>J25: a licence row stored by the installer's script (twice: inserted, then replaced) gets its used
-        /// volumes from SetUsedVolumes, in SQL Server (the stand-in).</summary>
+        /// volumes from SetUsedVolumes, in SQL Server (the stand-in), and GetLicence reads the licence and its volumes back.</summary>
         [Fact]
         public void UsedVolumesAreStoredOnTheInstalledLicenceRow()
         {
@@ -128,9 +128,9 @@ namespace Backend.Tests.Progiciel
                 SqlClientTests.OnFreshThread(() =>
                 {
                     string connectionString = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
-                    string shipped = SetupParameters.Default.Service.AdminIP_DBConnectionString;
+                    string shipped = SetupParameters.Default.Service.Default_DBConnectionString;
                     SetupParameters.Default.Service["DBConnectionWorkLoadMode"] = "Single";
-                    SetupParameters.Default.Service["AdminIP_DBConnectionString"] = connectionString;
+                    SetupParameters.Default.Service["Default_DBConnectionString"] = connectionString;
                     ConnectBase.ThreadConnectionStringRule = new ConnectionStringRuleBase();
                     try
                     {
@@ -146,7 +146,7 @@ namespace Backend.Tests.Progiciel
                                     install.Parameters.AddWithValue("@DomainId", 3);
                                     install.Parameters.AddWithValue("@ClientId", "C1");
                                     install.Parameters.AddWithValue("@ProviderClientId", DBNull.Value);
-                                    install.Parameters.AddWithValue("@StreamLicence", new byte[] { 1, 2, 3 });
+                                    install.Parameters.AddWithValue("@StreamLicence", licenceId == "L1" ? new byte[] { 0 } : new byte[] { 1, 2, 3 });
                                     install.Parameters.AddWithValue("@CLSID", Guid.NewGuid().ToString("B"));
                                     install.Parameters.AddWithValue("@DomainName", "Domain");
                                     install.Parameters.AddWithValue("@LicenceId", licenceId);
@@ -159,22 +159,18 @@ namespace Backend.Tests.Progiciel
                         DBLicenceProvider.SetUsedVolumes("C1", 3, "Compta", new MemoryStream(new byte[] { 9, 8, 7 }), out br);
                         Assert.True(br.IsSuccess);
 
-                        using (var connection = new SqlConnection(connectionString))
-                        using (var read = new SqlCommand("SELECT LicenceId, ExtendedInfos FROM [IP].[Licence]", connection))
-                        {
-                            connection.Open();
-                            using (SqlDataReader reader = read.ExecuteReader())
-                            {
-                                Assert.True(reader.Read());
-                                Assert.Equal("L2", reader.GetString(0));
-                                Assert.Equal(new byte[] { 9, 8, 7 }, (byte[])reader[1]);
-                                Assert.False(reader.Read());
-                            }
-                        }
+                        string dateOfLastUse;
+                        DateTime systemDate;
+                        bool updated;
+                        byte[] usedVolumes;
+                        var licence = (MemoryStream)DBLicenceProvider.GetLicence("C1", 3, "Compta", out dateOfLastUse, out systemDate, out updated, out usedVolumes, out br);
+                        Assert.True(br.IsSuccess);
+                        Assert.Equal(new byte[] { 1, 2, 3 }, licence.ToArray());
+                        Assert.Equal(new byte[] { 9, 8, 7 }, usedVolumes);
                     }
                     finally
                     {
-                        SetupParameters.Default.Service["AdminIP_DBConnectionString"] = shipped;
+                        SetupParameters.Default.Service["Default_DBConnectionString"] = shipped;
                         ConnectBase.ThreadConnectionStringRule = null;
                     }
                 });
