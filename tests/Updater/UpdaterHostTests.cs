@@ -97,6 +97,7 @@ namespace Backend.Tests.Updater
             }
 
             Assert.True(File.Exists(package), _host.Output);
+            Assert.Contains(setupId + ".dplx", File.ReadAllText(state));
         }
 
         /// <summary>
