@@ -1,9 +1,11 @@
 // Stand-in for SQL Server: what a batch or an RPC does. Server-level statements that the back end sends are
 // recognised by their shape and done on the data folder (databases created, dropped, backed up, restored; the
-// instance's registry values and properties read from the settings; procedure and function definitions kept by
-// name; IF ... [ELSE ...] on EXISTS, OBJECT_ID, SCHEMA_ID or COL_LENGTH evaluated, the due statement or BEGIN ... END
-// block run; local variables declared and set from literals; sp_executesql of a variable's statement). Everything
-// else is T-SQL on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
+// instance's registry values and properties read from the settings; procedure and function definitions, schemas,
+// keys and logins kept by name; extended properties of databases and schemas; IF ... [ELSE ...] on EXISTS, OBJECT_ID,
+// SCHEMA_ID, COL_LENGTH or DB_ID evaluated, the due statement or BEGIN ... END block run; local variables declared and
+// set from literals; sp_executesql of a variable's statement, or of a SELECT into an OUTPUT variable; the work of the
+// procedures DatabaseBackup and GetApplicationDomains). Everything else is T-SQL on tables, handed to SQLite with a few
+// T-SQL forms put in SQLite's words.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,7 +39,7 @@ namespace Stubs.SqlServer
         {
             using (var connection = Open(server.FileOf(database)))
             using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS __objects (name TEXT PRIMARY KEY COLLATE NOCASE, type TEXT, definition TEXT); "
-                + "CREATE TABLE IF NOT EXISTS __properties (name TEXT PRIMARY KEY, value TEXT)", connection))
+                + "CREATE TABLE IF NOT EXISTS __properties (class INTEGER NOT NULL DEFAULT 0, major_id INTEGER NOT NULL DEFAULT 0, name TEXT NOT NULL, value TEXT, PRIMARY KEY (class, major_id, name))", connection))
             {
                 command.ExecuteNonQuery();
             }
@@ -119,12 +121,13 @@ namespace Stubs.SqlServer
             Match restore = Regex.Match(text, $@"\bRESTORE\s+DATABASE\s+(?<db>{Name})\s+FROM\s+DISK\s*=\s*{file}", I);
             if (restore.Success) { Restore(Value(restore.Groups["db"]), Value(restore.Groups["file"])); return none; }
             // Local variables (DECLARE without a value, SET from a literal) are kept among the parameters.
-            Match declare = Regex.Match(text, @"^\s*DECLARE\s+(?<variable>@\w+)\s+(AS\s+)?\w+\b(\s*\(\s*(\d+|MAX)\s*\))?(?!\s*[=(,])\s*;?", I);
+            const string declared = @"(?<variable>@\w+)\s+(AS\s+)?\w+\b(\s*\(\s*(\d+|MAX)\s*\))?";
+            Match declare = Regex.Match(text, $@"^\s*DECLARE\s+{declared}(\s*,\s*{declared})*(?!\s*[=(,])\s*;?", I);
             Match set = Regex.Match(text, @"^\s*SET\s+(?<variable>@\w+)\s*=\s*N?'(?<text>(''|[^'])*)'(?!\s*\+)\s*;?", I);
             if (declare.Success || set.Success)
             {
                 Match m = declare.Success ? declare : set;
-                parameters[m.Groups["variable"].Value] = set.Success ? m.Groups["text"].Value.Replace("''", "'") : null;
+                foreach (Capture variable in m.Groups["variable"].Captures) parameters[variable.Value] = set.Success ? m.Groups["text"].Value.Replace("''", "'") : null;
                 text = text.Substring(m.Length);
                 return text.Trim().Length == 0 ? none : Execute(text, parameters);
             }
@@ -135,6 +138,14 @@ namespace Stubs.SqlServer
             Match dynamic = Regex.Match(text, @"^\s*EXEC(UTE)?\s*\(\s*N?'(?<sql>(''|[^'])*)'\s*\)\s*;?\s*$", I);
             if (dynamic.Success) return Execute(dynamic.Groups["sql"].Value.Replace("''", "'"), parameters);
             object Argument(Match a) => a.Groups["text"].Success ? a.Groups["text"].Value.Replace("''", "'") : parameters.TryGetValue(a.Groups["value"].Value, out object v) ? v : a.Groups["value"].Value;
+            // sp_executesql N'SELECT @inner = expression ...', N'@inner type OUTPUT', @inner = @outer OUTPUT: the outer variable takes the value.
+            Match output = Regex.Match(text, @"^\s*EXEC(UTE)?\s+(\S*\.)?sp_executesql\s+N?'\s*SELECT\s+(?<inner>@\w+)\s*=\s*(?<select>(''|[^'])*?)\s*;?\s*'\s*,\s*N?'[^']*'\s*,\s*\k<inner>\s*=\s*(?<outer>@\w+)\s+OUT(PUT)?\s*;?\s*$", I | RegexOptions.Singleline);
+            if (output.Success)
+            {
+                var result = (ResultSet)Execute("SELECT " + output.Groups["select"].Value.Replace("''", "'"), parameters)[0];
+                parameters[output.Groups["outer"].Value] = result.Rows.Count > 0 ? result.Rows[0][0] : null;
+                return none;
+            }
             // sp_executesql @statement, N'@inner type, ...', argument, ...: the arguments go by position to the inner names.
             Match nested = Regex.Match(text, @"^\s*EXEC(UTE)?\s+(\S*\.)?sp_executesql\s+(?<statement>@\w+)\s*(,\s*N?'(?<declared>[^']*)'(?<arguments>.*?))?;?\s*$", I | RegexOptions.Singleline);
             if (nested.Success)
@@ -145,9 +156,12 @@ namespace Stubs.SqlServer
                 for (int i = 0; i < names.Length && i < values.Length; i++) inner[names[i]] = Argument(values[i]);
                 return Execute((string)parameters[nested.Groups["statement"].Value], inner);
             }
-            if (Regex.IsMatch(text, @"\bCREATE\s+SCHEMA\b", I)) return none;
-            Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?", I);
-            if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'")); return none; }
+            Match principal = Regex.Match(text, $@"^\s*CREATE\s+(?<type>ASYMMETRIC\s+KEY|LOGIN)\s+{Qualified}", I);
+            if (principal.Success) { Define(principal.Groups["name"].Value, Regex.Replace(principal.Groups["type"].Value.ToUpperInvariant(), @"\s+", " "), text); return none; }
+            Match schema = Regex.Match(text, $@"^\s*CREATE\s+SCHEMA\s+{Qualified}", I);
+            if (schema.Success) { Define(schema.Groups["name"].Value, "SCHEMA", text); return none; }
+            Match property = Regex.Match(text, @"\bsp_(?<verb>add|update|drop)extendedproperty\s+@name\s*=\s*N?'(?<name>[^']*)'(\s*,\s*@value\s*=\s*N?'(?<value>(''|[^'])*)')?(\s*,\s*@level0type\s*=\s*N?'SCHEMA'\s*,\s*@level0name\s*=\s*N?'(?<schema>[^']*)')?", I);
+            if (property.Success) { Property(property.Groups["name"].Value, property.Groups["verb"].Value == "drop" ? null : property.Groups["value"].Value.Replace("''", "'"), property.Groups["schema"].Success ? property.Groups["schema"].Value : null); return none; }
             Match drop = Regex.Match(text, $@"\bDROP\s+(PROCEDURE|PROC|FUNCTION)\s+(IF\s+EXISTS\s+)?{Qualified}", I);
             if (drop.Success) { Drop(drop.Groups["name"].Value); return none; }
             Match exec = Regex.Match(text, $@"^\s*EXEC(UTE)?\s+(@\w+\s*=\s*)?{Qualified}\s*(?<arguments>[^;]*);?\s*$", I);
@@ -161,8 +175,8 @@ namespace Stubs.SqlServer
             return OnSqlite(Translate(text, parameters), parameters);
         }
 
-        /// <summary>The conditions of IF that are evaluated here: [NOT] EXISTS (select), OBJECT_ID / SCHEMA_ID / COL_LENGTH (...) IS [NOT] NULL.</summary>
-        private const string Condition = @"(?<not>NOT\s+)?EXISTS\s*(?<select>\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\))|(?<function>OBJECT_ID|SCHEMA_ID|COL_LENGTH)\s*\(\s*N?'(?<name>[^']*)'(\s*,\s*N?'(?<second>\w+)')?\s*\)\s+IS\s+(?<not>NOT\s+)?NULL";
+        /// <summary>The conditions of IF that are evaluated here: [NOT] EXISTS (select), OBJECT_ID / SCHEMA_ID / COL_LENGTH / DB_ID (...) IS [NOT] NULL.</summary>
+        private const string Condition = @"(?<not>NOT\s+)?EXISTS\s*(?<select>\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\))|(?<function>OBJECT_ID|SCHEMA_ID|COL_LENGTH|DB_ID)\s*\(\s*N?'(?<name>[^']*)'(\s*,\s*N?'(?<second>\w+)')?\s*\)\s+IS\s+(?<not>NOT\s+)?NULL";
 
         /// <summary>After BEGIN: not BEGIN TRANSACTION, which opens no block.</summary>
         private const string NotTransaction = @"(?!\s+(DISTRIBUTED\s+)?TRAN)";
@@ -171,7 +185,11 @@ namespace Stubs.SqlServer
         private List<object> If(Match branch, string rest, Dictionary<string, object> parameters)
         {
             bool holds;
-            if (branch.Groups["select"].Success)
+            if (branch.Groups["function"].Value.Equals("DB_ID", StringComparison.OrdinalIgnoreCase))
+            {
+                holds = !_server.Exists(Unquote(branch.Groups["name"].Value));
+            }
+            else if (branch.Groups["select"].Success)
             {
                 var result = (ResultSet)OnSqlite(Translate("SELECT EXISTS " + branch.Groups["select"].Value, parameters), parameters)[0];
                 holds = System.Convert.ToInt64(result.Rows[0][0], CultureInfo.InvariantCulture) != 0;
@@ -183,7 +201,7 @@ namespace Stubs.SqlServer
                 string[] parts = Parts(branch.Groups["name"].Value);
                 string name = string.Join(".", parts.Length == 2 && parts[0].Equals("dbo", StringComparison.OrdinalIgnoreCase) ? parts.Skip(1) : parts);
                 string function = branch.Groups["function"].Value.ToUpperInvariant();
-                string sql = function == "SCHEMA_ID" ? "SELECT @name IN ('dbo', 'sys') OR EXISTS (SELECT 1 FROM sqlite_master WHERE name LIKE @name || '.%')"
+                string sql = function == "SCHEMA_ID" ? "SELECT @name IN ('dbo', 'sys') OR EXISTS (SELECT 1 FROM sqlite_master WHERE name LIKE @name || '.%') OR EXISTS (SELECT 1 FROM __objects WHERE type = 'SCHEMA' AND name = @name)"
                     : function == "COL_LENGTH" ? "SELECT EXISTS (SELECT 1 FROM pragma_table_info(@name) WHERE name = @second COLLATE NOCASE)"
                     : "SELECT EXISTS (SELECT 1 FROM sqlite_master WHERE name = @name COLLATE NOCASE) OR EXISTS (SELECT 1 FROM __objects WHERE name = @last)";
                 using (var command = new SqliteCommand(sql, Connection, _transaction))
@@ -236,8 +254,8 @@ namespace Stubs.SqlServer
             return last;
         }
 
-        /// <summary>An RPC of a procedure whose definition is kept: the maintenance backup is done here; any other
-        /// answers its return status 0.</summary>
+        /// <summary>An RPC of a procedure whose definition is kept: the maintenance backup and the domain lookup are done
+        /// here; any other answers its return status 0.</summary>
         public List<object> Call(string name, Dictionary<string, object> parameters, out int status)
         {
             status = 0;
@@ -252,6 +270,7 @@ namespace Stubs.SqlServer
                     command.Parameters.AddWithValue("@name", procedure);
                     if ((long)command.ExecuteScalar() > 0)
                     {
+                        if (procedure.Equals("GetApplicationDomains", StringComparison.OrdinalIgnoreCase)) return new List<object> { ApplicationDomains(parameters) };
                         return procedure.Equals("DatabaseBackup", StringComparison.OrdinalIgnoreCase) ? new List<object> { DatabaseBackup(parameters) } : new List<object>();
                     }
                 }
@@ -325,6 +344,46 @@ namespace Stubs.SqlServer
             return result;
         }
 
+        /// <summary>[IW].[GetApplicationDomains], as the deploy script defines it: one row per domain ([IP].[Domain]) of the
+        /// databases that carry an ApplicationName extended property, filtered by the parameters given (a client id keeps
+        /// the domains that one of its licences in [IP].[Licence] names).</summary>
+        private ResultSet ApplicationDomains(Dictionary<string, object> parameters)
+        {
+            object Parameter(string key) => parameters.TryGetValue(key, out object v) && v != null && v != DBNull.Value ? v : null;
+            var result = new ResultSet
+            {
+                Names = { "DataBaseName", "ApplicationName", "DataSetLabel", "VersionBase", "DomainId", "DomainName", "IsDisabled" },
+                Kinds = { ColumnKind.String, ColumnKind.String, ColumnKind.String, ColumnKind.String, ColumnKind.Int, ColumnKind.String, ColumnKind.Bit }
+            };
+            foreach (string database in _server.Databases)
+            {
+                using (var connection = Open(_server.FileOf(database)))
+                using (var command = new SqliteCommand("SELECT EXISTS (SELECT 1 FROM sqlite_master WHERE name = 'IP.Domain'), EXISTS (SELECT 1 FROM sqlite_master WHERE name = 'IP.Licence')", connection))
+                {
+                    bool licences;
+                    using (var reader = command.ExecuteReader())
+                    {
+                        reader.Read();
+                        if (reader.GetInt64(0) == 0) continue;
+                        licences = reader.GetInt64(1) != 0;
+                    }
+                    command.CommandText = "SELECT a.value, IFNULL(l.value, ''), IFNULL(v.value, ''), d.Id, d.Name, d.IsActivated = 0 FROM [IP.Domain] AS d "
+                        + "JOIN __properties AS a ON a.class = 0 AND a.name = 'ApplicationName' LEFT JOIN __properties AS l ON l.class = 0 AND l.name = 'DataSetLabel' "
+                        + "LEFT JOIN __properties AS v ON v.class = 0 AND v.name = 'VersionBase' "
+                        + "WHERE (@application IS NULL OR a.value = @application) AND (@domain IS NULL OR d.Id = @domain) AND (@label IS NULL OR IFNULL(l.value, '') = @label)"
+                        + (licences ? " AND (@client IS NULL OR EXISTS (SELECT 1 FROM [IP.Licence] AS c WHERE c.DomainId = d.Id AND c.ClientId = @client))" : " AND @client IS NULL");
+                    command.Parameters.AddWithValue("@application", Parameter("@ApplicationName") ?? DBNull.Value);
+                    command.Parameters.AddWithValue("@domain", Parameter("@DomainId") ?? DBNull.Value);
+                    command.Parameters.AddWithValue("@label", Parameter("@DataSetLabelParam") ?? DBNull.Value);
+                    command.Parameters.AddWithValue("@client", Parameter("@ClientId") ?? DBNull.Value);
+                    using (var reader = command.ExecuteReader())
+                        while (reader.Read())
+                            result.Rows.Add(new object[] { database, reader.GetString(0), reader.GetString(1), reader.GetString(2), (int)reader.GetInt64(3), reader.GetString(4), reader.GetInt64(5) != 0 });
+                }
+            }
+            return result;
+        }
+
         private void Backup(string database, string file)
         {
             if (!_server.Exists(database)) throw new SqlError(911, $"Database '{database}' does not exist. Make sure that the name is entered correctly.");
@@ -346,24 +405,48 @@ namespace Stubs.SqlServer
             File.Copy(file, Path.Combine(_server.DataFolder, database + ".db"), true);
         }
 
+        /// <summary>Another database, attached to this connection under its name (for its [database].sys.* views).</summary>
+        private string Attach(string database)
+        {
+            if (!_server.Exists(database)) throw new SqlError(911, $"Database '{database}' does not exist. Make sure that the name is entered correctly.");
+            using (var command = new SqliteCommand("SELECT COUNT(*) FROM pragma_database_list WHERE name = @name", Connection, _transaction))
+            {
+                command.Parameters.AddWithValue("@name", database);
+                command.Parameters.AddWithValue("@file", _server.FileOf(database));
+                if ((long)command.ExecuteScalar() == 0)
+                {
+                    command.CommandText = "ATTACH DATABASE @file AS @name";
+                    command.ExecuteNonQuery();
+                }
+            }
+            return database;
+        }
+
         private void Define(string name, string type, string text)
         {
             string[] parts = Parts(name);
-            using (var command = new SqliteCommand("INSERT OR REPLACE INTO __objects (name, type, definition) VALUES (@name, @type, @definition)", Connection, _transaction))
+            // A schema stays as it was created: its rowid is its schema_id.
+            using (var command = new SqliteCommand($"INSERT OR {(type == "SCHEMA" ? "IGNORE" : "REPLACE")} INTO __objects (name, type, definition) VALUES (@name, @type, @definition)", Connection, _transaction))
             {
                 command.Parameters.AddWithValue("@name", parts[parts.Length - 1]);
-                command.Parameters.AddWithValue("@type", type.StartsWith("PROC") ? "P" : "FN");
-                command.Parameters.AddWithValue("@definition", text);
+                command.Parameters.AddWithValue("@type", type.StartsWith("PROC") ? "P" : type == "FUNCTION" ? "FN" : type);
+                command.Parameters.AddWithValue("@definition", (object)text ?? DBNull.Value);
                 command.ExecuteNonQuery();
             }
         }
 
-        /// <summary>A database-level extended property (sp_addextendedproperty, sp_updateextendedproperty; null: sp_dropextendedproperty).</summary>
-        private void Property(string name, string value)
+        /// <summary>An extended property of the database, or of one of its schemas (sp_addextendedproperty,
+        /// sp_updateextendedproperty; null: sp_dropextendedproperty).</summary>
+        private void Property(string name, string value, string schema = null)
         {
-            string sql = value == null ? "DELETE FROM __properties WHERE name = @name" : "INSERT OR REPLACE INTO __properties (name, value) VALUES (@name, @value)";
+            if (schema != null) Define(schema, "SCHEMA", null);
+            string major = schema == null ? "0" : "(SELECT rowid FROM __objects WHERE type = 'SCHEMA' AND name = @schema)";
+            string sql = value == null ? $"DELETE FROM __properties WHERE class = @class AND major_id = {major} AND name = @name"
+                : $"INSERT OR REPLACE INTO __properties (class, major_id, name, value) VALUES (@class, {major}, @name, @value)";
             using (var command = new SqliteCommand(sql, Connection, _transaction))
             {
+                command.Parameters.AddWithValue("@class", schema == null ? 0 : 3);
+                command.Parameters.AddWithValue("@schema", (object)schema ?? DBNull.Value);
                 command.Parameters.AddWithValue("@name", name);
                 command.Parameters.AddWithValue("@value", (object)value ?? DBNull.Value);
                 command.ExecuteNonQuery();
@@ -402,12 +485,21 @@ namespace Stubs.SqlServer
             string list = string.Join(" UNION ALL ", databases.Select((d, i) => $"SELECT {Quote(d)} AS name, {Id(i)} AS database_id, {Id(i)} AS dbid, {Quote(_server.FileOf(d))} AS filename, 0 AS state, 'ONLINE' AS state_desc, 0 AS user_access, 'MULTI_USER' AS user_access_desc, "
                 + "0 AS is_read_only, 3 AS recovery_model, 'SIMPLE' AS recovery_model_desc, 130 AS compatibility_level, 'Latin1_General_CI_AS' AS collation_name"));
             text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?(\[?(sys|dbo)\]?\s*\.\s*\[?(sys)?databases\]?|\.\s*\[?sysdatabases\]?)", $"({list})", I);
-            text = Regex.Replace(text, @"(\[?sys\]?\s*\.\s*)?\[?extended_properties\]?", "(SELECT 0 AS class, 0 AS major_id, 0 AS minor_id, name, value FROM __properties)", I);
+            text = Regex.Replace(text, @"(\[?master\]?\s*\.\s*)?\[?sys\]?\s*\.\s*\[?(?<view>asymmetric_keys|syslogins)\]?", m =>
+                $"(SELECT name FROM __objects WHERE type = '{(m.Groups["view"].Value.Equals("syslogins", StringComparison.OrdinalIgnoreCase) ? "LOGIN" : "ASYMMETRIC KEY")}')", I);
+            text = Regex.Replace(text, $@"(?<db>{Name})\s*\.\s*\[?sys\]?\s*\.\s*\[?extended_properties\]?", m =>
+                $"(SELECT class, major_id, 0 AS minor_id, name, value FROM \"{Attach(Unquote(m.Groups["db"].Value))}\".__properties)", I);
+            text = Regex.Replace(text, @"(\[?sys\]?\s*\.\s*)?\[?extended_properties\]?", "(SELECT class, major_id, 0 AS minor_id, name, value FROM __properties)", I);
+            text = Regex.Replace(text, @"\[?sys\]?\s*\.\s*\[?schemas\]?", "(SELECT rowid AS schema_id, name FROM __objects WHERE type = 'SCHEMA')", I);
+            text = Regex.Replace(text, @"\bSCHEMA_ID\s*\(\s*N?'(?<schema>[^']*)'\s*\)", "(SELECT rowid FROM __objects WHERE type = 'SCHEMA' AND name = '${schema}')", I);
             text = Regex.Replace(text, @"\bSET\s+(NOCOUNT|XACT_ABORT|ANSI_\w+|QUOTED_IDENTIFIER|ARITHABORT|CONCAT_NULL_YIELDS_NULL|NUMERIC_ROUNDABORT|IMPLICIT_TRANSACTIONS)\s+(ON|OFF)\s*;?", "", I);
             text = Regex.Replace(text, @"\bSET\s+(TRANSACTION\s+ISOLATION\s+LEVEL\s+(READ\s+\w+|REPEATABLE\s+READ|SNAPSHOT|SERIALIZABLE)|DATEFORMAT\s+\w+|LANGUAGE\s+\w+|LOCK_TIMEOUT\s+-?\d+|DEADLOCK_PRIORITY\s+\w+)\s*;?", "", I);
             text = Regex.Replace(text, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", I);
             text = Regex.Replace(text, @"(\[dbo\]|\bdbo)\s*\.\s*(?=[\[\w])", "", I);
             text = Regex.Replace(text, @"\b(?<keyword>FROM|JOIN|INTO|UPDATE|TABLE|REFERENCES)\s+\[?(?<schema>\w+)\]?\s*\.\s*\[?(?<table>\w+)\]?(?!\s*\.)", "${keyword} [${schema}.${table}]", I);
+            // Columns named with their schema and table (IP.Domain.Id) follow their table's name.
+            foreach (string table in Regex.Matches(text, @"\[(\w+\.\w+)\]").Select(t => t.Groups[1].Value).Distinct().ToList())
+                text = Regex.Replace(text, $@"(?<![\w.\]])\[?{table.Replace(".", @"\]?\s*\.\s*\[?")}\]?\s*\.\s*(?=[\[\w])", $"[{table}].", I);
             text = Regex.Replace(text, @"\b(INT|BIGINT)\s+((NOT\s+NULL\s+)?)IDENTITY\s*(\(\s*\d+\s*,\s*\d+\s*\))?", "INTEGER $2", I);
             text = Regex.Replace(text, @"\(\s*MAX\s*\)", "", I);
             text = Regex.Replace(text, @"\bIF\s+OBJECT_ID\s*\(\s*N?'[^']*'(\s*,\s*N?'U')?\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", I);

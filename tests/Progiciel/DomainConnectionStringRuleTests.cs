@@ -4,6 +4,7 @@ using System.IO;
 using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
+using Lanlavik.Progiciel.Data.DatabaseUtils;
 using Lanlavik.Progiciel.Data.Domain;
 using Lanlavik.Progiciel.ServiceModel;
 using Xunit;
@@ -16,13 +17,14 @@ namespace Backend.Tests.Progiciel
     public class DomainConnectionStringRuleTests
     {
         [Fact]
-        public void DomainLookupAndCreationReachTheServerAndStopAtTheCommonDatabaseThatItLacks()
+        public void DomainIsCreatedInItsDatabaseAndFoundOnceTheCommonDatabaseIsDeployed()
         {
             using (var server = new SqlServerStandIn())
             {
                 string setup = Path.Combine(server.DataFolder, "Parameter.Setup.Config");
+                string master = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
                 File.WriteAllText(setup, "<SetupParameters><Service><add key=\"DBConnectionWorkLoadMode\" value=\"Single\" /><add key=\"ForceDefaultDBConnectionStrings\" value=\"true\" /><add key=\"UseDomainCache\" value=\"false\" />"
-                    + $"<add key=\"Default_DBConnectionString\" value=\"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret\" /></Service></SetupParameters>");
+                    + $"<add key=\"Default_DBConnectionString\" value=\"{master}\" /></Service><Diagnostic><add key=\"AppInsightsNotificationLevel\" value=\"0\" /></Diagnostic></SetupParameters>");
                 // On a thread of its own: the connections read the ambient transaction of their thread, which
                 // another test may have left behind.
                 Data.SqlClientTests.OnFreshThread(() =>
@@ -32,17 +34,34 @@ namespace Backend.Tests.Progiciel
                     ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
                     try
                     {
-                        // A domain is looked up on the configured servers (IW.GetApplicationDomains in IW-Master, as the
-                        // rule does for a context without a location); creating one first checks its database there
-                        // (SqlHelper.ExistBase). IW-Master and its procedures come from the SQL CLR deploy script, which
-                        // is not in the tree: the server answers that the database cannot be opened (4060).
-                        var lookup = Assert.ThrowsAny<SqlException>(() => DomainSqlHelper.GetApplicationDomain(SqlHelper.GetDataSources(), "IW", "Main", 7));
-                        Assert.Equal(4060, lookup.Number);
+                        // The common database IW-Master, where the lookup runs (IW.GetApplicationDomains), is deployed
+                        // only once the key and login of its assembly exist on the server.
+                        string[] servers = SqlHelper.GetDataSources();
+                        DataBaseManager.Errors.Clear();
+                        DataBaseManager.UpdateCommonBase(server.DataSource);
+                        Assert.NotEmpty(DataBaseManager.Errors);
+                        using (var connection = new SqlConnection(master))
+                        {
+                            connection.Open();
+                            foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
+                                using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
+                        }
+                        DataBaseManager.Errors.Clear();
+                        DataBaseManager.UpdateCommonBase(server.DataSource);
+                        Assert.Empty(DataBaseManager.Errors);
+                        Assert.Null(DomainSqlHelper.GetApplicationDomain(servers, "IW", "Main", 7));
+
+                        // The application (ServiceApplication) creates its domain in an existing database: the framework
+                        // schema (IP.Res.Unlocalized.Service), the database's metadata, the domain's row.
+                        new SqlHelper(server.DataSource).CreateBase("IW_Domain7");
                         BusinessResult br;
-                        var creation = Assert.ThrowsAny<SqlHelperException>(() => DomainSqlHelper.CreateDomainInDataBase(server.DataSource, "IW_Domain7", new ApplicationDescription { ApplicationName = "IW" },
-                            new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", null, new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out br));
-                        Assert.Equal(4060, ((SqlException)creation.InnerException).Number);
-                        Assert.Contains("LOGIN IW-Master", server.Log);
+                        DomainSqlHelper.CreateDomainInDataBase(server.DataSource, "IW_Domain7", new ApplicationDescription { ApplicationName = "IW", VersionBaseMax = "7.41.0.0" },
+                            new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", new ServiceApplication(), new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out br);
+                        Assert.True(br.IsSuccess, br.GetAllViolationMessages());
+                        DomainLocation domain = DomainSqlHelper.GetApplicationDomain(servers, "IW", "Main", 7);
+                        Assert.Equal("IW_Domain7", domain.BaseExtendedProperties.DataBaseName);
+                        Assert.Equal("Cabinet", domain.Name);
+                        Assert.Null(DomainSqlHelper.GetApplicationDomain(servers, "IW", "Other", 7));
                     }
                     finally
                     {
