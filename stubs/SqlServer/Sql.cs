@@ -3,9 +3,9 @@
 // instance's registry values and properties read from the settings; procedure and function definitions, schemas,
 // keys and logins kept by name; extended properties of databases and schemas; IF ... [ELSE ...] on EXISTS, OBJECT_ID,
 // SCHEMA_ID, COL_LENGTH or DB_ID evaluated, the due statement or BEGIN ... END block run; local variables declared and
-// set from literals; sp_executesql of a variable's statement, or of a SELECT into an OUTPUT variable; the work of the
-// procedures DatabaseBackup and GetApplicationDomains). Everything else is T-SQL on tables, handed to SQLite with a few
-// T-SQL forms put in SQLite's words.
+// set from literals or by SELECT @variable = ...; sp_executesql of a variable's or a literal statement, its OUTPUT
+// arguments given back; the work of the procedures DatabaseBackup and GetApplicationDomains). Everything else is T-SQL
+// on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -138,23 +138,29 @@ namespace Stubs.SqlServer
             Match dynamic = Regex.Match(text, @"^\s*EXEC(UTE)?\s*\(\s*N?'(?<sql>(''|[^'])*)'\s*\)\s*;?\s*$", I);
             if (dynamic.Success) return Execute(dynamic.Groups["sql"].Value.Replace("''", "'"), parameters);
             object Argument(Match a) => a.Groups["text"].Success ? a.Groups["text"].Value.Replace("''", "'") : parameters.TryGetValue(a.Groups["value"].Value, out object v) ? v : a.Groups["value"].Value;
-            // sp_executesql N'SELECT @inner = expression ...', N'@inner type OUTPUT', @inner = @outer OUTPUT: the outer variable takes the value.
-            Match output = Regex.Match(text, @"^\s*EXEC(UTE)?\s+(\S*\.)?sp_executesql\s+N?'\s*SELECT\s+(?<inner>@\w+)\s*=\s*(?<select>(''|[^'])*?)\s*;?\s*'\s*,\s*N?'[^']*'\s*,\s*\k<inner>\s*=\s*(?<outer>@\w+)\s+OUT(PUT)?\s*;?\s*$", I | RegexOptions.Singleline);
-            if (output.Success)
-            {
-                var result = (ResultSet)Execute("SELECT " + output.Groups["select"].Value.Replace("''", "'"), parameters)[0];
-                parameters[output.Groups["outer"].Value] = result.Rows.Count > 0 ? result.Rows[0][0] : null;
-                return none;
-            }
-            // sp_executesql @statement, N'@inner type, ...', argument, ...: the arguments go by position to the inner names.
-            Match nested = Regex.Match(text, @"^\s*EXEC(UTE)?\s+(\S*\.)?sp_executesql\s+(?<statement>@\w+)\s*(,\s*N?'(?<declared>[^']*)'(?<arguments>.*?))?;?\s*$", I | RegexOptions.Singleline);
+            // sp_executesql @statement or N'statement', N'@inner type [OUTPUT], ...', arguments: by position, or by name
+            // (@inner = ...); an OUTPUT argument's variable takes the inner variable's value back.
+            Match nested = Regex.Match(text, @"^\s*EXEC(UTE)?\s+(\S*\.)?sp_executesql\s+(?<statement>@\w+|N?'(?<literal>(''|[^'])*)')\s*(,\s*N?'(?<declared>[^']*)'(?<arguments>.*?))?;?\s*$", I | RegexOptions.Singleline);
             if (nested.Success)
             {
                 string[] names = Regex.Matches(nested.Groups["declared"].Value, @"@\w+").Select(n => n.Value).ToArray();
-                Match[] values = Regex.Matches(nested.Groups["arguments"].Value, @",\s*(N?'(?<text>(''|[^'])*)'|(?<value>[^,\s]+))").ToArray();
+                Match[] values = Regex.Matches(nested.Groups["arguments"].Value, @",\s*((?<name>@\w+)\s*=\s*)?(N?'(?<text>(''|[^'])*)'|(?<value>[^,\s]+))(?<output>\s+OUT(PUT)?\b)?", I).ToArray();
+                string Inner(int i) => values[i].Groups["name"].Success ? values[i].Groups["name"].Value : names[i];
                 var inner = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-                for (int i = 0; i < names.Length && i < values.Length; i++) inner[names[i]] = Argument(values[i]);
-                return Execute((string)parameters[nested.Groups["statement"].Value], inner);
+                for (int i = 0; i < names.Length && i < values.Length; i++) inner[Inner(i)] = Argument(values[i]);
+                string statement = nested.Groups["literal"].Success ? nested.Groups["literal"].Value.Replace("''", "'") : (string)parameters[nested.Groups["statement"].Value];
+                List<object> outcomes = Execute(statement, inner);
+                for (int i = 0; i < names.Length && i < values.Length; i++)
+                    if (values[i].Groups["output"].Success) parameters[values[i].Groups["value"].Value] = inner.TryGetValue(Inner(i), out object v) ? v : null;
+                return outcomes;
+            }
+            // SELECT @variable = expression ...: the variable takes the first row's value.
+            Match assign = Regex.Match(text, @"^\s*SELECT\s+(?<variable>@\w+)\s*=\s*(?<select>.*?);?\s*$", I | RegexOptions.Singleline);
+            if (assign.Success)
+            {
+                var result = (ResultSet)OnSqlite(Translate("SELECT " + assign.Groups["select"].Value, parameters), parameters)[0];
+                parameters[assign.Groups["variable"].Value] = result.Rows.Count > 0 ? result.Rows[0][0] : null;
+                return none;
             }
             Match principal = Regex.Match(text, $@"^\s*CREATE\s+(?<type>ASYMMETRIC\s+KEY|LOGIN)\s+{Qualified}", I);
             if (principal.Success) { Define(principal.Groups["name"].Value, Regex.Replace(principal.Groups["type"].Value.ToUpperInvariant(), @"\s+", " "), text); return none; }
