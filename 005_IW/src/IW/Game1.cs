@@ -821,7 +821,7 @@ namespace IW
                 if (KeyState.IsKeyDown(Keys.Escape) && MenuEsc)
                 {
                     MenuEsc = false;
-                        if (Play.Finished != 0)
+                        if (Play.Finished != 0 && !Survival)
                             GameState = 1;
                         else
                             GameState = -1;
