@@ -37,13 +37,14 @@ namespace Lanlavik.Data.Backup
             BackupProviderContextEventArgs e = new BackupProviderContextEventArgs();
             if (LoadProcess != null)
             {
-                // Generate arguments take priority. They need a description with a non-null Id,
-                // and restore arguments need a non-null IdProcess, otherwise Value throws.
+                // Generate arguments take priority; they need a description with a non-null Id.
+                // A restore without a process (no IdProcess) has none to load.
                 if (GenerateArgs != null)
                     e.IdProcess = GenerateArgs.ContainerRootDescription.Id.Value;
+                else if (!RestoreArgs.IdProcess.HasValue)
+                    return null;
                 else
-                    if (RestoreArgs != null)
-                        e.IdProcess = RestoreArgs.IdProcess.Value;
+                    e.IdProcess = RestoreArgs.IdProcess.Value;
                 LoadProcess(sender, e);
                 br.Merge(e.BR);
                 BR.Merge(e.BR);
