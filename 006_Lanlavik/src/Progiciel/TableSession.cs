@@ -17,7 +17,7 @@ namespace Lanlavik.Progiciel
     internal static TResult Execute<TResult>(string tableScript, TResult br, Action<DataAccessSessionBase> operation) where TResult : BusinessResult
     {
       using (ConnectBase connection = ConnectBase.Create())
-      using (var session = new DataAccessSessionBase(connection, TransactionScopeOption.Required, br))
+      using (var session = new DataAccessInternalSession(connection, TransactionScopeOption.Required, br))
       {
         using (var script = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(tableScript)))
         using (DataAccessCommand create = session.CreateSqlCommand(script.ReadToEnd()))
