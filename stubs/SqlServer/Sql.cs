@@ -4,7 +4,8 @@
 // keys and logins kept by name; extended properties of databases and schemas; IF ... [ELSE ...] on EXISTS, OBJECT_ID,
 // SCHEMA_ID, COL_LENGTH or DB_ID evaluated, the due statement or BEGIN ... END block run; local variables declared and
 // set from literals or by SELECT @variable = ...; sp_executesql of a variable's or a literal statement, its OUTPUT
-// arguments given back; the work of the procedures DatabaseBackup and GetApplicationDomains). Everything else is T-SQL
+// arguments given back; the work of the procedures DatabaseBackup, GetApplicationDomains, PSGetApplicationDomains,
+// GetDataBasesList and DatabaseCheckpoint). Everything else is T-SQL
 // on tables, handed to SQLite with a few T-SQL forms put in SQLite's words.
 using System;
 using System.Collections.Generic;
@@ -260,8 +261,8 @@ namespace Stubs.SqlServer
             return last;
         }
 
-        /// <summary>An RPC of a procedure whose definition is kept: the maintenance backup and the domain lookup are done
-        /// here; any other answers its return status 0.</summary>
+        /// <summary>An RPC of a procedure whose definition is kept: the maintenance backup, the domain lookups, the list of
+        /// the databases and the checkpoint are done here; any other answers its return status 0.</summary>
         public List<object> Call(string name, Dictionary<string, object> parameters, out int status)
         {
             status = 0;
@@ -276,7 +277,10 @@ namespace Stubs.SqlServer
                     command.Parameters.AddWithValue("@name", procedure);
                     if ((long)command.ExecuteScalar() > 0)
                     {
-                        if (procedure.Equals("GetApplicationDomains", StringComparison.OrdinalIgnoreCase)) return new List<object> { ApplicationDomains(parameters) };
+                        if (procedure.Equals("GetApplicationDomains", StringComparison.OrdinalIgnoreCase)) return new List<object> { ApplicationDomains(parameters, "@") };
+                        if (procedure.Equals("PSGetApplicationDomains", StringComparison.OrdinalIgnoreCase)) return new List<object> { ApplicationDomains(parameters, "@e") };
+                        if (procedure.Equals("GetDataBasesList", StringComparison.OrdinalIgnoreCase)) return new List<object> { DataBasesList() };
+                        if (procedure.Equals("DatabaseCheckpoint", StringComparison.OrdinalIgnoreCase)) { Checkpoint(parameters.TryGetValue("@eDatabases", out object named) ? named as string : null); return new List<object>(); }
                         return procedure.Equals("DatabaseBackup", StringComparison.OrdinalIgnoreCase) ? new List<object> { DatabaseBackup(parameters) } : new List<object>();
                     }
                 }
@@ -350,12 +354,13 @@ namespace Stubs.SqlServer
             return result;
         }
 
-        /// <summary>[IW].[GetApplicationDomains], as the deploy script defines it: one row per domain ([IP].[Domain]) of the
-        /// databases that carry an ApplicationName extended property, filtered by the parameters given (a client id keeps
-        /// the domains that one of its licences in [IP].[Licence] names).</summary>
-        private ResultSet ApplicationDomains(Dictionary<string, object> parameters)
+        /// <summary>[IW].[GetApplicationDomains] (parameters @ApplicationName ...) and [IW].[PSGetApplicationDomains]
+        /// (@eApplicationName ..., and @esCheckSum, the checksum of the rows, given back), as the deploy script defines
+        /// them: one row per domain ([IP].[Domain]) of the databases that carry an ApplicationName extended property,
+        /// filtered by the parameters given (a client id keeps the domains that one of its licences in [IP].[Licence] names).</summary>
+        private ResultSet ApplicationDomains(Dictionary<string, object> parameters, string prefix)
         {
-            object Parameter(string key) => parameters.TryGetValue(key, out object v) && v != null && v != DBNull.Value ? v : null;
+            object Parameter(string key) => parameters.TryGetValue(prefix + key.Substring(1), out object v) && v != null && v != DBNull.Value ? v : null;
             var result = new ResultSet
             {
                 Names = { "DataBaseName", "ApplicationName", "DataSetLabel", "VersionBase", "DomainId", "DomainName", "IsDisabled" },
@@ -387,7 +392,48 @@ namespace Stubs.SqlServer
                             result.Rows.Add(new object[] { database, reader.GetString(0), reader.GetString(1), reader.GetString(2), (int)reader.GetInt64(3), reader.GetString(4), reader.GetInt64(5) != 0 });
                 }
             }
+            if (parameters.ContainsKey("@esCheckSum"))
+            {
+                // As CHECKSUM_AGG: NULL for no row.
+                byte[] hash = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(string.Join("\n", result.Rows.Select(r => string.Join("\t", r)))));
+                parameters["@esCheckSum"] = result.Rows.Count == 0 ? null : (object)(long)BitConverter.ToInt32(hash, 0);
+            }
             return result;
+        }
+
+        /// <summary>[IW].[GetDataBasesList]: one row per user database that carries an ApplicationName extended property,
+        /// with its data set label and version ('' when it has none) and its state (0, online).</summary>
+        private ResultSet DataBasesList()
+        {
+            var result = new ResultSet
+            {
+                Names = { "DataBaseName", "ApplicationName", "DataSetLabel", "VersionBase", "DataBaseState" },
+                Kinds = { ColumnKind.String, ColumnKind.String, ColumnKind.String, ColumnKind.String, ColumnKind.Int }
+            };
+            foreach (string database in _server.Databases.Skip(1))
+            {
+                using (var connection = Open(_server.FileOf(database)))
+                using (var command = new SqliteCommand("SELECT a.value, IFNULL(l.value, ''), IFNULL(v.value, '') FROM __properties AS a "
+                    + "LEFT JOIN __properties AS l ON l.class = 0 AND l.name = 'DataSetLabel' LEFT JOIN __properties AS v ON v.class = 0 AND v.name = 'VersionBase' "
+                    + "WHERE a.class = 0 AND a.name = 'ApplicationName'", connection))
+                using (var reader = command.ExecuteReader())
+                    while (reader.Read())
+                        result.Rows.Add(new object[] { database, reader.GetString(0), reader.GetString(1), reader.GetString(2), 0 });
+            }
+            return result;
+        }
+
+        /// <summary>[ZALNETRO].[DatabaseCheckpoint]: CHECKPOINT in the database named (which must exist), or in each user database.
+        /// SQLite writes a committed transaction to the file; what a checkpoint has left to do is that of its write-ahead log.</summary>
+        private void Checkpoint(string named)
+        {
+            if (named != null && !_server.Exists(named)) throw new SqlError(50000, $"The database {named} does not exist.");
+            foreach (string database in named != null ? new[] { named } : _server.Databases.Skip(1))
+            {
+                using (var connection = Open(_server.FileOf(database)))
+                using (var command = new SqliteCommand("PRAGMA wal_checkpoint(TRUNCATE)", connection))
+                    command.ExecuteNonQuery();
+            }
         }
 
         private void Backup(string database, string file)

@@ -270,26 +270,8 @@ namespace Stubs.SqlServer
             {
                 Int(0); UShort(0x0001);
                 ColumnKind kind = result.Kinds[i];
-                switch (kind)
-                {
-                    case ColumnKind.Int: Byte(0x26); Byte(4); break;
-                    case ColumnKind.BigInt: Byte(0x26); Byte(8); break;
-                    case ColumnKind.SmallInt: Byte(0x26); Byte(2); break;
-                    case ColumnKind.TinyInt: Byte(0x26); Byte(1); break;
-                    case ColumnKind.Bit: Byte(0x68); Byte(1); break;
-                    case ColumnKind.Float: Byte(0x6D); Byte(8); break;
-                    case ColumnKind.Decimal: Byte(0x6A); Byte(17); Byte(38); Byte(DecimalScale(result, i)); break;
-                    case ColumnKind.DateTime: Byte(0x6F); Byte(8); break;
-                    case ColumnKind.Guid: Byte(0x24); Byte(16); break;
-                    case ColumnKind.String:
-                        wide[i] = result.Rows.Exists(r => r[i] is string s && s.Length > 4000);
-                        Byte(0xE7); UShort(wide[i] ? 0xFFFF : 8000); Bytes(Collation);
-                        break;
-                    case ColumnKind.Binary:
-                        wide[i] = result.Rows.Exists(r => r[i] is byte[] b && b.Length > 8000);
-                        Byte(0xA5); UShort(wide[i] ? 0xFFFF : 8000);
-                        break;
-                }
+                wide[i] = result.Rows.Exists(r => r[i] is string s && s.Length > 4000 || r[i] is byte[] b && b.Length > 8000);
+                TypeInfo(kind, wide[i], kind == ColumnKind.Decimal ? DecimalScale(result, i) : (byte)0);
                 BVarChar(result.Names[i]);
             }
             foreach (object[] row in result.Rows)
@@ -299,6 +281,34 @@ namespace Stubs.SqlServer
                 {
                     ColumnValue(result.Kinds[i], row[i], wide[i], result.Kinds[i] == ColumnKind.Decimal ? DecimalScale(result, i) : (byte)0);
                 }
+            }
+        }
+
+        /// <summary>RETURNVALUE: an OUTPUT parameter's value (an integer, a text or NULL), after the RETURNSTATUS.</summary>
+        public void ReturnValue(int ordinal, string name, object value)
+        {
+            ColumnKind kind = value is string ? ColumnKind.String : value is long l && (l < int.MinValue || l > int.MaxValue) ? ColumnKind.BigInt : ColumnKind.Int;
+            bool wide = value is string s && s.Length > 4000;
+            Byte(0xAC); UShort(ordinal); BVarChar(name); Byte(0x01); Int(0); UShort(0x0001);
+            TypeInfo(kind, wide, 0);
+            ColumnValue(kind, value, wide, 0);
+        }
+
+        private void TypeInfo(ColumnKind kind, bool wide, byte scale)
+        {
+            switch (kind)
+            {
+                case ColumnKind.Int: Byte(0x26); Byte(4); break;
+                case ColumnKind.BigInt: Byte(0x26); Byte(8); break;
+                case ColumnKind.SmallInt: Byte(0x26); Byte(2); break;
+                case ColumnKind.TinyInt: Byte(0x26); Byte(1); break;
+                case ColumnKind.Bit: Byte(0x68); Byte(1); break;
+                case ColumnKind.Float: Byte(0x6D); Byte(8); break;
+                case ColumnKind.Decimal: Byte(0x6A); Byte(17); Byte(38); Byte(scale); break;
+                case ColumnKind.DateTime: Byte(0x6F); Byte(8); break;
+                case ColumnKind.Guid: Byte(0x24); Byte(16); break;
+                case ColumnKind.String: Byte(0xE7); UShort(wide ? 0xFFFF : 8000); Bytes(Collation); break;
+                case ColumnKind.Binary: Byte(0xA5); UShort(wide ? 0xFFFF : 8000); break;
             }
         }
 

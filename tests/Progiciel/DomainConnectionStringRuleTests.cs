@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using Lanlavik.Configuration;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
@@ -50,6 +51,9 @@ namespace Backend.Tests.Progiciel
                         DataBaseManager.UpdateCommonBase(server.DataSource);
                         Assert.Empty(DataBaseManager.Errors);
                         Assert.Null(DomainSqlHelper.GetApplicationDomain(servers, "IW", "Main", 7));
+                        // The lookup of UseDomainCache (IW.PSGetApplicationDomains) keeps the list until its checksum changes.
+                        var cached = new DomainLocationSearchWithProcStoAndCacheProvider();
+                        Assert.Null(cached.GetApplicationDomain(servers, "IW", "Main", 7));
 
                         // The application (ServiceApplication) creates its domain in an existing database: the framework
                         // schema (IP.Res.Unlocalized.Service), the database's metadata, the domain's row.
@@ -61,6 +65,8 @@ namespace Backend.Tests.Progiciel
                         DomainLocation domain = DomainSqlHelper.GetApplicationDomain(servers, "IW", "Main", 7);
                         Assert.Equal("IW_Domain7", domain.BaseExtendedProperties.DataBaseName);
                         Assert.Equal("Cabinet", domain.Name);
+                        Assert.Equal("Cabinet", cached.GetApplicationDomain(servers, "IW", "Main", 7).Name);
+                        Assert.Equal(new[] { "IW_Domain7" }, DomainSqlHelper.GetDatabases(servers).Select(d => d.BaseExtendedProperties.DataBaseName));
                         Assert.Null(DomainSqlHelper.GetApplicationDomain(servers, "IW", "Other", 7));
                     }
                     finally

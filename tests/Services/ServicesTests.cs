@@ -15,6 +15,7 @@ using Lanlavik.Data.Maintenance;
 using Lanlavik.Data.Package;
 using Lanlavik.Data.Process;
 using Lanlavik.Progiciel;
+using Lanlavik.Progiciel.Data.DatabaseUtils;
 using Lanlavik.Progiciel.ParameterStorage;
 using Xunit;
 
@@ -24,16 +25,33 @@ namespace Backend.Tests.Services
     /// J34: each proxy of 006 calls its service hosted by ServicesHost, started by the ServicesHost fixture.
     /// </summary>
     [Collection("ServicesHost")]
-    public class ServicesTests
+    public class ServicesTests : IClassFixture<ServicesTests.ShippedSqlServer>
     {
         private const string RootProviderId = "E423AF7C-FC2D-11d2-B126-00805FC73204";
 
         private readonly ServicesHostFixture _host;
+        private readonly SqlServerStandIn _server;
 
-        public ServicesTests(ServicesHostFixture host)
+        public ServicesTests(ServicesHostFixture host, ShippedSqlServer server)
         {
             _host = host;
+            _server = server.StandIn;
             ServicesHostFixture.UseClientConfiguration();
+        }
+
+        /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points:
+        /// one for the class, as a server that stays up, since the host keeps its connections to it in its pools.</summary>
+        public sealed class ShippedSqlServer : IDisposable
+        {
+            internal SqlServerStandIn StandIn { get; } = Start();
+
+            private static SqlServerStandIn Start()
+            {
+                string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
+                return new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
+            }
+
+            public void Dispose() => StandIn.Dispose();
         }
 
         private static string NewFolder()
@@ -148,6 +166,42 @@ namespace Backend.Tests.Services
             }
         }
 
+        [Fact]
+        public void One_way_service_restores_a_package_its_process_if_any_running_then_in_success_or_in_error()
+        {
+            string folder = NewFolder();
+            try
+            {
+                NewPackage(folder);
+                IBackupBaseService service = BackupBaseServiceProxy.Instance;
+                var missing = new PackageFileInfo(null, null, Path.Combine(folder, "Package_missing.svgx"));
+                foreach (var restore in new[] { Tuple.Create(service.ResearchPackagesFromServer(FolderLocation(folder), null).Value.Single(), WorkStateProcessus.InSuccess), Tuple.Create(missing, WorkStateProcessus.InError) })
+                {
+                    Guid idProcess = Guid.NewGuid();
+                    Assert.True(service.CreateRestoreProcess(idProcess, new ContextConnection()).IsSuccess);
+                    BackupOneWayServiceBaseProxy.Instance.Restore(new RestoreArgs { BackupFileInfo = restore.Item1, IdProcess = idProcess });
+                    for (int wait = 0; wait < 100 && service.GetRestoreProcessStatus(idProcess, null).Value.State != restore.Item2; wait++)
+                    {
+                        Thread.Sleep(200);
+                    }
+                    Assert.Equal(restore.Item2, service.GetRestoreProcessStatus(idProcess, null).Value.State);
+                }
+
+                // Without a process the restore runs to its result, here the error of its missing package in the host's log.
+                int logged = _host.ReadErrorLog().Length;
+                BackupOneWayServiceBaseProxy.Instance.Restore(new RestoreArgs { BackupFileInfo = missing });
+                for (int wait = 0; wait < 100 && !_host.ReadErrorLog().Substring(logged).Contains("The package file does not exist."); wait++)
+                {
+                    Thread.Sleep(200);
+                }
+                Assert.Contains("The package file does not exist.", _host.ReadErrorLog().Substring(logged));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>
         /// The call went through to the hosted service, which failed: its fault comes back, and under Mono (see README)
         /// as an error of the reading of the fault reply.
@@ -159,116 +213,121 @@ namespace Backend.Tests.Services
             Assert.True(error is FaultException || error.StackTrace.Contains("DeserializeReply"), error.ToString());
         }
 
-        /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points.</summary>
-        private static SqlServerStandIn ShippedSqlServer()
-        {
-            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
-            return new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
-        }
-
         [Fact]
-        public void Sql_management_service_creates_a_database_reads_a_setting_and_logs_the_server_it_is_configured_with()
+        public void Sql_management_service_creates_a_database_reads_a_setting_checkpoints_and_logs_the_server_it_is_configured_with()
         {
-            using (var server = ShippedSqlServer())
+            SqlServerStandIn server = _server;
+            ISqlManagementService service = SqlManagementServiceProxy.Instance;
+            BusinessResult br;
+            service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br);
+            Assert.True(br.IsSuccess);
+            Assert.True(File.Exists(Path.Combine(server.DataFolder, "Shop.db")));
+
+            // The database exists: SQL Server's error 1801, which SqlExceptionHandler analyses, traces and
+            // raises as critical.
+            int logged = _host.ReadErrorLog().Length;
+            AssertFaultOfTheHostedService(() => service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br));
+            Assert.Contains("SqlError Detail :  [Number = 1801]", _host.ReadErrorLog().Substring(logged));
+
+            Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
+            Assert.True(br.IsSuccess);
+
+            // The checkpoint runs ZALNETRO.DatabaseCheckpoint in the common database IW-Master, deployed as in J27.
+            using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=test;Password=test;Enlist=false"))
             {
-                ISqlManagementService service = SqlManagementServiceProxy.Instance;
-                BusinessResult br;
-                service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br);
-                Assert.True(br.IsSuccess);
-                Assert.True(File.Exists(Path.Combine(server.DataFolder, "Shop.db")));
-
-                // The database exists: SQL Server's error 1801, which SqlExceptionHandler analyses, traces and
-                // raises as critical.
-                int logged = _host.ReadErrorLog().Length;
-                AssertFaultOfTheHostedService(() => service.CreateDatabase("Shop", Path.Combine(server.DataFolder, "Shop.mdf"), 20, "FR", out br));
-                Assert.Contains("SqlError Detail :  [Number = 1801]", _host.ReadErrorLog().Substring(logged));
-
-                Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
-                Assert.True(br.IsSuccess);
-
-                // The server's informations (its xp_msver rows) are traced by the service.
-                logged = _host.ReadErrorLog().Length;
-                service.LogSqlServerInformations();
-                for (int wait = 0; wait < 100 && !_host.ReadErrorLog().Substring(logged).Contains("ProductName: Microsoft SQL Server"); wait++)
-                {
-                    Thread.Sleep(100);
-                }
-                Assert.Contains("ProductName: Microsoft SQL Server", _host.ReadErrorLog().Substring(logged));
+                connection.Open();
+                foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
+                    using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
             }
+            DataBaseManager.Errors.Clear();
+            Data.SqlClientTests.OnFreshThread(() => DataBaseManager.UpdateCommonBase(server.DataSource));
+            Assert.Empty(DataBaseManager.Errors);
+            service.CreateCheckpoint(out br);
+            Assert.True(br.IsSuccess, br.GetAllViolationMessages());
+            Assert.Contains("RPC [IW-Master] ZALNETRO.DatabaseCheckpoint", server.Log);
+
+            // The server's informations (its xp_msver rows) are traced by the service.
+            logged = _host.ReadErrorLog().Length;
+            service.LogSqlServerInformations();
+            for (int wait = 0; wait < 100 && !_host.ReadErrorLog().Substring(logged).Contains("ProductName: Microsoft SQL Server"); wait++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Contains("ProductName: Microsoft SQL Server", _host.ReadErrorLog().Substring(logged));
         }
 
         [Fact]
         public void Maintenance_service_shows_the_planning_not_ended_and_updates_its_state()
         {
-            using (var server = ShippedSqlServer())
-            {
-                IMaintenanceService service = MaintenanceServiceProxy.Instance;
-                // The first call creates the Maintenance table in the database of the shipped connection: no planning.
-                BusinessResult<MaintenancePlanning> none = service.GetActiveMaintenance();
-                Assert.True(none.IsSuccess);
-                Assert.Null(none.Value);
+            SqlServerStandIn server = _server;
+            IMaintenanceService service = MaintenanceServiceProxy.Instance;
+            // The first call creates the Maintenance table in the database of the shipped connection: no planning.
+            BusinessResult<MaintenancePlanning> none = service.GetActiveMaintenance();
+            Assert.True(none.IsSuccess);
+            Assert.Null(none.Value);
 
-                // Plannings are written by the application's tools: here into the table.
-                Guid ended = Guid.NewGuid(), planned = Guid.NewGuid();
-                var begin = new DateTime(2027, 1, 10, 22, 0, 0);
-                using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=test;Password=test;Enlist=false"))
+            // Plannings are written by the application's tools: here into the table.
+            Guid ended = Guid.NewGuid(), planned = Guid.NewGuid();
+            var begin = new DateTime(2027, 1, 10, 22, 0, 0);
+            using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=test;Password=test;Enlist=false"))
+            {
+                connection.Open();
+                foreach (var planning in new[] { Tuple.Create(ended, MaintenanceState.Finished, begin.AddDays(-7)), Tuple.Create(planned, MaintenanceState.Default, begin) })
                 {
-                    connection.Open();
-                    foreach (var planning in new[] { Tuple.Create(ended, MaintenanceState.Finished, begin.AddDays(-7)), Tuple.Create(planned, MaintenanceState.Default, begin) })
+                    using (var insert = new SqlCommand("INSERT INTO [dbo].[Maintenance] ([Id], [State], [PlannedBegin], [PlannedEnd], [PlannedDuration], [Type]) VALUES (@id, @state, @begin, @end, 120, 1)", connection))
                     {
-                        using (var insert = new SqlCommand("INSERT INTO [dbo].[Maintenance] ([Id], [State], [PlannedBegin], [PlannedEnd], [PlannedDuration], [Type]) VALUES (@id, @state, @begin, @end, 120, 1)", connection))
-                        {
-                            insert.Parameters.AddWithValue("@id", planning.Item1);
-                            insert.Parameters.AddWithValue("@state", (int)planning.Item2);
-                            insert.Parameters.AddWithValue("@begin", planning.Item3);
-                            insert.Parameters.AddWithValue("@end", planning.Item3.AddHours(2));
-                            insert.ExecuteNonQuery();
-                        }
+                        insert.Parameters.AddWithValue("@id", planning.Item1);
+                        insert.Parameters.AddWithValue("@state", (int)planning.Item2);
+                        insert.Parameters.AddWithValue("@begin", planning.Item3);
+                        insert.Parameters.AddWithValue("@end", planning.Item3.AddHours(2));
+                        insert.ExecuteNonQuery();
                     }
                 }
-
-                MaintenancePlanning active = service.GetActiveMaintenance().Value;
-                Assert.Equal(planned, active.Id);
-                Assert.Equal(new object[] { MaintenanceState.Default, begin, begin.AddHours(2), 120, MaintenanceType.Deployment },
-                    new object[] { active.State, active.PlannedBegin, active.PlannedEnd, active.PlannedDuration, active.Type });
-
-                Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Idle).IsSuccess);
-                Assert.Equal(MaintenanceState.Idle, service.GetActiveMaintenance().Value.State);
-                Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Finished).IsSuccess);
-                Assert.Null(service.GetActiveMaintenance().Value);
             }
+
+            MaintenancePlanning active = service.GetActiveMaintenance().Value;
+            Assert.Equal(planned, active.Id);
+            Assert.Equal(new object[] { MaintenanceState.Default, begin, begin.AddHours(2), 120, MaintenanceType.Deployment },
+                new object[] { active.State, active.PlannedBegin, active.PlannedEnd, active.PlannedDuration, active.Type });
+
+            Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Idle).IsSuccess);
+            Assert.Equal(MaintenanceState.Idle, service.GetActiveMaintenance().Value.State);
+            Assert.True(service.UpdateMaintenanceState(planned, MaintenanceState.Finished).IsSuccess);
+            Assert.Null(service.GetActiveMaintenance().Value);
         }
 
         [Fact]
         public void Parameters_service_stores_sets_under_an_id_by_concept_replaces_and_deletes_them()
         {
-            using (ShippedSqlServer())
-            {
-                IParametersService service = ParametersServiceProxy.Instance;
-                var printer = new ApplicationParameters { ConceptProperty = "Printer", ConceptValue = "Office" };
-                printer.Properties.Add("Code", "P1");
-                printer.Properties.Add("Name", "Laser");
-                var tray = new ApplicationParameters { ConceptProperty = "Tray", ConceptValue = "A4" };
-                tray.Properties.Add("Sheets", "250");
+            IParametersService service = ParametersServiceProxy.Instance;
+            var printer = new ApplicationParameters { ConceptProperty = "Printer", ConceptValue = "Office" };
+            printer.Properties.Add("Code", "P1");
+            printer.Properties.Add("Name", "Laser");
+            var tray = new ApplicationParameters { ConceptProperty = "Tray", ConceptValue = "A4" };
+            tray.Properties.Add("Sheets", "250");
 
-                Guid id = service.Create(printer).Value;
-                Assert.True(service.Insert(id, tray).IsSuccess);
-                Assert.Equal(new[] { id }, service.GetParametersId("Printer").Value);
-                ApplicationParameters read = service.GetAllParameters(id, "Printer").Value;
-                Assert.Equal("Office", read.ConceptValue);
-                Assert.Equal(printer.Properties, read.Properties);
+            Guid id = service.Create(printer).Value;
+            Assert.True(service.Insert(id, tray).IsSuccess);
+            // A property already stored under the id and concept: its violation comes back and nothing is stored.
+            var more = new ApplicationParameters { ConceptProperty = "Tray", ConceptValue = "A4" };
+            more.Properties.Add("Color", "White");
+            more.Properties.Add("Sheets", "500");
+            Assert.False(service.Insert(id, more).IsSuccess);
+            Assert.Equal(new[] { id }, service.GetParametersId("Printer").Value);
+            ApplicationParameters read = service.GetAllParameters(id, "Printer").Value;
+            Assert.Equal("Office", read.ConceptValue);
+            Assert.Equal(printer.Properties, read.Properties);
 
-                // Update replaces the set of its concept; the other concept's set stays.
-                printer.Properties.Remove("Name");
-                printer.Properties["Code"] = "P2";
-                Assert.True(service.Update(id, printer).IsSuccess);
-                Assert.Equal(printer.Properties, service.GetAllParameters(id, "Printer").Value.Properties);
-                Assert.Equal(tray.Properties, service.GetAllParameters(id, "Tray").Value.Properties);
+            // Update replaces the set of its concept; the other concept's set stays.
+            printer.Properties.Remove("Name");
+            printer.Properties["Code"] = "P2";
+            Assert.True(service.Update(id, printer).IsSuccess);
+            Assert.Equal(printer.Properties, service.GetAllParameters(id, "Printer").Value.Properties);
+            Assert.Equal(tray.Properties, service.GetAllParameters(id, "Tray").Value.Properties);
 
-                Assert.True(service.Delete(id).IsSuccess);
-                Assert.Empty(service.GetParametersId("Printer").Value);
-                Assert.Null(service.GetAllParameters(id, "Tray").Value);
-            }
+            Assert.True(service.Delete(id).IsSuccess);
+            Assert.Empty(service.GetParametersId("Printer").Value);
+            Assert.Null(service.GetAllParameters(id, "Tray").Value);
         }
     }
 }
