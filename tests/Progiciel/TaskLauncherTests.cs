@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Lanlavik.Configuration;
+using Lanlavik.Data;
+using Lanlavik.Progiciel.Data.DatabaseUtils;
 using Lanlavik.Progiciel.Data.Task;
 using Xunit;
 
@@ -32,6 +34,30 @@ namespace Backend.Tests.Progiciel
             finally
             {
                 SetupParameters.Default = previous;
+            }
+        }
+
+        [Fact]
+        public void SqlAgentJobIsLookedForOnTheServerAndInstanceGiven()
+        {
+            using (var server = new SqlServerStandIn())
+            {
+                string setup = Path.Combine(server.DataFolder, "setup.xml");
+                File.WriteAllText(setup, "<Setup><Service><add key=\"DBConnectionWorkLoadMode\" value=\"Single\" /><add key=\"AdminIP_DBConnectionString\" value=\"User ID=AdminIP\" />"
+                    + $"<add key=\"Default_DBConnectionString\" value=\"Data Source={server.DataSource};Initial Catalog=master;User ID=app\" /></Service></Setup>");
+                SetupParameters previous = SetupParameters.Default;
+                SetupParameters.Default = SetupParameters.Load(setup);
+                try
+                {
+                    // The instance's port follows its name (server\instance,port): the stand-in answers for any instance.
+                    string[] hostAndPort = server.DataSource.Split(',');
+                    Data.SqlClientTests.OnFreshThread(() => new SqlNotificationManager(hostAndPort[0], "IW," + hostAndPort[1]).ExistBackupTaskToSql(new BusinessResult()));
+                    Assert.Contains("sp_help_job", server.Log);
+                }
+                finally
+                {
+                    SetupParameters.Default = previous;
+                }
             }
         }
     }

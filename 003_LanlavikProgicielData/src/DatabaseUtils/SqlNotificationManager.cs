@@ -103,7 +103,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
             {
                 // Connects to the server and instance given to the constructor; on any caught
                 // failure the method reports false without adding a violation.
-                using (ConnectBase sqlSentenceBase = new ConnectBase(_connectionString))
+                using (ConnectBase sqlSentenceBase = ConnectBase.Create(_connectionString))
                 {
                     sqlSentenceBase.Open();
                     SqlCommand sqlCommand =
