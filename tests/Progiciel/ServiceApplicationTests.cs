@@ -44,20 +44,7 @@ namespace Backend.Tests.Progiciel
                 Assert.True(proxy.GetExternalEndPointList(null).IsSuccess);
                 using (var server = new SqlServerStandIn(1433))
                 {
-                    Data.SqlClientTests.OnFreshThread(() =>
-                    {
-                        using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=sa"))
-                        {
-                            connection.Open();
-                            foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
-                                using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
-                        }
-                        DataBaseManager.UpdateCommonBase(server.DataSource);
-                        new SqlHelper(server.DataSource).CreateBase("ServicesHost_Domain7");
-                        DomainSqlHelper.CreateDomainInDataBase(server.DataSource, "ServicesHost_Domain7", new ApplicationDescription { ApplicationName = infos.Value.ApplicationName, VersionBaseMax = infos.Value.VersionBaseMax },
-                            new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", new ServiceApplication(), new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out BusinessResult br);
-                        Assert.True(br.IsSuccess, br.GetAllViolationMessages());
-                    });
+                    CreateDomain7(server, infos.Value.ApplicationName, infos.Value.VersionBaseMax);
                     var endPoints = proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" });
                     Assert.True(endPoints.IsSuccess, endPoints.ErrorMessage);
                     Assert.NotEmpty(endPoints.Value);
@@ -75,6 +62,28 @@ namespace Backend.Tests.Progiciel
 
                 applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
             }
+        }
+
+        /// <summary>J27's steps on the SQL Server stand-in: the key and login, the common database, then the domain 7 of data
+        /// set Main of the application, created with its base version.</summary>
+        internal static void CreateDomain7(SqlServerStandIn server, string application, string versionBase)
+        {
+            // Connections pooled with an earlier stand-in are dead.
+            SqlConnection.ClearAllPools();
+            Data.SqlClientTests.OnFreshThread(() =>
+            {
+                using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=sa"))
+                {
+                    connection.Open();
+                    foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
+                        using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
+                }
+                DataBaseManager.UpdateCommonBase(server.DataSource);
+                new SqlHelper(server.DataSource).CreateBase(application + "_Domain7");
+                DomainSqlHelper.CreateDomainInDataBase(server.DataSource, application + "_Domain7", new ApplicationDescription { ApplicationName = application, VersionBaseMax = versionBase },
+                    new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", new ServiceApplication(), new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out BusinessResult br);
+                Assert.True(br.IsSuccess, br.GetAllViolationMessages());
+            });
         }
     }
 }

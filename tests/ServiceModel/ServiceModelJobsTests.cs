@@ -154,12 +154,16 @@ namespace Backend.Tests.ServiceModel
 
                     // The client configuration's group for the other application (requestAppDirectory) takes its address from
                     // there: the client asks the other host for its endpoints in the client's context, which the Progiciel's
-                    // service application checks against its domain in SQL Server (IW-Master, not on this machine).
-                    using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))
+                    // service application checks against its domain in SQL Server (the stand-in at the shipped port, where
+                    // OtherApplication's domain 7 of data set Main is created as J27 says): that domain's call goes through.
+                    using (var server = new SqlServerStandIn(1433))
                     {
-                        Assert.Throws<NoExternalApplicationRespondingException>(() => client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory));
+                        Progiciel.ServiceApplicationTests.CreateDomain7(server, "OtherApplication", "1.0.0.0");
+                        using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))
+                            Assert.Throws<NoExternalApplicationAcceptingCurrentContextException>(() => client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory));
+                        using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new Lanlavik.Progiciel.ServiceModel.ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" }))
+                            Assert.Equal(0, client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory).ErrorId);
                     }
-                    Assert.Contains("DomainSqlHelper.GetApplicationDomain", other.ReadErrorLog());
                 }
 
                 // Stopped, the other host has unregistered itself.
