@@ -155,7 +155,8 @@ namespace Backend.Tests.ServiceModel
                     // The client configuration's group for the other application (requestAppDirectory) takes its address from
                     // there: the client asks the other host for its endpoints in the client's context, which the Progiciel's
                     // service application checks against its domain in SQL Server (the stand-in at the shipped port, where
-                    // OtherApplication's domain 7 of data set Main is created as J27 says): that domain's call goes through.
+                    // OtherApplication's domain 7 of data set Main is created as J27 says): a context without that domain is
+                    // refused, the domain's call goes through.
                     using (var server = new SqlServerStandIn(1433))
                     {
                         Progiciel.ServiceApplicationTests.CreateDomain7(server, "OtherApplication", "1.0.0.0");
