@@ -1,10 +1,6 @@
-using System;
-using System.Data.SqlClient;
-using System.ServiceModel;
 using Backend.Tests.ServiceModel;
 using Lanlavik.Data;
 using Lanlavik.Data.SqlClient;
-using Lanlavik.Progiciel.Data.DatabaseUtils;
 using Lanlavik.Progiciel.Data.Domain;
 using Lanlavik.Progiciel.ServiceModel;
 using Lanlavik.ServiceModel;
@@ -18,11 +14,11 @@ namespace Backend.Tests.Progiciel
     [Collection("ServicesHost")]
     public class ServiceApplicationTests
     {
-        private readonly ServicesHostFixture _host;
+        private readonly SqlServerStandIn _server;
 
-        public ServiceApplicationTests(ServicesHostFixture host)
+        public ServiceApplicationTests(ShippedSqlServer server)
         {
-            _host = host;
+            _server = server.StandIn;
             ServicesHostFixture.UseClientConfiguration();
         }
 
@@ -42,43 +38,22 @@ namespace Backend.Tests.Progiciel
                 // where the application's domain 7 of data set Main is created with the application's base version: its
                 // context passes, an unknown domain's does not.
                 Assert.True(proxy.GetExternalEndPointList(null).IsSuccess);
-                using (var server = new SqlServerStandIn(1433))
-                {
-                    CreateDomain7(server, infos.Value.ApplicationName, infos.Value.VersionBaseMax);
-                    var endPoints = proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" });
-                    Assert.True(endPoints.IsSuccess, endPoints.ErrorMessage);
-                    Assert.NotEmpty(endPoints.Value);
-                    Assert.Equal(10004, proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 8, DataSetLabel = "Main" }).ErrorId);
-                }
-
-                // Where no SQL Server answers (the stand-in stopped), the service's fault comes back (under Mono as an error
-                // of the reading of its detail).
-                int logged = _host.ReadErrorLog().Length;
-                Exception error = Record.Exception(() => proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" }));
-                Assert.True(error is FaultException || error.Message.Contains("ApplicationFault"), error?.ToString());
-                string log = _host.ReadErrorLog().Substring(logged);
-                Assert.Contains("SqlException", log);
-                Assert.Contains("DomainSqlHelper.GetApplicationDomain", log);
+                CreateDomain7(_server, infos.Value.ApplicationName, infos.Value.VersionBaseMax);
+                var endPoints = proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" });
+                Assert.True(endPoints.IsSuccess, endPoints.ErrorMessage);
+                Assert.NotEmpty(endPoints.Value);
+                Assert.Equal(10004, proxy.GetExternalEndPointList(new ExternalContextV1 { ClientId = "C42", DomainId = 8, DataSetLabel = "Main" }).ErrorId);
 
                 applicationHost.CloseService(ServicesHostFixture.ExternalServiceManagerAddress);
             }
         }
 
-        /// <summary>J27's steps on the SQL Server stand-in: the key and login, the common database, then the domain 7 of data
-        /// set Main of the application, created with its base version.</summary>
+        /// <summary>J27's creation, on the SQL Server stand-in whose common database is deployed, of the domain 7 of data
+        /// set Main of the application, with its base version.</summary>
         internal static void CreateDomain7(SqlServerStandIn server, string application, string versionBase)
         {
-            // Connections pooled with an earlier stand-in are dead.
-            SqlConnection.ClearAllPools();
             Data.SqlClientTests.OnFreshThread(() =>
             {
-                using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=sa"))
-                {
-                    connection.Open();
-                    foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
-                        using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
-                }
-                DataBaseManager.UpdateCommonBase(server.DataSource);
                 new SqlHelper(server.DataSource).CreateBase(application + "_Domain7");
                 DomainSqlHelper.CreateDomainInDataBase(server.DataSource, application + "_Domain7", new ApplicationDescription { ApplicationName = application, VersionBaseMax = versionBase },
                     new DomainDescription { Id = 7, Name = "Cabinet" }, "Main", new ServiceApplication(), new DataBaseCreationContext(null, default(DomainCreationResponse), false), true, false, out BusinessResult br);

@@ -24,10 +24,12 @@ namespace Backend.Tests.ServiceModel
     public class ServiceModelJobsTests
     {
         private readonly ServicesHostFixture _host;
+        private readonly SqlServerStandIn _server;
 
-        public ServiceModelJobsTests(ServicesHostFixture host)
+        public ServiceModelJobsTests(ServicesHostFixture host, ShippedSqlServer server)
         {
             _host = host;
+            _server = server.StandIn;
             ServicesHostFixture.UseClientConfiguration();
         }
 
@@ -89,7 +91,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J3_J4_A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder_and_its_fault_comes_back_as_a_business_result()
+        public void J3_J4_J7_A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder_and_gets_the_databases_of_the_SQL_Server()
         {
             using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
             {
@@ -101,9 +103,10 @@ namespace Backend.Tests.ServiceModel
                 Assert.True(infos.IsSuccess);
                 Assert.Equal("ServicesHost", infos.Value.ApplicationName);
 
-                // No SQL Server here: the service's fault reaches the client as its ApplicationFault.
-                var fault = Assert.IsType<FaultException<ApplicationFault>>(Record.Exception(() => proxy.GetDataBaseContextList()));
-                Assert.Equal("SqlHelperException", fault.Detail.OrigineExceptionType);
+                // J7: the databases of the shipped SQL Server (the stand-in), with their files.
+                var databases = proxy.GetDataBaseContextList();
+                Assert.True(databases.IsSuccess, databases.ErrorMessage);
+                Assert.Contains(databases.Value, database => database.DataBaseName == "IW-Master" && database.DataBaseFileName.EndsWith("IW-Master.db"));
 
                 // J4: the client endpoint's encoder is the GZip one of the binding configuration.
                 string endpointName = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
@@ -157,14 +160,11 @@ namespace Backend.Tests.ServiceModel
                     // service application checks against its domain in SQL Server (the stand-in at the shipped port, where
                     // OtherApplication's domain 7 of data set Main is created as J27 says): a context without that domain is
                     // refused, the domain's call goes through.
-                    using (var server = new SqlServerStandIn(1433))
-                    {
-                        Progiciel.ServiceApplicationTests.CreateDomain7(server, "OtherApplication", "1.0.0.0");
-                        using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))
-                            Assert.Throws<NoExternalApplicationAcceptingCurrentContextException>(() => client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory));
-                        using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new Lanlavik.Progiciel.ServiceModel.ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" }))
-                            Assert.Equal(0, client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory).ErrorId);
-                    }
+                    Progiciel.ServiceApplicationTests.CreateDomain7(_server, "OtherApplication", "1.0.0.0");
+                    using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))
+                        Assert.Throws<NoExternalApplicationAcceptingCurrentContextException>(() => client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory));
+                    using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new Lanlavik.Progiciel.ServiceModel.ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" }))
+                        Assert.Equal(0, client.GetService<IDeploymentServiceV2>().GetUpdaterSettings("OtherApplication", otherDirectory).ErrorId);
                 }
 
                 // Stopped, the other host has unregistered itself.

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using Lanlavik.Configuration;
+using Lanlavik.Progiciel.Data.DatabaseUtils;
 using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.ApplicationDirectory;
 using Lanlavik.ServiceModel.Configuration;
@@ -240,8 +242,32 @@ namespace Backend.Tests.ServiceModel
         }
     }
 
+    /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points:
+    /// one for the collection, as a server that stays up, since the host keeps its connections to it in its pools. Its common
+    /// database IW-Master is deployed as J27 says: the administrator's key and login, then UpdateCommonBase.</summary>
+    public sealed class ShippedSqlServer : IDisposable
+    {
+        internal SqlServerStandIn StandIn { get; } = Start();
+
+        private static SqlServerStandIn Start()
+        {
+            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
+            var server = new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
+            using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=sa;Enlist=false"))
+            {
+                connection.Open();
+                foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
+                    using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
+            }
+            Data.SqlClientTests.OnFreshThread(() => DataBaseManager.UpdateCommonBase(server.DataSource));
+            return server;
+        }
+
+        public void Dispose() => StandIn.Dispose();
+    }
+
     [CollectionDefinition("ServicesHost")]
-    public class ServicesHostCollection : ICollectionFixture<ServicesHostFixture>
+    public class ServicesHostCollection : ICollectionFixture<ServicesHostFixture>, ICollectionFixture<ShippedSqlServer>
     {
     }
 }

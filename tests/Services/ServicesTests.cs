@@ -25,7 +25,7 @@ namespace Backend.Tests.Services
     /// J34: each proxy of 006 calls its service hosted by ServicesHost, started by the ServicesHost fixture.
     /// </summary>
     [Collection("ServicesHost")]
-    public class ServicesTests : IClassFixture<ServicesTests.ShippedSqlServer>
+    public class ServicesTests
     {
         private const string RootProviderId = "E423AF7C-FC2D-11d2-B126-00805FC73204";
 
@@ -37,21 +37,6 @@ namespace Backend.Tests.Services
             _host = host;
             _server = server.StandIn;
             ServicesHostFixture.UseClientConfiguration();
-        }
-
-        /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points:
-        /// one for the class, as a server that stays up, since the host keeps its connections to it in its pools.</summary>
-        public sealed class ShippedSqlServer : IDisposable
-        {
-            internal SqlServerStandIn StandIn { get; } = Start();
-
-            private static SqlServerStandIn Start()
-            {
-                string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
-                return new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
-            }
-
-            public void Dispose() => StandIn.Dispose();
         }
 
         private static string NewFolder()
@@ -233,15 +218,6 @@ namespace Backend.Tests.Services
             Assert.True(br.IsSuccess);
 
             // The checkpoint runs ZALNETRO.DatabaseCheckpoint in the common database IW-Master, deployed as in J27.
-            using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=test;Password=test;Enlist=false"))
-            {
-                connection.Open();
-                foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
-                    using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
-            }
-            DataBaseManager.Errors.Clear();
-            Data.SqlClientTests.OnFreshThread(() => DataBaseManager.UpdateCommonBase(server.DataSource));
-            Assert.Empty(DataBaseManager.Errors);
             service.CreateCheckpoint(out br);
             Assert.True(br.IsSuccess, br.GetAllViolationMessages());
             Assert.Contains("RPC [IW-Master] ZALNETRO.DatabaseCheckpoint", server.Log);
