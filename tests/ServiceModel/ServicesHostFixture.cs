@@ -242,7 +242,7 @@ namespace Backend.Tests.ServiceModel
         }
     }
 
-    /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points:
+    /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points, port 1433:
     /// one for the collection, as a server that stays up, since the host keeps its connections to it in its pools. Its common
     /// database IW-Master is deployed as J27 says: the administrator's key and login, then UpdateCommonBase.</summary>
     public sealed class ShippedSqlServer : IDisposable
@@ -251,8 +251,7 @@ namespace Backend.Tests.ServiceModel
 
         private static SqlServerStandIn Start()
         {
-            string dataSource = new SqlConnectionStringBuilder(SetupParameters.Default.Service.Default_DBConnectionString).DataSource;
-            var server = new SqlServerStandIn(dataSource.Contains(",") ? int.Parse(dataSource.Split(',')[1]) : 1433);
+            var server = new SqlServerStandIn(1433);
             using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=sa;Enlist=false"))
             {
                 connection.Open();
