@@ -96,6 +96,10 @@ namespace Lanlavik.UpdaterService.UpdateManager
 
                 try
                 {
+                    // A package downloaded again (re-published under the same name) replaces the
+                    // one that stayed here.
+                    if (File.Exists(GetFullDownloadPath(fileName)))
+                        File.Delete(Path.Combine(DeploymentPath, fileName));
                     try
                     {
                         Directory.Move(GetFullDownloadPath(fileName), Path.Combine(DeploymentPath, fileName));

@@ -35,6 +35,11 @@ namespace Backend.Tests.Updater
             Assert.True(reloaded.AlreadyDownloaded(update));
             Assert.Empty(reloaded.AllRunningDownloads);
             Assert.Equal(jobId, reloaded.AllDownloads.Single().JobId);
+
+            // A package re-published under the same name replaces the one left in Downloaded.
+            File.WriteAllText(repository.GetFullDownloadPath("package.dplx"), "mended");
+            repository.Complete("package.dplx", "3D4E5F");
+            Assert.Equal("mended", File.ReadAllText(Path.Combine(repository.DeploymentPath, "package.dplx")));
         }
 
         // J14: unreadable state files are set aside (state.xml to .old, UpdaterParameters.xml
