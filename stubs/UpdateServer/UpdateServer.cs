@@ -202,20 +202,28 @@ namespace Stubs.UpdateServer
                 {
                     return;
                 }
-                string file = Path.Combine(_folder, Path.GetFileName(context.Request.Url.AbsolutePath));
-                if (file.EndsWith(".dplx", StringComparison.OrdinalIgnoreCase) && File.Exists(file))
+                try
                 {
-                    using (FileStream stream = File.OpenRead(file))
+                    string file = Path.Combine(_folder, Path.GetFileName(context.Request.Url.AbsolutePath));
+                    if (file.EndsWith(".dplx", StringComparison.OrdinalIgnoreCase) && File.Exists(file))
                     {
-                        context.Response.ContentLength64 = stream.Length;
-                        stream.CopyTo(context.Response.OutputStream);
+                        using (FileStream stream = File.OpenRead(file))
+                        {
+                            context.Response.ContentLength64 = stream.Length;
+                            stream.CopyTo(context.Response.OutputStream);
+                        }
                     }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    context.Response.Close();
                 }
-                else
+                catch (Exception exception) when (exception is IOException || exception is HttpListenerException || exception is ObjectDisposedException)
                 {
-                    context.Response.StatusCode = 404;
+                    // A client that cuts its download ends this answer only.
+                    context.Response.Abort();
                 }
-                context.Response.Close();
             }
         }
     }
