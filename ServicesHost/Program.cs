@@ -50,13 +50,13 @@ namespace Lanlavik.ServicesHost
                     serviceHostManager.CheckServiceHosts();
                 }
 
+                DeploymentService.StopUpdateManager();
                 singleChannelServer.Dispose();
                 // The application stops (unregisters from the application directory) while its hosts still serve:
                 // under Mono, a process that goes on after its hosts are aborted may crash in their listener loop.
                 ServiceApplicationInitBase.StopServiceApplication(TypeHost.ServicesHostTools);
             }
 
-            DeploymentService.StopUpdateManager();
             Console.WriteLine("ServicesHost stopped.");
             return 0;
         }

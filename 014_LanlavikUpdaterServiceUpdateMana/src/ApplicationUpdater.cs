@@ -28,6 +28,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         private readonly Action _repositoryWork;
         private readonly Dictionary<string, ApplicationUpdaterTasks> _applicationsTasks = new Dictionary<string, ApplicationUpdaterTasks>(StringComparer.OrdinalIgnoreCase);
         private readonly CancellationTokenSource _cancellation = new CancellationTokenSource();
+        private Task _work;
 
         public ApplicationUpdater(UpdaterRepositoryFolder repository, Action repositoryWork)
         {
@@ -47,22 +48,26 @@ namespace Lanlavik.UpdaterService.UpdateManager
             {
                 _repository.SetDownloadError(download.JobId, "Téléchargement interrompu par l'arrêt du service.");
             }
-            Task.Run(() => PeriodicTask.Run(ScheduleDownloads, _checkPeriod, (e, name) => _repository.Log("Erreur de la tâche {0} : {1}", name, e), "Gestionnaire de mises à jour", _cancellation.Token));
+            _work = Task.Run(() => PeriodicTask.Run(ScheduleDownloads, _checkPeriod, (e, name) => _repository.Log("Erreur de la tâche {0} : {1}", name, e), "Gestionnaire de mises à jour", _cancellation.Token));
         }
 
         /// <summary>
-        /// Stops the periodic pass and the scheduled downloads that have not started.
+        /// Stops the periodic pass and the scheduled downloads that have not started, ends the running
+        /// download and waits for the running work to end.
         /// </summary>
         public void Dispose()
         {
             _cancellation.Cancel();
+            var running = new List<Task> { _work };
             lock (_applicationsTasks)
             {
                 foreach (ApplicationUpdaterTasks tasks in _applicationsTasks.Values)
                 {
                     tasks.DownloadTaskTokenSource?.Cancel();
+                    running.Add(tasks.DownloadTask);
                 }
             }
+            Task.WhenAll(running.Where(task => task != null)).ContinueWith(task => { }).Wait();
         }
 
         private void ScheduleDownloads()
@@ -102,7 +107,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         {
             foreach (UpdateDescription update in _updatesListProvider.GetUpdates(applicationName, applicationPath))
             {
-                if (_repository.AlreadyDownloaded(update) || _repository.IsDownloading(update))
+                if (_repository.AlreadyDownloaded(update) || _repository.IsDownloading(update) || _cancellation.IsCancellationRequested)
                 {
                     continue;
                 }
@@ -120,12 +125,18 @@ namespace Lanlavik.UpdaterService.UpdateManager
                 {
                     using (var client = new WebClient())
                     {
-                        client.DownloadFile(update.Address, _repository.GetFullDownloadPath(update.FileName));
+                        // A stop cancels the download, even one that starts as it stops; its job stays running
+                        // in state.xml, set in error at the next start.
+                        Task download = client.DownloadFileTaskAsync(update.Address, _repository.GetFullDownloadPath(update.FileName));
+                        using (_cancellation.Token.Register(client.CancelAsync))
+                        {
+                            download.GetAwaiter().GetResult();
+                        }
                     }
                     _repository.Complete(update.FileName, update.Hash);
                     _repository.SetDownloadComplete(jobId);
                 }
-                catch (Exception e) when (e is WebException || e is IOException)
+                catch (Exception e) when ((e is WebException || e is IOException) && !_cancellation.IsCancellationRequested)
                 {
                     _repository.SetDownloadError(jobId, e.Message);
                     _updatesListProvider.Notify(update.TransactionId, new SimpleBusinessResult { ErrorId = e.HResult, ErrorMessage = e.ToString() });

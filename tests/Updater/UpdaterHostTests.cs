@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
@@ -98,6 +99,51 @@ namespace Backend.Tests.Updater
 
             Assert.True(File.Exists(package), _host.Output);
             Assert.Contains(setupId + ".dplx", File.ReadAllText(state));
+        }
+
+        // J14: a stop during a download ends it and the host exits; its next start downloads the
+        // package again from the update server, which the download cut at the stop did not end.
+        [Fact]
+        public void StopDuringADownloadExitsAndTheNextStartDownloadsAgain()
+        {
+            Guid setupId = Guid.NewGuid();
+            string serverFolder = UpdaterEnvironment.NewFolder("server");
+            UpdaterEnvironment.WriteServerDescription(serverFolder, setupId, SetupPackageType.Setup, "2.0.0.0");
+            using (FileStream file = File.Create(Path.Combine(serverFolder, setupId + ".dplx")))
+            {
+                file.SetLength(16 << 20);
+            }
+            ApplicationUpdaterSettingsV1 settings = UpdaterEnvironment.CreateSettings(UpdaterEnvironment.NewFolder("app"), Guid.NewGuid());
+            settings.DownloadEnabled = true;
+            settings.PlanningSettings.UpdatePeriodicity = 0;
+            string state = Path.Combine(_host.HostDirectory, "Params", "Deployment", "Updater", "State", "state.xml");
+            string downloaded = Path.Combine(_host.HostDirectory, "Params", "Deployment", "Downloaded", setupId + ".dplx");
+
+            using (StartUpdateServer(serverFolder))
+            {
+                // The stand-in serves one package at a time: while this download is not read, the host's waits.
+                WebRequest blocking = WebRequest.Create("http://127.0.0.1:8736/packages/" + setupId + ".dplx");
+                blocking.GetResponse();
+                Assert.True(ServiceProviderHelper<IDeploymentServiceV2>.Instance.SetUpdaterSettings(settings).IsSuccess);
+                for (DateTime deadline = DateTime.UtcNow.AddMinutes(2); !(File.Exists(state) && File.ReadAllText(state).Contains(setupId + ".dplx")) && DateTime.UtcNow < deadline; )
+                {
+                    Thread.Sleep(500);
+                }
+                _host.Stop();
+                string stopping = _host.Output;
+                blocking.Abort();
+                _host.Start();
+                Assert.True(_host.ExitCode == 0, stopping);
+                for (DateTime deadline = DateTime.UtcNow.AddMinutes(2); !File.Exists(downloaded) && DateTime.UtcNow < deadline; )
+                {
+                    Thread.Sleep(1000);
+                }
+                settings.DownloadEnabled = false;
+                ServiceProviderHelper<IDeploymentServiceV2>.Instance.SetUpdaterSettings(settings);
+            }
+            Assert.True(File.Exists(downloaded), _host.Output);
+            // Zeros, no package: not left in the host's folder.
+            File.Delete(downloaded);
         }
 
         /// <summary>
