@@ -146,6 +146,15 @@ namespace Backend.Tests.Updater
             File.Delete(downloaded);
         }
 
+        // J10-J13: the service's faults reach its client as the service model's ApplicationFault.
+        [Fact]
+        public void HostedServiceFaultsReachTheClient()
+        {
+            IDeploymentServiceV2 service = ServiceProviderHelper<IDeploymentServiceV2>.Instance;
+            Assert.IsType<FaultException<ApplicationFault>>(Record.Exception(() => service.LogParameterUpdateState(string.Empty, "app", Guid.NewGuid(), true, null)));
+            Assert.IsType<FaultException<ApplicationFault>>(Record.Exception(() => service.GetUpdatePackageByStream(new GetSetupParametersV1 { Infos = new SetupDescriptionV1 { Id = Guid.NewGuid() } })));
+        }
+
         /// <summary>
         /// Another test run on this machine may hold the stand-in's port for a while: wait for it.
         /// </summary>

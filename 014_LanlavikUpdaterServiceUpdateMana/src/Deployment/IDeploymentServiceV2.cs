@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using Lanlavik.Data;
+using Lanlavik.ServiceModel;
 
 namespace Lanlavik.Deployment
 {
@@ -10,6 +11,7 @@ namespace Lanlavik.Deployment
     /// their client-side updater.
     /// </summary>
     [ServiceContract]
+    [StandardFaults]
     public interface IDeploymentServiceV2
     {
         [OperationContract]
