@@ -356,8 +356,8 @@ namespace Stubs.SqlServer
 
         /// <summary>[IW].[GetApplicationDomains] (parameters @ApplicationName ...) and [IW].[PSGetApplicationDomains]
         /// (@eApplicationName ..., and @esCheckSum, the checksum of the rows, given back), as the deploy script defines
-        /// them: one row per domain ([IP].[Domain]) of the databases that carry an ApplicationName extended property,
-        /// filtered by the parameters given (a client id keeps the domains that one of its licences in [IP].[Licence] names).</summary>
+        /// them: one row per domain ([IP].[Domain]) of the databases of GetDataBasesList, filtered by the parameters given
+        /// (a client id keeps the domains that one of its licences in [IP].[Licence] names).</summary>
         private ResultSet ApplicationDomains(Dictionary<string, object> parameters, string prefix)
         {
             object Parameter(string key) => parameters.TryGetValue(prefix + key.Substring(1), out object v) && v != null && v != DBNull.Value ? v : null;
@@ -366,9 +366,11 @@ namespace Stubs.SqlServer
                 Names = { "DataBaseName", "ApplicationName", "DataSetLabel", "VersionBase", "DomainId", "DomainName", "IsDisabled" },
                 Kinds = { ColumnKind.String, ColumnKind.String, ColumnKind.String, ColumnKind.String, ColumnKind.Int, ColumnKind.String, ColumnKind.Bit }
             };
-            foreach (string database in _server.Databases)
+            foreach (object[] database in DataBasesList().Rows)
             {
-                using (var connection = Open(_server.FileOf(database)))
+                if (Parameter("@ApplicationName") is object application && !application.Equals(database[1])
+                    || Parameter("@DataSetLabelParam") is object label && !label.Equals(database[2])) continue;
+                using (var connection = Open(_server.FileOf((string)database[0])))
                 using (var command = new SqliteCommand("SELECT EXISTS (SELECT 1 FROM sqlite_master WHERE name = 'IP.Domain'), EXISTS (SELECT 1 FROM sqlite_master WHERE name = 'IP.Licence')", connection))
                 {
                     bool licences;
@@ -378,18 +380,13 @@ namespace Stubs.SqlServer
                         if (reader.GetInt64(0) == 0) continue;
                         licences = reader.GetInt64(1) != 0;
                     }
-                    command.CommandText = "SELECT a.value, IFNULL(l.value, ''), IFNULL(v.value, ''), d.Id, d.Name, d.IsActivated = 0 FROM [IP.Domain] AS d "
-                        + "JOIN __properties AS a ON a.class = 0 AND a.name = 'ApplicationName' LEFT JOIN __properties AS l ON l.class = 0 AND l.name = 'DataSetLabel' "
-                        + "LEFT JOIN __properties AS v ON v.class = 0 AND v.name = 'VersionBase' "
-                        + "WHERE (@application IS NULL OR a.value = @application) AND (@domain IS NULL OR d.Id = @domain) AND (@label IS NULL OR IFNULL(l.value, '') = @label)"
+                    command.CommandText = "SELECT d.Id, d.Name, d.IsActivated = 0 FROM [IP.Domain] AS d WHERE (@domain IS NULL OR d.Id = @domain)"
                         + (licences ? " AND (@client IS NULL OR EXISTS (SELECT 1 FROM [IP.Licence] AS c WHERE c.DomainId = d.Id AND c.ClientId = @client))" : " AND @client IS NULL");
-                    command.Parameters.AddWithValue("@application", Parameter("@ApplicationName") ?? DBNull.Value);
                     command.Parameters.AddWithValue("@domain", Parameter("@DomainId") ?? DBNull.Value);
-                    command.Parameters.AddWithValue("@label", Parameter("@DataSetLabelParam") ?? DBNull.Value);
                     command.Parameters.AddWithValue("@client", Parameter("@ClientId") ?? DBNull.Value);
                     using (var reader = command.ExecuteReader())
                         while (reader.Read())
-                            result.Rows.Add(new object[] { database, reader.GetString(0), reader.GetString(1), reader.GetString(2), (int)reader.GetInt64(3), reader.GetString(4), reader.GetInt64(5) != 0 });
+                            result.Rows.Add(new object[] { database[0], database[1], database[2], database[3], (int)reader.GetInt64(0), reader.GetString(1), reader.GetInt64(2) != 0 });
                 }
             }
             if (parameters.ContainsKey("@esCheckSum"))
