@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 
@@ -29,6 +30,18 @@ namespace Backend.Tests
         public string DataSource { get; }
 
         public string DataFolder { get; }
+
+        /// <summary>What the server's administrator does before the common database IW-Master is deployed (J27): the key
+        /// and login of its assembly.</summary>
+        public void CreateCommonDatabaseKeyAndLogin()
+        {
+            using (var connection = new SqlConnection($"Data Source={DataSource};Initial Catalog=master;User ID=sa;Enlist=false"))
+            {
+                connection.Open();
+                foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
+                    using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
+            }
+        }
 
         /// <summary>What the stand-in was sent.</summary>
         public string Log => File.ReadAllText(Path.Combine(DataFolder, "SqlServer.log"));

@@ -23,9 +23,8 @@ namespace Backend.Tests.Progiciel
             using (var server = new SqlServerStandIn())
             {
                 string setup = Path.Combine(server.DataFolder, "Parameter.Setup.Config");
-                string master = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
                 File.WriteAllText(setup, "<SetupParameters><Service><add key=\"DBConnectionWorkLoadMode\" value=\"Single\" /><add key=\"ForceDefaultDBConnectionStrings\" value=\"true\" /><add key=\"UseDomainCache\" value=\"false\" />"
-                    + $"<add key=\"Default_DBConnectionString\" value=\"{master}\" /></Service><Diagnostic><add key=\"AppInsightsNotificationLevel\" value=\"0\" /></Diagnostic></SetupParameters>");
+                    + $"<add key=\"Default_DBConnectionString\" value=\"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret\" /></Service><Diagnostic><add key=\"AppInsightsNotificationLevel\" value=\"0\" /></Diagnostic></SetupParameters>");
                 // On a thread of its own: the connections read the ambient transaction of their thread, which
                 // another test may have left behind.
                 Data.SqlClientTests.OnFreshThread(() =>
@@ -41,12 +40,7 @@ namespace Backend.Tests.Progiciel
                         DataBaseManager.Errors.Clear();
                         DataBaseManager.UpdateCommonBase(server.DataSource);
                         Assert.NotEmpty(DataBaseManager.Errors);
-                        using (var connection = new SqlConnection(master))
-                        {
-                            connection.Open();
-                            foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
-                                using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
-                        }
+                        server.CreateCommonDatabaseKeyAndLogin();
                         DataBaseManager.Errors.Clear();
                         DataBaseManager.UpdateCommonBase(server.DataSource);
                         Assert.Empty(DataBaseManager.Errors);

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -252,12 +251,7 @@ namespace Backend.Tests.ServiceModel
         private static SqlServerStandIn Start()
         {
             var server = new SqlServerStandIn(1433);
-            using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=master;User ID=sa;Enlist=false"))
-            {
-                connection.Open();
-                foreach (string sql in new[] { "CREATE ASYMMETRIC KEY [IWCLRKey] WITH ALGORITHM = RSA_2048", "CREATE LOGIN [IWCLR] FROM ASYMMETRIC KEY [IWCLRKey]" })
-                    using (var command = new SqlCommand(sql, connection)) command.ExecuteNonQuery();
-            }
+            server.CreateCommonDatabaseKeyAndLogin();
             Data.SqlClientTests.OnFreshThread(() => DataBaseManager.UpdateCommonBase(server.DataSource));
             return server;
         }
