@@ -16,10 +16,16 @@ namespace Limilabs.Client.DNS.Client
 
             _client.Send(request, request.Length);
 
-            var remote = new IPEndPoint(IPAddress.Any, 0);
-            var data = _client.Receive(ref remote);
+            // A reply whose transaction ID is not the query's is not an answer to it; wait for the next one.
+            DnsQueryResponse response;
+            do
+            {
+                var remote = new IPEndPoint(IPAddress.Any, 0);
+                var data = _client.Receive(ref remote);
+                response = CreateResponse(data);
+            } while (response.TransactionID != query.TransactionID);
 
-            return CreateResponse(data);
+            return response;
         }
 
         public override void Connect(string server, int port)

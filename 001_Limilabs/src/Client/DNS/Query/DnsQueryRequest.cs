@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using Limilabs.Infrastructure;
 using Limilabs.Infrastructure.IO;
 using Limilabs.Infrastructure.Net;
@@ -14,13 +15,23 @@ namespace Limilabs.Client.DNS.Query
     {
         public string Host { get; set; }
 
+        private static readonly RandomNumberGenerator _random = RandomNumberGenerator.Create();
+
+        private static ushort NewTransactionID()
+        {
+            var bytes = new byte[2];
+            lock (_random)
+                _random.GetBytes(bytes);
+            return BitConverter.ToUInt16(bytes, 0);
+        }
+
         public DnsQueryRequest(string host, NsRecordType nsType, NsClass nsClass)
         {
             Host = host;
             NsType = nsType;
             NsClass = nsClass;
             
-            TransactionID = 1;
+            TransactionID = NewTransactionID();
             QueryResponse = QueryResponse.Query;
             OpCode = OpCode.QUERY;
             NsFlags = NsFlags.RD;
