@@ -85,7 +85,7 @@ namespace Limilabs.Client.DNS.Query
 
         public List<T> AnswersAs<T>() where T : DnsRecordBase
         {
-            return new List<DnsRecordBase>(Answers).ConvertAll(x => (T)x);
+            return new List<DnsRecordBase>(Answers).FindAll(x => x is T).ConvertAll(x => (T)x);
         }
     }
 }
