@@ -25,7 +25,7 @@ namespace Limilabs.Client.DNS.Records
             NetworkBinaryReader reader = new NetworkBinaryReader(stream);
 
             Type = reader.ReadInt16();
-            Port = reader.ReadUInt16();
+            Port = 0;
             AfsdbName = new NameReader().ReadName(stream);
         }
     }
