@@ -44,15 +44,15 @@ namespace Limilabs.Client.DNS.Records
                 int bitNum = 0;
                 for (byte b = 7; b != 255; b--)
                 {
-                    // The shift happens before the test, so the bit examined is the one below the
-                    // previous; port numbers are therefore offset by one from the bit index.
-                    int port = (i*8)+ (bitNum++) + 1;
-                    oneByte = (byte)(oneByte << 1);
+                    // The test happens before the shift, so the bit examined is the most significant
+                    // remaining one; port numbers therefore equal the bit index.
+                    int port = (i*8)+ (bitNum++);
                     if ((128 & oneByte) == 128)
                     {
                         res[resCtr] = (short)port;
                         resCtr++;
                     }
+                    oneByte = (byte)(oneByte << 1);
                 }
             }
 
