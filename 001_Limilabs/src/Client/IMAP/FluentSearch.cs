@@ -79,9 +79,10 @@ namespace Limilabs.Client.IMAP
     {
       ImapResponse response = _imapCallback(CreateImapCommand());
 
-      // A BAD reply may list the charsets the server accepts; the search is retried once with the
+      // A NO or BAD reply may list the charsets the server accepts; the search is retried once with the
       // first one.
-      if (response.ImapResponseStatus == ImapResponseStatus.Error)
+      if (response.ImapResponseStatus == ImapResponseStatus.Negative
+        || response.ImapResponseStatus == ImapResponseStatus.Error)
         response = RepeatWithDifferentCharset(response);
 
       if (response.ImapResponseStatus != ImapResponseStatus.Positive)
