@@ -10,7 +10,7 @@ namespace Limilabs.Client.IMAP.Infrastructure
     class ImapLineReader
     {
         readonly NetworkStreamReader _reader;
-        static readonly Regex _sizeRegex = new Regex(@"{(?'size'\d+)}", RegexOptions.Compiled);
+        static readonly Regex _sizeRegex = new Regex(@"{(?'size'\d+)}", RegexOptions.Compiled | RegexOptions.RightToLeft);
 
         public ImapLineReader( Stream stream )
         {
