@@ -28,7 +28,7 @@ namespace Limilabs.Client.POP3
         /// Caches the UIDL mapping between UIDs and message numbers. The *ByUID methods fill it
         /// once. DELE removes the deleted number from it, so the cache is not refetched.
         /// </summary>
-        private readonly UIDLResponse _uidToMessageNumber = new UIDLResponse();
+        private UIDLResponse _uidToMessageNumber = new UIDLResponse();
         
         private string _timeStamp;
 
@@ -76,6 +76,8 @@ namespace Limilabs.Client.POP3
                 throw new ServerException(responseToGreeting.Message);
 
             ExtractTimeStamp(responseToGreeting.Message);
+
+            _uidToMessageNumber = new UIDLResponse();
 
             Capability(false);
 
@@ -260,7 +262,7 @@ namespace Limilabs.Client.POP3
             CheckCredentialsFilled(user, password);
 
             Pop3Response authResponse = SendCommand("AUTH DIGEST-MD5");
-            var auth = new DigestMD5Response(user, password, "pop3/", authResponse.Message);            
+            var auth = new DigestMD5Response(user, password, "pop/", authResponse.Message);            
 
             // DIGEST-MD5 needs a second exchange. The server returns rspauth, and an empty line
             // acknowledges it.
