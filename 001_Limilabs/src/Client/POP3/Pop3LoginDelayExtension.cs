@@ -17,9 +17,9 @@ namespace Limilabs.Client.POP3
 
         internal override void Parse(string value)
         {
-            // The value is whole seconds, so "900" gives 15 minutes. Text that is not a number
-            // makes int.Parse throw.
-            Value = TimeSpan.FromSeconds(int.Parse(value));
+            // The value is whole seconds, so "900" gives 15 minutes; a qualifier word after the
+            // seconds (e.g. "900 USER") is ignored. Text that is not a number makes int.Parse throw.
+            Value = TimeSpan.FromSeconds(int.Parse(value.Trim().Split(' ')[0]));
         }
     }
 }
