@@ -715,20 +715,31 @@ namespace Limilabs.Client.SMTP
             Send("DATA");
 
             SmtpResponse response = ReadResponse();
-            if (!response.IsPositive)
-                return ThrowOrReturn(response, throwException);
+            SmtpResponse failed = response.IsPositive ? null : response;
 
             // One reply is read for each recipient, in the order the RCPT commands were sent.
             foreach (var toItem in smtpMail.To)
             {
                 response = ReadResponse();
-                if (!response.IsPositive)
-                    return ThrowOrReturn(response, throwException);
+                if (!response.IsPositive && failed == null)
+                    failed = response;
             }
 
             // This reply belongs to DATA. Returning early before it is read leaves unread replies
             // on the stream.
             response = ReadResponse();
+            if (failed != null)
+            {
+                // DATA was accepted for the recipients the server took, so the data must still be
+                // sent to end data mode; a lone dot would deliver them an empty message.
+                if (response.IsPositive)
+                {
+                    Send(emlToSend);
+                    Send(".");
+                    ReadResponse();
+                }
+                return ThrowOrReturn(failed, throwException);
+            }
             if (!response.IsPositive)
                 return ThrowOrReturn(response, throwException);
 
