@@ -75,8 +75,8 @@ namespace Limilabs.Client.SMTP
         static bool IsEndLine(string line)
         {
             // "250 OK" ends the reply and "250-SIZE" continues it. A bare "250" of three
-            // characters does not end it.
-            return line.Length > 3 && line[3] == ' ';
+            // characters also ends it.
+            return line.Length == 3 || (line.Length > 3 && line[3] == ' ');
         }
 
         void Parse(List<string> response)
@@ -101,17 +101,18 @@ namespace Limilabs.Client.SMTP
             if (string.IsNullOrEmpty(line))
                 return new Line(0, line);
 
-            if (line.Length < 4)
+            if (line.Length < 3)
                 return new Line(0, line);
 
-            if (line[3] != ' ' && line[3] != '-')
+            // A bare code such as "250" is a whole reply line with empty text.
+            if (line.Length > 3 && line[3] != ' ' && line[3] != '-')
                 return new Line(0, line);
 
             try
             {
                 // Substring(4) drops the code and the separator, e.g. "250-SIZE 35651584" becomes
                 // code 250 and "SIZE 35651584".
-                return new Line(int.Parse(line.Substring(0, 3), CultureInfo.InvariantCulture), line.Substring(4));
+                return new Line(int.Parse(line.Substring(0, 3), CultureInfo.InvariantCulture), line.Length > 3 ? line.Substring(4) : "");
             }
             catch
             {
