@@ -156,10 +156,10 @@ namespace Limilabs.Mail.Appointments {
             // Only a UTC Kind gets the Z suffix. Local and unspecified values are written as
             // floating time.
             if ( dateTime.Value.Kind == DateTimeKind.Utc ) {
-                return dateTime.Value.ToString( "yyyyMMddTHHmmssZ" );
+                return dateTime.Value.ToString( "yyyyMMddTHHmmssZ", DateTimeFormatInfo.InvariantInfo );
             }
 
-            return dateTime.Value.ToString( "yyyyMMddTHHmmss" );  //Format used in examples of iCalendar, but it should be avoided: http://tools.ietf.org/html/draft-ietf-calsify-rfc2445bis-10#section-3.3.5
+            return dateTime.Value.ToString( "yyyyMMddTHHmmss", DateTimeFormatInfo.InvariantInfo );  //Format used in examples of iCalendar, but it should be avoided: http://tools.ietf.org/html/draft-ietf-calsify-rfc2445bis-10#section-3.3.5
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Limilabs.Mail.Appointments {
             if ( date == null )
                 return null;
 
-            return date.Value.ToString( "yyyyMMdd" );
+            return date.Value.ToString( "yyyyMMdd", DateTimeFormatInfo.InvariantInfo );
         }
     }
 }
