@@ -46,9 +46,9 @@ namespace Limilabs.Mail.BusinessCard
 
     public string WorkPhone
     {
-      // A work phone with no types, or marked Voice, counts as a voice number; fax-only entries
+      // A work phone with no other types, or marked Voice, counts as a voice number; fax-only entries
       // are left out.
-      get { return GetPreferredValue(WorkPhones.FindAll(x => x.Types.Count == 0 || x.Types.Contains(VCardType.Voice))); }
+      get { return GetPreferredValue(WorkPhones.FindAll(x => x.Types.Count == 1 || x.Types.Contains(VCardType.Voice))); }
     }
 
     public string WorkFax
@@ -58,7 +58,7 @@ namespace Limilabs.Mail.BusinessCard
 
     public string HomePhone
     {
-      get { return GetPreferredValue(HomePhones.FindAll(x => x.Types.Count == 0 || x.Types.Contains(VCardType.Voice))); }
+      get { return GetPreferredValue(HomePhones.FindAll(x => x.Types.Count == 1 || x.Types.Contains(VCardType.Voice))); }
     }
 
     public string HomeFax
@@ -180,16 +180,16 @@ namespace Limilabs.Mail.BusinessCard
     #region Private methods
 
     /// <summary>
-    /// The highest positive Preference wins. For example, preferences 0, 2 and 1 return the entry
-    /// with 2. When no entry is positive, the first entry is returned, or null if the list is
+    /// The lowest positive Preference wins. For example, preferences 0, 2 and 1 return the entry
+    /// with 1. When no entry is positive, the first entry is returned, or null if the list is
     /// empty.
     /// </summary>
     static string GetPreferredValue(List<VCardPhone> phones)
     {
       var preferred = phones.FindAll(x => x.Preference > 0);
-      // Sorting ascending and then reversing puts the largest preference first. Sort is not
+      // Sorting descending and then reversing puts the smallest preference first. Sort is not
       // stable, so among equal preferences the choice is not defined.
-      preferred.Sort((x, y) => x.Preference.CompareTo(y.Preference));
+      preferred.Sort((x, y) => y.Preference.CompareTo(x.Preference));
       preferred.Reverse();
 
       VCardPhone preferredPhone = preferred.FirstOrDefault();
@@ -206,7 +206,7 @@ namespace Limilabs.Mail.BusinessCard
     static string GetPreferredValue(List<VCardEmail> emails)
     {
       var preferred = emails.FindAll(x => x.Preference > 0);
-      preferred.Sort((x, y) => x.Preference.CompareTo(y.Preference));
+      preferred.Sort((x, y) => y.Preference.CompareTo(x.Preference));
       preferred.Reverse();
 
       VCardEmail preferredEmail = preferred.FirstOrDefault();
