@@ -11,8 +11,8 @@ namespace Limilabs.Mail.BusinessCard
     {
       Value = 0;
 
-      // A TYPE value of pref gives 1. A numeric PREF overrides that, but the later check then
-      // resets any present PREF to 1. An unparsable PREF throws FormatException.
+      // A TYPE value of pref gives 1. A numeric PREF overrides that, and the later check
+      // gives 1 for a PREF without a value. An unparsable PREF throws FormatException.
       List<VCardType> types = header.GetKeyParameters("TYPE").ConvertAll(x => new VCardType(x));
 
       if (types.Contains(VCardType.Pref))
@@ -22,7 +22,7 @@ namespace Limilabs.Mail.BusinessCard
       if (pref != null)
         Value = int.Parse(pref);
 
-      if (header.HasKeyParameter("PREF"))
+      if (pref == null && header.HasKeyParameter("PREF"))
         Value = 1;
     }
   }
