@@ -78,7 +78,7 @@ namespace Limilabs.Mail.DKIM
       // combine
       var canonicalized = new StringBuilder();
       // Every kept line, including the last, gets a line terminator.
-      result.ForEach(x => canonicalized.AppendLine(x));
+      result.ForEach(x => canonicalized.Append(x).Append(Constant.CRLF));
 
       return canonicalized.ToString();
     }
