@@ -6,6 +6,7 @@ namespace Limilabs.Mail.DKIM
   class DKIMHashComputer
   {
     private readonly string _body;
+    private readonly Int32? _length;
 
     public DKIMHashComputer(string body)
     {
@@ -14,11 +15,12 @@ namespace Limilabs.Mail.DKIM
 
     public DKIMHashComputer(string body, Int32? length) 
     {
-      _body = Truncate(body, length);
+      _body = body;
+      _length = length;
     }
 
     /// <summary>
-    /// Keeps at most length characters, counted in characters before canonicalization; null length
+    /// Keeps at most length characters, counted in characters of the canonicalized body; null length
     /// or a shorter body leaves it unchanged.
     /// </summary>
     internal static string Truncate(string body, Int32? length)
@@ -49,7 +51,7 @@ namespace Limilabs.Mail.DKIM
         return new byte[0];
       }
 
-      var canonicalizedBody = new BodyCanonicalization(_body).Canonicalize(canonicalizationType);
+      var canonicalizedBody = Truncate(new BodyCanonicalization(_body).Canonicalize(canonicalizationType), _length);
       // Canonicalized text is encoded as ASCII before hashing.
       var bytes = CommonEncodings.ASCII.GetBytes(canonicalizedBody);
 
