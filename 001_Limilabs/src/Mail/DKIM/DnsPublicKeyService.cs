@@ -25,9 +25,18 @@ namespace Limilabs.Mail.DKIM
           return null;
         }
 
-        // Uses only the first answer, assuming it is a TXT record; any other record type throws on
-        // the cast.
-        var txtRecord = (TxtRecord)response.Answers[0];
+        // Uses the first answer that is a TXT record; other record types are skipped.
+        TxtRecord txtRecord = null;
+        foreach (var record in response.Answers)
+        {
+          txtRecord = record as TxtRecord;
+          if (txtRecord != null)
+            break;
+        }
+        if (txtRecord == null)
+        {
+          return null;
+        }
         var answer = DnsDomainKeyResponse.Parse(txtRecord.Text);
         return answer.PublicKey;
       }
