@@ -110,7 +110,7 @@ namespace Limilabs.Mail.Html2Text.Tags
             var attributes = new Dictionary<string, string>();
             // Matches name="value" or name='value', with optional spaces around '='. Example: ALT
             // = "Logo" gives key ALT and value Logo.
-            var p = new Regex("(?'key'\\w+)(\\s*)=(\\s*)[\\\"\\'](?'value'[^\\\"]+)[\\\"\\']");
+            var p = new Regex("(?'key'\\w+)(\\s*)=(\\s*)(?:\\\"(?'value'[^\\\"]+)\\\"|\\'(?'value'[^\\']+)\\')");
             var matches = p.Matches(Token.Raw);
             foreach (Match match in matches)
             {
