@@ -1,3 +1,4 @@
+using System.Net;
 using Limilabs.Infrastructure;
 using Limilabs.Mail.MIME;
 using Limilabs.Mail.Templates;
@@ -39,8 +40,8 @@ namespace Limilabs.Mail
                 .Create(template)
                 .DataFrom(new
                 {
-                    Subject = _mail.Subject,
-                    Body = _mail.Text
+                    Subject = WebUtility.HtmlEncode(_mail.Subject),
+                    Body = WebUtility.HtmlEncode(_mail.Text)
                         .Replace("\r\n", "<br />")
                         .Replace("\r", "<br />")
                         .Replace("\n", "<br />")
