@@ -22,7 +22,8 @@ namespace Limilabs.Mail
         {
             string folder = Path.GetDirectoryName(path);
             // Does nothing when the folder already exists.
-            Directory.CreateDirectory(folder);
+            if (!string.IsNullOrEmpty(folder))
+                Directory.CreateDirectory(folder);
             string html = _mail.GetBodyAsHtml();
             // HTML generated from plain text is written as UTF-8, which matches the charset
             // declared in the generated page.
