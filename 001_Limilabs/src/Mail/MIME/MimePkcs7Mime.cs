@@ -80,7 +80,7 @@ namespace Limilabs.Mail.MIME
 
             // The decrypted content is turned into text with the default encoding and parsed as a
             // standalone MIME document.
-            string eml = CommonEncodings.Default.GetString(cms.Encode());
+            string eml = CommonEncodings.Default.GetString(cms.ContentInfo.Content);
             return new MimeDocumentFactory().CreateMimeDocument(eml);
         }
 
