@@ -53,7 +53,7 @@ namespace  Limilabs.Mail.MIME
             if (stringParts.Count == 0)
                 return null;
 
-            return Encoding.UTF8.GetBytes(stringParts[0].GetString());
+            return CommonEncodings.Default.GetBytes(stringParts[0].GetString());
         }
 
         private MimePkcs7Signature GetP7sSignature()
