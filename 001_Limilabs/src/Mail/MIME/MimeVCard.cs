@@ -35,7 +35,7 @@ namespace Limilabs.Mail.MIME
 
         protected override void ChooseContentType(string fileName)
         {
-            ContentType = ContentType.TextCalendar;
+            ContentType = ContentType.TextVCard;
         }
     }
 }
