@@ -103,7 +103,7 @@ namespace Limilabs.Mail.MIME
                 case "IPM.Microsoft Schedule.MtgRespA":
                     e.Participants.ForEach(x => x.Status = 
                         ParticipationStatus.Tentative);
-                    return Method.Request;
+                    return Method.Reply;
             }
             return Method.Request;
         }
