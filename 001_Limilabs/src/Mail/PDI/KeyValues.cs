@@ -57,12 +57,12 @@ namespace Limilabs.Mail.PDI
             KeyValues container = new KeyValues(key);
             if (split.Count == 2)
             {
-                string cleaned = Quotes.Remove(split[1]);
+                string cleaned = split[1];
                 // Values are split on commas outside quotes, and each one is unescaped.
                 container.Values =
                     new QuotedListTokenizer(cleaned, ',')
                         .Split()
-                        .ConvertAll(x => new BackslashUnescaper(x).Unescape());
+                        .ConvertAll(x => new BackslashUnescaper(Quotes.Remove(x)).Unescape());
             }
             return container;
         }
