@@ -49,11 +49,12 @@ namespace Limilabs.Mail.Templates
 
         public Template ClearDataSources()
         {
-            // Clearing also removes the key dictionary from the composite, so keys added later are
-            // not found until it is added again.
+            // Clearing empties the key dictionary and puts it back in the composite, so keys added
+            // later are still found.
             _currentData = null;
             _compositeProvider.Clear();
             _dictionaryProvider.Clear();
+            BuildDataProvider();
 
             return this;
         }
