@@ -82,13 +82,8 @@ namespace Limilabs.Mail.Tools.Spam
         List<Spamicity> GetTopDistictiveSpamacities(IEnumerable<string> words)
         {
             var list = new List<Spamicity>();
-            var index = 0;
             foreach (var word in words)
             {
-                if (index++ < 15)
-                {
-                    list.Add(Spamicity(word));
-                }
                 list.Add(Spamicity(word));
             }
 
