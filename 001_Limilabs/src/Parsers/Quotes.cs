@@ -41,8 +41,8 @@ namespace Limilabs.Parsers
 
             string trimmedString = s.Trim();
 
-            // A lone quote character passes both checks, and Substring then throws.
-            if (trimmedString.StartsWith(@"""") && trimmedString.EndsWith(@""""))
+            // A lone quote character passes both checks, so the length is checked as well.
+            if (trimmedString.Length >= 2 && trimmedString.StartsWith(@"""") && trimmedString.EndsWith(@""""))
                 return trimmedString.Substring(1, trimmedString.Length - 2);
 
             // When there are no enclosing quotes the input is returned as given, without trimming.
@@ -59,7 +59,7 @@ namespace Limilabs.Parsers
             if (s == null)
                 return null;
 
-            if (s.StartsWith(@"""") && s.EndsWith(@""""))
+            if (s.Length >= 2 && s.StartsWith(@"""") && s.EndsWith(@""""))
                 return s.Substring(1, s.Length - 2);
 
             return s;
