@@ -816,7 +816,7 @@ namespace Lanlavik.Progiciel.Data.Authentication
             }
 
             IEnumerable<User> currentUserColl = from User currentUser in UsersList
-                                                where String.Equals(currentUser.Login, userInfo.Login, StringComparison.Ordinal) && !GuidHelper.IsEqual(currentUser.Id, userInfo.Id) && currentUser.Domain != null && currentUser.Domain.Id == userInfo.Domain.Id
+                                                where String.Equals(currentUser.Login, userInfo.Login, StringComparison.Ordinal) && !GuidHelper.IsEqual(currentUser.Id, userInfo.Id) && currentUser.Domain != null && userInfo.Domain != null && currentUser.Domain.Id == userInfo.Domain.Id
                                                 select currentUser;
 
             if (currentUserColl.Any())
@@ -825,7 +825,7 @@ namespace Lanlavik.Progiciel.Data.Authentication
                 return;
             }
 
-            DomainDescription domainInfo = GetDomain(userInfo.Domain.Id, out br);
+            DomainDescription domainInfo = userInfo.Domain != null ? GetDomain(userInfo.Domain.Id, out br) : null;
 
             if (!dbUser.IsRoot && domainInfo is null)
             {
@@ -833,7 +833,7 @@ namespace Lanlavik.Progiciel.Data.Authentication
                 return;
             }
 
-            if (dbUser.Domain.Id != userInfo.Domain.Id)
+            if ((dbUser.Domain?.Id ?? -1) != (userInfo.Domain?.Id ?? -1))
             {
                 br.Violations.Add(FrameworkBusinessErrorKinds.DomainRef.UserDomainIdChangeNotAllowed, BusinessViolationLevel.Error, "Startup.Errors.UserDomainIdChangeNotAllowed");
                 return;
@@ -853,11 +853,12 @@ namespace Lanlavik.Progiciel.Data.Authentication
             dbUser.IsApplicationAdmin = userInfo.IsApplicationAdmin;
             dbUser.LastName = userInfo.LastName;
             dbUser.Login = userInfo.Login;
-            if(dbUser.Domain == null)
+            if(dbUser.Domain == null && userInfo.Domain != null)
             {
                 dbUser.Domain = new DomainDescription();
             }
-            dbUser.Domain.Name = userInfo.Domain.Name;
+            if (userInfo.Domain != null)
+                dbUser.Domain.Name = userInfo.Domain.Name;
         }
 
         public override void ChangePassword(Guid userId, string oldPassword, string newPassword, out BusinessResult br)
