@@ -117,7 +117,7 @@ namespace Lanlavik.Progiciel.Data.Authentication
 		public bool IsAccessAllowed(AccessLevel neededAccessLevel, int targetDomainId, Guid targetUserId, out Lanlavik.Data.BusinessResult br)
 		{
 			Domain.User currentUser = GetCurrentUser(out br);
-            return ((GetUserAccessLevel(currentUser) >= neededAccessLevel) && ((targetDomainId == -1) || (targetDomainId == currentUser.Domain.Id)) && ((Lanlavik.GuidHelper.IsEqual(targetUserId, Guid.Empty)) || (Lanlavik.GuidHelper.IsEqual(targetUserId, currentUser.Id))));
+            return ((GetUserAccessLevel(currentUser) >= neededAccessLevel) && ((targetDomainId == -1) || (currentUser.Domain != null && targetDomainId == currentUser.Domain.Id)) && ((Lanlavik.GuidHelper.IsEqual(targetUserId, Guid.Empty)) || (Lanlavik.GuidHelper.IsEqual(targetUserId, currentUser.Id))));
 		}
 
         public virtual Lanlavik.Data.BusinessResult<Domain.User> GetUserByAzureUpn(int domainId, string upn)
