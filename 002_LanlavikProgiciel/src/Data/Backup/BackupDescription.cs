@@ -420,9 +420,9 @@ namespace Lanlavik.Progiciel.Data.Backup
         {
             if (br != null)
             {
-                // Reading RadicalApplication can throw when the info is missing, before any
-                // violation is recorded.
-                if (this.RadicalApplication == 0)
+                // A missing radical info is reported as a violation before RadicalApplication is
+                // read.
+                if (string.IsNullOrEmpty(GetBusinessInfoValue(new Guid(GuidBIRadProgiciel))) || this.RadicalApplication == 0)
                 {
                     // Radical applicatif incorrect
                     br.Violations.Add(BusinessErrorKinds.BackupServices.GenerateArgsIncorrect, BusinessViolationLevel.Error, ResourceTypes.Error, "Backup.ServerErrors.GenerateArgsError", "The application was not identified.");
@@ -501,10 +501,10 @@ namespace Lanlavik.Progiciel.Data.Backup
                     version = BaseVersion.ToString(2);
                 }
                 // Example: radical X, version 3.2, domain 12 gives
-                // "X-3.2_12_2024.05.01_03.15.00.svgx". "hh" is a 12-hour clock with no AM/PM
-                // marker, so 03:15 and 15:15 give the same name. The time is read on each access,
+                // "X-3.2_12_2024.05.01_03.15.00.svgx". "HH" is a 24-hour clock, so 03:15 and
+                // 15:15 give different names. The time is read on each access,
                 // so two reads can differ.
-                return String.Format(CultureInfo.InvariantCulture, "{0}-{1}_{2}_{3}.svgx", this.RadicalApplication, version, IdDomain.ToString(CultureInfo.InvariantCulture), DateTime.Now.ToString("yyyy.MM.dd_hh.mm.ss", CultureInfo.InvariantCulture));
+                return String.Format(CultureInfo.InvariantCulture, "{0}-{1}_{2}_{3}.svgx", this.RadicalApplication, version, IdDomain.ToString(CultureInfo.InvariantCulture), DateTime.Now.ToString("yyyy.MM.dd_HH.mm.ss", CultureInfo.InvariantCulture));
             }
         }
         #endregion
