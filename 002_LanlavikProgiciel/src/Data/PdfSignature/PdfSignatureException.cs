@@ -37,13 +37,11 @@ namespace Lanlavik.Progiciel.Data.PdfSignature
             // second time here after GetMessage.
             _returnedContent = response.Content.ReadAsStringAsync().Result;
 
-            // A body that is not a JSON object makes the cast or the parse throw, so the exception
-            // is then never built.
-            JObject deserializedObject = (JObject)JsonConvert.DeserializeObject(_returnedContent);
-            // A JSON object without a details or code property makes the indexer return null and
-            // Value throw.
-            _returnedMessage = deserializedObject != null ? deserializedObject["details"].Value<string>() : string.Empty ;
-            _returnedCode = deserializedObject != null ? deserializedObject["code"].Value<string>() : string.Empty;
+            // A body that is not a JSON object is read as no object.
+            JObject deserializedObject = ParseContent(_returnedContent);
+            // A missing details or code property is read as an empty string.
+            _returnedMessage = deserializedObject != null ? ((string)deserializedObject["details"] ?? string.Empty) : string.Empty ;
+            _returnedCode = deserializedObject != null ? ((string)deserializedObject["code"] ?? string.Empty) : string.Empty;
         }
 
         /// <summary>
@@ -143,16 +141,28 @@ namespace Lanlavik.Progiciel.Data.PdfSignature
         {
             var returnedContent = response.Content.ReadAsStringAsync().Result;
 
-            JObject deserializedObject = (JObject)JsonConvert.DeserializeObject(returnedContent);
+            JObject deserializedObject = ParseContent(returnedContent);
             var returnedMessage = string.Empty;
             if (deserializedObject != null)
             {
                 // The details text fills the resource format; an empty body leaves it empty.
-                returnedMessage = deserializedObject["details"].Value<string>();
+                returnedMessage = (string)deserializedObject["details"] ?? string.Empty;
             }
             var formattedMessage = FrameworkResources.Instance.GetString(@"PdfSignature.JeSigneExpert.ErrorReturnedByProvider", returnedMessage);
 
             return formattedMessage;
+        }
+
+        private static JObject ParseContent(string content)
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject(content) as JObject;
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
 
         #endregion
