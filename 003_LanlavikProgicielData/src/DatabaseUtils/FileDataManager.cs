@@ -655,16 +655,15 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
 			else
 			{
 				sqlQuery =
-					"SELECT column_name FROM information_schema.key_column_usage WHERE TABLE_SCHEMA = @TableSchema AND TABLE_NAME = @TableName";
+					"SELECT column_name FROM information_schema.key_column_usage WHERE OBJECTPROPERTY(OBJECT_ID(CONSTRAINT_SCHEMA + '.' + QUOTENAME(CONSTRAINT_NAME)), 'IsPrimaryKey') = 1 AND TABLE_SCHEMA = @TableSchema AND TABLE_NAME = @TableName";
 				using (IDbCommand cmd = connection.CreateSqlCommand(sqlQuery))
 				{
 					AddParameter(cmd, "@TableSchema", schemaName);
 					AddParameter(cmd, "@TableName", tableName);
 					using (IDataReader dataReader = cmd.ExecuteReader())
 					{
-						// Any row in KEY_COLUMN_USAGE counts. That view lists the columns of every
-						// key constraint, so a table with only a unique or foreign key also takes
-						// the merge path.
+						// Only rows of a primary key constraint count, so a table with only a
+						// unique or foreign key takes the delete/insert path.
 						hasPrimaryKey = dataReader.Read();
 					}
 				}
@@ -719,13 +718,20 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
 			// The delete and the reload are two separate commands. INSERT ... SELECT * matches
 			// columns by position, so the temp table must have the same column order as the
 			// target.
-			SqlCommand deleteCommand =
-				connection.CreateSqlCommand(string.Format(CultureInfo.InvariantCulture, "DELETE FROM {0}", QuoteTableName(tableName)));
-			deleteCommand.ExecuteNonQuery();
+			using (SqlTransaction transaction = connection.CurrentConnection.BeginTransaction())
+			{
+				SqlCommand deleteCommand =
+					connection.CreateSqlCommand(string.Format(CultureInfo.InvariantCulture, "DELETE FROM {0}", QuoteTableName(tableName)));
+				deleteCommand.Transaction = transaction;
+				deleteCommand.ExecuteNonQuery();
 
-			SqlCommand copyCommand =
-				connection.CreateSqlCommand(string.Format(CultureInfo.InvariantCulture, "INSERT INTO {0} SELECT * FROM {1}", QuoteTableName(tableName), QuoteTableName(temporaryTableName)));
-			copyCommand.ExecuteNonQuery();
+				SqlCommand copyCommand =
+					connection.CreateSqlCommand(string.Format(CultureInfo.InvariantCulture, "INSERT INTO {0} SELECT * FROM {1}", QuoteTableName(tableName), QuoteTableName(temporaryTableName)));
+				copyCommand.Transaction = transaction;
+				copyCommand.ExecuteNonQuery();
+
+				transaction.Commit();
+			}
 		}
 		#endregion Methodes de mise à jour de table en base
 
