@@ -744,7 +744,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
             // returns -1 with its message in Errors.
             Errors.Clear();
 
-            int returnValue = 0;
+            int returnValue = -1;
 
             try
             {
@@ -865,7 +865,16 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
                     RebuildIndex(databaseName.Key, dataSource);
 
                     // Database Backup.
-                    GenerateBackUp(databaseName.Key, databaseName.Value, simpleBackupFileName, dataSource);
+                    try
+                    {
+                        GenerateBackUp(databaseName.Key, databaseName.Value, simpleBackupFileName, dataSource);
+                    }
+                    catch (Exception ex)
+                    {
+                        Errors.Add(ex.Source);
+                        Errors.Add(ex.Message);
+                        Errors.Add("-----");
+                    }
                 }
             }
             catch (Exception ex)
