@@ -393,6 +393,12 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
                             module = module + '/' + target;
                         }
 
+                        // Without a dot there is no resource file name, so the row is skipped.
+                        if (resourceTree.Length < 2)
+                        {
+                            continue;
+                        }
+
                         var folder = resourceTree[1];  // Nature : Dimension, Format
                         var key = string.Empty;  // Name
                         if (resourceTree.Length > 1)
