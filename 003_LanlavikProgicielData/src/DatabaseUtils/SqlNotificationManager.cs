@@ -244,6 +244,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
                 result.Violations.Clear();
 
             bool resultManagement = true;
+            bool serviceStopped = false;
             WindowServicesManager serviceManager = new WindowServicesManager();
             if (serviceManager.ExistService(LABELBACKUPISAGRISQL))
             {
@@ -255,6 +256,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
                         result.Violations.Add(BusinessErrorKinds.BackupSqlRef.ActionException, BusinessViolationLevel.Error, "SqlNotification.SqlHelperError_StartStopSQLTask");
                     resultManagement = false;
                 }
+                serviceStopped = resultManagement;
             }
             if (resultManagement)
             {
@@ -355,12 +357,12 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
                     }
                 }
             }
-            if (serviceManager.ExistService(LABELBACKUPISAGRISQL))
+            if (serviceStopped)
             {
-                // The restart is only attempted when resultManagement is still true, and the check
+                // The restart is attempted whenever the service was stopped above, and the check
                 // on result is part of the condition, so with a null result a failed restart still
                 // returns true.
-                if (resultManagement && !serviceManager.StartService(LABELBACKUPISAGRISQL) && result != null && result.Violations != null)
+                if (!serviceManager.StartService(LABELBACKUPISAGRISQL) && result != null && result.Violations != null)
                 {
                     if (result != null && result.Violations != null)
                         result.Violations.Add(BusinessErrorKinds.BackupSqlRef.ActionException, BusinessViolationLevel.Error, "SqlNotification.SqlHelperError_StartStopSQLTask");
