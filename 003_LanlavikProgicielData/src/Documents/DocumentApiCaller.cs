@@ -16,9 +16,9 @@ using System.Threading.Tasks;
 namespace Lanlavik.Progiciel.Data.Documents
 {
     /// <summary>
-    /// One HttpClient is reused for every call, and per-call headers are set on its
+    /// One HttpClient is reused for every call, and the traceparent header is set on its
     /// DefaultRequestHeaders, so concurrent calls on one instance can overwrite each other's
-    /// Authorization and traceparent.
+    /// traceparent. The Authorization header is set on each request message.
     /// </summary>
     internal class DocumentApiCaller : IDocumentApiCaller
     {
@@ -74,17 +74,17 @@ namespace Lanlavik.Progiciel.Data.Documents
                     // caught by the HttpRequestException handler.
                     streamContent.Headers.ContentType = MediaTypeHeaderValue.Parse(metadata.MimeType);
 
-                    // The token and trace header must be set before sending, because they travel
-                    // as client-wide default headers.
-                    AddAuthorization(clientId, groupingId, userLogin);
+                    // The trace header must be set before sending, because it travels as a
+                    // client-wide default header; the token travels on the request itself.
                     SetTraceParentInHeader(activity);
 
                     Uri apiRoute = BuildRouteSendDocument(clientId, groupingId);
-                    HttpResponseMessage response = await _httpClient.PostAsync(apiRoute,
-                        new MultipartFormDataContent{
+                    HttpRequestMessage request = CreateAuthorizedRequest(HttpMethod.Post, apiRoute, clientId, groupingId, userLogin);
+                    request.Content = new MultipartFormDataContent{
                             { metadataContent, "metadata" },
                             { streamContent, "file", metadata.TechnicalName }
-                        }).ConfigureAwait(false);
+                        };
+                    HttpResponseMessage response = await _httpClient.SendAsync(request).ConfigureAwait(false);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -204,12 +204,13 @@ namespace Lanlavik.Progiciel.Data.Documents
                         { streamContent, "file", metadata.ExistingTechnicalName }
                     };
 
-                    // No grouping id here; the token is built from client and user only.
-                    AddAuthorization(clientId, null, userLogin);
                     SetTraceParentInHeader(activity);
 
                     Uri apiRoute = BuildRouteSendDocumentUpdate(clientId, referenceId);
-                    HttpResponseMessage response = await _httpClient.PostAsync(apiRoute, multipartContent).ConfigureAwait(false);
+                    // No grouping id here; the token is built from client and user only.
+                    HttpRequestMessage request = CreateAuthorizedRequest(HttpMethod.Post, apiRoute, clientId, null, userLogin);
+                    request.Content = multipartContent;
+                    HttpResponseMessage response = await _httpClient.SendAsync(request).ConfigureAwait(false);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -275,20 +276,16 @@ namespace Lanlavik.Progiciel.Data.Documents
             {
                 try
                 {
-                    AddAuthorization(clientId, groupingId, userLogin);
                     SetTraceParentInHeader(activity);
 
+                    HttpRequestMessage request = CreateAuthorizedRequest(HttpMethod.Post, BuildRouteAddUrl(clientId, groupingId), clientId, groupingId, userLogin);
                     // Here the content type is set explicitly as UTF-8 JSON; the multipart
                     // metadata parts above use StringContent's default text type.
-                    HttpResponseMessage response = await _httpClient.SendAsync(new HttpRequestMessage
-                    {
-                        Content = new StringContent(
-                            JsonConvert.SerializeObject(new AddUrlParametersDto { Url = url, DisplayName = displayName }),
-                            Encoding.UTF8,
-                            "application/json"),
-                        RequestUri = BuildRouteAddUrl(clientId, groupingId),
-                        Method = HttpMethod.Post
-                    }).ConfigureAwait(false);
+                    request.Content = new StringContent(
+                        JsonConvert.SerializeObject(new AddUrlParametersDto { Url = url, DisplayName = displayName }),
+                        Encoding.UTF8,
+                        "application/json");
+                    HttpResponseMessage response = await _httpClient.SendAsync(request).ConfigureAwait(false);
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -345,12 +342,12 @@ namespace Lanlavik.Progiciel.Data.Documents
             {
                 try
                 {
-                    AddAuthorization(clientId, null, userLogin);
                     SetTraceParentInHeader(activity);
 
-                    // Kept as a string and resolved against BaseAddress by GetAsync.
+                    // Kept as a string and resolved against BaseAddress when sent.
                     string url = BuildRouteGetUrl(clientId, referenceId);
-                    HttpResponseMessage response = await _httpClient.GetAsync(url).ConfigureAwait(false);
+                    HttpRequestMessage request = CreateAuthorizedRequest(HttpMethod.Get, new Uri(url, UriKind.Relative), clientId, null, userLogin);
+                    HttpResponseMessage response = await _httpClient.SendAsync(request).ConfigureAwait(false);
                     if (response.IsSuccessStatusCode)
                     {
                         string serializedResponse = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
@@ -419,8 +416,8 @@ namespace Lanlavik.Progiciel.Data.Documents
             {
                 try
                 {
-                    // The Authorization header set by earlier calls is removed so the token is not
-                    // sent with this request.
+                    // Any default Authorization header is removed so no token is sent with this
+                    // request.
                     _httpClient.DefaultRequestHeaders.Remove("Authorization");
                     SetTraceParentInHeader(activity);
 
@@ -554,12 +551,12 @@ namespace Lanlavik.Progiciel.Data.Documents
             return response.Content.Headers.ContentType != null && response.Content.Headers.ContentType.MediaType != null && response.Content.Headers.ContentType.MediaType.Contains("problem+json");
         }
 
-        private void AddAuthorization(string clientId, Guid? groupingId, string userLogin)
+        private static HttpRequestMessage CreateAuthorizedRequest(HttpMethod method, Uri requestUri, string clientId, Guid? groupingId, string userLogin)
         {
-            // A new token is generated for every request, scoped to client, optional grouping and
-            // user.
-            string token = TokenBuilder.GenerateToken(clientId, groupingId, userLogin);
-            _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            // The token is set on this request only, scoped to client, optional grouping and user.
+            HttpRequestMessage request = new HttpRequestMessage(method, requestUri);
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", TokenBuilder.GenerateToken(clientId, groupingId, userLogin));
+            return request;
         }
 
         private void SetTraceParentInHeader(Activity activity)
