@@ -110,7 +110,7 @@ namespace Lanlavik.Progiciel.Data.Domain
                     if (errorGenerated as SqlException == null)
                         throw errorGenerated;
                 }
-                else if (dataSourceTasks[i].Status == TaskStatus.Running)
+                else if (!dataSourceTasks[i].IsCompleted)
                 {
                     hasRunningTask = true;
                     Diagnostics.Trace.Write($"DomainLocationSearchWithProcStoAndCacheProvider.GetDomainsCached: Task not completed for Datasource: {dataSources[i]}", Diagnostics.TraceLevel.Warning);
