@@ -463,10 +463,11 @@ namespace Lanlavik.Progiciel.Data.Domain
 
             SqlHelper sqlh = new SqlHelper(dataSource);
             br = new BusinessResult();
-            // When writing into an existing database is not allowed, nothing is attempted and null
-            // is returned with an empty result.
-            if (!canWriteInExistingDataBase)
+            // When writing into an existing database is not allowed and the database already
+            // exists, nothing is attempted and null is returned with a DatabaseExist violation.
+            if (!canWriteInExistingDataBase && sqlh.ExistBase(logicalDataBaseName))
             {
+                br.Violations.Add(DatabaseRef.DatabaseExist, BusinessViolationLevel.Error, "Errors.DatabaseExist", logicalDataBaseName);
                 return null;
             }
 
@@ -1227,7 +1228,7 @@ namespace Lanlavik.Progiciel.Data.Domain
                                             // A state value of 1 marks a database being restored,
                                             // and restoring databases are filtered out when a
                                             // client id is given.
-                                            dbLocation.DataBaseState = reader.GetInt32(4) == 1 ? DataBaseState.Restoring : DataBaseState.Online;
+                                            dbLocation.DataBaseState = !reader.IsDBNull(4) && reader.GetInt32(4) == 1 ? DataBaseState.Restoring : DataBaseState.Online;
                                         }
                                         else
                                         {
