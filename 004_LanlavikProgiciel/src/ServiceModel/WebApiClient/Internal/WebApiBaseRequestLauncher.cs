@@ -137,7 +137,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
                         br2.Merge(brActualRequest);
                     },
                     (requestUrl3, headers3, content3) =>
-                        LaunchRequest<TIn>(requestUrl3, headers3, content3));
+                        LaunchRequest(requestUrl3, headers3, content3));
 
             return br;
         }
