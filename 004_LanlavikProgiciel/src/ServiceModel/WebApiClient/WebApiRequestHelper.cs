@@ -246,7 +246,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient
             // Multipart uploads always go through the POST launcher; the body type is unused,
             // hence object.
             var getHelper = new WebApiPostRequestLauncher<object>( _webApiRequestHelperParameter );
-            BusinessResult<TOut> result = await getHelper.LaunchMultiPartRequest<TOut>( requestUrl , valueList , streamList );
+            BusinessResult<TOut> result = await getHelper.LaunchMultiPartRequest<TOut>( requestUrl , valueList , streamList ).ConfigureAwait(false);
 
             return result;
         }
