@@ -1014,6 +1014,7 @@ namespace IW
                 if (Acting > 41)
                 {
                     Action = 0;
+                    Dmg.Ranged = false;
                     Animate.StartClip(Clips[0]);
                     switch (Dmg.Angle)
                     {
