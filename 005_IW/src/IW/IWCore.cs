@@ -268,7 +268,7 @@ namespace IW
             // lastDuration 5 the ring is half full. A configured value of zero would divide by
             // zero.
             fullfill = (float)lastDuration / Plugin.option.cfgduration.Value;
-            if (lastDuration > module.duration) RingUpdate();
+            if (lastDuration != module.duration) RingUpdate();
         }
 
         public void RingUpdate()
@@ -564,10 +564,10 @@ namespace IW
                 }
                 else
                 {
-                    flag = true;
+                    flag = false;
                 }
-                // Pieces that are not the record and are not blank go to unrecognizedSaveStrings,
-                // so the game writes them back out when it saves again.
+                // Pieces that are not the record are already kept in unrecognizedSaveStrings by the
+                // game's own loader, so they are not added again here.
                 if (flag && array[i].Trim().Length > 0 && array2.Length >= 1)
                 {
                     self.unrecognizedSaveStrings.Add(array[i]);
