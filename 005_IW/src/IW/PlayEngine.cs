@@ -294,6 +294,8 @@ namespace IW
             Controls.Add(Keys.W);    //Ability 2
             Controls.Add(Keys.E);    //ability 3
             Controls.Add(Keys.R);    //ability 4
+            Controls.Add(Keys.I);    //Camera up
+            Controls.Add(Keys.K);    //Camera down
         }
         #endregion
 
