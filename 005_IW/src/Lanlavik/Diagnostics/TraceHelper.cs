@@ -148,7 +148,8 @@ namespace Lanlavik.Diagnostics
         {
             if (goodType.IsGenericType)
             {
-                string typeName = goodType.Name.Remove(goodType.Name.IndexOf('`'));
+                Int32 indexOfTick = goodType.Name.IndexOf('`');
+                string typeName = indexOfTick >= 0 ? goodType.Name.Remove(indexOfTick) : goodType.Name;
                 if (goodType.GetGenericArguments().Length > 0)
                 {
                     typeName += "<";
