@@ -209,13 +209,13 @@ namespace TheDoll
             {
                 firstSprite = startsprite;
                 firstBitSprite = firstSprite + 2;
-                // Bit visibility is updated only when the circle's visibility differs from
-                // conscious state. The circles themselves are never toggled here.
+                // Visibility is updated only when the circle's visibility differs from
+                // conscious state. The circles and the bits are toggled together.
                 if (sLeaser.sprites[firstSprite].isVisible != self.Consious)
                 {
-                    for (int k = 0; k < 100; k++)
+                    for (int k = 0; k < totalSprites; k++)
                     {
-                        sLeaser.sprites[firstBitSprite + k].isVisible = self.Consious;
+                        sLeaser.sprites[firstSprite + k].isVisible = self.Consious;
                     }
                 }
                 Vector2 vector = Center(timeStacker);
