@@ -70,14 +70,19 @@ namespace ZALNETRO
 					MathHelper.ToRadians(45.0f), Aspect, 1.0f, 100.0f);
 		}
 		/// <summary>
-		/// Only Aspect is recomputed; Projection and BackRepeating keep the values built in the
-		/// constructor.
+		/// Aspect, the view extents, Projection and BackRepeating are recomputed for the new
+		/// size.
 		/// </summary>
 		public void ChangeResolution(int width, int height)
 		{
 			Width = width;
 			Height = height;
 			Aspect = (float)Width/(float)Height;
+			ToSeeX = 5 / (1366 / ((float)Width));
+			ToSeeY = 3.5f / (768 / ((float)Height));
+			BackRepeating = Width / GUI[2].Width + 1;
+			Projection = Matrix.CreatePerspectiveFieldOfView(
+					MathHelper.ToRadians(45.0f), Aspect, 1.0f, 100.0f);
 		}
 		public void To3DReady()
 		{
@@ -283,9 +288,9 @@ namespace ZALNETRO
 					effect.SpecularPower = 500;
 				}
 				mesh.Draw();
-				// Health bars are drawn per mesh, above the projected origin of that mesh; HP of
-				// -1 (the default) or 0 hides them.
-				if (HP > 0)
+				// The health bar is drawn once, after the last mesh, above its projected origin; HP of
+				// -1 (the default) or 0 hides it.
+				if (HP > 0 && mesh == Model.Meshes[Model.Meshes.Count - 1])
 				{
 					SpriteBatch.Begin();
 					Vector3 pos = Graphics.GraphicsDevice.Viewport.
@@ -295,6 +300,7 @@ namespace ZALNETRO
 					// green to red.
 					SpriteBatch.Draw(GUI[0], new Rectangle((int)pos.X - 20, (int)pos.Y - 40, (int)((float)HP/(float)MaxHP*80f), 2), new Color(1 - (float)HP / (float)MaxHP, (float)HP / (float)MaxHP, 0));
 					SpriteBatch.End();
+					To3DReady();
 				}
 			}
 		}
