@@ -13,6 +13,7 @@ namespace Lanlavik.Deployment
 		/// <summary>
 		/// Informations complètes du fichier à analyser
 		/// </summary>
+		[MessageHeader]
 		public SetupDescription Infos { get; set; }
 		#endregion
 	}
