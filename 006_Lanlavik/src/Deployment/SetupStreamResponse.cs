@@ -13,11 +13,13 @@ namespace Lanlavik.Deployment
 		/// <summary>
 		/// Indicateur de validation du fichier setup
 		/// </summary>
+		[MessageHeader]
 		public string Checksum { get; set; }
 
 		/// <summary>
 		/// Taille du fichier setup 
 		/// </summary>
+		[MessageHeader]
 		public long Size { get; set; }
 		#endregion
 	}
