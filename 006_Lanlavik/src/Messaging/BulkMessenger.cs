@@ -231,9 +231,19 @@ namespace Lanlavik.Messaging
 			{
 				Body = new VideGroupeRequestBody(messageContext.UserWebService, messageContext.PwdWebService, result.Value, false)
 			};
-			// Old receivers are cleared so that only this message's recipients get it. The
-			// response to this call is not checked.
-			serviceMessaging.VideGroupe(viderGpRequest);
+			// Old receivers are cleared so that only this message's recipients get it. A failed
+			// clear stops the chain.
+			VideGroupeResponse videGroupe = serviceMessaging.VideGroupe(viderGpRequest);
+			if (videGroupe == null || videGroupe.Body == null)
+			{
+				result.AddError(BusinessErrorKinds.Message.SendMessageIIError, ResourceTypes.Error, "Messaging.WebServiceIIError.LoadGrpDestNoReturnError");
+			}
+			else if (videGroupe.Body.VideGroupeResult != ResultOkAction)
+			{
+				result.AddError(BusinessErrorKinds.Message.SendMessageIIError, ResourceTypes.Error, "Messaging.WebServiceIIError.LoadGrpDestError", 
+					videGroupe.Body.VideGroupeResult);
+			}
+			if (!result.IsSuccess) return result;
 
 			CreeDestiRequest addDestRequest = new CreeDestiRequest();
 			// A failing receiver adds an error but the loop continues, so every bad receiver is
