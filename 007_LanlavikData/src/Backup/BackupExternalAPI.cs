@@ -211,6 +211,12 @@ namespace Lanlavik.Data.Backup
         /// </summary>
         TransfertActivityInfo _transfertActivity;
 
+        [OnDeserializing]
+        private void InitTransfertActivity(StreamingContext context)
+        {
+            _transfertActivity = new TransfertActivityInfo();
+        }
+
         [DataMember(Name = "IsEmployeeMachine")]
         public bool IsEmployeeMachine
         {
