@@ -607,8 +607,7 @@ namespace Lanlavik.Data.Backup
 					catch (Data.Package.PackageException)
 					{ }
 					var br = packageFilter.PassFilter(tempContainerRootDescription);
-					// A null result from the filter counts as a pass, but br is then dereferenced
-					// below, so a filter that returns null must not let the file through.
+					// A null result from the filter counts as a pass with no messages.
 					if (br == null || (br.AllErrors().Count == 0))
 					{
 						string pathContainer = Path.GetDirectoryName(tempFile);
@@ -617,8 +616,8 @@ namespace Lanlavik.Data.Backup
 						{
 							retPackageFiles.Add(new PackageFileInfo(tempContainerRootDescription, backupLocation, tempFile)
 							{
-								FilterResult = br.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning),
-								NeedNewDataSetLabel = br.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
+								FilterResult = br != null ? br.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning) : null,
+								NeedNewDataSetLabel = br != null && br.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
 							});
 						}
 						else
@@ -627,8 +626,8 @@ namespace Lanlavik.Data.Backup
 							// keeping the label and computer name of the searched location.
 							retPackageFiles.Add(new PackageFileInfo(tempContainerRootDescription, new BackupLocation(Guid.NewGuid(), backupLocation.LocationKind, new BackupLocationDescriptionPath(locationDescriptionPath.Label, locationDescriptionPath.ComputerName, pathContainer)), tempFile)
 							{
-								FilterResult = br.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning),
-								NeedNewDataSetLabel = br.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
+								FilterResult = br != null ? br.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning) : null,
+								NeedNewDataSetLabel = br != null && br.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
 							});
 						}
 					}
