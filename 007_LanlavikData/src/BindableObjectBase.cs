@@ -35,9 +35,10 @@ namespace Lanlavik.Data
         /// </summary>
         private readonly HashSet<string> _propertiesRaisePropertyChanged = new HashSet<string>();
         /// <summary>
-        /// Static and shared by all instances. It holds pending names per object during one root
-        /// notification and is null or empty when no batch is open.
+        /// Static per thread and shared by all instances on that thread. It holds pending names per
+        /// object during one root notification and is null or empty when no batch is open.
         /// </summary>
+        [ThreadStatic]
         private static Dictionary<BindableObjectBase, HashSet<string>> _propertiesRaisePropertyChangedWaiting;
 
         #endregion members
@@ -270,6 +271,10 @@ namespace Lanlavik.Data
         private static void RaiseCurrentWaitingPropertiesChanged()
         {
             Dictionary<BindableObjectBase, HashSet<string>> waitings = _propertiesRaisePropertyChangedWaiting;
+            if (waitings == null)
+            {
+                return;
+            }
             // The batch is detached before raising, so handlers that change properties open a new
             // batch instead of changing the dictionary being enumerated.
             _propertiesRaisePropertyChangedWaiting = null;
