@@ -285,6 +285,7 @@ namespace Lanlavik.Data
 					// Marked as loaded even when it has no int fields, so it is never reflected
 					// over again.
 					BusinessErrorKinds._isAlreadyLoaded.Add(type);
+					BusinessErrorKinds._reverseIds = null;
 				}
 			}
 			BusinessErrorKinds._isNeedLoaded.Clear();
@@ -320,8 +321,8 @@ namespace Lanlavik.Data
 		}
 
 		/// <summary>
-		/// Reverse lookup cache, built on the first call to GetIdOfName and then kept. Names
-		/// assigned after that call are not in it.
+		/// Reverse lookup cache, built on a call to GetIdOfName and kept until another type is
+		/// named.
 		/// </summary>
 		private static Dictionary<string, int> _reverseIds = null;
 
@@ -610,7 +611,7 @@ namespace Lanlavik.Data
 			public static readonly int BackupDeleteOldBackupError = BusinessErrorKinds.GetNewId(BackupGenerateErrorsBase, 5);
 
 			public static readonly int BackupTransfertFromServerError = BusinessErrorKinds.GetNewId(BackupGenerateErrorsBase, 6);
-			public static readonly int BackupTransfertToServerError = BusinessErrorKinds.GetNewId(BackupGenerateErrorsBase, 6);
+			public static readonly int BackupTransfertToServerError = BusinessErrorKinds.GetNewId(BackupGenerateErrorsBase, 7);
 
 			public static readonly int RestoreArgsIncorrect = BusinessErrorKinds.GetNewId(BackupRestoreErrorsBase, 1);
             public static readonly int BackupUnloadedError = BusinessErrorKinds.GetNewId(BackupRestoreErrorsBase, 2);
@@ -693,7 +694,7 @@ namespace Lanlavik.Data
             public static readonly int PdfExportActionTypeError = BusinessErrorKinds.GetNewId(ReportErrorsBase, 1);
             public static readonly int RefreshActionTypeError = BusinessErrorKinds.GetNewId(ReportErrorsBase, 2);
             public static readonly int StopActionTypeError = BusinessErrorKinds.GetNewId(ReportErrorsBase, 3);
-            public static readonly int SendPdfByEmailActionTypeError = BusinessErrorKinds.GetNewId(ReportErrorsBase, 3);
+            public static readonly int SendPdfByEmailActionTypeError = BusinessErrorKinds.GetNewId(ReportErrorsBase, 4);
  		}
 
     
@@ -832,7 +833,7 @@ namespace Lanlavik.Data
 
 			public static readonly int CompatibilityBreakingServicesRevision = BusinessErrorKinds.GetNewId(DeploymentRefBase, 1);
 			public static readonly int UpdaterDisabled = BusinessErrorKinds.GetNewId(DeploymentRefBase, 2);
-			public static readonly int CancelUpdateOnNetworkClient = BusinessErrorKinds.GetNewId(DeploymentRefBase, 2);
+			public static readonly int CancelUpdateOnNetworkClient = BusinessErrorKinds.GetNewId(DeploymentRefBase, 3);
 			
 
 		}
