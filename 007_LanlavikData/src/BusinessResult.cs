@@ -583,8 +583,9 @@ namespace Lanlavik.Data
             BusinessViolationCollection temp = this.AllViolations(errorKind);
             BusinessViolationCollection result = new BusinessViolationCollection();
 
-            // Throws when AllViolations returns null, which happens when there are no violations
-            // at all.
+            // AllViolations returns null when there are no violations at all, which gives an
+            // empty result.
+            if (temp == null) return result;
             foreach (BusinessViolation businessViolation in temp)
             {
                 // Only violations that have an entity key are kept, so violations attached
