@@ -324,9 +324,13 @@ namespace Lanlavik.Data
             {
                 DataTable schema = new DataTable("SchemaTable");
                 schema.Locale = Culture;
-                foreach (string columnName in _columnNames)
+                schema.Columns.Add(new DataColumn("ColumnName", typeof(String)));
+                schema.Columns.Add(new DataColumn("ColumnOrdinal", typeof(Int32)));
+                schema.Columns.Add(new DataColumn("DataType", typeof(Type)));
+                schema.Columns.Add(new DataColumn("AllowDBNull", typeof(Boolean)));
+                for (int i = 0; i < _columnNames.Length; i++)
                 {
-                    schema.Columns.Add(new DataColumn(columnName, typeof(String)));
+                    schema.Rows.Add(_columnNames[i], i, typeof(String), true);
                 }
 
                 _schemaTable = schema;
