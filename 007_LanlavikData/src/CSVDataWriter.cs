@@ -42,8 +42,7 @@ namespace Lanlavik.Data
         private bool _isHeadersWritten;
 
         /// <summary>
-        /// Only the file-path constructors apply this separator. The TextWriter constructors do not
-        /// assign FieldSeparator.
+        /// Both the file-path and the TextWriter constructors apply this separator.
         /// </summary>
         private const char FieldSeparatorDefaultValue = '\t';
         private readonly string _path;
@@ -352,6 +351,7 @@ namespace Lanlavik.Data
             // whether the header is skipped.
             _isHeadersWritten = append;
             _isClosed = false;
+            FieldSeparator = FieldSeparatorDefaultValue;
         }
 
         /// <summary>
