@@ -110,6 +110,8 @@ namespace Lanlavik.Data
         /// <param name="cacheDescription">The cache description.</param>
         public static void ClearAllCache(ICacheDescription cacheDescription)
         {
+            lock (_ness)
+            {
             List<WeakReference> deletedList = new List<WeakReference>();
             ICache currentCache = null;
             foreach (WeakReference cacheReference in CacheRepository)
@@ -133,6 +135,7 @@ namespace Lanlavik.Data
 
             //Et on va nettoyer la collection de toutes les references obselètes... 
             CleanRepository(deletedList);
+            }
         }
 
         /// <summary>
