@@ -74,8 +74,10 @@ namespace Lanlavik.Data
             if (sourceDictionary != null)
             {
                 IDictionary destinationDictionary = destination as IDictionary;
-                // Unlike the list branch, the destination is not cleared first, so an existing key
-                // causes Add to throw.
+                // As in the list branch, the destination is cleared first so existing keys do not
+                // make Add throw.
+                destinationDictionary.Clear();
+
                 CopyDictionary(sourceDictionary, 
                                destinationDictionary, 
                                new GraphReference(), 
@@ -310,11 +312,6 @@ namespace Lanlavik.Data
         {
             graph.Add(sourceList, destinationList);
 
-            // The root list of a memento snapshot is registered but its items are not copied, so
-            // the destination stays empty.
-            if (_copyPartialSource != null && Equals(_copyPartialSource, sourceList))
-                return;
-
             Type destinationListType = destinationList.GetType();
 
             for (int i = 0; i < sourceList.Count; i++)
@@ -332,7 +329,7 @@ namespace Lanlavik.Data
                 }
 
                 //si c'est une copie (enregistré Memento) il ne faut pas copier les objets racines (et ses propriétés) qui peuvent être souvent de grandes tailles
-                if (_copyPartialSource == null || Equals(_copyPartialSource, sourceList))
+                if (_copyPartialSource == null || Equals(_copyPartialSource, sourceList) || destinationListType.IsArray)
                 {
                     // Arrays are created at full length by Array.CreateInstance, so items are set
                     // by index; other lists start empty and are filled with Add.
