@@ -520,7 +520,7 @@ namespace Lanlavik.Data
                 foreach (int b in _bookmarks)
                 {
                     object keyCheck = property.GetValue(b);
-                    if (incremental && string.Compare(keyCheck.ToString(), key.ToString().Trim(' '), true, System.Globalization.CultureInfo.CurrentCulture) == 0 ||
+                    if (incremental && keyCheck.ToString().ToUpper(System.Globalization.CultureInfo.CurrentCulture).StartsWith(key.ToString().ToUpper(System.Globalization.CultureInfo.CurrentCulture).Trim(' '), StringComparison.CurrentCulture) ||
                         !incremental && keyCheck.Equals(key))
                     {
                         newBookmarks = b;
@@ -621,6 +621,7 @@ namespace Lanlavik.Data
         public void RemoveSort()
         {
             _sortProperty = null;
+            Initialize();
             SortInternal();
         }
 
