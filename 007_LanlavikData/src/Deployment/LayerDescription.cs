@@ -241,7 +241,7 @@ namespace Lanlavik.Data.Deployment
                 layerDescriptionFile.Refresh();
                 if (layerDescriptionFile.Exists)
                 {
-                    using (var reader = new FileStream(layerDescriptionFile.FullName, FileMode.Open))
+                    using (var reader = new FileStream(layerDescriptionFile.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         try
                         {
