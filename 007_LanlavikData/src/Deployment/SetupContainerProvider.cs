@@ -134,7 +134,7 @@ namespace Lanlavik.Data.Deployment
                 {
                     // Swaps the content root for "." to get a path relative to the package root,
                     // e.g. root C:\src and folder C:\src\bin give .\bin\a.dll.
-                    transformedPath = System.IO.Path.Combine(directory.FullName.Replace(Path.GetFullPath(providerContext.GenerateContentPath), "."), file.Name);
+                    transformedPath = System.IO.Path.Combine(directory.FullName.Replace(Path.GetFullPath(providerContext.GenerateContentPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), "."), file.Name);
 
                     Element elt = SetupType.CreateElement(containerGenerated);
 
