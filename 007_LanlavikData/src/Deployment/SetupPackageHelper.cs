@@ -189,8 +189,7 @@ namespace Lanlavik.Data.Deployment
             DirectoryInfo folder = new DirectoryInfo(destinationFolder);
 
             ContainerProviderManager mgr = new ContainerProviderManager(_registeredProviders);
-            // GetDescription already splits the OS list, and PrepareDescriptionForExtraction runs
-            // again on return, so every OS value is listed twice.
+            // GetDescription already splits the OS list into OSVersions.
             SetupDescription packageDescription = GetDescription(packageFileName);
 
             SetupProviderContext providerContext = new SetupProviderContext();
@@ -198,6 +197,7 @@ namespace Lanlavik.Data.Deployment
             providerContext.RestoreFolderPath = destinationFolder;
             mgr.ProviderContext = providerContext;
 
+            bool folderCreated = !folder.Exists;
             if (!folder.Exists)
             {
                 folder.Create();
@@ -206,17 +206,17 @@ namespace Lanlavik.Data.Deployment
             try
             {
                 mgr.RestoreContainer(packageDescription, packageFileName);
-                return PrepareDescriptionForExtraction(packageDescription);
+                return packageDescription;
             }
             catch (IOException)
             {
                 Trace.WriteLine("Erreur lors de la décompression du package!", TraceLevel.Info);
                 
                 folder.Refresh();
-                if (folder.Exists)
+                if (folderCreated && folder.Exists)
                 {
-                    // The whole destination folder is removed on failure, including content that
-                    // was there before this extraction.
+                    // The destination folder is removed on failure only when this extraction
+                    // created it.
                     folder.Delete(true);
                 }
 
