@@ -170,7 +170,7 @@ namespace Lanlavik.Data
         /// Default for one property: the calculated marker for calculated columns, a new child
         /// entity, an empty list, null for Nullable&lt;T&gt;, today's date for DateTime, and zero,
         /// false, Guid.Empty or an empty string otherwise. Any other type throws
-        /// NotImplementedException. That includes byte, byte[] and DateTimeOffset, which
+        /// NotImplementedException. That includes byte[] and DateTimeOffset, which
         /// ConvertToInputType can return.
         /// </summary>
         private static object GetDefaultValue(string propertyName, DynamicViewTypeDescription typeDescription)
@@ -258,6 +258,14 @@ namespace Lanlavik.Data
             {
                 return (ushort)0;
             } 
+            if (type == typeof(byte))
+            {
+                return (byte)0;
+            }
+            if (type.IsEnum)
+            {
+                return Activator.CreateInstance(type);
+            }
             throw new NotImplementedException(String.Format(CultureInfo.CurrentCulture, "Type : {0} is not implemented", type.Name));
         }
 
