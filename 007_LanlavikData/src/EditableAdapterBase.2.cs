@@ -1031,9 +1031,17 @@ namespace Lanlavik.Data
                 RaisePropertyChanged(property.Name);
                 if (_counterWriteProperty == 1)
                 {
-                    foreach (var item in _allRaiseProperties.Keys)
+                    List<string> names = new List<string>(_allRaiseProperties.Keys);
+                    for (int i = 0; i < names.Count; i++)
                     {
-                        RaiseDependOnProperties(this, this, item);
+                        RaiseDependOnProperties(this, this, names[i]);
+                        foreach (var key in _allRaiseProperties.Keys)
+                        {
+                            if (!names.Contains(key))
+                            {
+                                names.Add(key);
+                            }
+                        }
                     }
                 }
             }
