@@ -65,7 +65,7 @@ namespace Lanlavik.Data
             PropertyDescriptorCollection thePropertyDescriptorCollection = GetProperties();
             foreach (PropertyDescriptor property in thePropertyDescriptorCollection)
             {
-                bool isOK = true;
+                bool isOK = attributes.Length == 0;
                 foreach (Attribute theAttribute in attributes)
                 {
                     if (property.Attributes.Contains(theAttribute))
