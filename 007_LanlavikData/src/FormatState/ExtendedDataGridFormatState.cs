@@ -121,9 +121,10 @@ namespace Lanlavik.Data.FormatState
         public override FormatStateElementBase Clone()
         {
             // base.Clone uses MemberwiseClone, so the runtime type is kept, including
-            // DisplayDataItemsControlFormatState. GroupDescriptions is copied by reference and
-            // stays shared with the source.
+            // DisplayDataItemsControlFormatState. GroupDescriptions is copied into a new list
+            // when it is set.
             ExtendedDataGridFormatState clone = (ExtendedDataGridFormatState)base.Clone();
+            clone.GroupDescriptions = this.GroupDescriptions == null ? null : new List<string>(this.GroupDescriptions);
             clone.ColumnFormatStates = new List<ExtendedDataGridColumnFormatState>();
             foreach (var subFormatState in this.ColumnFormatStates)
             {
