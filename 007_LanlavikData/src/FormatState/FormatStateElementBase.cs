@@ -44,8 +44,8 @@ namespace Lanlavik.Data.FormatState
         /// <returns>Un code de hachage pour l'instance en cours.</returns>
         public override int GetHashCode()
         {
-            // Starts from object.GetHashCode and XORs in the Name hash when Name is set.
-            int hashcode = base.GetHashCode();
+            // Starts from zero and XORs in the Name hash when Name is set.
+            int hashcode = 0;
             if (this.Name != null)
             {
                 hashcode ^= this.Name.GetHashCode();
