@@ -21,8 +21,8 @@ namespace Lanlavik.Data.FormatState
     {
         /// <summary>
         /// The KnownType list lets DataContractSerializer read these subtypes from FormatStates. An
-        /// unlisted subtype fails to deserialize. The list is not created here, and Clone needs it
-        /// non-null.
+        /// unlisted subtype fails to deserialize. The list is not created here, and Clone accepts it
+        /// null.
         /// </summary>
         private List<FormatStateElementBase> _formatStates;
 
@@ -98,7 +98,7 @@ namespace Lanlavik.Data.FormatState
             // is then replaced, so the clone and the source never share it.
             MainFormatState clone = (MainFormatState)this.MemberwiseClone();
             clone.FormatStates = new List<FormatStateElementBase>();
-            foreach (var subFormatState in this.FormatStates)
+            foreach (var subFormatState in this.FormatStates ?? new List<FormatStateElementBase>())
             {
                 // Depth depends on each child's Clone override. The base version copies only
                 // references.
