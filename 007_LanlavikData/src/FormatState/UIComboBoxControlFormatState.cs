@@ -45,6 +45,10 @@ namespace Lanlavik.Data.FormatState
                         }
                     }
                 }
+                else
+                {
+                    return false;
+                }
             }
             else
             {
