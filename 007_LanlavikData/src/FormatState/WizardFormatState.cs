@@ -63,6 +63,10 @@ namespace Lanlavik.Data.FormatState
             }
             foreach (var branch in this.ChildrenFormatStates)
             {
+                if (!formatState.ChildrenFormatStates.ContainsKey(branch.Key))
+                {
+                    return false;
+                }
                 foreach (var branch2 in formatState.ChildrenFormatStates)
                 {
                     // Branches are paired by ordinal key comparison.
