@@ -23,8 +23,8 @@ namespace Lanlavik.Data
 		{
 			get
 			{
-				// The reversed map is built lazily and thrown away by Add and Remove; two keys
-				// with the same value make this throw.
+				// The reversed map is built lazily and thrown away by Add, Remove, Clear and
+				// the indexer setter; two keys with the same value make this throw.
 				if (_graphReversed == null)
 				{
 					this._graphReversed = new Dictionary<object, object>();
@@ -62,6 +62,18 @@ namespace Lanlavik.Data
 		{
 			this._graphReversed = null;
 			return base.Remove(key);
+		}
+
+		public new object this[object key]
+		{
+			get { return base[key]; }
+			set { this._graphReversed = null; base[key] = value; }
+		}
+
+		public new void Clear()
+		{
+			this._graphReversed = null;
+			base.Clear();
 		}
 	}
 }
