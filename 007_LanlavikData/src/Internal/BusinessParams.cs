@@ -25,9 +25,10 @@ namespace Lanlavik.Data.Internal
                     return null;
                 }
 
-                // Once the dictionary exists, reading a name that was never set goes to the
-                // dictionary indexer and does not return null.
-                return this._params[paramName];
+                // Once the dictionary exists, reading a name that was never set also gives
+                // null.
+                object value;
+                return this._params.TryGetValue(paramName, out value) ? value : null;
             }
 
             set
