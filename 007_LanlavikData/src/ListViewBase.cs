@@ -643,7 +643,7 @@ namespace Lanlavik.Data
                     _isRemovingItem = true;
                     try
                     {
-                        // Flagged deleted before BeforeRemove, so the flag stays set even if the
+                        // Flagged deleted before BeforeRemove; the flag is cleared again if the
                         // removal is refused.
                         value.IsDeletedInternal = true;
 
@@ -675,6 +675,10 @@ namespace Lanlavik.Data
 
                             this.AfterRemove(value, index);
                             _version++;
+                        }
+                        else
+                        {
+                            value.IsDeletedInternal = false;
                         }
                         return;
                     }
@@ -746,6 +750,10 @@ namespace Lanlavik.Data
         public void Remove(object value)
         {
             var realRemovedItem = AdapterFactory.GetEntity(value);
+            if (GetIndexFromEntity(realRemovedItem) < 0)
+            {
+                return;
+            }
             RemoveInInnerList(realRemovedItem);
         }
 
