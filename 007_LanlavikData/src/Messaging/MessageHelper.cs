@@ -224,11 +224,10 @@ namespace Lanlavik.Data.Messaging
             else
             {
                 // Each pair of lists is checked once, and every call also checks its first list
-                // for contact details and internal duplicates. So To is checked twice and a
-                // missing contact in To is reported twice, while BlindCarbonCopy is only ever the
-                // other list and its own entries are never checked for contact details.
+                // for contact details and internal duplicates. Each list is the first list of
+                // exactly one call, so every list is checked once.
                 returned = ControlList(message.To, message.CarbonCopy);
-                returned.Merge(ControlList(message.To, message.BlindCarbonCopy));
+                returned.Merge(ControlList(message.BlindCarbonCopy, message.To));
                 returned.Merge(ControlList(message.CarbonCopy, message.BlindCarbonCopy));
             }
             return returned;
