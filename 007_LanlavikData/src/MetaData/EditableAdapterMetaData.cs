@@ -410,9 +410,9 @@ namespace Lanlavik.Data.MetaData
 				this._propertiesDescriptor.TryGetValue(propertyName, out oldDescriptor);
 			}
 
-			// Add throws on a duplicate name, so any name registered before, other than through
-			// the "this" case above, fails here.
-			this._propertiesDescriptor.Add(propertyName, propertyDescriptor);
+			// Any name registered before, other than through the "this" case above, is replaced
+			// here.
+			this._propertiesDescriptor[propertyName] = propertyDescriptor;
 		}
 	}
 }
