@@ -59,7 +59,10 @@ namespace Lanlavik.Data.MetaData
                 var wrapperObjectProperties = ReferenceWrapperObjectProperties(wrapperObjectType, editableAdapterMetaData);
                 foreach (PropertyInfo pi in wrappedObjectType.GetProperties())
                 {
-                    editableAdapterMetaData.WrappedProperties.Add(pi.Name, pi);
+                    if (!editableAdapterMetaData.WrappedProperties.ContainsKey(pi.Name))
+                    {
+                        editableAdapterMetaData.WrappedProperties.Add(pi.Name, pi);
+                    }
                     // Every wrapped property gets a descriptor, even when the wrapper hides it
                     // under the same name.
                     editableAdapterMetaData.CreatePropertyDescriptorOnWrapped(pi);
