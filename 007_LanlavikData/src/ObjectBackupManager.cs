@@ -71,7 +71,7 @@ namespace Lanlavik.Data
             if (originalListObject != null)
                 RestoreCollection(originalListObject, (IList) _clonedObject,new GraphReference());
             else
-                RestoreReference(_originalObject, _clonedObject,new GraphReference());
+                Restore(_originalObject, _clonedObject,new GraphReference());
 
             // Clearing by default makes a backup single-use; Restore(false) keeps it for later
             // restores.
@@ -181,7 +181,7 @@ namespace Lanlavik.Data
                 bool isExternalReference = member.MemberType != MemberType.Primitive
                     && member.GetCustomAttributes(typeof(ExternalReferenceAttribute), true).Length != 0;
 
-                if (isExternalReference)
+                if (isExternalReference && clonedMemberObject != null)
                 {
                     originalMemberObject = GetOriginalObjectFromGraph(clonedMemberObject, GraphClone);
                 }
