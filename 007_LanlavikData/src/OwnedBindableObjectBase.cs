@@ -313,8 +313,11 @@ namespace Lanlavik.Data
                 }
                 else
                 {
-                    // A lone delegate is removed without comparing it to the handler passed in.
-                    Delegates.Remove( weakEvent.Index );
+                    // A lone delegate is removed only when it matches the handler passed in.
+                    if (object.Equals( delegateOnInt, handler ))
+                    {
+                        Delegates.Remove( weakEvent.Index );
+                    }
                 }
             }
 		}
