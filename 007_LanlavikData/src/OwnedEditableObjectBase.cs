@@ -490,9 +490,9 @@ namespace Lanlavik.Data
         /// </summary>
         internal virtual bool IsPropertyHostedByFramework(PropertyDescriptor propertyDescriptor)
         {
-            // True when the property is declared on a base type of this class, i.e. framework
+            // True when the property is declared on this class or a base type of it, i.e. framework
             // properties rather than those of derived business types.
-            return _thisType.IsSubclassOf(propertyDescriptor.ComponentType);
+            return _thisType == propertyDescriptor.ComponentType || _thisType.IsSubclassOf(propertyDescriptor.ComponentType);
         }
         #endregion
 
