@@ -127,9 +127,9 @@ namespace Lanlavik.Data.Package
                 StringBuilder attribute = new StringBuilder(NamespaceDataContainer);
                 attribute.Append(containerDescription.FullTypeName);
 
-                // No known types are passed on write, unlike the read side.
+                // The same known types as the read side are passed on write.
                 DataContractSerializer serializer = new DataContractSerializer(
-                    containerDescription.GetType(), RootNodeName, attribute.ToString());
+                    containerDescription.GetType(), RootNodeName, attribute.ToString(), containerDescription.KnownTypes);
 
                 // Disposing the writer on exit may also close the caller's stream, depending on
                 // XmlWriter settings.
