@@ -358,7 +358,7 @@ namespace Lanlavik.Data.Package
                 // Serialization of the data-flow of the element.
                 try
                 {
-                    if (element.ElementDescription.UsedCompression)
+                    if (element.ElementDescription != null && element.ElementDescription.UsedCompression)
                     {
                         _fileSetWrite.CompressionLevel = element.ElementDescription.CompressionLevel;
                     }
@@ -378,8 +378,11 @@ namespace Lanlavik.Data.Package
 
                 // The id and size are recorded only after a successful add; the size is the full
                 // stream length.
-                element.ElementDescription.IdData = idData;
-                element.ElementDescription.UncompressSize = data.Length;
+                if (element.ElementDescription != null)
+                {
+                    element.ElementDescription.IdData = idData;
+                    element.ElementDescription.UncompressSize = data.Length;
+                }
             }
             finally
             {
