@@ -45,7 +45,10 @@ namespace Lanlavik.Data.Package
             if(description != null)
             {
                 _isFrozen = description._isFrozen;
-                _businessInfos = description._businessInfos;
+                foreach (KeyValuePair<Guid, BusinessInfo> pair in description._businessInfos)
+                {
+                    _businessInfos.Add(pair.Value);
+                }
             }
         }
         #endregion
