@@ -55,7 +55,7 @@ namespace Lanlavik.Data
         /// <summary>
         /// Retourne le détail du contenu du cache (question iso-implémentation de l'interface iCache)
         /// </summary>
-        public IEnumerable Contents { get { return ((ICache)Contents).Contents; } }
+        public IEnumerable Contents { get { return ((ICache)EntitiesCache).Contents; } }
 
         /// <summary>
         /// Methode permettant d'ajouter la liste des entités passée en parametre dans le cache
