@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Text.RegularExpressions;
 using Lanlavik.Drawing;
 using Lanlavik.Data.Internal.Core;
 
@@ -64,7 +65,7 @@ namespace Lanlavik.Data
 		{
 			// Gives each paragraph reset a space-after of 200; the removals below also strip any
 			// \sa0 or \sb0 already present.
-			content = content.Replace(@"\pard", @"\pard\sa200");
+			content = Regex.Replace(content, @"\\pard(?![a-zA-Z])", @"\pard\sa200");
 
 			//We delete \sa0 and \sb0
 			content = content.Replace(@"\sa0", @"");
