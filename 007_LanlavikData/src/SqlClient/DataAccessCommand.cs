@@ -625,6 +625,10 @@ namespace Lanlavik.Data.SqlClient
             }
             catch (SqlException e)
             {
+                if (this.Session == null)
+                {
+                    throw;
+                }
                 DataAccessResult result = new DataAccessResult(_br);
                 this.ExceptionHandler.Analyse(e, result, SqlExceptionTraceLevel);
             }
