@@ -110,7 +110,7 @@ namespace Lanlavik.Data.SqlClient
                 _messageHandlers.Clear();
                 _messageHandlers = null;
             }
-            if (SqlErrors != null && SqlErrors.Count > 1)
+            if (SqlErrors != null && SqlErrors.Count > 0)
             {
                 ExecutionMonitorException ex = CreateException(SqlErrors, command.Connection.ServerVersion);
                 if (ex != null)
