@@ -57,7 +57,7 @@ namespace Lanlavik.Data.SqlClient
             {
                 if (!Char.IsNumber(message[fin++]))
                 {
-                    pourcentage.Append(message, startIndex + 1, (fin - startIndex - 1));
+                    pourcentage.Append(message, startIndex + 1, (fin - startIndex - 2));
                     break;
                 }
             }
