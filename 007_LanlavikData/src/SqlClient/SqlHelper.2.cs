@@ -667,16 +667,16 @@ namespace Lanlavik.Data.SqlClient
                 {
                     baseLogPath += Path.DirectorySeparatorChar;
                 }
+                if (baseLogPath.Contains("'"))
+                {
+                    baseLogPath = baseLogPath.Replace("'", "''");
+                }
             }
             else
             {
                 // With no log folder, the log goes in the data folder, which at this point already
                 // ends with a separator and has its quotes doubled.
                 baseLogPath = baseDataPath;
-            }
-            if (!string.IsNullOrEmpty(baseLogPath) && baseLogPath.Contains("'"))
-            {
-                baseLogPath = baseLogPath.Replace("'", "''");
             }
             dictionary.Add(_paramNameLogPath, baseLogPath);
             // The primary data file is read to list the files it refers to; this list is used
