@@ -392,13 +392,17 @@ namespace Lanlavik.Data.SqlClient
         /// <param name="tableName">Name of the table.</param>
         public void RebuildIndex(string baseName, string tableName)
         {
-            var parameters = new Dictionary<string, string>();
+            // The table name is passed as the parameter @eTable; the server resolves it and quotes
+            // the schema and table names before running ALTER INDEX ALL ON <table> REBUILD.
+            SqlParameter[] parameters =
+                {
+                    SqlParameterHelper.GetParameter("eTable", tableName),
+                };
 
-            // The token "TABLE" in the statement is replaced by the table name, giving ALTER INDEX
-            // ALL ON <table> REBUILD.
-            parameters.Add("TABLE", tableName);
-
-            ExecuteScriptStream("ALTER INDEX ALL ON TABLE REBUILD", baseName, parameters);
+            using (StreamReader script = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes("DECLARE @id int = OBJECT_ID(@eTable); IF @id IS NULL RAISERROR(N'Objet introuvable.', 16, 1); ELSE BEGIN DECLARE @sql nvarchar(max) = N'ALTER INDEX ALL ON ' + QUOTENAME(OBJECT_SCHEMA_NAME(@id)) + N'.' + QUOTENAME(OBJECT_NAME(@id)) + N' REBUILD'; EXEC sp_executesql @sql; END"))))
+            {
+                ExecuteScriptStream(script, baseName, parameters);
+            }
         }
 
         /// <summary>
