@@ -258,16 +258,15 @@ namespace Lanlavik.Data.Task
 			foreach (string s in token.Split(new char[] {';'})) {
 				
 				if (s.StartsWith("UserId=", System.StringComparison.OrdinalIgnoreCase)) {
-					// Replace matches the exact casing "UserId=". A key in any other casing passes
-					// the test above but keeps its prefix, and the Guid constructor then rejects
-					// it.
-					UserId = new Guid(s.Replace("UserId=", ""));
+					// The prefix is removed by its length, so a key in any casing leaves only the
+					// value for the Guid constructor.
+					UserId = new Guid(s.Substring("UserId=".Length));
 				}
 				if (s.StartsWith("ClientId=", System.StringComparison.OrdinalIgnoreCase)) {
-					ClientId = s.Replace("ClientId=", "");
+					ClientId = s.Substring("ClientId=".Length);
 				}
 				if (s.StartsWith("QueueId=", System.StringComparison.OrdinalIgnoreCase)) {
-					QueueId = new Guid(s.Replace("QueueId=", ""));
+					QueueId = new Guid(s.Substring("QueueId=".Length));
 				}
 				if (s.StartsWith("ExecutionTimeout=", System.StringComparison.OrdinalIgnoreCase)) {
 					// Splitting on '=' keeps only the part between the first and the second '='.
