@@ -343,7 +343,7 @@ namespace Lanlavik.Data.Totalization.Internal
       {
          if (HasDataCount)
          {
-            DataCount += 1;
+            _dataCount += 1;
          }
          foreach (var calculator in Totals.Values)
          {
