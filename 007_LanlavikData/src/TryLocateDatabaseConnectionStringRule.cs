@@ -80,12 +80,12 @@ namespace Lanlavik.Data
         /// <returns>Data source holding the database, or an empty string</returns>
         private String GetFallbackDataSource()
         {
-            // Empty stays the answer when the name has no backslash or when no more than one
+            // Empty stays the answer when the name has a backslash or when no more than one
             // instance is listed.
             string dataSource = String.Empty;
 
-            // check if the database name contains an instance name
-            if (!string.IsNullOrEmpty(_databaseName) && _databaseName.Contains(@"\"))
+            // check that the database name does not contain an instance name
+            if (!string.IsNullOrEmpty(_databaseName) && !_databaseName.Contains(@"\"))
             {
                 // Retrieve data sources name
                 var sqlInstanceList = GetDataSources();
