@@ -501,9 +501,9 @@ namespace Lanlavik.Data
                 // tester le owner
                 if (Owner.Owner == null)
                 {
-                    // At the top of an owner chain, only an unvalidated Adding object needs its
+                    // At the top of an owner chain, only an unvalidated Adding parent needs its
                     // children built.
-                    shouldMakeChildConsistent = IsAdding && !IsValidated;
+                    shouldMakeChildConsistent = parentAsUpdatable.IsAdding && !parentAsUpdatable.IsValidated;
                 }
                 else
                 {
