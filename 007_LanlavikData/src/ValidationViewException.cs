@@ -73,6 +73,16 @@ namespace Lanlavik.Data
         }
 
         /// <summary>
+        /// Initializes a new instance of the <c>ValidationViewException </c> class from a serialized object (the SerializationInfo), within the specified context.
+        /// </summary>
+        /// <param name="info">Object that holds the information and serialized data.</param>
+        /// <param name="context">Object that describes the context information about the origin and destination of the exception.</param>
+        private ValidationViewException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context):
+            base(info, context)
+        {
+        }
+
+        /// <summary>
         /// Sets the <see cref="SerializationInfo"/> with information about the exception.
         /// </summary>
         /// <param name="info">Object that holds the information and serialized data.</param>

@@ -32,5 +32,14 @@ namespace Lanlavik.Exceptions
         {
 
         }
+
+        /// <summary>
+        /// 	Initializes a new instance of the <see cref = "NotCriticalException" /> class from serialized data.
+        /// </summary>
+        /// <param name = "info">The serialized data.</param>
+        /// <param name = "context">The context of the serialization.</param>
+        protected NotCriticalException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+        {
+        }
     }
 }
