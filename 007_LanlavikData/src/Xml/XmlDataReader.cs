@@ -80,6 +80,7 @@ namespace Lanlavik.Data.Xml
 
                 case DataReadState.Record:
                 case DataReadState.EndTable:
+                    this._schema = null;
                     this._dataReadState = ReadNode();
                     return NextResult();
 
@@ -192,7 +193,7 @@ namespace Lanlavik.Data.Xml
         }
 
         /// <summary>
-        /// Built once and cached until Read meets the next TBL. GetValue and GetDataTypeName see no
+        /// Built once and cached until Read or NextResult meets the next TBL. GetValue and GetDataTypeName see no
         /// column types until this has run.
         /// </summary>
         public DataTable GetSchemaTable()
@@ -221,6 +222,10 @@ namespace Lanlavik.Data.Xml
                 do
                 {
                     this._dataReadState = ReadNode();
+                    if (this._dataReadState == DataReadState.End)
+                    {
+                        return;
+                    }
                 }
                 while (this._dataReadState != DataReadState.ColumnName);
             }
@@ -349,11 +354,11 @@ namespace Lanlavik.Data.Xml
                 {
                     if (type == typeof(SqlXml))
                     {
-                        // The attribute text is turned into bytes with the system default code
-                        // page and exposed as a new XmlTextReader, which the caller must close. A
+                        // The attribute text is exposed as a new XmlTextReader, which the caller
+                        // must close. A
                         // null XmlResolver keeps external references in that fragment from being
                         // resolved.
-                        XmlTextReader xmlTextReader = new XmlTextReader(new MemoryStream(Encoding.Default.GetBytes(this._xmlReader.GetAttribute(i))));
+                        XmlTextReader xmlTextReader = new XmlTextReader(new StringReader(this._xmlReader.GetAttribute(i)));
                         xmlTextReader.XmlResolver = null;
                         return xmlTextReader;
                     }
