@@ -116,6 +116,12 @@ namespace Lanlavik.Data.Backup
             this.RestoreNewDomain = restoreNewDomain;
         }
 
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            this._transfertActivity = new TransfertActivityInfo();
+        }
+
         #region Miscallaneous
         /// <summary>
         /// Return known types
