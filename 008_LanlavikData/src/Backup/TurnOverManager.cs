@@ -22,6 +22,7 @@ namespace Lanlavik.Data.Backup
 		public TurnOverManager()
 		{
 			_descriptions = null;
+			_numberOfBackupsToKeep = DefaultEndDomainTurnOver;
 		}
 
 		/// <param name="numberOfBackupsToKeep"></param>
