@@ -66,14 +66,23 @@ namespace Lanlavik.Data.Backup
             if (location == null)
                 return 0L;
             // The ReadWrite check runs first, so free space is only measured on a location that
-            // can actually be written; any violation makes the result 0.
-            ControlState(backupLocation, FileAccess.ReadWrite, br);
-            if (!br.IsSuccess)
+            // can actually be written; any violation makes the result 0, or throws when no result
+            // object is given.
+            BusinessResult stateResult = br ?? new BusinessResult();
+            ControlState(backupLocation, FileAccess.ReadWrite, stateResult);
+            if (!stateResult.IsSuccess)
+            {
+                if (br == null)
+                    throw new WorkSpaceException(stateResult.GetAllViolationMessages());
                 return 0L;
+            }
 
             Uri uriPath = GetUncDrive(location.Path);
             if (uriPath == null)
             {
+                if (br == null)
+                    throw new WorkSpaceException(FrameworkResources.Instance.
+                        GetString(Res.ID("Backup.ServerErrors.ResearchError_Location")));
                 br.Violations.Add(BusinessErrorKinds.BackupServices.WorkSpaceServeurError,
                     BusinessViolationLevel.Severe, ResourceTypes.Library, Res.ID("Backup.ServerErrors.ResearchError_Location"));
                 return 0L;
@@ -580,8 +589,7 @@ namespace Lanlavik.Data.Backup
                     }
                     catch (PackageException) { }
                     BusinessResult filterResult = packageFilter.PassFilter(crd);
-                    // A null filter result counts as a pass, but the initialisers below then call
-                    // methods on it.
+                    // A null filter result counts as a pass with no messages.
                     if ((filterResult == null) || (filterResult.AllErrors().Count == 0))
                     {
                         // Récupération du répertoire d'origine
@@ -590,8 +598,8 @@ namespace Lanlavik.Data.Backup
                         if (filteredDirectoryPath.Equals(driveLocation.Path, StringComparison.InvariantCultureIgnoreCase))
                             packageFiles.Add(new PackageFileInfo(crd, backupLocation, file)
                             {
-                                FilterResult = filterResult.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning),
-                                NeedNewDataSetLabel = filterResult.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
+                                FilterResult = filterResult != null ? filterResult.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning) : null,
+                                NeedNewDataSetLabel = filterResult != null && filterResult.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
                             });
                         // Récupération des objets d'une sous hiérarchie
                         else
@@ -602,8 +610,8 @@ namespace Lanlavik.Data.Backup
                                     new BackupLocationDescriptionPath(driveLocation.Label,
                                                 driveLocation.ComputerName, filteredDirectoryPath)), file)
                             {
-                                FilterResult = filterResult.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning),
-                                NeedNewDataSetLabel = filterResult.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
+                                FilterResult = filterResult != null ? filterResult.GetAllViolationMessages(BusinessErrorKinds.BackupServices.BackupFilterWarning) : null,
+                                NeedNewDataSetLabel = filterResult != null && filterResult.HasViolations(BusinessErrorKinds.BackupServices.BackupFilterExcludedDomainWarning)
                             });
                         }
                     }
