@@ -768,7 +768,7 @@ namespace Lanlavik.Data
             if (scriptStream.Length > 0)
             {
                 //on split au cas où il existe plusieur batchs sous forme "GO"
-                var splits = scriptStream.Split(new[] { "\r\nGO", "\r\ngo" }, StringSplitOptions.RemoveEmptyEntries);
+                var splits = SplitScript(scriptStream);
 
                 using (var cmd = CreateSqlCommand(string.Empty))
                 {
@@ -782,6 +782,8 @@ namespace Lanlavik.Data
 
                     foreach (string currentScript in splits)
                     {
+                        if (string.IsNullOrWhiteSpace(currentScript))
+                            continue;
                         cmd.CommandText = currentScript;
                         cmd.ExecuteNonQuery();
                     }
