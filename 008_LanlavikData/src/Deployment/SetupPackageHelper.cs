@@ -145,7 +145,8 @@ namespace Lanlavik.Data.Deployment
 
             providerManager.ProviderContext = context;
 
-            if (!directoryDestination.Exists)
+            var destinationCreated = !directoryDestination.Exists;
+            if (destinationCreated)
             {
                 directoryDestination.Create();
             }
@@ -159,7 +160,7 @@ namespace Lanlavik.Data.Deployment
             {
                 Lanlavik.Diagnostics.Trace.WriteLine("Erreur lors de la décompression du package!");
                 directoryDestination.Refresh();
-                if (directoryDestination.Exists)
+                if (destinationCreated && directoryDestination.Exists)
                 {
                     directoryDestination.Delete(true);
                 }
