@@ -74,7 +74,7 @@ namespace Lanlavik.Data.Package
                 }
 
                 object descriptorInstance = null;
-                if (descriptorClassType != null)
+                if (descriptorClassType != null && typeof(ContainerRootDescription).IsAssignableFrom(descriptorClassType))
                 {
                     descriptorInstance = Activator.CreateInstance(descriptorClassType);
                 }
