@@ -104,13 +104,26 @@ namespace Lanlavik.Data.SqlClient
             // For a reader, FinalizeCommand runs as soon as ExecuteReader returns, so messages
             // raised later while rows are read are no longer captured.
             InitializeCommand(command);
+            SqlDataReader reader = null;
             try
             {
-                return command.ExecuteReader();
+                reader = command.ExecuteReader();
+                return reader;
             }
             finally
             {
-                FinalizeCommand(command);
+                try
+                {
+                    FinalizeCommand(command);
+                }
+                catch
+                {
+                    if (reader != null)
+                    {
+                        reader.Close();
+                    }
+                    throw;
+                }
             }
         }
 
@@ -161,13 +174,26 @@ namespace Lanlavik.Data.SqlClient
         public XmlReader ExecuteXmlReader(SqlCommand command)
         {
             InitializeCommand(command);
+            XmlReader xmlReader = null;
             try
             {
-                return command.ExecuteXmlReader();
+                xmlReader = command.ExecuteXmlReader();
+                return xmlReader;
             }
             finally
             {
-                FinalizeCommand(command);
+                try
+                {
+                    FinalizeCommand(command);
+                }
+                catch
+                {
+                    if (xmlReader != null)
+                    {
+                        xmlReader.Close();
+                    }
+                    throw;
+                }
             }
         }
         #endregion
