@@ -160,7 +160,11 @@ namespace Lanlavik.Data.SqlClient
             set 
             {
                 if (CanRead)
+                {
                     _readPos = value;
+                    _bufferReadPos = 0;
+                    _bufferReadLen = 0;
+                }
                 else
                     _writePos = value;
             }
@@ -324,14 +328,13 @@ namespace Lanlavik.Data.SqlClient
                     // Seeking throws away buffered bytes, because they belong to the old position.
                     _bufferReadPos = 0;
                     _bufferReadLen = 0;
-                    // The mask keeps only the low 31 bits, so the result is never negative; for
-                    // example, an offset of -1 becomes 2147483647.
-                    _readPos = offset & int.MaxValue;
+                    // The offset is taken as the new absolute position.
+                    _readPos = offset;
                     break;
                 case SeekOrigin.Current:
+                    _readPos += offset - (_bufferReadLen - _bufferReadPos);
                     _bufferReadPos = 0;
                     _bufferReadLen = 0;
-                    _readPos += offset & int.MaxValue;
                     break;
                 case SeekOrigin.End:
                     throw new NotImplementedException();
