@@ -508,8 +508,8 @@ namespace Lanlavik.Data.SqlClient
                     {
                         while (vReader.Read())
                         {
-                            // Every column is read with a non-null getter, so a NULL in any column
-                            // (for instance StartTime before a first population) throws
+                            // Every column except StartTime and LastPopulated is read with a
+                            // non-null getter, so a NULL in any of those columns throws
                             // SqlNullValueException. Integer flags are turned into booleans with
                             // "> 0".
                             vInfos.Add(new FullTextInfo
@@ -530,8 +530,8 @@ namespace Lanlavik.Data.SqlClient
                                 StatusOfPopulation = vReader.GetString(vReader.GetOrdinal("StatusOfPopulation")),
                                 CompletionType = vReader.GetString(vReader.GetOrdinal("CompletionType")),
                                 QueuePopulationType = vReader.GetString(vReader.GetOrdinal("QueuePopulationType")),
-                                StartTime = vReader.GetDateTime(vReader.GetOrdinal("StartTime")),
-                                LastPopulated = vReader.GetDateTime(vReader.GetOrdinal("LastPopulated")),
+                                StartTime = vReader.IsDBNull(vReader.GetOrdinal("StartTime")) ? DateTime.MinValue : vReader.GetDateTime(vReader.GetOrdinal("StartTime")),
+                                LastPopulated = vReader.IsDBNull(vReader.GetOrdinal("LastPopulated")) ? DateTime.MinValue : vReader.GetDateTime(vReader.GetOrdinal("LastPopulated")),
                             }
                             );
                         }
