@@ -885,7 +885,7 @@ DROP TABLE #SVer";
                                             try
                                             {
                                                 key = dataReader.GetString(0);
-                                                value = dataReader.GetString(1);
+                                                value = dataReader.IsDBNull(1) ? string.Empty : dataReader.GetString(1);
 
                                             }
                                             catch (InvalidOperationException)
@@ -987,7 +987,7 @@ DROP TABLE #SVer";
                                             try
                                             {
                                                 key = dataReader.GetString(0);
-                                                value = dataReader.GetString(1);
+                                                value = dataReader.IsDBNull(1) ? string.Empty : dataReader.GetString(1);
 
                                             }
                                             catch (InvalidOperationException)
