@@ -941,11 +941,17 @@ namespace Lanlavik.Data.SqlClient
         /// <param name="tableName">The table name.</param>
         public void RebuildIndex(string baseName, string tableName)
         {
-            Dictionary<string, string> localDictionary = new Dictionary<string, string>();
-            localDictionary.Add("TABLE", tableName);
-            // The literal "TABLE" in the statement is replaced by the table name through the
-            // dictionary. The name is inserted as given.
-            ExecuteScriptStream("ALTER INDEX ALL ON TABLE REBUILD", baseName, localDictionary);
+            // The table name is passed as a parameter and resolved to a quoted schema and table
+            // name by the server; an unknown table raises an error.
+            SqlParameter[] parameters =
+            {
+                SqlParameterHelper.GetParameter("@table", tableName)
+            };
+            using (ConnectBase connect = new ConnectBase(DataSource, baseName, string.Empty, string.Empty, ConnectionType.AdminIP))
+            {
+                connect.Open();
+                connect.ExecuteScriptStream("DECLARE @id int = OBJECT_ID(@table); IF @id IS NULL RAISERROR(N'Objet introuvable.', 16, 1); ELSE BEGIN DECLARE @sql nvarchar(max) = N'ALTER INDEX ALL ON ' + QUOTENAME(OBJECT_SCHEMA_NAME(@id)) + N'.' + QUOTENAME(OBJECT_NAME(@id)) + N' REBUILD'; EXEC sp_executesql @sql; END", parameters, GetCommandTimeout(null, 0));
+            }
         }
 
         /// <summary>
