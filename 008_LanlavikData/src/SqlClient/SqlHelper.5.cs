@@ -241,8 +241,11 @@ namespace Lanlavik.Data.SqlClient
 
                     if (ndfFileList != null)
                     {
-                        // By default, secondary files go to the full path of pathBase.
-                        string pathBaseNdf = Path.GetFullPath(pathBase);
+                        // By default, secondary files go to the full path of pathBase, or to the
+                        // folder of the data file when pathBase is not given.
+                        string pathBaseNdf = string.IsNullOrEmpty(pathBase)
+                            ? Path.GetDirectoryName(pathBaseWithoutExtension)
+                            : Path.GetFullPath(pathBase);
                         int ndfCount = 0;
                         foreach (BackupFileEntity ndfFile in ndfFileList)
                         {
