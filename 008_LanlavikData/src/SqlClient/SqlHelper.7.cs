@@ -99,9 +99,14 @@ namespace Lanlavik.Data.SqlClient
                             }
 
 
-                            // A failing script is merged into the result but does not stop the
-                            // loop, so later scripts still run and the version is still advanced.
-                            result.Merge(HandleRessource(logicalDataBaseName, resourceAssemblyName, script.FullName));
+                            // A failing script is merged into the result and stops the loop, so
+                            // the version is not advanced past it.
+                            var scriptResult = HandleRessource(logicalDataBaseName, resourceAssemblyName, script.FullName);
+                            result.Merge(scriptResult);
+                            if (!scriptResult.IsSuccess)
+                            {
+                                return result;
+                            }
 
                             previousAppliedScriptVersion = script.Version;
                         }
@@ -132,6 +137,11 @@ namespace Lanlavik.Data.SqlClient
                 foreach (var resourceName in searchFullScript)
                 {
                     result.Merge(HandleRessource(logicalDataBaseName, resourceAssemblyName, resourceName));
+                }
+
+                if (!result.IsSuccess)
+                {
+                    return result;
                 }
 
                 // On intègre les scripts différentiels
@@ -231,10 +241,9 @@ namespace Lanlavik.Data.SqlClient
 
             try
             {
-                // This dispatches on the last four characters. The match is case-sensitive, so
-                // ".SQL" runs nothing and still counts as a success. A name shorter than four
-                // characters throws ArgumentOutOfRangeException.
-                switch (resourceName.Substring(resourceName.Length - 4))
+                // This dispatches on the last four characters. The match ignores case. A name
+                // shorter than four characters throws ArgumentOutOfRangeException.
+                switch (resourceName.Substring(resourceName.Length - 4).ToLowerInvariant())
                 {
                     case ".sql":
                         // This allows a 1200-second timeout for each script.
