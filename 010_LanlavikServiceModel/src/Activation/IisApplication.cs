@@ -39,7 +39,7 @@ namespace Lanlavik.ServiceModel.Activation
         public virtual void Application_Start(object sender, EventArgs e)
         {
             // force TLS
-            ServicePointManager.SecurityProtocol = ServicePointManager.SecurityProtocol | SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = (ServicePointManager.SecurityProtocol & ~SecurityProtocolType.Ssl3) | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             string path = PathUtils.GetCurrentAssemblyPath();
             DirectoryInfo dirInfo = Directory.GetParent(path);
