@@ -52,6 +52,7 @@ namespace Lanlavik.ServiceModel
             // finally block, so dependencies of the scanned files are looked for in the scanned
             // directory only while this method runs.
             AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
+            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += CurrentDomain_ReflectionOnlyAssemblyResolve;
 
             try
             {
@@ -128,6 +129,7 @@ namespace Lanlavik.ServiceModel
             finally
             {
                 AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
+                AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= CurrentDomain_ReflectionOnlyAssemblyResolve;
             }
         }
 
@@ -141,6 +143,14 @@ namespace Lanlavik.ServiceModel
             Assembly assembly = Assembly.LoadFrom(System.IO.Path.Combine(_directoryPathFotResolveAssembly, assemblyNameDll));
             Trace.WriteLine("AssemblyLoadHelper.AssemblyResolve - assembly : " + assembly.FullName);
             return assembly;
+        }
+
+        private Assembly CurrentDomain_ReflectionOnlyAssemblyResolve(object sender, ResolveEventArgs args)
+        {
+            // Dependencies of the reflection-only loaded files: taken from the scanned directory,
+            // otherwise by name (framework assemblies).
+            string assemblyPath = System.IO.Path.Combine(_directoryPathFotResolveAssembly, args.Name.Split(',')[0] + ".dll");
+            return File.Exists(assemblyPath) ? Assembly.ReflectionOnlyLoadFrom(assemblyPath) : Assembly.ReflectionOnlyLoad(args.Name);
         }
 
         /// <summary>
