@@ -26,8 +26,8 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
         /// </summary>
         private readonly int _maxRetryActivateManager = 6;
         /// <summary>
-        /// Counts consecutive retries during one OpenService call. It is reset only after a
-        /// successful call.
+        /// Counts consecutive retries during one OpenService call. It is reset when the call
+        /// ends, whether it succeeds or fails.
         /// </summary>
         private int _nbTryActivateManager = 0;
         private readonly string _serviceManagerEndPointName;
@@ -116,11 +116,13 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
 					{
 						Trace.Write(ex, String.Format(CultureInfo.InvariantCulture, "ApplicationHost.ActivateService: Exception before retry {0}.", _nbTryActivateManager));
 						Trace.Write(ex1, String.Format(CultureInfo.InvariantCulture, "ApplicationHost.ActivateService: Exception on retry {0}.", _nbTryActivateManager));
+						_nbTryActivateManager = 0;
 						throw;
 					}
 				}
 				else
 				{
+                    _nbTryActivateManager = 0;
                     if (ex is EndpointNotFoundException)
                     {
                         ClearManager();
@@ -192,8 +194,8 @@ namespace Lanlavik.ServiceModel.Configuration.Internal
 		private void CreateManager()
 		{
             // With recycling enabled, the existing factory is reused. If it has never been
-            // created, CreateChannel is called on null.
-            if (!RecycleChannelFactory_FeatureFlag)
+            // created, it is created first.
+            if (!RecycleChannelFactory_FeatureFlag || _serviceManagerChannelFactory == null)
             {
                 _serviceManagerChannelFactory = new CustomChannelFactory<IServiceManager>(_serviceManagerEndPointName, _wcfConfigFilePath, _serviceProvider);
             }
