@@ -262,6 +262,9 @@ namespace Lanlavik.ServiceModel.Configuration
 
         private void LoadDeploymentGroups(List<CustomChannelEndpointElement> allEndPoints)
         {
+            _deploymentGroupConfigs.Clear();
+            _endPointCollection.Clear();
+
             // Only endpoints whose name starts with "<configurationType>_<clientConfiguration>_"
             // and whose contract is not a standard one are kept; all others are ignored here.
             foreach (var endPoint in allEndPoints.Where(ep => this.OwnThisEndPoint(ep.EndpointElement)))
