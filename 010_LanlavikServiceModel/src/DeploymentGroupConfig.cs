@@ -266,7 +266,7 @@ namespace Lanlavik.ServiceModel
 
             addressToOverloadUri.Host = uriMachine.Host;
             // A machine address without a port keeps the endpoint's existing port.
-            if (!uriMachine.IsDefaultPort)
+            if (!uriMachine.IsDefaultPort || machineAddress.TrimEnd('/').EndsWith(":" + uriMachine.Port.ToString(), StringComparison.Ordinal))
             {
                 addressToOverloadUri.Port = uriMachine.Port;
             }
