@@ -41,10 +41,10 @@ namespace Lanlavik.ServiceModel.Dispatcher
                 _getSize_TypeOfPatternMessage = reply.GetType().Assembly.GetType("System.ServiceModel.Channels.MessagePatterns+PatternMessage");
                 _getSize_miMessageInfo_PatternMessage = _getSize_TypeOfPatternMessage.GetField("messageData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                 _getSize_TypeOfStreamedMessage = reply.GetType().Assembly.GetType("System.ServiceModel.Channels.StreamedMessage");
-                _getSize_miMessageInfo_StreamedMessage = _getSize_TypeOfPatternMessage.GetField("messageData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                _getSize_miMessageInfo_StreamedMessage = _getSize_TypeOfStreamedMessage.GetField("messageData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
                 Type TypeOfMessageData = reply.GetType().Assembly.GetType("System.ServiceModel.Channels.IBufferedMessageData");
-                _getSize_miMessageInfo_Buffer = TypeOfMessageData.GetProperty("Buffer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                _getSize_miMessageInfo_Buffer = TypeOfMessageData.GetProperty("Buffer", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
                 _getSizeInitialized = true;
             }
 
