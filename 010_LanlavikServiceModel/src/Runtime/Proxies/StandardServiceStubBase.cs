@@ -39,7 +39,8 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
                             // resolve back to a generated wrapper, which would loop on itself.
                             RegisterClassInfo registerClassInfo =
                                 AssemblyServicesAttribute.RegisterServicesList.FirstOrDefault(item =>
-                                    item.FullNameType.Contains(innerInterfaceName)
+                                    (item.FullNameType == innerInterfaceName
+                                     || item.FullNameType.EndsWith("." + innerInterfaceName, StringComparison.Ordinal))
                                     && !StandardContractsAndServicesHelper.IsStandardProxyName(item.FullNameType)
                                     && !StandardContractsAndServicesHelper.IsStandardStubName(item.FullNameType));
 
