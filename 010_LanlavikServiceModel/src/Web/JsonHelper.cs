@@ -57,7 +57,7 @@ namespace Lanlavik.ServiceModel.Web
 			{
 				isValid = false;
 				exceptionMessage = exception.Message;
-				throw;
+				return toReturn;
 			}
 
 			return toReturn;
