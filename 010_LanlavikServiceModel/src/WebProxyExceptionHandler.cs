@@ -67,8 +67,8 @@ namespace Lanlavik.ServiceModel
 
         internal static bool TryHandleProxyAuthenticationRequiredError(Exception ex)
         {
-            // Once credentials have been switched, every later error reports handled, so callers
-            // retry without checking the error again.
+            // Only the first authentication error switches credentials and reports handled;
+            // later errors are not handled here.
             if (!_originalDefaultCredentialsSaved && IsAuthenticationRequiredError(ex))
             {
                 EnableUseDefaultCredentials();
@@ -76,7 +76,7 @@ namespace Lanlavik.ServiceModel
                 return true;
             }
 
-            return _originalDefaultCredentialsSaved;
+            return false;
         }
 
         private static void EnableUseDefaultCredentials()
