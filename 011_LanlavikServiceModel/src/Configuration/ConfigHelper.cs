@@ -16,6 +16,8 @@ namespace Lanlavik.ServiceModel.Configuration
             for (int i = 0; i < 4; i++)
             {
                 pos = address.IndexOf("/", (pos + 1), StringComparison.Ordinal);
+                if (pos == -1)
+                    break;
             }
 
             if (pos != -1)
