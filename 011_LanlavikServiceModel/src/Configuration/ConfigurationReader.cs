@@ -368,10 +368,10 @@ namespace Lanlavik.ServiceModel.Configuration
                     deploymentGroup.Version = version;
                     deploymentGroup.MachineAddress = defaultMachineAddress;
 
-                    if (groupsWithAddress.ContainsKey(deploymentGroup.Name))
+                    if (groupsWithAddress.ContainsKey(deploymentGroup.Name) && !string.IsNullOrEmpty(groupsWithAddress[deploymentGroup.Name]))
                     {
-                        // A listed group without a machineAddress attribute gets an empty string
-                        // here, which replaces the default address instead of keeping it.
+                        // A listed group without a machineAddress attribute keeps the default
+                        // address.
                         deploymentGroup.MachineAddress = groupsWithAddress[deploymentGroup.Name];
                     }
 
@@ -532,7 +532,7 @@ namespace Lanlavik.ServiceModel.Configuration
 
                         if ((confName == ConstClass.VariableAll || confName == item.Attributes[ConstClass.AttributeName].Value) && (confType == ConstClass.VariableAll || confType == item.Attributes[ConstClass.AttributeConfigurationType].Value))
                         {
-                            IncludeNode(configSourceNode.SelectSingleNode(ConstClass.ItemDeploymentGroups), item.SelectSingleNode(ConstClass.ItemDeploymentGroups));
+                            IncludeNode(configSourceNode.SelectSingleNode(ConstClass.ItemDeploymentGroups), item, ConstClass.ItemDeploymentGroups);
 
                             IncludeConsumeGroups(configSourceNode, item);
                         }
@@ -540,7 +540,7 @@ namespace Lanlavik.ServiceModel.Configuration
                 }
                 else if (destConfigurationCollection.ContainsKey(confKey))
                 {
-                    IncludeNode(configSourceNode.SelectSingleNode(ConstClass.ItemDeploymentGroups), destConfigurationCollection[confKey].SelectSingleNode(ConstClass.ItemDeploymentGroups));
+                    IncludeNode(configSourceNode.SelectSingleNode(ConstClass.ItemDeploymentGroups), destConfigurationCollection[confKey], ConstClass.ItemDeploymentGroups);
 
                     IncludeConsumeGroups(configSourceNode, destConfigurationCollection[confKey]);
                 }
@@ -629,6 +629,11 @@ namespace Lanlavik.ServiceModel.Configuration
         /// </summary>
         private static void IncludeNode(XmlNode sourceNode, XmlNode destNode)
         {
+            if (sourceNode == null || destNode == null)
+            {
+                return;
+            }
+
             XmlNode importNode = destNode.OwnerDocument.ImportNode(sourceNode, true);
             while (importNode.ChildNodes.Count > 0)
             {
@@ -638,7 +643,24 @@ namespace Lanlavik.ServiceModel.Configuration
 
         private static void IncludeNode(XmlDocument sourceDoc, XmlDocument destDoc, string xPathSource, string xPathDest)
         {
-            IncludeNode(sourceDoc.SelectSingleNode(xPathSource), destDoc.SelectSingleNode(xPathDest));
+            int lastSlash = xPathDest.LastIndexOf('/');
+            IncludeNode(sourceDoc.SelectSingleNode(xPathSource), destDoc.SelectSingleNode(xPathDest.Substring(0, lastSlash)), xPathDest.Substring(lastSlash + 1));
+        }
+
+        /// <summary>
+        /// A destination lacking the element gets the whole imported source element, as
+        /// configurations and consume groups do.
+        /// </summary>
+        private static void IncludeNode(XmlNode sourceNode, XmlNode destParentNode, string destName)
+        {
+            XmlNode destNode = destParentNode?.SelectSingleNode(destName);
+            if (sourceNode != null && destNode == null && destParentNode != null)
+            {
+                destParentNode.AppendChild(destParentNode.OwnerDocument.ImportNode(sourceNode, true));
+                return;
+            }
+
+            IncludeNode(sourceNode, destNode);
         }
 
         /// <summary>
