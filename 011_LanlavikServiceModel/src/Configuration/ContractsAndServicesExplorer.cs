@@ -352,6 +352,10 @@ namespace Lanlavik.ServiceModel.Configuration
 
                 var fileGenerated = false;
                 Dictionary<ProtocolType, IEnumerable<string>> assembliesFileContent = ReadContractAssembliesFiles();
+                if (_customContractsAndServicesExplorers.Any(explorer => !assembliesFileContent.ContainsKey(explorer.ProtocolType)))
+                {
+                    fileGenerated = true;
+                }
                 // If any protocol has no cached list, or an empty one, the directory is rescanned.
                 // The result is merged with the cached entries, with duplicates removed.
                 if (!assembliesFileContent.Any())
