@@ -115,9 +115,9 @@ namespace Lanlavik.ServiceModel.Configuration
 					// (sinon on obtient une erreur durant l'init. car System.ServiceModel te dit que les baseAdress déclarées dans web.config et dans le web config d'IIS ne peuvent pas cohabiter)
 					if ((typeHost != TypeHost.ServicesHostIIS) || generateEndPointAddress)
 					{
-						// The paths start with "/", so they are searched from the document root,
-						// not under this service node.
-						XmlNode hostXmlNode = serviceXmlNode.SelectSingleNode("/" + ConstClass.ItemHost);
+						// The paths start with "./", so they are searched under this service node,
+						// not from the document root.
+						XmlNode hostXmlNode = serviceXmlNode.SelectSingleNode("./" + ConstClass.ItemHost);
 						XmlNode baseAdressXmlNode = null;
 						if (hostXmlNode == null)
 						{
@@ -128,10 +128,10 @@ namespace Lanlavik.ServiceModel.Configuration
 						}
 						else
 						{
-							baseAdressXmlNode = hostXmlNode.SelectSingleNode("/" + ConstClass.ItemBaseAddresses);
+							baseAdressXmlNode = hostXmlNode.SelectSingleNode("./" + ConstClass.ItemBaseAddresses);
 						}
 						//Verification de l'existance de l'adresse de service dans l'élèment BaseAdress
-						if (baseAdressXmlNode.SelectSingleNode("/" + ConstClass.ItemAdd + "[@" + ConstClass.AttributeBaseAddress + "='" + xmlTemp.Attributes[ConstClass.AttributeAddress].Value + "']") == null)
+						if (baseAdressXmlNode.SelectSingleNode("./" + ConstClass.ItemAdd + "[@" + ConstClass.AttributeBaseAddress + "='" + xmlTemp.Attributes[ConstClass.AttributeAddress].Value + "']") == null)
 						{
 							//Ajout de l'adresse de service dans l'élement BaseAdress
 							XmlNode addXmlNode = baseAdressXmlNode.OwnerDocument.CreateElement(ConstClass.ItemAdd);
