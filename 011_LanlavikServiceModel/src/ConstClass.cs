@@ -896,8 +896,8 @@ namespace Lanlavik.ServiceModel
             get
             {
                 // Builds the name from the constant plus fixed text: ".ServiceModel.Framework" +
-                // ".Framework" + ".Config" gives ".ServiceModel.Framework.Framework.Config".
-                return $"{_frameWorkConfigurationFile}.Framework{".Config"}";
+                // ".Config" gives ".ServiceModel.Framework.Config".
+                return $"{_frameWorkConfigurationFile}{".Config"}";
             }
         }
         internal static string FrameWorkConfigurationFileForUnitTest
