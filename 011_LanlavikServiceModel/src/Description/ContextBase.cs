@@ -147,14 +147,33 @@ namespace Lanlavik.ServiceModel.Description
         /// </returns>
         protected string GetValue(string key, string defaultValue)
         {
-            // Reads by the owner thread take no lock because only the owner may write through
-            // SetValue.
+            // Reads take the read lock because a secondary thread may replace the whole context
+            // through CopyFrom.
             if ((_serviceProvider != null) && (!_serviceProvider.IsCurrentThreadOwner))
             {
                 throw new NotSupportedException("Reading of information in context directly in a secondary thread is not allowed. To do this, use the method ClientContext.Read");
             }
 
-            if (_properties.TryGetValue(key, out var value))
+            object value;
+            bool found;
+            var takeLock = !_itemsLock.IsReadLockHeld && !_itemsLock.IsWriteLockHeld;
+            if (takeLock)
+            {
+                _itemsLock.EnterReadLock();
+            }
+            try
+            {
+                found = _properties.TryGetValue(key, out value);
+            }
+            finally
+            {
+                if (takeLock)
+                {
+                    _itemsLock.ExitReadLock();
+                }
+            }
+
+            if (found)
             {
                 // A stored non-string is returned through ToString, so an int 5 comes back as "5".
                 return value?.ToString();
