@@ -63,9 +63,9 @@ namespace Lanlavik.ServiceModel
                     {
                         var appHostsList = resultAccess.Value.ToList();
                         // Hosts are ordered by ascending application version so addresses of older
-                        // versions come first. OrderBy is lazy, so a malformed version string
-                        // throws while the foreach below runs, outside this inner try.
-                        appHosts = appHostsList.OrderBy(host => new Version(host.ApplicationVersion));
+                        // versions come first. The ordering is materialized here, so a malformed
+                        // version string throws inside this inner try.
+                        appHosts = appHostsList.OrderBy(host => new Version(host.ApplicationVersion)).ToList();
                     }
                     catch (Exception e)
                     {
