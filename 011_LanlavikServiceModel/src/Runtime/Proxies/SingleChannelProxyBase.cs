@@ -144,9 +144,9 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
             {
                 string s = ex1.Reason + " \n";
                 s += Lanlavik.FrameworkResources.Instance.GetString("Main.UniqueId", ex1.Code.Name) + "\n";
-                s += "Original Exception Type : " + ex1.Detail.InnerException.Type + "\n";
-                s += "Original Exception Message :  " + ex1.Detail.InnerException.Message + "\n";
-                s += "Original StackTrace : " + ex1.Detail.InnerException.StackTrace;
+                s += "Original Exception Type : " + ex1.Detail?.InnerException?.Type + "\n";
+                s += "Original Exception Message :  " + ex1.Detail?.InnerException?.Message + "\n";
+                s += "Original StackTrace : " + ex1.Detail?.InnerException?.StackTrace;
                 _serviceProvider.DoUnhandledServiceException(new UnhandledServiceException(s, ex1));
             }
         }
