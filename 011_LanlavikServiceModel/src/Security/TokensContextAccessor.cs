@@ -72,6 +72,10 @@ namespace Lanlavik.ServiceModel.Security
 						currentHolder.Context = null;
 					}
 				}
+				else
+				{
+					_clientTokenRepositoryCurrent.Context = null;
+				}
 
 				if (value != null)
 				{
