@@ -619,6 +619,10 @@ namespace Lanlavik.ServiceModel
 					}
 				}
 			}
+			catch (Exception exception)
+			{
+				Trace.Write(exception, "RegisterApplicationHost error : Le référencement auprès de l'ApplicationDirectory n'a pas pu être effectué.", TraceLevel.Error);
+			}
 			finally
 			{
 				TraceContext.EnableSQLInformation = traceContextEnableSQLInformation;
