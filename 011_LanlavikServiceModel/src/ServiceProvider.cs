@@ -149,8 +149,7 @@ namespace Lanlavik.ServiceModel
                             throw new InitializeServiceProviderException("You must first call the method ServiceProvider.CreateSingletonInstance");
                         }
                         _singletonServiceProvider = new ServiceProvider(_singletonServiceProviderPrincipal.ClientContext);
-                        _singletonServiceProvider._listManagementEvents = _singletonServiceProviderPrincipal._listManagementEvents;
-                        _singletonServiceProvider._listCallingEvents = _singletonServiceProviderPrincipal._listCallingEvents;
+                        _singletonServiceProvider.ShareEventsOfPrincipal();
                     }
                     else
                     {
@@ -179,10 +178,11 @@ namespace Lanlavik.ServiceModel
 
         internal bool _existCallingEvents;
         private List<IServiceProviderCallEvents> _listCallingEvents;
-        private readonly ReaderWriterLockSlim _listCallingEventsLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+        private ReaderWriterLockSlim _listCallingEventsLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
         private List<IServiceProviderManagementEvents> _listManagementEvents;
-        private readonly ReaderWriterLockSlim _listManagementEventsLock = new ReaderWriterLockSlim();
+        private ReaderWriterLockSlim _listManagementEventsLock = new ReaderWriterLockSlim();
+        private bool _sharesPrincipalLocks;
 
         internal Collection<IAuthenticationInfoProvider> AuthenticationInfosProviders { get; set; } = new Collection<IAuthenticationInfoProvider>();
 
@@ -299,9 +299,21 @@ namespace Lanlavik.ServiceModel
         internal static void CreateServiceProviderForCurrentThread(ClientContextBase clientContext)
         {
             _singletonServiceProvider = new ServiceProvider(_singletonServiceProviderPrincipal.CurrentClientConfiguration, _singletonServiceProviderPrincipal.CurrentConfigurationType, clientContext);
-            _singletonServiceProvider._listManagementEvents = _singletonServiceProviderPrincipal._listManagementEvents;
-            _singletonServiceProvider.AuthenticationInfosProviders = _singletonServiceProviderPrincipal.AuthenticationInfosProviders;
-            _singletonServiceProvider._listCallingEvents = _singletonServiceProviderPrincipal._listCallingEvents;
+            _singletonServiceProvider.ShareEventsOfPrincipal();
+        }
+
+        /// <summary>
+        /// A thread's provider shares the event lists and authentication providers of the principal
+        /// provider, and so also the locks that guard those lists.
+        /// </summary>
+        private void ShareEventsOfPrincipal()
+        {
+            _sharesPrincipalLocks = true;
+            _listManagementEventsLock = _singletonServiceProviderPrincipal._listManagementEventsLock;
+            _listManagementEvents = _singletonServiceProviderPrincipal._listManagementEvents;
+            _listCallingEventsLock = _singletonServiceProviderPrincipal._listCallingEventsLock;
+            _listCallingEvents = _singletonServiceProviderPrincipal._listCallingEvents;
+            AuthenticationInfosProviders = _singletonServiceProviderPrincipal.AuthenticationInfosProviders;
         }
 
         /// <summary>
@@ -975,8 +987,11 @@ namespace Lanlavik.ServiceModel
                 UnLoadCurrentConfig();
                 UnRegisterAllEvents();
 
-                _listCallingEventsLock.Dispose();
-                _listManagementEventsLock.Dispose();
+                if (!_sharesPrincipalLocks)
+                {
+                    _listCallingEventsLock.Dispose();
+                    _listManagementEventsLock.Dispose();
+                }
             }
         }
     }
