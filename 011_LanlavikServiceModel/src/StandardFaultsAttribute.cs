@@ -102,13 +102,14 @@ namespace Lanlavik.ServiceModel
         public void Validate(ContractDescription contractDescription, ServiceEndpoint endpoint)
         {
             // Faults are added in Validate, which WCF calls while opening the host or channel, so
-            // operations gain the fault before use. Running it twice on the same description adds
-            // duplicates.
+            // operations gain the fault before use. Running it again on the same description skips
+            // faults already present.
             foreach (OperationDescription op in contractDescription.Operations)
             {
                 foreach (Type t in Faults)
                 {
-                    op.Faults.Add(this.MakeFault(t));
+                    if (op.Faults.Find(t.Name) == null)
+                        op.Faults.Add(this.MakeFault(t));
                 }
             }
         }
