@@ -8,8 +8,10 @@ namespace Lanlavik.Web.Http.Controllers
     {
         public static bool AllowAnonymous(this HttpActionDescriptor actionDescriptor)
         {
-            // Only attributes on the action itself are read, not those on its controller.
-            return actionDescriptor.GetCustomAttributes<AllowAnonymousAttribute>().Any();
+            // Attributes on the action itself and on its controller are read.
+            return actionDescriptor.GetCustomAttributes<AllowAnonymousAttribute>().Any()
+                || (actionDescriptor.ControllerDescriptor != null
+                    && actionDescriptor.ControllerDescriptor.GetCustomAttributes<AllowAnonymousAttribute>().Any());
         }
     }
 }
