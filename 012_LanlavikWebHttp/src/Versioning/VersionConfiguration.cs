@@ -134,7 +134,7 @@ namespace Lanlavik.Web.Http.Versioning
 
             if (mainVersionDefinitions.HasThirdPartyMapping(thirdPartyNamespace))
             {
-                thirdPartyVersions = ConvertIntoMainNamespaceVersions(mainVersionDefinitions, thirdPartyVersions);
+                thirdPartyVersions = ConvertIntoMainNamespaceVersions(mainVersionDefinitions, thirdPartyNamespace, thirdPartyVersions);
             }
 
             return thirdPartyVersions;
@@ -144,13 +144,13 @@ namespace Lanlavik.Web.Http.Versioning
         /// Each third-party version may map to zero or more main versions. The union is
         /// de-duplicated and sorted, and unmapped versions are dropped.
         /// </summary>
-        private static IReadOnlyList<ApiVersion> ConvertIntoMainNamespaceVersions(ApiVersionDefinitions mainVersionDefinitions, IReadOnlyList<ApiVersion> thirdPartyVersions)
+        private static IReadOnlyList<ApiVersion> ConvertIntoMainNamespaceVersions(ApiVersionDefinitions mainVersionDefinitions, string thirdPartyNamespace, IReadOnlyList<ApiVersion> thirdPartyVersions)
         {
             List<ApiVersion> mainVersions = new List<ApiVersion>();
 
             foreach (ApiVersion thirdPartyApiVersion in thirdPartyVersions)
             {
-                var currentMainVersions = mainVersionDefinitions.VersionsFor(Framework, thirdPartyApiVersion);
+                var currentMainVersions = mainVersionDefinitions.VersionsFor(thirdPartyNamespace, thirdPartyApiVersion);
                 mainVersions.AddRange(currentMainVersions);
             }
 
