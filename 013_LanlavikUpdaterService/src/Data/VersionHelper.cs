@@ -7,7 +7,9 @@ namespace Lanlavik.UpdaterService.Data
         public static Version WithoutRevision(this Version version)
         {
             Requires.NotNull(version, nameof(version));
-            return new Version(version.Major, version.Minor, version.Build);
+            return version.Build < 0
+                ? new Version(version.Major, version.Minor)
+                : new Version(version.Major, version.Minor, version.Build);
         }
     }
 }
