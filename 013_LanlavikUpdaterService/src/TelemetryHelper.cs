@@ -142,7 +142,7 @@ namespace Lanlavik.UpdaterService {
 
                     XmlDocument layerDescriptorDocument = new XmlDocument();
                     layerDescriptorDocument.Load(layerDescriptorFileName);
-                    string patchNodesXpath = "Patch";
+                    string patchNodesXpath = ".//Patch";
                     foreach(XmlNode itemXnode in layerDescriptorDocument.SelectNodes(patchNodesXpath)) {
                         string patchVersion = itemXnode.Attributes["Revision"].Value;
 
