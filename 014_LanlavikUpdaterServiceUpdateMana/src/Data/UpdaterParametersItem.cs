@@ -172,6 +172,6 @@ namespace Lanlavik.UpdaterService.UpdateManager.Data
         /// Liste des applications ainsi que le chemin l'installation.
         /// </summary>
         [SuppressMessage("Microsoft.Usage", "CA2227:CollectionPropertiesShouldBeReadOnly", Justification = "Sérialisation")]
-        public Dictionary<string, string> LinkedApplications { get { return _linkedApplications; } set { _linkedApplications = value; } }
+        public Dictionary<string, string> LinkedApplications { get { if (_linkedApplications == null) { _linkedApplications = new Dictionary<string, string>(); } return _linkedApplications; } set { _linkedApplications = value; } }
     }
 }
