@@ -204,7 +204,8 @@ namespace Lanlavik.UpdaterService.UpdateManager
                     SetupApplicationName = infos.ApplicationInfos.SetupApplicationName,
                     CurrentBaseVersion = infos.ApplicationInfos.CurrentBaseVersion,
                     SetupCulture = infos.ApplicationInfos.SetupCulture,
-                    IsHosted = infos.ApplicationInfos.IsHosted
+                    IsHosted = infos.ApplicationInfos.IsHosted,
+                    PatchApplicationName = infos.ApplicationInfos.PatchApplicationName
                 },
                 SetupInfos = new Ext.SetupInfosV1(
                         infos.SetupInfos.ClientLayer,
