@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using System.Web.Http.Description;
+using Lanlavik.Web.Http.Controllers;
 using Swashbuckle.Swagger;
 
 namespace Lanlavik.Web.Http.OpenApi
@@ -82,7 +83,7 @@ namespace Lanlavik.Web.Http.OpenApi
         private static bool AllowAnonymous(ApiDescription apiDescription)
         {
             return
-                apiDescription.ActionDescriptor.GetCustomAttributes<AllowAnonymousAttribute>().Any();
+                apiDescription.ActionDescriptor.AllowAnonymous();
 
         }
     }
