@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Lanlavik.Diagnostics;
@@ -74,6 +75,9 @@ namespace Backend.Tests.Core
                 Assert.Equal("42", item.Argument);
                 Assert.Equal("http://sender.test/", item.Sender);
                 Assert.Equal("true", item.Handled);
+
+                // A sender nested in a generic class (a list's enumerator) has no arity mark in its own name.
+                Assert.Equal("Enumerator<Int32>", helper.ToShortTypeName(new List<int>().GetEnumerator()));
             }
         }
 
