@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using IW;
@@ -152,6 +153,15 @@ namespace Backend.Tests.Mod
             Assert.Equal("IW-HeadA0", leaser.sprites[3].element.name);
             Assert.False(leaser.sprites[0].isVisible);
             Assert.Equal(Color.Lerp(Color.white, Color.red, 0.2f), m.customHalo.setColor.Value);
+
+            // The halo hides while the player is unconscious and comes back whole when it wakes.
+            IEnumerable<FSprite> halo = leaser.sprites.Skip(m.halosprite).Take(102);
+            p.stun = 10;
+            pg.DrawSprites(leaser, cam, 1f, Vector2.zero);
+            Assert.All(halo, sprite => Assert.False(sprite.isVisible));
+            p.stun = 0;
+            pg.DrawSprites(leaser, cam, 1f, Vector2.zero);
+            Assert.All(halo, sprite => Assert.True(sprite.isVisible));
         }
 
         [Fact]
