@@ -505,6 +505,10 @@ namespace Lanlavik.Data.SqlClient
             }
             catch (SqlException e)
             {
+                if (this.Session == null)
+                {
+                    throw;
+                }
                 this.ExceptionHandler.Analyse(e, result, SqlExceptionTraceLevel);
             }
 
@@ -540,6 +544,10 @@ namespace Lanlavik.Data.SqlClient
             }
             catch (SqlException e)
             {
+                if (this.Session == null)
+                {
+                    throw;
+                }
                 this.ExceptionHandler.Analyse(e, result, SqlExceptionTraceLevel);
             }
 
@@ -565,6 +573,10 @@ namespace Lanlavik.Data.SqlClient
             }
             catch (SqlException e)
             {
+                if (this.Session == null)
+                {
+                    throw;
+                }
                 this.ExceptionHandler.Analyse(e, result, SqlExceptionTraceLevel);
             }
 
