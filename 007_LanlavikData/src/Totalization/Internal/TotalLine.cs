@@ -359,7 +359,7 @@ namespace Lanlavik.Data.Totalization.Internal
       {
          if (this.HasDataCount)
          {
-            DataCount -= 1;
+            _dataCount -= 1;
          }
          // Calculators subtract only while data remains, or when no count is kept.
          if (!HasDataCount || DataCount > 0)
