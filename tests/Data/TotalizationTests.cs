@@ -90,5 +90,20 @@ namespace Backend.Tests.Data
             regions.NotifyDataRemoved(west);
             Assert.Equal(10m, regions.GetCalculator("Amount", new object[0]).GetTotalValue());
         }
+
+        [Fact]
+        public void CountsGivenWithTheTotalsFollowRemovedLines()
+        {
+            // Group "A" and the grand total both keep a count of 2: removing one line leaves one in each.
+            var total = new DataTotal();
+            total.AddSum("Amount");
+            total.InitTree("Category");
+            total.SetTotal("Amount", 2, 15m, "A");
+            total.SetTotal("Amount", 2, 15m);
+
+            total.NotifyDataRemoved(new Line { Category = "A", Amount = 10m });
+            Assert.Equal(5m, total.GetCalculator("Amount", new object[] { "A" }).GetTotalValue());
+            Assert.Equal(5m, total.GetCalculator("Amount", new object[0]).GetTotalValue());
+        }
     }
 }
