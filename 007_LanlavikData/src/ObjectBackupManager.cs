@@ -209,7 +209,7 @@ namespace Lanlavik.Data
                                     }
                                     else if (originalMemberObjectType.IsClass && !_stringType.IsAssignableFrom(originalMemberObjectType))
                                     {
-                                        RestoreReference(originalMemberObject, clonedMemberObject, graph);
+                                        Restore(originalMemberObject, clonedMemberObject, graph);
                                     }
                                 }
                                 else
