@@ -137,13 +137,26 @@ namespace Lanlavik.Data.SqlClient
         public SqlDataReader ExecuteReader(SqlCommand command, CommandBehavior behavior)
         {
             InitializeCommand(command);
+            SqlDataReader reader = null;
             try
             {
-                return command.ExecuteReader(behavior);
+                reader = command.ExecuteReader(behavior);
+                return reader;
             }
             finally
             {
-                FinalizeCommand(command);
+                try
+                {
+                    FinalizeCommand(command);
+                }
+                catch
+                {
+                    if (reader != null)
+                    {
+                        reader.Close();
+                    }
+                    throw;
+                }
             }
         }
 
