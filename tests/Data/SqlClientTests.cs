@@ -131,6 +131,41 @@ namespace Backend.Tests.Data
         }
 
         [Fact]
+        public void ScriptsWithLfLineEndingsRunBatchByBatch()
+        {
+            using (var server = new SqlServerStandIn())
+            {
+                OnFreshThread(() =>
+                {
+                    SetupParameters.Default.Service["DBConnectionWorkLoadMode"] = "Single";
+                    SetupParameters.Default.Service["Default_DBConnectionString"] = $"Data Source={server.DataSource};Initial Catalog=master;User ID=app;Password=secret";
+                    ConnectBase.ThreadConnectionStringRule = new ConnectionStringRuleBase();
+                    try
+                    {
+                        var helper = new SqlHelper();
+                        helper.CreateBase("Stock");
+                        string script = "CREATE TABLE [dbo].[Item] (Id int NOT NULL PRIMARY KEY)\ngo\nINSERT INTO [dbo].[Item] (Id) VALUES (1)\nGO\n";
+                        using (var reader = new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(script))))
+                        {
+                            helper.ExecuteScriptStream(reader, "Stock", new SqlParameter[0]);
+                        }
+
+                        using (var connection = new SqlConnection($"Data Source={server.DataSource};Initial Catalog=Stock;User ID=sa;Enlist=false"))
+                        using (var count = new SqlCommand("SELECT COUNT(*) FROM [dbo].[Item]", connection))
+                        {
+                            connection.Open();
+                            Assert.Equal(1, Convert.ToInt32(count.ExecuteScalar()));
+                        }
+                    }
+                    finally
+                    {
+                        ConnectBase.ThreadConnectionStringRule = null;
+                    }
+                });
+            }
+        }
+
+        [Fact]
         public void SqlErrorsBecomeViolations()
         {
             // On a thread of its own: the connection reads the ambient transaction of its thread, which
