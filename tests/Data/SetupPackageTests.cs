@@ -42,6 +42,28 @@ namespace Backend.Tests.Data
         }
 
         [Fact]
+        public void AFailedExtractionLeavesAnExistingFolderInPlace()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid().ToString("N"));
+            string content = Directory.CreateDirectory(Path.Combine(root, "content")).FullName;
+            File.WriteAllText(Path.Combine(content, "setup.ini"), "[setup]");
+            string package = Path.Combine(root, "demo.pkg");
+            string target = Directory.CreateDirectory(Path.Combine(root, "out")).FullName;
+            File.WriteAllText(Path.Combine(target, "setup.ini"), "[old]");
+            File.WriteAllText(Path.Combine(target, "notes.txt"), "mine");
+            try
+            {
+                SetupPackageHelper.CreatePackage(new SetupDescription { Title = "Demo", Version = "1.0" }, content, package);
+                Assert.ThrowsAny<IOException>(() => SetupPackageHelper.ExtractPackage(package, target));
+                Assert.Equal("mine", File.ReadAllText(Path.Combine(target, "notes.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void ASelfExtractingPackageIsReadAfterItsStub()
         {
             string root = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid().ToString("N"));
