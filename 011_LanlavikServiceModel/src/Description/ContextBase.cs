@@ -201,7 +201,7 @@ namespace Lanlavik.ServiceModel.Description
                 throw new NotSupportedException("Reading of information in context directly in a secondary thread is not allowed. To do this, use the method ClientContext.Read");
             }
 
-            if (_properties.TryGetValue(key, out var value))
+            if (TryGetValueLocked(key, out var value))
             {
                // Throws InvalidCastException if the stored value is not a boxed int, for example
                // the string "5".
@@ -231,7 +231,7 @@ namespace Lanlavik.ServiceModel.Description
 
             // Accepts a real bool or a string that Boolean.TryParse reads, such as "True" or
             // "false"; any other value yields the default.
-            if (_properties.TryGetValue(key, out var value) && (value != null))
+            if (TryGetValueLocked(key, out var value) && (value != null))
             {
                 if (value is bool)
                 {
@@ -244,6 +244,30 @@ namespace Lanlavik.ServiceModel.Description
                 }
             }
             return defaultValue;
+        }
+
+        /// <summary>
+        /// Reads a value under the read lock, unless this thread already holds the lock, because a
+        /// secondary thread may replace the whole context through CopyFrom.
+        /// </summary>
+        private bool TryGetValueLocked(string key, out object value)
+        {
+            var takeLock = !_itemsLock.IsReadLockHeld && !_itemsLock.IsWriteLockHeld;
+            if (takeLock)
+            {
+                _itemsLock.EnterReadLock();
+            }
+            try
+            {
+                return _properties.TryGetValue(key, out value);
+            }
+            finally
+            {
+                if (takeLock)
+                {
+                    _itemsLock.ExitReadLock();
+                }
+            }
         }
 
         /// <summary>
