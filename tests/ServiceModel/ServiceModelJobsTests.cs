@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 using System.Threading;
 using System.Threading.Tasks;
 using Lanlavik.Configuration;
@@ -246,6 +247,35 @@ namespace Backend.Tests.ServiceModel
                 serviceHost?.Abort();
                 _host.Start();
             }
+        }
+
+        [Fact]
+        public void The_client_configuration_reloads_on_the_same_instance_and_a_base_address_without_path_keeps_its_host_and_port()
+        {
+            WcfClientConfiguration configuration = ServicesHostFixture.ClientConfiguration;
+            int endpoints = configuration.EndPointCollection.Count;
+            configuration.LoadConfig(ServiceProvider.DefaultClientConfigurationName, ServiceProvider.DefaultClientConfigurationType);
+            Assert.Equal(endpoints, configuration.EndPointCollection.Count);
+
+            Assert.Equal("http://127.0.0.1:8731", ConfigHelper.ConvertAddressToBaseAddress("http://127.0.0.1:8731"));
+            Assert.Equal("http://127.0.0.1:8731/ServicesHost_1.0", ConfigHelper.ConvertAddressToBaseAddress("http://127.0.0.1:8731/ServicesHost_1.0/Tools/Svc.svc"));
+        }
+
+        [Fact]
+        public void Standard_faults_are_added_once_to_a_contract_validated_for_two_endpoints()
+        {
+            ContractDescription contract = ContractDescription.GetContract(typeof(ITwoEndpointsContract));
+            var faults = new StandardFaultsAttribute();
+            faults.Validate(contract, null);
+            faults.Validate(contract, null);
+            Assert.Single(contract.Operations[0].Faults);
+        }
+
+        [ServiceContract]
+        public interface ITwoEndpointsContract
+        {
+            [OperationContract]
+            string Ping();
         }
 
         /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
