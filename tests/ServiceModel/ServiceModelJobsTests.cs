@@ -271,6 +271,17 @@ namespace Backend.Tests.ServiceModel
             Assert.Single(contract.Operations[0].Faults);
         }
 
+        [Fact]
+        public void A_secondary_thread_gets_the_authentication_providers_registered_on_the_principal_service_provider()
+        {
+            var principal = (ServiceProvider)typeof(ServiceProvider).GetField("_singletonServiceProviderPrincipal", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            object onThread = null;
+            var thread = new Thread(() => onThread = ServiceProvider.Instance.AuthenticationInfosProviders);
+            thread.Start();
+            thread.Join();
+            Assert.Same(principal.AuthenticationInfosProviders, onThread);
+        }
+
         [ServiceContract]
         public interface ITwoEndpointsContract
         {
