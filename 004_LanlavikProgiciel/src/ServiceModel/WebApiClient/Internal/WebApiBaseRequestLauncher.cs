@@ -194,7 +194,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
             // launch async in order to wait end of the request before Garbage Collector deletes streams
             BusinessResult<TOut> br = await LaunchWithAuthenticationAsync(
                 authorizationHeaders => LaunchMultipartRequestInternal<TOut>(requestUrl, authorizationHeaders, values, streams),
-                () => LaunchMultiPartRequest<TOut>(requestUrl, values, streams));
+                () => LaunchMultiPartRequest<TOut>(requestUrl, values, streams)).ConfigureAwait(false);
 
             return br;
         }
@@ -290,7 +290,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
             if (br.IsSuccess)
             {
                 // Run user request
-                BusinessResult<TOut> brActualRequest = await launchActionIfAuthenticated(_headers);
+                BusinessResult<TOut> brActualRequest = await launchActionIfAuthenticated(_headers).ConfigureAwait(false);
 
                 br.Merge(brActualRequest);
                 // Unlike LaunchRequest<TOut>, the value is copied even when the request failed.
@@ -303,7 +303,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
             {
                 _tokenRepositoryAccessor.TokensContext.ClearTokens();
                 // Second run if the Status was Unauthorized
-                br = await launchActionIfShouldReauthenticate();
+                br = await launchActionIfShouldReauthenticate().ConfigureAwait(false);
             }
 
             return br;
@@ -327,12 +327,12 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
             // comes from GetHttpClientTimeout.
             using (var client = InitializeHttpClient())
             {
-                using (HttpResponseMessage resp = await client.SendAsync(request))
+                using (HttpResponseMessage resp = await client.SendAsync(request).ConfigureAwait(false))
                 {
                     string jsonText = string.Empty;
                     // The whole body is read before the status check so that error responses can
                     // be turned into violations too.
-                    using (var sr = new StreamReader(await resp.Content.ReadAsStreamAsync()))
+                    using (var sr = new StreamReader(await resp.Content.ReadAsStreamAsync().ConfigureAwait(false)))
                     {
                         jsonText = sr.ReadToEnd();
                     }
