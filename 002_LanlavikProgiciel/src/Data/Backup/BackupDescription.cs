@@ -458,7 +458,7 @@ namespace Lanlavik.Progiciel.Data.Backup
         {
             if (br != null)
             {
-                if (this.RadicalApplication == 0)
+                if (string.IsNullOrEmpty(GetBusinessInfoValue(new Guid(GuidBIRadProgiciel))) || this.RadicalApplication == 0)
                 {
                     // Radical applicatif incorrect
                     br.Violations.Add(BusinessErrorKinds.BackupServices.GenerateArgsIncorrect, BusinessViolationLevel.Error, ResourceTypes.Error, "Backup.ServerErrors.GenerateArgsError", "The application was not identified.");
