@@ -59,5 +59,17 @@ namespace Backend.Tests.Progiciel
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void A_description_without_its_application_is_reported_by_both_checks()
+        {
+            var description = new BackupDescription();
+            var toGenerate = new BusinessResult();
+            description.ControlToGenerate(toGenerate);
+            Assert.False(toGenerate.IsSuccess);
+            var toRestore = new BusinessResult();
+            description.ControlToRestore(toRestore);
+            Assert.False(toRestore.IsSuccess);
+        }
     }
 }

@@ -51,5 +51,36 @@ namespace Backend.Tests.Progiciel
 
             SetupParameters.Default = previous;
         }
+
+        /// <summary>A directory signed by its administrator: a root user whose domain is null.</summary>
+        private sealed class SignedDirectory : MemoryUserDirectory
+        {
+            internal User Signer;
+
+            protected override User GetCurrentUser(out BusinessResult br)
+            {
+                br = new BusinessResult();
+                return Signer;
+            }
+        }
+
+        [Fact]
+        public void DirectoryAdminWithoutDomainIsUpdatedAndAnswersAccessChecks()
+        {
+            BusinessResult br;
+            var directory = new SignedDirectory();
+            var admin = new User { Login = "admin", Password = "Secret-42", IsRoot = true };
+            directory.CreateUserDirectoryAdmin(admin, out br);
+            Assert.True(br.IsSuccess, br.GetAllViolationMessages());
+
+            directory.UpdateUser(new User { Id = admin.Id, Login = "admin", Email = "admin@cabinet.example", IsRoot = true }, out br);
+            Assert.True(br.IsSuccess, br.GetAllViolationMessages());
+            Assert.Equal("admin@cabinet.example", directory.GetUser(admin.Id, out br).Email);
+
+            directory.Signer = admin;
+            UserDirectoryBase signed = directory;
+            Assert.True(signed.IsAccessAllowed(AccessLevel.UserDirectoryAdmin, out br));
+            Assert.False(signed.IsAccessAllowed(AccessLevel.DomainAdmin, 7, out br));
+        }
     }
 }

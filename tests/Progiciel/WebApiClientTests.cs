@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -58,7 +59,7 @@ namespace Backend.Tests.Progiciel
                         switch (context.Request.HttpMethod)
                         {
                             case "GET": status = 200; answer = "{\"Id\":1,\"Name\":\"first\"}"; break;
-                            case "POST": status = 201; answer = "{\"Id\":2,\"Name\":" + JObject.Parse(body)["Name"].ToString(Newtonsoft.Json.Formatting.None) + "}"; break;
+                            case "POST": status = 201; answer = path.EndsWith("/files", StringComparison.Ordinal) ? "{\"Id\":3,\"Name\":\"upload\"}" : "{\"Id\":2,\"Name\":" + JObject.Parse(body)["Name"].ToString(Newtonsoft.Json.Formatting.None) + "}"; break;
                             case "PUT": status = 200; break;
                             case "DELETE": status = 200; LastDeleted = path; break;
                         }
@@ -109,6 +110,57 @@ namespace Backend.Tests.Progiciel
             finally
             {
                 ServiceContext.TestContext = null;
+                StandardServiceParametersBase.StandardParameters = previous;
+            }
+        }
+
+        /// <summary>A UI thread's context while the thread waits on a call: what is posted to it never runs.</summary>
+        private sealed class BlockedUiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { }
+        }
+
+        [Fact]
+        public void MultipartUploadFromAWaitingUiThreadReturns()
+        {
+            StandardServiceParametersBase previous = StandardServiceParametersBase.StandardParameters;
+            StandardServiceParametersBase.StandardParameters = new ServiceParameters(Side.Server);
+            TokensContextAccessor.Instance.TokensContext = new TokensContext();
+            try
+            {
+                using (var api = new ItemsApi())
+                {
+                    var helper = new WebApiRequestHelper(new WebApiRequestHelperParameter { UserLogon = "alice", UserPassword = "Secret-42" });
+                    BusinessResult<Item> uploaded = null;
+                    Exception failure = null;
+                    var ui = new Thread(() =>
+                    {
+                        SynchronizationContext.SetSynchronizationContext(new BlockedUiContext());
+                        ServiceContext.TestContext = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
+                        try
+                        {
+                            uploaded = helper.LaunchMultiPartRequest<Item>(api.BaseAddress + "api/v1/files",
+                                new Dictionary<string, string> { { "Name", "upload" } },
+                                new Dictionary<string, Stream> { { "file", new MemoryStream(Encoding.UTF8.GetBytes("minutes")) } });
+                        }
+                        catch (Exception e)
+                        {
+                            failure = e;
+                        }
+                        finally
+                        {
+                            ServiceContext.TestContext = null;
+                        }
+                    }) { IsBackground = true };
+                    ui.Start();
+                    Assert.True(ui.Join(TimeSpan.FromSeconds(30)), "The upload never returned to the UI thread.");
+                    Assert.Null(failure);
+                    Assert.True(uploaded.IsSuccess, uploaded.GetAllViolationMessages());
+                    Assert.Equal(3, uploaded.Value.Id);
+                }
+            }
+            finally
+            {
                 StandardServiceParametersBase.StandardParameters = previous;
             }
         }
