@@ -17,6 +17,12 @@ namespace Backend.Tests.Progiciel
     [Collection("Progiciel shared settings")]
     public class DomainConnectionStringRuleTests
     {
+        /// <summary>An application whose new databases are created by script.</summary>
+        private sealed class ScriptedApplication : ServiceApplication
+        {
+            public override DataBaseCreationMode ApplicationDataBaseCreationMode => DataBaseCreationMode.FromScript;
+        }
+
         [Fact]
         public void DomainIsCreatedInItsDatabaseAndFoundOnceTheCommonDatabaseIsDeployed()
         {
@@ -62,6 +68,15 @@ namespace Backend.Tests.Progiciel
                         Assert.Equal("Cabinet", cached.GetApplicationDomain(servers, "IW", "Main", 7).Name);
                         Assert.Equal(new[] { "IW_Domain7" }, DomainSqlHelper.GetDatabases(servers).Select(d => d.BaseExtendedProperties.DataBaseName));
                         Assert.Null(DomainSqlHelper.GetApplicationDomain(servers, "IW", "Other", 7));
+
+                        // Where writing into an existing database is not allowed, a domain whose database is not there yet
+                        // is created with its database.
+                        DomainSqlHelper.CreateDomainInDataBase(server.DataSource, "IW_Domain8", new ApplicationDescription { ApplicationName = "IW", VersionBaseMax = "7.41.0.0" },
+                            new DomainDescription { Id = 8, Name = "Annexe" }, "Main", new ScriptedApplication(), new DataBaseCreationContext(null, default(DomainCreationResponse), false), false, false, out br);
+                        Assert.True(br.IsSuccess, br.GetAllViolationMessages());
+                        DomainLocation annexe = DomainSqlHelper.GetApplicationDomain(servers, "IW", "Main", 8);
+                        Assert.NotNull(annexe);
+                        Assert.Equal("IW_Domain8", annexe.BaseExtendedProperties.DataBaseName);
                     }
                     finally
                     {
