@@ -569,7 +569,7 @@ namespace Lanlavik.Data
                 
 			//Error kinds
 			public static readonly int WorkSpaceServeurError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 1);
-			public static readonly int WorkSpaceNoSuchDirectoryError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 1);
+			public static readonly int WorkSpaceNoSuchDirectoryError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 9);
 			public static readonly int LockBaseServeurError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 2);
 			public static readonly int UnlockBaseServeurError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 3);
 			public static readonly int GetProviderServeurError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 4);			public static readonly int MediumError = BusinessErrorKinds.GetNewId(BackupGeneralErrorsBase, 5);
