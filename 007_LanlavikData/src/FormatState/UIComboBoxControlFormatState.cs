@@ -59,9 +59,9 @@ namespace Lanlavik.Data.FormatState
 
         public override int GetHashCode()
         {
-            // The getter never returns null, so the list hash is always used. Example: with a list
-            // hash of 0, hash = 659 + (434281 ^ 0) = 434940.
-            int hash= 659 + (unchecked(659 * 659) ^ (this.ColumnFormatStates != null ? this.ColumnFormatStates.GetHashCode() : 0));
+            // The getter never returns null, so the column count is always used. Example: with no
+            // column, hash = 659 + (434281 ^ 0) = 434940.
+            int hash= 659 + (unchecked(659 * 659) ^ (this.ColumnFormatStates != null ? this.ColumnFormatStates.Count : 0));
 
            // hash * 659 can exceed int range. It wraps unless the build enables checked
            // arithmetic, in which case it throws OverflowException.
