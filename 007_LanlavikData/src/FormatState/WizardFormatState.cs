@@ -40,8 +40,8 @@ namespace Lanlavik.Data.FormatState
         /// <returns>Un code de hachage pour l'instance en cours.</returns>
         public override int GetHashCode()
         {
-            // Combines the base hash with the dictionary's own hash.
-            return base.GetHashCode() ^ this.ChildrenFormatStates.GetHashCode();
+            // Combines the base hash with the number of branches.
+            return base.GetHashCode() ^ this.ChildrenFormatStates.Count;
         }
 
         /// <summary>
