@@ -34,8 +34,8 @@ namespace Lanlavik.Data.FormatState
                 return false;
             }
             ContentControlFormatState formatState = obj as ContentControlFormatState;
-            // Equals and Clone both need ChildrenFormatState non-null on both sides, because it is
-            // never created here.
+            // Equals needs ChildrenFormatState non-null on both sides, because it is never created
+            // here.
             if (this.ChildrenFormatState.Count != formatState.ChildrenFormatState.Count)
             {
                 return false;
@@ -79,7 +79,7 @@ namespace Lanlavik.Data.FormatState
             ContentControlFormatState clone = new ContentControlFormatState();
             clone.Name = this.Name;
             clone.ChildrenFormatState = new List<FormatStateElementBase>();
-            foreach (var subFormatState in this.ChildrenFormatState)
+            foreach (var subFormatState in this.ChildrenFormatState ?? new List<FormatStateElementBase>())
             {
                 // Children are cloned through their own overrides.
                 clone.ChildrenFormatState.Add(subFormatState.Clone());

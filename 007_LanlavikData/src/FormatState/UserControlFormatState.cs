@@ -22,7 +22,7 @@ namespace Lanlavik.Data.FormatState
             UserControlFormatState clone = new UserControlFormatState();
             clone.Name = this.Name;
             clone.ChildrenFormatState = new System.Collections.Generic.List<FormatStateElementBase>();
-            foreach (var subFormatState in this.ChildrenFormatState)
+            foreach (var subFormatState in this.ChildrenFormatState ?? new System.Collections.Generic.List<FormatStateElementBase>())
             {
                 clone.ChildrenFormatState.Add(subFormatState.Clone());
             }
