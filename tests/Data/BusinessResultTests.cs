@@ -30,5 +30,11 @@ namespace Backend.Tests.Data
             Assert.False(back.IsSuccess);
             Assert.Equal(42, back.Value);
         }
+
+        [Fact]
+        public void AResultWithoutViolationsHasNoneForAnEntityType()
+        {
+            Assert.Empty(new BusinessResult().AllViolations(typeof(string)));
+        }
     }
 }

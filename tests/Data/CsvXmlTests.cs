@@ -1,5 +1,7 @@
+using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Lanlavik.Data;
 using Lanlavik.Data.Xml;
@@ -29,6 +31,22 @@ namespace Backend.Tests.Data
             Assert.True(copy.Read());
             Assert.Equal("plain", copy.GetString(copy.GetOrdinal("Comment")));
             Assert.False(copy.Read());
+        }
+
+        [Fact]
+        public void ACsvReaderDescribesOneColumnPerSchemaRowAndAWriterOnATextWriterSeparatesWithTabs()
+        {
+            var reader = new CSVDataReader(new StringReader("Name;City\r\nAna;Lyon\r\n"), CultureInfo.InvariantCulture) { FieldSeparator = ';', FirstLineIsColumnNames = true };
+            Assert.True(reader.Read());
+            DataTable schema = reader.GetSchemaTable();
+            Assert.Equal(new[] { "Name", "City" }, schema.Rows.Cast<DataRow>().Select(r => (string)r["ColumnName"]).ToArray());
+
+            var output = new StringWriter();
+            var writer = new CSVDataWriter(output, CultureInfo.InvariantCulture);
+            writer.SetSchemaTable(schema);
+            writer.Append(reader);
+            writer.Close();
+            Assert.Equal(new[] { "Name\tCity", "Ana\tLyon" }, output.ToString().Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
         }
 
         [Fact]

@@ -20,5 +20,14 @@ namespace Backend.Tests.Data
             var result = MessageHelper.Validate(invalid);
             Assert.False(result.IsSuccess);
         }
+
+        [Fact]
+        public void AReceiverInBlindCopyWithoutMailNorMobileMakesTheMessageInvalid()
+        {
+            var message = new Message();
+            message.To.Add(new Receiver { FirstName = "Ana", LastName = "Lopez", EMail = "ana@example.org" });
+            message.BlindCarbonCopy.Add(new Receiver { FirstName = "Bob", LastName = "Stone" });
+            Assert.False(MessageHelper.Validate(message).IsSuccess);
+        }
     }
 }
