@@ -154,7 +154,7 @@ namespace Lanlavik.Data.Deployment
             try
             {
                 providerManager.RestoreContainer(rootDescriptionPackage, packageFileName);
-                return PrepareDescriptionForExtraction(rootDescriptionPackage);
+                return rootDescriptionPackage;
             }
             catch (IOException)
             {
