@@ -23,6 +23,7 @@ namespace Backend.Tests.Data
             try
             {
                 var description = new SetupDescription { Title = "Demo", ApplicationName = "DemoApp", Version = "1.2.3" };
+                description.OSVersions.Add("Windows 10");
                 SetupPackageHelper.CreatePackage(description, content, package);
                 Assert.True(File.Exists(package));
 
@@ -31,7 +32,7 @@ namespace Backend.Tests.Data
                 Assert.Equal("1.2.3", read.Version);
 
                 string target = Path.Combine(root, "out");
-                SetupPackageHelper.ExtractPackage(package, target);
+                Assert.Equal(new[] { "Windows 10" }, SetupPackageHelper.ExtractPackage(package, target).OSVersions);
                 Assert.Equal("[setup]\r\nname=demo", File.ReadAllText(Path.Combine(target, "setup.ini")));
                 Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(Path.Combine(target, "bin", "tool.dll")));
             }
