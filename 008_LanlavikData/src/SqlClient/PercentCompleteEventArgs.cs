@@ -25,7 +25,7 @@ namespace Lanlavik.Data.SqlClient
 			{
 				if (!char.IsNumber(message[i++]))
 				{
-					strPercent.Append(message, index + 1, i - index - 1);
+					strPercent.Append(message, index + 1, i - index - 2);
 					break;
 				}
 			}
