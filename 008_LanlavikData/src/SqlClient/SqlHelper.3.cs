@@ -178,21 +178,20 @@ namespace Lanlavik.Data.SqlClient
                 {
                     baseLogPath += Path.DirectorySeparatorChar.ToString();
                 }
+                if (baseLogPath.Contains("'"))
+                {
+                    // Echappement des quotes doubles dans le path pour ne pas casser la syntaxe SQL
+                    baseLogPath = baseLogPath.Replace("'", "''");
+                }
             }
             else
             {
                 // The fallback copies the data path, which already ends with a separator and
-                // already has its quotes doubled. The quote check just below then finds "''" and
-                // doubles the quotes again.
+                // already has its quotes doubled.
                 baseLogPath = baseDataPath;
             }
-            if (!string.IsNullOrEmpty(baseLogPath) && baseLogPath.Contains("'"))
-            {
-                // Echappement des quotes doubles dans le path pour ne pas casser la syntaxe SQL
-                baseLogPath = baseLogPath.Replace("'", "''");
-            }
-            // This entry ends up with quotes doubled once when the log path came from the caller,
-            // and possibly twice when it fell back to the data path.
+            // This entry has its quotes doubled once, whether the log path came from the caller or
+            // fell back to the data path.
             parameters.Add(_paramNameLogPath, baseLogPath);
 
             // Récupère la liste des fichiers de la base.
