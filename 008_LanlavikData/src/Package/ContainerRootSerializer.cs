@@ -336,7 +336,7 @@ namespace Lanlavik.Data.Package
 				{
 					// The level is set per element and restored to BestSpeed afterwards, so one
 					// element's setting never leaks into the next file.
-					if(element.ElementDescription.UsedCompression)
+					if(element.ElementDescription != null && element.ElementDescription.UsedCompression)
 						_fileSetWrite.CompressionLevel = element.ElementDescription.CompressionLevel;
 					else
 						_fileSetWrite.CompressionLevel = FileSetCompressionLevel.NoCompression;
@@ -349,8 +349,11 @@ namespace Lanlavik.Data.Package
 				}
 				// The id and size are recorded only after the add succeeds, while WasModified is
 				// set even when it fails.
-				element.ElementDescription.IdData = id;
-				element.ElementDescription.UncompressSize = data.Length;
+				if(element.ElementDescription != null)
+				{
+					element.ElementDescription.IdData = id;
+					element.ElementDescription.UncompressSize = data.Length;
+				}
 			}
 			finally
 			{
