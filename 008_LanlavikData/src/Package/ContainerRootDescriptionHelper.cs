@@ -128,7 +128,7 @@ namespace Lanlavik.Data.Package
                 var namespaceToSet = new StringBuilder(NamespaceDataContainer);
                 namespaceToSet.Append(containerDescription.FullTypeName);
 
-                var xmlSerializer = new DataContractSerializer(containerDescription.GetType(), RootNodeName, namespaceToSet.ToString());
+                var xmlSerializer = new DataContractSerializer(containerDescription.GetType(), RootNodeName, namespaceToSet.ToString(), containerDescription.KnownTypes);
 
                 using (var writer = XmlWriter.Create(result))
                 {
