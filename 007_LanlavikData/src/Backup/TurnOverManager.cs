@@ -20,6 +20,7 @@ namespace Lanlavik.Data.Backup
         public TurnOverManager()
         {
             _descriptions = null;
+            _numberOfBackupsToKeep = DefaultEndDomainTurnOver;
         }
 
         /// <summary>
