@@ -885,11 +885,10 @@ namespace Lanlavik.Data
         {
             if (scriptStream.Length > 0)
             {
-                // This overload splits only on "\r\nGO" or "\r\ngo" exactly: "Go", a GO on the
-                // first line, or Unix line endings are not separators. The same parameters are
-                // bound to every batch.
-                String[] separators = new String[] { "\r\nGO", "\r\ngo" };
-                String[] strScriptParts = scriptStream.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+                // Split on the lines that start with GO, in any case, as the overload above does.
+                // The same parameters are bound to every batch.
+                Regex r = new Regex(@"^\s*go\b", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+                String[] strScriptParts = r.Split(scriptStream);
                 using (SqlCommand cmd = CreateSqlCommand(string.Empty))
                 {
                     if (commandTimeout > 0)
@@ -903,6 +902,10 @@ namespace Lanlavik.Data
 
                     foreach (String s in strScriptParts)
                     {
+                        if (String.IsNullOrWhiteSpace(s))
+                        {
+                            continue;
+                        }
                         cmd.CommandText = s;
                         cmd.ExecuteNonQuery();
                     }
