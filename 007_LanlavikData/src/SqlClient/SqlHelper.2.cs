@@ -273,7 +273,7 @@ namespace Lanlavik.Data.SqlClient
                                         try
                                         {
                                             key = sqlDataReader.GetString(0);
-                                            value = sqlDataReader.GetString(1);
+                                            value = sqlDataReader.IsDBNull(1) ? string.Empty : sqlDataReader.GetString(1);
                                         }
                                         catch (InvalidOperationException)
                                         {
@@ -360,7 +360,7 @@ namespace Lanlavik.Data.SqlClient
                                         try
                                         {
                                             key = sqlDataReader.GetString(0);
-                                            value = sqlDataReader.GetString(1);
+                                            value = sqlDataReader.IsDBNull(1) ? string.Empty : sqlDataReader.GetString(1);
                                         }
                                         catch (InvalidOperationException)
                                         {
