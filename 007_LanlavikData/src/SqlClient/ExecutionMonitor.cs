@@ -190,13 +190,26 @@ namespace Lanlavik.Data.SqlClient
         public SqlDataReader ExecuteReader(SqlCommand command)
         {
             InitializeCommand(command);
+            SqlDataReader reader = null;
             try
             {
-                return command.ExecuteReader();
+                reader = command.ExecuteReader();
+                return reader;
             }
             finally
             {
-                FinalizeCommand(command);
+                try
+                {
+                    FinalizeCommand(command);
+                }
+                catch
+                {
+                    if (reader != null)
+                    {
+                        reader.Close();
+                    }
+                    throw;
+                }
             }
         }
 
@@ -209,13 +222,26 @@ namespace Lanlavik.Data.SqlClient
         public SqlDataReader ExecuteReader(SqlCommand command, CommandBehavior behavior)
         {
             InitializeCommand(command);
+            SqlDataReader reader = null;
             try
             {
-                return command.ExecuteReader(behavior);
+                reader = command.ExecuteReader(behavior);
+                return reader;
             }
             finally
             {
-                FinalizeCommand(command);
+                try
+                {
+                    FinalizeCommand(command);
+                }
+                catch
+                {
+                    if (reader != null)
+                    {
+                        reader.Close();
+                    }
+                    throw;
+                }
             }
         }
 
@@ -245,13 +271,26 @@ namespace Lanlavik.Data.SqlClient
         public XmlReader ExecuteXmlReader(SqlCommand command)
         {
             InitializeCommand(command);
+            XmlReader xmlReader = null;
             try
             {
-                return command.ExecuteXmlReader();
+                xmlReader = command.ExecuteXmlReader();
+                return xmlReader;
             }
             finally
             {
-                FinalizeCommand(command);
+                try
+                {
+                    FinalizeCommand(command);
+                }
+                catch
+                {
+                    if (xmlReader != null)
+                    {
+                        xmlReader.Close();
+                    }
+                    throw;
+                }
             }
         }
     }
