@@ -218,6 +218,16 @@ namespace Backend.Tests.Data
             Assert.Equal("S3cret!", new SqlConnectionStringBuilder(connectionString.DeobfuscateConnectionString()).Password);
         }
 
+        [Fact]
+        public void BackupAndRestoreProgressMessagesGiveTheirPercent()
+        {
+            SqlErrorCollection errors = NewSqlException(
+                Tuple.Create(3211, (byte)0, "[Microsoft][SQL Native Client][SQL Server]22% processed."),
+                Tuple.Create(3211, (byte)0, "51 percent processed.")).Errors;
+            Assert.Equal(22, new PercentCompleteEventArgs(errors[0]).Percent);
+            Assert.Equal(51, new PercentCompleteEventArgs(errors[1]).Percent);
+        }
+
         internal static void OnFreshThread(Action body)
         {
             Exception failure = null;
