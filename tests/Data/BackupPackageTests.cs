@@ -85,6 +85,8 @@ namespace Backend.Tests.Data
                 // The rotation finds the stored backup in the folder: with one to keep, today's backup is the one to update.
                 Assert.Equal(packageFile.FileName, new TurnOverManager(1).GetBackupToUpdate(target).FileName);
                 Assert.Null(new TurnOverManager(2).GetBackupToUpdate(target));
+                // By default five are kept, so the one stored backup is not overwritten.
+                Assert.Null(new TurnOverManager().GetBackupToUpdate(target));
 
                 var restoring = new NotesContext();
                 var stored = ContainerRootHelper.LoadDescriptionFromPackage(packageFile.FileName);
