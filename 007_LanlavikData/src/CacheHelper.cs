@@ -30,7 +30,7 @@ namespace Lanlavik.Data
         /// <param name="cache"></param>
         internal static void RegisterCache(ICache cache)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 CacheRepository.Add(new WeakReference(cache));
             }
@@ -76,7 +76,7 @@ namespace Lanlavik.Data
                 }
             }
 
-            lock (_ness)
+            lock (_lock)
             {
                 List<WeakReference> deletedList = new List<WeakReference>();
                 ICache currentCache = null;
@@ -110,7 +110,7 @@ namespace Lanlavik.Data
         /// <param name="cacheDescription">The cache description.</param>
         public static void ClearAllCache(ICacheDescription cacheDescription)
         {
-            lock (_ness)
+            lock (_lock)
             {
             List<WeakReference> deletedList = new List<WeakReference>();
             ICache currentCache = null;
@@ -154,7 +154,7 @@ namespace Lanlavik.Data
         /// <param name="deletedList">Liste des caches à supprimer.</param>
         private static void CleanRepository(List<WeakReference> deletedList)
         {
-            lock (_ness)    //Bon, on a toujours le lock... mais attention sécu oblige on ne peut pas modifier une liste
+            lock (_lock)    //Bon, on a toujours le lock... mais attention sécu oblige on ne peut pas modifier une liste
                 //Alors qu'elle est en cours d'itération... donc on doit la modifier ici.
             {
                 foreach (WeakReference reference in deletedList)
@@ -168,7 +168,7 @@ namespace Lanlavik.Data
 
         #region Variables
 
-        private static readonly object _ness = new object();
+        private static readonly object _lock = new object();
 
         #endregion Variables
 

@@ -14,7 +14,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
     /// <summary>
     /// Stores jobs under &lt;parent&gt;\Deployment. Finished items go to Downloaded, files in
     /// progress to Updater\Temp, and state and log files to Updater\State. Every change to job
-    /// state is done under _ness and then saved to state.xml.
+    /// state is done under _lock and then saved to state.xml.
     /// </summary>
     public class UpdaterRepositoryFolder : UpdaterRepositoryBase
     {
@@ -29,7 +29,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         private readonly string _repositoryUpdaterFolder;
 
         private readonly DownloadStates _downloadStates;
-        private readonly object _ness = new object();
+        private readonly object _lock = new object();
         private readonly int ERROR_SHARING_VIOLATION = unchecked((int)0x80070020);
 
         public UpdaterRepositoryFolder(string repositoryParentRootFolder)
@@ -90,7 +90,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Security", "CA5394:Ne pas utiliser de sélection aléatoire non sécurisée", Justification = "Suppression de masse")]
         public override void Complete(string fileName, string hash)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 System.Diagnostics.Trace.TraceInformation("Déplacement du fichier {0} vers le chemin {1}", GetFullDownloadPath(fileName), Path.Combine(DeploymentPath, fileName));
 
@@ -164,7 +164,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         {
             Requires.NotNull(update, "update");
 
-            lock (_ness)
+            lock (_lock)
             {
                 update.JobId = jobId;
                 update.DownloadRunning = true;
@@ -179,7 +179,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         /// </summary>
         public override void SetDownloadComplete(Guid jobId)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 UpdateDescription update = Find(jobId);
                 if (update != null)
@@ -200,7 +200,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         /// </summary>
         public override void SetDownloadError(Guid jobId, String message)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 UpdateDescription update = Find(jobId);
                 if (update != null)
@@ -224,7 +224,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
         {
             Requires.NotNull(updateDescription, "updateDescription");
 
-            lock (_ness)
+            lock (_lock)
             {
                 UpdateDescription update = Find(updateDescription);
                 if (update != null)
@@ -242,7 +242,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
 
         public override bool AlreadyDownloaded(UpdateDescription update)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 return _downloadStates.IsAlreadyDownloaded(update);
             }
@@ -250,14 +250,14 @@ namespace Lanlavik.UpdaterService.UpdateManager
 
         public override bool AlreadyExist(UpdateDescription update)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 return _downloadStates.AlreadyExist(update);
             }
         }
 
         /// <summary>
-        /// Takes no lock itself. Callers inside this class already hold _ness.
+        /// Takes no lock itself. Callers inside this class already hold _lock.
         /// </summary>
         public override UpdateDescription Find(Guid jobId)
         {
@@ -286,7 +286,7 @@ namespace Lanlavik.UpdaterService.UpdateManager
 
         public override bool IsDownloading(UpdateDescription update)
         {
-            lock (_ness)
+            lock (_lock)
             {
                 return _downloadStates.IsDownloading(update);
             }

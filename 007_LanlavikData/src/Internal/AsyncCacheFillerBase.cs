@@ -111,7 +111,7 @@ namespace Lanlavik.Data.Internal
             // whether it comes from the worker event or from a direct call to Wait or Finished.
             if (!_finishedStarted)
             {
-                lock (_ness)
+                lock (_lock)
                 {
                     if (!_finishedStarted)
                     {
@@ -143,7 +143,7 @@ namespace Lanlavik.Data.Internal
         /// </summary>
         private void WorkerFinished()
         {
-            lock (_ness)
+            lock (_lock)
             {
                 if (_worker != null)
                 {
@@ -223,7 +223,7 @@ namespace Lanlavik.Data.Internal
             }
             // The worker's Finished handler fills the cache under the same lock, so the two fills
             // cannot run at once; the state is checked again once the lock is held.
-            lock (_ness)
+            lock (_lock)
             {
             if (this.CacheState == Lanlavik.Data.CacheState.Complete)
             {
@@ -311,7 +311,7 @@ namespace Lanlavik.Data.Internal
         /// Object servant à synchroniser les accès concurrents 
         /// à la construction du cache.
         /// </summary>
-        private readonly object _ness = new object();
+        private readonly object _lock = new object();
         AsyncWorker<BusinessResult<List<TEntity>>> _worker;
         /// <summary>
         /// Indique que le finish de l'AsyncWorker est déclenché

@@ -38,7 +38,7 @@ namespace Lanlavik.ServiceModel.Activation
         readonly Dictionary<string, ServiceEndpointElement> _endpointElementsByName = new Dictionary<string, ServiceEndpointElement>();
         int? _maxDelayUnloadServiceInSeconds = null;
         private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, System.Configuration.Configuration> _serviceConfigurationList = new System.Collections.Concurrent.ConcurrentDictionary<string, System.Configuration.Configuration>();
-        private static readonly object _ness = new object();
+        private static readonly object _lock = new object();
 
         internal int MaxDelayUnloadServiceInSeconds
         {
@@ -186,7 +186,7 @@ namespace Lanlavik.ServiceModel.Activation
             System.Configuration.Configuration serviceConfiguration;
             if (!_serviceConfigurationList.TryGetValue(fileName, out serviceConfiguration))
             {
-                lock (_ness)
+                lock (_lock)
                 {
                     if (!_serviceConfigurationList.TryGetValue(fileName, out serviceConfiguration))
                     {

@@ -108,7 +108,7 @@ namespace Lanlavik.ServiceModel.Configuration
         }
 
         private string _clientContractsPath = "";
-        private readonly object _ness = new object();
+        private readonly object _lock = new object();
         private bool _isExploring = false;
 
         internal ContractsAndServicesExplorer(string clientContractsPath, bool shouldExplore = true)
@@ -385,7 +385,7 @@ namespace Lanlavik.ServiceModel.Configuration
                         }
                     }
                 }
-                lock (_ness)
+                lock (_lock)
                 {
                     if (fileGenerated)
                     {

@@ -41,7 +41,7 @@ namespace Lanlavik.UpdaterService.Helpers
             }
         }
 
-        private static readonly object _ness = new object();
+        private static readonly object _lock = new object();
         private StringBuilder _trace;
         private TraceLevel _traceLevel;
         /// <summary>
@@ -61,7 +61,7 @@ namespace Lanlavik.UpdaterService.Helpers
         {
             // The lock is static while _current is per thread, so the lock only orders
             // initialisation; it does not share contexts between threads.
-            lock (_ness)
+            lock (_lock)
             {
                 if(_current == null)
                 {
