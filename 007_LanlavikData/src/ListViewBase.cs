@@ -927,21 +927,21 @@ namespace Lanlavik.Data
             {
                 // Views are fetched from the factory on every read; a view whose owner is another
                 // object is re-parented to this list.
-                var iwView = AdapterFactory.GetAdapter(GetEntityFromIndex(index), this);
-                var childAdapter = iwView as OwnedBindableObjectBase;
+                var adapter = AdapterFactory.GetAdapter(GetEntityFromIndex(index), this);
+                var childAdapter = adapter as OwnedBindableObjectBase;
                 if (childAdapter != null && !this.Equals(childAdapter.Owner))
                 {
-                    AdapterFactory.UpdateOwnerOfAdapter(iwView, this, OwnerPropertyName);
+                    AdapterFactory.UpdateOwnerOfAdapter(adapter, this, OwnerPropertyName);
 
                 }
-                return (TEntityView)iwView;
+                return (TEntityView)adapter;
             }
             set
             {
-                var iwView = value as IEditableAdapter;
-                if (iwView != null)
+                var editableAdapter = value as IEditableAdapter;
+                if (editableAdapter != null)
                 {
-                    _innerList[index] = iwView.Entity;
+                    _innerList[index] = editableAdapter.Entity;
                     // Only IEditableAdapter values are stored; any other value is ignored and the
                     // version stays unchanged.
                     _version++;
