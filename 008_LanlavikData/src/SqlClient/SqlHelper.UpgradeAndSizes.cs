@@ -911,7 +911,7 @@ namespace Lanlavik.Data.SqlClient
             return result;
         }
 
-        /// <summary>Vérifie si Filetream est activé</summary>
+        /// <summary>Vérifie si FileStream est activé</summary>
         /// <param name="databaseName">Nom de la base de données</param>
         public bool IsFileStreamActivated(string databaseName)
         {

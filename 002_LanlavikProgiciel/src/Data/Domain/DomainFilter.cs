@@ -139,7 +139,7 @@ namespace Lanlavik.Progiciel.Data.Domain
         }
 
         /// <summary>
-        /// Constructeur du filtre avec la version de Microsfot SQL Server.
+        /// Constructeur du filtre avec la version de Microsoft SQL Server.
         /// </summary>
         /// <param name="radicalApplication">Radical de l'aplication</param>
         /// <param name="versionApplication">Version de l'application</param>
