@@ -38,8 +38,8 @@ namespace Lanlavik.ServiceModel
             // here, unlike the later error paths which return an empty list.
             if (!ApplicationDirectoryAccessor.Instance.CanCommunicateWithApplicationDirectory())
             {
-                result.ErrorId = 10001;
-                result.ErrorMessage = "ApplicationDirectory is not configured for this application.";
+                result.ErrorId = ConstClass.IdApplicationDirectoryNotConfigured;
+                result.ErrorMessage = ConstClass.MsgApplicationDirectoryNotConfigured;
                 Trace.WriteLine(result.ErrorMessage + " (" + result.ErrorId.ToString(CultureInfo.InvariantCulture) + ")", TraceLevel.Error);
                 return result;
             }
@@ -93,7 +93,7 @@ namespace Lanlavik.ServiceModel
                 {
                     // A directory failure returns with Value null, whereas an unreachable endpoint
                     // below still returns the empty or partly filled list.
-                    result.ErrorId = 10003;
+                    result.ErrorId = ConstClass.IdCallToApplicationDirectoryResultFail;
                     result.ErrorMessage = resultAccess.ErrorMessage;
                     Trace.WriteLine(result.ErrorMessage + " (" + result.ErrorId.ToString(CultureInfo.InvariantCulture) + ")", TraceLevel.Error);
                     return result;
@@ -101,7 +101,7 @@ namespace Lanlavik.ServiceModel
             }
             catch (EndpointNotFoundException endpointError)
             {
-                result.ErrorId = 10002;
+                result.ErrorId = ConstClass.IdCallToApplicationDirectoryCommunicationFail;
                 result.ErrorMessage = endpointError.Message;
                 Trace.Write(endpointError);
             }
@@ -134,8 +134,8 @@ namespace Lanlavik.ServiceModel
                 else
                 {
                     // On a failed check Value is still the empty collection, not null.
-                    result.ErrorId = 10004;
-                    result.ErrorMessage = "ServiceHostApplication : CheckContext Fail";
+                    result.ErrorId = ConstClass.IdExternalServiceManagerContextFail;
+                    result.ErrorMessage = ConstClass.MsgExternalServiceManagerContextFail;
                 }
             }
             return result;
@@ -200,7 +200,7 @@ namespace Lanlavik.ServiceModel
             }
             catch (EndpointNotFoundException endpointError)
             {
-                result.ErrorId = 10002;
+                result.ErrorId = ConstClass.IdCallToApplicationDirectoryCommunicationFail;
                 result.ErrorMessage = endpointError.Message;
                 Trace.Write(endpointError);
             }
@@ -219,7 +219,7 @@ namespace Lanlavik.ServiceModel
             }
             catch (EndpointNotFoundException endpointError)
             {
-                result.ErrorId = 10002;
+                result.ErrorId = ConstClass.IdCallToApplicationDirectoryCommunicationFail;
                 result.ErrorMessage = endpointError.Message;
                 Trace.Write(endpointError);
             }
