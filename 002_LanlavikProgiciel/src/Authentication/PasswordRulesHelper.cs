@@ -84,7 +84,7 @@ namespace Lanlavik.Progiciel.Authentication
 		/// </summary>
 		/// <param name="length">Must be between passwordMinLenght and passwordMaxLenght. Default value is passwordMinLenght / 12.</param>
 		/// <param name="randomizer">Random generator.</param>
-		public static string GeneratePasswordValue(int length = 12, System.Random randomizer = null)
+		public static string GeneratePasswordValue(int length = passwordMinLenght, System.Random randomizer = null)
 		{
 			// Shorter requests are raised to the minimum rather than rejected, so only a length
 			// above 30 reaches the exception.
