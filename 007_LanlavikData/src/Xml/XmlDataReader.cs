@@ -542,24 +542,24 @@ namespace Lanlavik.Data.Xml
 
                     case XmlNodeType.Element:
 
-                        if (this._xmlReader.LocalName.Equals("TABLES"))
+                        if (this._xmlReader.LocalName.Equals(XmlDataConst.EltTables))
                         {
                             return DataReadState.Begin;
                         }
-                        else if (this._xmlReader.LocalName.Equals("ColumnsName"))
+                        else if (this._xmlReader.LocalName.Equals(XmlDataConst.EltColName))
                         {
                             return DataReadState.ColumnName;
                         }
-                        else if (this._xmlReader.LocalName.Equals("ColumnsType"))
+                        else if (this._xmlReader.LocalName.Equals(XmlDataConst.EltColType))
                         {
                             return DataReadState.ColumnType;
                         }
-                        else if (this._xmlReader.LocalName.Equals("TBL"))
+                        else if (this._xmlReader.LocalName.Equals(XmlDataConst.EltTable))
                         {
                             this._currentTableName = this._xmlReader.GetAttribute("ID");
                             return this._xmlReader.IsEmptyElement ? DataReadState.EndTable : DataReadState.Table;
                         }
-                        else if (this._xmlReader.LocalName.Equals("REC"))
+                        else if (this._xmlReader.LocalName.Equals(XmlDataConst.EltRecord))
                         {
                             return DataReadState.Record;
                         }
@@ -569,11 +569,11 @@ namespace Lanlavik.Data.Xml
                         }
 
                     case XmlNodeType.EndElement:
-                        if (this._xmlReader.LocalName.Equals("TBL"))
+                        if (this._xmlReader.LocalName.Equals(XmlDataConst.EltTable))
                         {
                             return DataReadState.EndTable;
                         }
-                        else if (this._xmlReader.LocalName.Equals("TABLES"))
+                        else if (this._xmlReader.LocalName.Equals(XmlDataConst.EltTables))
                         {
                             return DataReadState.End;
                         }
