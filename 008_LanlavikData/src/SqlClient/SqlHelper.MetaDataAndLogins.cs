@@ -222,7 +222,7 @@ namespace Lanlavik.Data.SqlClient
                 // transaction of the caller.
                 using (TransactionScopeHelper.GetNewTransactionScope(TransactionScopeOption.Suppress))
                 {
-                    using (ConnectBase connection = new ConnectBase(DataSource, "master", string.Empty, string.Empty, ConnectionType.AdminIP))
+                    using (ConnectBase connection = new ConnectBase(DataSource, MasterBaseName, string.Empty, string.Empty, ConnectionType.AdminIP))
                     {
                         connection.Open();
                         using (SqlCommand command =

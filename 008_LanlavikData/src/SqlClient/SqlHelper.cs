@@ -686,7 +686,7 @@ namespace Lanlavik.Data.SqlClient
         {
             using (TransactionScopeHelper.GetNewTransactionScope(System.Transactions.TransactionScopeOption.Suppress))
             {
-                using (var c = new Lanlavik.Data.ConnectBase(dataSource, "master", string.Empty, string.Empty, Lanlavik.Data.ConnectionType.AdminIP))
+                using (var c = new Lanlavik.Data.ConnectBase(dataSource, MasterBaseName, string.Empty, string.Empty, Lanlavik.Data.ConnectionType.AdminIP))
                 {
                     c.Open();
                     string result = string.Empty;
@@ -715,7 +715,7 @@ namespace Lanlavik.Data.SqlClient
         {
             using (TransactionScopeHelper.GetNewTransactionScope(System.Transactions.TransactionScopeOption.Suppress))
             {
-                using (Lanlavik.Data.ConnectBase c = new Lanlavik.Data.ConnectBase(datasource, "master", string.Empty, string.Empty, Lanlavik.Data.ConnectionType.AdminIP))
+                using (Lanlavik.Data.ConnectBase c = new Lanlavik.Data.ConnectBase(datasource, MasterBaseName, string.Empty, string.Empty, Lanlavik.Data.ConnectionType.AdminIP))
                 {
                     c.Open();
                     string result = string.Empty;
@@ -748,7 +748,7 @@ namespace Lanlavik.Data.SqlClient
         {
             using (TransactionScopeHelper.GetNewTransactionScope(System.Transactions.TransactionScopeOption.Suppress))
             {
-                using (var c = new Lanlavik.Data.ConnectBase(this.DataSource, "master", string.Empty, string.Empty, Lanlavik.Data.ConnectionType.AdminIP))
+                using (var c = new Lanlavik.Data.ConnectBase(this.DataSource, MasterBaseName, string.Empty, string.Empty, Lanlavik.Data.ConnectionType.AdminIP))
                 {
                     c.Open();
                     var result = string.Empty;
@@ -805,7 +805,7 @@ namespace Lanlavik.Data.SqlClient
             string ds = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}", serverName, instanceName);
             // The connection timeout is 5 seconds, so an unreachable instance reports false
             // quickly.
-            SqlConnection connection = new Lanlavik.Data.ConnectBase(ds, "master", Lanlavik.Data.ConnectionType.AdminIP).WithTimeOut(5).CurrentConnection;
+            SqlConnection connection = new Lanlavik.Data.ConnectBase(ds, MasterBaseName, Lanlavik.Data.ConnectionType.AdminIP).WithTimeOut(5).CurrentConnection;
             try
             {
                 connection.Open();
