@@ -836,7 +836,7 @@ namespace Lanlavik.Data.SqlClient
                 if (string.IsNullOrEmpty(backupPath))
                 {
                     // Used as a fallback when no database directory parameter is set.
-                    backupPath = GetParameter("BackupDirectory");
+                    backupPath = GetParameter(_paramNameBackupDirectoryPath);
                 }
 
                 if (string.IsNullOrEmpty(backupPath))
@@ -852,7 +852,7 @@ namespace Lanlavik.Data.SqlClient
 
             // Keys use the "$(name)" form, so substitution works on variables written in sqlcmd
             // style in the script.
-            parameters.Add(string.Format(CultureInfo.InvariantCulture, "$({0})", "BackupDirectory"), backupPath);
+            parameters.Add(string.Format(CultureInfo.InvariantCulture, "$({0})", _paramBackupDirectory), backupPath);
             parameters.Add(string.Format(CultureInfo.InvariantCulture, "$({0})", _paramCreateJobs), "Y");
 
             // This uses the same assembly lookup as elsewhere, written through typeof.
