@@ -35,7 +35,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J1_ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly_and_waits_for_a_busy_port()
+        public void ServicesHost_deploys_its_configuration_opens_the_service_manager_and_the_persistent_services_and_stops_cleanly_and_waits_for_a_busy_port()
         {
             Assert.Contains("Les services sont ouverts.", _host.Output);
             Assert.Contains("Opened service Lanlavik.UpdaterService.DeploymentService", _host.Output);
@@ -62,7 +62,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J2_A_call_to_a_closed_on_demand_service_opens_it_through_the_service_manager_which_closes_it_when_idle()
+        public void A_call_to_a_closed_on_demand_service_opens_it_through_the_service_manager_which_closes_it_when_idle()
         {
             string address = ServicesHostFixture.ExternalServiceManagerAddress;
             using (var factory = new CustomChannelFactory<IServiceManager>(ServicesHostFixture.HostManagerName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
@@ -92,7 +92,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J3_J4_J7_A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder_and_gets_the_databases_of_the_SQL_Server()
+        public void A_generated_proxy_calls_the_hosted_service_through_the_gzip_encoder_and_gets_the_databases_of_the_SQL_Server()
         {
             using (ApplicationHost applicationHost = ServicesHostFixture.CreateApplicationHost())
             {
@@ -124,7 +124,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J3_J7_ServicesHost_registers_with_the_application_directory_where_it_finds_another_application_for_its_clients()
+        public void ServicesHost_registers_with_the_application_directory_where_it_finds_another_application_for_its_clients()
         {
             // A second ServicesHost, of another application: the same program with that application's configuration.
             string otherDirectory = Path.Combine(Path.GetTempPath(), "other-host-" + Guid.NewGuid().ToString("N"));
@@ -176,7 +176,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J5_A_single_channel_call_goes_over_http_and_is_resolved_by_the_services_host()
+        public void A_single_channel_call_goes_over_http_and_is_resolved_by_the_services_host()
         {
             // With the shipped configuration the caller posts to http://127.0.0.1:8731/ServicesHost_1.0_WebCore/api/singleChannel.
             var caller = new SingleChannelCaller(new HttpSingleChannelCaller(), new SingleChannelSerializerWithDataContractsSerializer(), TokensContextAccessor.Instance);
@@ -188,7 +188,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J6_Client_configuration_is_generated_from_the_application_files()
+        public void Client_configuration_is_generated_from_the_application_files()
         {
             string destination = Path.Combine(Path.GetTempPath(), "svc-j6-" + Guid.NewGuid().ToString("N"));
             ConfigDeployment.DeployClientConfiguration("ServicesHost", _host.HostDirectory, destination);
@@ -199,7 +199,7 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
-        public void J7_Under_IIS_a_client_reaches_the_IIS_service_manager_and_the_services_it_activates()
+        public void Under_IIS_a_client_reaches_the_IIS_service_manager_and_the_services_it_activates()
         {
             // IIS is not here: the test plays its part, on the services host's addresses (the host stands down meanwhile).
             Uri managerAddress = ServicesHostFixture.ClientConfiguration.HostManagerByNameCollection[ServicesHostFixture.HostManagerName].Address;

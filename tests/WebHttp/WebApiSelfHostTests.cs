@@ -89,7 +89,7 @@ namespace Backend.Tests.WebHttp
         private JObject Json(string path) => JObject.Parse(Send(path).Content.ReadAsStringAsync().Result);
 
         [Fact]
-        public void J8_StartServesOpenApiStaticFilesExplorerVersionedRoutesJwtAndRegistersEndpoints()
+        public void StartServesOpenApiStaticFilesExplorerVersionedRoutesJwtAndRegistersEndpoints()
         {
             JToken delete = Json("swagger/private/docs/v1")["paths"]["/api/v{version}/persons/{id}"]["delete"];
             Assert.Contains(delete["parameters"], p => (string)p["name"] == "Authorization" && (string)p["in"] == "header");
@@ -121,7 +121,7 @@ namespace Backend.Tests.WebHttp
         }
 
         [Fact]
-        public void J9_ResponseLimitedToSelectedFields()
+        public void ResponseLimitedToSelectedFields()
         {
             // Id is declared two levels below SerializableEntity (Person : Entity): it is selected like the others.
             JObject person = Json("api/v1/persons/3?fields=id,addresses{city}");
