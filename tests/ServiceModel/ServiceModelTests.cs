@@ -22,12 +22,12 @@ using Xunit;
 namespace Backend.Tests.ServiceModel
 {
     [Collection("ServicesHost")]
-    public class ServiceModelJobsTests
+    public class ServiceModelTests
     {
         private readonly ServicesHostFixture _host;
         private readonly SqlServerStandIn _server;
 
-        public ServiceModelJobsTests(ServicesHostFixture host, ShippedSqlServer server)
+        public ServiceModelTests(ServicesHostFixture host, ShippedSqlServer server)
         {
             _host = host;
             _server = server.StandIn;
