@@ -31,7 +31,7 @@ namespace Backend.Tests
 
         public string DataFolder { get; }
 
-        /// <summary>What the server's administrator does before the common database IW-Master is deployed (J27): the key
+        /// <summary>What the server's administrator does before the common database IW-Master is deployed: the key
         /// and login of its assembly.</summary>
         public void CreateCommonDatabaseKeyAndLogin()
         {

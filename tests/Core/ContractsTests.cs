@@ -52,7 +52,7 @@ namespace Backend.Tests.Core
     }
 
     /// <summary>
-    /// J34: each proxy resolves its contract through ServiceProviderHelper, and each contract makes a channel.
+    /// Each proxy resolves its contract through ServiceProviderHelper, and each contract makes a channel.
     /// </summary>
     [Collection("ServiceProviderTestHook")]
     public class ContractsTests
@@ -82,7 +82,7 @@ namespace Backend.Tests.Core
     }
 
     /// <summary>
-    /// J33: a message to two recipients with an attachment, sent by BulkMessenger to the messaging stand-in at the
+    /// A message to two recipients with an attachment, sent by BulkMessenger to the messaging stand-in at the
     /// address of ServicesHost's shipped client configuration (deployment group IW_MessagingDeployment); inside a
     /// service, through the shipped global configuration ConfigToolsMessaging.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Backend.Tests.Core
 {
     /// <summary>
-    /// J39: Chrono/Chronos, the trace protocol of TraceHelper read back by TraceItem, the logger bridge, exception
+    /// Chrono/Chronos, the trace protocol of TraceHelper read back by TraceItem, the logger bridge, exception
     /// qualification.
     /// </summary>
     public class DiagnosticsTests

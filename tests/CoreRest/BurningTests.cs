@@ -11,7 +11,7 @@ namespace Backend.Tests.CoreRest
     [Collection("AppInsights")]
     public class BurningTests
     {
-        // J40 (disc burning needs Windows IMAPI2: here the burner is absent and the media list is checked)
+        // Disc burning needs Windows IMAPI2: here the burner is absent and the media list is checked.
         [Fact]
         public void ItemsToBurnAreSizedBySectorAndNoBurnerIsFoundHere()
         {

@@ -28,7 +28,6 @@ namespace Backend.Tests.CoreRest
             return CertificateHelper.LoadCertificate(pfxPath, Secure(password))[0];
         }
 
-        // J36
         [Fact]
         public void SelfSignedCertificateIsSavedToPfxAndFoundAgain()
         {

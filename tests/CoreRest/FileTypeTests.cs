@@ -28,7 +28,6 @@ namespace Backend.Tests.CoreRest
             return content.ToArray();
         }
 
-        // J37
         [Fact]
         public void PdfZipAndTextAreSniffed()
         {

@@ -42,7 +42,6 @@ namespace Backend.Tests.CoreRest
             AppInsightsTraceListener.Configuration.TelemetryChannel = _previousChannel;
         }
 
-        // J38
         [Fact]
         public void TimedMetricAndPersistentInformationsReachTheTelemetryChannel()
         {

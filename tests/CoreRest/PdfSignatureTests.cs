@@ -28,7 +28,6 @@ namespace Backend.Tests.CoreRest
             }
         }
 
-        // J35
         [Fact]
         public void PdfIsSignedWithAPfxCertificateAndTheSignatureIsReadBack()
         {

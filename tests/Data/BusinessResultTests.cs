@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J15: business results and their violations, and their transport form for services.
+    /// Business results and their violations, and their transport form for services.
     /// </summary>
     public class BusinessResultTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J16: a fully cached business data provider, loaded once per application scope.
+    /// A fully cached business data provider, loaded once per application scope.
     /// </summary>
     public class CacheTests
     {

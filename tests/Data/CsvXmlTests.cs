@@ -10,7 +10,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J20: CSV and XML data readers and writers, and DataCopy from a reader to a writer.
+    /// CSV and XML data readers and writers, and DataCopy from a reader to a writer.
     /// </summary>
     public class CsvXmlTests
     {

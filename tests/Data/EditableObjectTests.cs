@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J17: an editable adapter over an entity, whose edits are undone by CancelEdit and kept by EndEdit.
+    /// An editable adapter over an entity, whose edits are undone by CancelEdit and kept by EndEdit.
     /// </summary>
     public class EditableObjectTests
     {

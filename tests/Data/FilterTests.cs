@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J18: advanced filters turned into the framework's expressions and applied to data.
+    /// Advanced filters turned into the framework's expressions and applied to data.
     /// </summary>
     public class FilterTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J23: message validation, one valid and one invalid message.
+    /// Message validation, one valid and one invalid message.
     /// </summary>
     public class MessageValidationTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J22: a setup package built from a content folder, its description read back, and its content extracted.
+    /// A setup package built from a content folder, its description read back, and its content extracted.
     /// </summary>
     public class SetupPackageTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J24: a database created, a session's command and query, a backup, through the SQL Server stand-in; then
+    /// A database created, a session's command and query, a backup, through the SQL Server stand-in; then
     /// connection strings built by the rules, scripts split on GO, SQL errors turned into violations, password
     /// obfuscation. The rule is set for the test thread only.
     /// </summary>

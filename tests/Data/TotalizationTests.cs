@@ -5,7 +5,7 @@ using Xunit;
 namespace Backend.Tests.Data
 {
     /// <summary>
-    /// J19: running totals, general and per group, kept up to date as data is added, changed and removed.
+    /// Running totals, general and per group, kept up to date as data is added, changed and removed.
     /// </summary>
     public class TotalizationTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J28: backup descriptions and filters, as Data's backup finds them by type name, through ServicesHost.</summary>
+    /// <summary>Backup descriptions and filters, as Data's backup finds them by type name, through ServicesHost.</summary>
     [Collection("ServicesHost")]
     public class BackupDescriptionTests
     {

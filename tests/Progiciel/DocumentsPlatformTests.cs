@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J29: the documents platform client against the platform's stand-in on loopback.</summary>
+    /// <summary>The documents platform client against the platform's stand-in on loopback.</summary>
     [Collection("Progiciel shared settings")]
     public class DocumentsPlatformTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J27: domains are looked up and created on the configured SQL Server (the stand-in), and the domain
+    /// <summary>Domains are looked up and created on the configured SQL Server (the stand-in), and the domain
     /// connection-string rule sends each service context to its domain's database.</summary>
     [Collection("Progiciel shared settings")]
     public class DomainConnectionStringRuleTests

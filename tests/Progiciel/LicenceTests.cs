@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J25: licences are refused with the shipped keys, and the validity rules refuse bad licence data.</summary>
+    /// <summary>Licences are refused with the shipped keys, and the validity rules refuse bad licence data.</summary>
     public class LicenceTests
     {
         private sealed class Data : ICheckLicenceValidityData
@@ -118,7 +118,7 @@ namespace Backend.Tests.Progiciel
             Assert.Equal(LockingReason.ExpiredLicence, expired.InstalledLicence.LockingReason);
         }
 
-        /// <summary>J25: a licence row stored by the installer's script (twice: inserted, then replaced) gets its used
+        /// <summary>A licence row stored by the installer's script (twice: inserted, then replaced) gets its used
         /// volumes from SetUsedVolumes, in SQL Server (the stand-in), and GetLicence reads the licence and its volumes back.</summary>
         [Fact]
         public void UsedVolumesAreStoredOnTheInstalledLicenceRow()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J31: ServicesHost starts the Progiciel service application, which checks the contexts of its clients.</summary>
+    /// <summary>ServicesHost starts the Progiciel service application, which checks the contexts of its clients.</summary>
     [Collection("ServicesHost")]
     public class ServiceApplicationTests
     {
@@ -34,7 +34,7 @@ namespace Backend.Tests.Progiciel
                 Assert.Equal("ServicesHost", infos.Value.ApplicationName);
 
                 // A call without a context is not checked; a domain's context is looked up on the SQL Server of the
-                // shipped configuration (its default connection string: the stand-in at port 1433), prepared as J27 says,
+                // shipped configuration (its default connection string: the stand-in at port 1433), prepared by ShippedSqlServer,
                 // where the application's domain 7 of data set Main is created with the application's base version: its
                 // context passes, an unknown domain's does not.
                 Assert.True(proxy.GetExternalEndPointList(null).IsSuccess);
@@ -48,7 +48,7 @@ namespace Backend.Tests.Progiciel
             }
         }
 
-        /// <summary>J27's creation, on the SQL Server stand-in whose common database is deployed, of the domain 7 of data
+        /// <summary>The creation, on the SQL Server stand-in whose common database is deployed, of the domain 7 of data
         /// set Main of the application, with its base version.</summary>
         internal static void CreateDomain7(SqlServerStandIn server, string application, string versionBase)
         {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J32: the task launcher's switch, kept in the application's parameter folder (the Windows Task
+    /// <summary>The task launcher's switch, kept in the application's parameter folder (the Windows Task
     /// Scheduler and services themselves are not here).</summary>
     [Collection("Progiciel shared settings")]
     public class TaskLauncherTests

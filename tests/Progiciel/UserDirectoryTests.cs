@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J26: user directories (memory and XML files), tokens and password rules.</summary>
+    /// <summary>User directories (memory and XML files), tokens and password rules.</summary>
     [Collection("Progiciel shared settings")]
     public class UserDirectoryTests
     {

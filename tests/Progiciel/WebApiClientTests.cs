@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Backend.Tests.Progiciel
 {
-    /// <summary>J30: the Web API client's get, post, put and delete, authenticated on a small Web API on loopback.</summary>
+    /// <summary>The Web API client's get, post, put and delete, authenticated on a small Web API on loopback.</summary>
     [Collection("Progiciel shared settings")]
     public class WebApiClientTests
     {

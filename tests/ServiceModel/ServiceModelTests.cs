@@ -104,12 +104,12 @@ namespace Backend.Tests.ServiceModel
                 Assert.True(infos.IsSuccess);
                 Assert.Equal("ServicesHost", infos.Value.ApplicationName);
 
-                // J7: the databases of the shipped SQL Server (the stand-in), with their files.
+                // The databases of the shipped SQL Server (the stand-in), with their files.
                 var databases = proxy.GetDataBaseContextList();
                 Assert.True(databases.IsSuccess, databases.ErrorMessage);
                 Assert.Contains(databases.Value, database => database.DataBaseName == "IW-Master" && database.DataBaseFileName.EndsWith("IW-Master.db"));
 
-                // J4: the client endpoint's encoder is the GZip one of the binding configuration.
+                // The client endpoint's encoder is the GZip one of the binding configuration.
                 string endpointName = ServicesHostFixture.ClientConfiguration.EndPointCollection.Values
                     .Single(endPoint => endPoint.EndpointElement.Contract == typeof(IExternalServiceManagerV1).FullName).EndpointElement.Name;
                 using (var factory = new CustomChannelFactory<IExternalServiceManagerV1>(endpointName, ServicesHostFixture.WcfClientConfigurationFile, ServiceProvider.Instance))
@@ -159,7 +159,7 @@ namespace Backend.Tests.ServiceModel
                     // The client configuration's group for the other application (requestAppDirectory) takes its address from
                     // there: the client asks the other host for its endpoints in the client's context, which the Progiciel's
                     // service application checks against its domain in SQL Server (the stand-in at the shipped port, where
-                    // OtherApplication's domain 7 of data set Main is created as J27 says): a context without that domain is
+                    // OtherApplication's domain 7 of data set Main is created): a context without that domain is
                     // refused, the domain's call goes through.
                     Progiciel.ServiceApplicationTests.CreateDomain7(_server, "OtherApplication", "1.0.0.0");
                     using (var client = new ServiceProvider("OtherApplication", ConfigurationType.FAH, new ClientContextBase()))

@@ -243,7 +243,7 @@ namespace Backend.Tests.ServiceModel
 
     /// <summary>The SQL Server stand-in, listening where the host's shipped connection string (Parameter.Setup.Config) points, port 1433:
     /// one for the collection, as a server that stays up, since the host keeps its connections to it in its pools. Its common
-    /// database IW-Master is deployed as J27 says: the administrator's key and login, then UpdateCommonBase.</summary>
+    /// database IW-Master is deployed: the administrator's key and login, then UpdateCommonBase.</summary>
     public sealed class ShippedSqlServer : IDisposable
     {
         internal SqlServerStandIn StandIn { get; } = Start();

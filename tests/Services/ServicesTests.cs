@@ -22,7 +22,7 @@ using Xunit;
 namespace Backend.Tests.Services
 {
     /// <summary>
-    /// J34: each proxy of 006 calls its service hosted by ServicesHost, started by the ServicesHost fixture.
+    /// Each proxy of 006 calls its service hosted by ServicesHost, started by the ServicesHost fixture.
     /// </summary>
     [Collection("ServicesHost")]
     public class ServicesTests
@@ -217,7 +217,7 @@ namespace Backend.Tests.Services
             Assert.Equal(Path.Combine(server.DataFolder, "Backup"), service.GetParameter("BackupDirectory", out br));
             Assert.True(br.IsSuccess);
 
-            // The checkpoint runs ZALNETRO.DatabaseCheckpoint in the common database IW-Master, deployed as in J27.
+            // The checkpoint runs ZALNETRO.DatabaseCheckpoint in the common database IW-Master, deployed by ShippedSqlServer.
             service.CreateCheckpoint(out br);
             Assert.True(br.IsSuccess, br.GetAllViolationMessages());
             Assert.Contains("RPC [IW-Master] ZALNETRO.DatabaseCheckpoint", server.Log);

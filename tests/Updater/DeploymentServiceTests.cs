@@ -38,7 +38,7 @@ namespace Backend.Tests.Updater
             _environment = environment;
         }
 
-        // J10's fallback: with the update server out of reach, the local repository's setup is
+        // Fallback: with the update server out of reach, the local repository's setup is
         // offered, from the service's disk that the application sees.
         [Fact]
         public void UnreachableServerLeavesTheLocalSetup()
@@ -58,7 +58,7 @@ namespace Backend.Tests.Updater
             }
         }
 
-        // J11: the finished download is imported (Index.xml, {Id}.dplx, {Id}.dplx.sha1) and
+        // The finished download is imported (Index.xml, {Id}.dplx, {Id}.dplx.sha1) and
         // streamed back with its checksum.
         [Fact]
         public void ImportedPackageIsStreamedWithItsChecksum()
@@ -78,7 +78,7 @@ namespace Backend.Tests.Updater
             Assert.Equal(File.ReadAllText(package + ".sha1"), response.Checksum);
         }
 
-        // J12: settings read back, a parameters install logged and listed as installed, and not
+        // Settings read back, a parameters install logged and listed as installed, and not
         // replaced by the download job of another application (the logged one has no hash).
         [Fact]
         public void SettingsAndLoggedParametersUpdateAreReadBack()
@@ -101,7 +101,7 @@ namespace Backend.Tests.Updater
             Assert.Equal((int)ControllableUpdateState.Installed, update.UpdateState);
         }
 
-        // J11: an import that failed (a patch whose layers can't be read) leaves a checksum beside
+        // An import that failed (a patch whose layers can't be read) leaves a checksum beside
         // its temporary copy; the next download of the same name is imported with its own checksum.
         [Fact]
         public void NextImportOfTheSameNameHasItsOwnChecksum()
@@ -117,7 +117,7 @@ namespace Backend.Tests.Updater
             Assert.Equal(FilesCompare.GenerateHashKey(package), File.ReadAllText(package + ".sha1"));
         }
 
-        // J13: a setup that differs from the package's is refused; the matching one reaches the
+        // A setup that differs from the package's is refused; the matching one reaches the
         // launch in the user's session, which needs Windows.
         [Fact]
         public void StartUpdateChecksTheSetupAgainstThePackage()

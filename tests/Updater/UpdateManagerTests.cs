@@ -12,7 +12,7 @@ namespace Backend.Tests.Updater
 {
     public class UpdateManagerTests
     {
-        // J14: a download job is stored in state.xml, completed into Deployment/Downloaded with its
+        // A download job is stored in state.xml, completed into Deployment/Downloaded with its
         // .sha1, and found again by a new repository on the same folder.
         [Fact]
         public void RepositoryFolderKeepsDownloadStatesAndCompletesDownloads()
@@ -42,7 +42,7 @@ namespace Backend.Tests.Updater
             Assert.Equal("mended", File.ReadAllText(Path.Combine(repository.DeploymentPath, "package.dplx")));
         }
 
-        // J14: unreadable state files are set aside (state.xml to .old, UpdaterParameters.xml
+        // Unreadable state files are set aside (state.xml to .old, UpdaterParameters.xml
         // deleted) and the repository starts empty instead of failing.
         [Fact]
         public void CorruptStateFilesAreSetAside()
@@ -63,7 +63,7 @@ namespace Backend.Tests.Updater
             Assert.False(File.Exists(parametersFile));
         }
 
-        // J14: the periodic task runs again after a failing pass (the error goes to the callback)
+        // The periodic task runs again after a failing pass (the error goes to the callback)
         // and stops when cancelled.
         [Fact]
         public async Task PeriodicTaskRunsAgainAfterAnErrorUntilCancelled()

@@ -31,7 +31,7 @@ namespace Backend.Tests.Updater
             ServicesHostFixture.UseClientConfiguration();
         }
 
-        // J10: a client of the DeploymentService that ServicesHost hosts gets the server's 2.0 setup
+        // A client of the DeploymentService that ServicesHost hosts gets the server's 2.0 setup
         // rather than the 1.5 one of the local repository, fetched by stream from the server's
         // download service.
         [Fact]
@@ -60,7 +60,7 @@ namespace Backend.Tests.Updater
             }
         }
 
-        // J14: the update manager that ServicesHost starts with the updater service downloads by
+        // The update manager that ServicesHost starts with the updater service downloads by
         // itself the setup that the update server publishes for an application registered with its
         // downloads enabled every 0 minutes, and a next pass imports it into the repository.
         [Fact]
@@ -101,7 +101,7 @@ namespace Backend.Tests.Updater
             Assert.Contains(setupId + ".dplx", File.ReadAllText(state));
         }
 
-        // J14: a stop during a download ends it and the host exits; its next start downloads the
+        // A stop during a download ends it and the host exits; its next start downloads the
         // package again from the update server, which the download cut at the stop did not end.
         [Fact]
         public void StopDuringADownloadExitsAndTheNextStartDownloadsAgain()
@@ -146,7 +146,7 @@ namespace Backend.Tests.Updater
             File.Delete(downloaded);
         }
 
-        // J10-J13: the service's faults reach its client as the service model's ApplicationFault.
+        // The service's faults reach its client as the service model's ApplicationFault.
         [Fact]
         public void HostedServiceFaultsReachTheClient()
         {
