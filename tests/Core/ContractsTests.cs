@@ -99,7 +99,7 @@ namespace Backend.Tests.Core
             ChannelToUse = MailingChannels.Email,
             UserWebService = "account",
             PwdWebService = password,
-            IdGroupDestSuffix = "J33",
+            IdGroupDestSuffix = "Harvest",
         };
 
         [Fact]
@@ -130,7 +130,7 @@ namespace Backend.Tests.Core
                     Mailing mailing = Assert.Single(standIn.Mailings);
                     Assert.True(mailing.Launched);
                     Assert.Equal("I", mailing.Channels);
-                    Assert.Equal("Grp_Mailing_Mgr_J33", mailing.Group.Name);
+                    Assert.Equal("Grp_Mailing_Mgr_Harvest", mailing.Group.Name);
                     Assert.Equal(new[] { "bob@one.test", "cid@two.test" }, mailing.Group.Recipients.Select(r => r.sEmail));
                     Assert.Equal("Harvest", mailing.Subject);
                     Assert.Equal("The harvest starts on Monday.", mailing.Html);

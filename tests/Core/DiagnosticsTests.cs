@@ -58,17 +58,17 @@ namespace Backend.Tests.Core
             };
             using (var capture = new TraceCapture())
             {
-                var helper = new TraceHelper("J39");
+                var helper = new TraceHelper("Diagnostics");
                 helper.AppendLine(parameter);
                 helper.AppendLine(parameter);
 
-                string[] lines = capture.Lines.Select(l => l.Value).Where(l => l.Contains("category=J39;")).ToArray();
+                string[] lines = capture.Lines.Select(l => l.Value).Where(l => l.Contains("category=Diagnostics;")).ToArray();
                 Assert.Equal(2, lines.Length);
                 Assert.Equal(lines[0], lines[1]);
 
                 var item = new TraceItem(1, TimeSpan.Zero, lines[0], 0, null);
                 Assert.True(item.IsMatchingProtocol);
-                Assert.Equal("J39", item.Category);
+                Assert.Equal("Diagnostics", item.Category);
                 Assert.Equal(TraceAppendLineMode.Begin, item.LineMode);
                 Assert.Equal("Uri.Ok", item.Owner);
                 Assert.Equal("E:Click", item.EventMethodName);
@@ -85,8 +85,8 @@ namespace Backend.Tests.Core
         public void LoggerBridgeWritesThroughTheTraceAtTheMappedLevel()
         {
             var provider = new TraceLoggerProvider();
-            ILogger logger = provider.CreateLogger("J39");
-            Assert.Same(logger, provider.CreateLogger("J39"));
+            ILogger logger = provider.CreateLogger("Diagnostics");
+            Assert.Same(logger, provider.CreateLogger("Diagnostics"));
 
             TraceLevel previous = Trace.CurrentTraceLevel;
             Trace.CurrentTraceLevel = TraceLevel.Info;
@@ -94,13 +94,13 @@ namespace Backend.Tests.Core
             {
                 using (var capture = new TraceCapture())
                 {
-                    logger.LogWarning("J39 disk almost full");
-                    logger.LogInformation("J39 information dropped at Info level");
+                    logger.LogWarning("Diagnostics: disk almost full");
+                    logger.LogInformation("Diagnostics: information dropped at Info level");
 
-                    var lines = capture.Lines.Where(l => l.Value.Contains("J39 ")).ToList();
+                    var lines = capture.Lines.Where(l => l.Value.Contains("Diagnostics: ")).ToList();
                     Assert.Single(lines);
                     Assert.Equal("Warning", lines[0].Key);
-                    Assert.Contains("[Warning] J39 disk almost full", lines[0].Value);
+                    Assert.Contains("[Warning] Diagnostics: disk almost full", lines[0].Value);
                 }
             }
             finally

@@ -190,7 +190,7 @@ namespace Backend.Tests.ServiceModel
         [Fact]
         public void Client_configuration_is_generated_from_the_application_files()
         {
-            string destination = Path.Combine(Path.GetTempPath(), "svc-j6-" + Guid.NewGuid().ToString("N"));
+            string destination = Path.Combine(Path.GetTempPath(), "svc-config-" + Guid.NewGuid().ToString("N"));
             ConfigDeployment.DeployClientConfiguration("ServicesHost", _host.HostDirectory, destination);
 
             string client = File.ReadAllText(Path.Combine(destination, "Wcf.Client.Config"));

@@ -17,7 +17,7 @@ namespace Backend.Tests.Updater
         [Fact]
         public void RepositoryFolderKeepsDownloadStatesAndCompletesDownloads()
         {
-            string root = Path.Combine(Path.GetTempPath(), "upd-j14-" + Guid.NewGuid().ToString("N"));
+            string root = Path.Combine(Path.GetTempPath(), "upd-" + Guid.NewGuid().ToString("N"));
             var repository = new UpdaterRepositoryFolder(root);
             var update = new UpdateDescription { FileName = "package.dplx", FileId = Guid.NewGuid().ToString(), Hash = "0A1B2C" };
             Guid jobId = Guid.NewGuid();
@@ -47,7 +47,7 @@ namespace Backend.Tests.Updater
         [Fact]
         public void CorruptStateFilesAreSetAside()
         {
-            string root = Path.Combine(Path.GetTempPath(), "upd-j14-" + Guid.NewGuid().ToString("N"));
+            string root = Path.Combine(Path.GetTempPath(), "upd-" + Guid.NewGuid().ToString("N"));
             string stateFile = new UpdaterRepositoryFolder(root).DownloadStateFileName;
             string parametersFile = new UpdaterRepositoryFolder(root).UpdaterParametersFileName;
             File.WriteAllText(stateFile, "<not xml");
@@ -79,7 +79,7 @@ namespace Backend.Tests.Updater
                         throw new InvalidOperationException("first pass");
                     }
                     cancellation.Cancel();
-                }, TimeSpan.FromMilliseconds(10), (e, name) => reported = e, "J14", cancellation.Token);
+                }, TimeSpan.FromMilliseconds(10), (e, name) => reported = e, "UpdateManager", cancellation.Token);
                 Assert.Same(task, await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(10))));
             }
             Assert.Equal(2, runs);
