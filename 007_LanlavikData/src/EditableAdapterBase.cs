@@ -626,7 +626,7 @@ namespace Lanlavik.Data
                 // path, so raising all of them again is skipped.
                 if (IsAdding || IsAdded)
                 {
-                    // Fix #31198 : Lors de l'ajout on raise déjà les propriétés modifiées via la méthode RaisePropertyChanged() appelée par WriteProperty().
+                    // Lors de l'ajout on raise déjà les propriétés modifiées via la méthode RaisePropertyChanged() appelée par WriteProperty().
                     return;
                 }
             }

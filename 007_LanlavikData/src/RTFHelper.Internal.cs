@@ -38,7 +38,7 @@ namespace Lanlavik.Data
 		{
 			// Text without the RTF header is returned unchanged, so plain text and RTF can both be
 			// passed in.
-			if (!IsRtf(rtf)) return rtf; //#66322 pour etre copatible avec RTF et TEXT
+			if (!IsRtf(rtf)) return rtf; // pour être compatible avec RTF et TEXT
 
 			RtfTree rt = new RtfTree();
 			rt.LoadRtfText(rtf);

@@ -40,7 +40,6 @@ namespace Lanlavik.ServiceModel
         /// <remarks>
         ///     Impossible de passer une propriété de type "Type" à cause du mécanisme de sérialisation WCF.
         /// </remarks>
-        /// <issue id="88333" />
         [DataMember]
         public string OrigineExceptionType { get; set; }
     }

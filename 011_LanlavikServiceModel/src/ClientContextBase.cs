@@ -84,7 +84,6 @@ namespace Lanlavik.ServiceModel
         /// Gets or sets a value indicating whether [is SQL tracing enabled].
         /// </summary>
         /// <value><c>true</c> if [is SQL tracing enabled]; otherwise, <c>false</c>.</value>
-        /// <issue id="SourceForge:2029686"/>
         internal bool IsSqlTracingEnabled
         {
             get
@@ -109,7 +108,6 @@ namespace Lanlavik.ServiceModel
         /// <value>
         /// <c>true</c> if this instance is sql queries collecting enabled; otherwise, <c>false</c>.
         /// </value>
-        /// <issue id="101798"/>
         internal bool IsCollectingSqlQueriesEnabled
         {
             get

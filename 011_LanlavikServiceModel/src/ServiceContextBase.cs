@@ -141,7 +141,6 @@ namespace Lanlavik.ServiceModel
         /// <value>
         /// 	<c>true</c> if this instance is sql tracing enabled; otherwise, <c>false</c>.
         /// </value>
-        /// <issue id="SourceForge:2029686"/>
         internal bool IsSqlTracingEnabled
         {
             get
@@ -165,7 +164,6 @@ namespace Lanlavik.ServiceModel
         /// <value>
         /// <c>true</c> if this instance is sql queries collecting enabled; otherwise, <c>false</c>.
         /// </value>
-        /// <issue id="101798"/>
         internal bool IsCollectingSqlQueriesEnabled
         {
             get
@@ -422,7 +420,7 @@ namespace Lanlavik.ServiceModel
         /// <exception cref="ArgumentNullException">
         /// Si le paramètre <paramref name="context"/> vaut <see langword="null"/>.
         /// </exception>
-        #region issue id="100023" source="Blueberry TFS" text="Le mécanisme de propagation des informations du contexte WCF est devenu obsolète"
+        #region Le mécanisme de propagation des informations du contexte WCF est devenu obsolète
         public virtual void CopyFromExternalContext(ExternalContextBase context)
         {
             // Existing properties are removed first, so keys missing from the source do not
@@ -434,7 +432,7 @@ namespace Lanlavik.ServiceModel
                 Properties.Add(key, context.Properties[key]);
             }
         }
-        #endregion //100023
+        #endregion
 
         #endregion
 
