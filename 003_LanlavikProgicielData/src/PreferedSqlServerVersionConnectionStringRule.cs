@@ -126,7 +126,7 @@ namespace Lanlavik.Progiciel.Data
         private static void AddToIgnoreList(String dataSource)
         {
             Lanlavik.Diagnostics.Trace.WriteLine(
-                Thread.CurrentThread.ManagedThreadId.ToString((IFormatProvider)CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - AddToIgnoreList : " + (dataSource),
+                Thread.CurrentThread.ManagedThreadId.ToString(CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - AddToIgnoreList : " + (dataSource),
                 Lanlavik.Diagnostics.TraceLevel.Verbose
                 );
 
@@ -144,7 +144,7 @@ namespace Lanlavik.Progiciel.Data
         private static Boolean MustIgnoreDataSource(String dataSource)
         {
             Lanlavik.Diagnostics.Trace.WriteLine(
-                Thread.CurrentThread.ManagedThreadId.ToString((IFormatProvider)CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - MustIgnoreDataSource : " + dataSource, 
+                Thread.CurrentThread.ManagedThreadId.ToString(CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - MustIgnoreDataSource : " + dataSource, 
                 Lanlavik.Diagnostics.TraceLevel.Verbose
                 );
 
@@ -152,14 +152,14 @@ namespace Lanlavik.Progiciel.Data
             if (MemoryCache.Default.Get(key) != null)
             {
                 Lanlavik.Diagnostics.Trace.WriteLine(
-                    Thread.CurrentThread.ManagedThreadId.ToString((IFormatProvider)CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - MustIgnoreDataSource => True",
+                    Thread.CurrentThread.ManagedThreadId.ToString(CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - MustIgnoreDataSource => True",
                     Lanlavik.Diagnostics.TraceLevel.Verbose
                 );
                 return true;
             }
 
             Lanlavik.Diagnostics.Trace.WriteLine(
-                Thread.CurrentThread.ManagedThreadId.ToString((IFormatProvider)CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - MustIgnoreDataSource => False",
+                Thread.CurrentThread.ManagedThreadId.ToString(CultureInfo.InvariantCulture) + " - PreferedSqlServerVersionConnectionStringRule - MustIgnoreDataSource => False",
                 Lanlavik.Diagnostics.TraceLevel.Verbose
             );
             return false;

@@ -175,7 +175,7 @@ namespace Lanlavik.Data
         public void RemoveByBusinessKey(TBusinessKey businessKey)
         {
             // Waits for a running fill so that it cannot add the removed entity again.
-            if (InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).Wait(this);
+            if (InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).Wait(this);
 
             InnerCache.RemoveByBusinessKey(businessKey);
         }

@@ -183,11 +183,11 @@ namespace Lanlavik.Data
         {
             // Waits for a running fill to end first; otherwise the filler could add entities again
             // after the clear.
-            if (InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).Wait(this);
+            if (InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).Wait(this);
 
             Cache.Clear();
             // The filler state is reset after the clear, so the next read starts a full reload.
-            InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).InitializeState();
+            InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).InitializeState();
         }
         /// <summary>
         /// Indique si le cache contient une entité pour la clé technique passée en paramètre.
@@ -253,7 +253,7 @@ namespace Lanlavik.Data
 
             // Never waits and never starts a fill: while one is running, an empty result without
             // value or error is returned.
-            if (!InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).IsRunning)
+            if (!InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).IsRunning)
             {
                 outputBr = FillBrWithCacheValue(technicalKey, outputBr);
             }
@@ -314,7 +314,7 @@ namespace Lanlavik.Data
         public void Remove(TEntity entity)
         {
             // Waits for the filler so that it cannot put back the entity that is removed here.
-            if (InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).Wait(this);
+            if (InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).Wait(this);
 
             InnerCache.Remove(entity);
         }
@@ -325,7 +325,7 @@ namespace Lanlavik.Data
         /// <param name="technicalKey">Clé primaire de l'entité à retirer du cache</param>
         public void RemoveByTechnicalKey(TTechnicalKey technicalKey)
         {
-            if (InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>((IObjectDescription<AsyncCacheFillerBase<TEntity>>)AsyncCacheFillerDescription).Wait(this);
+            if (InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).IsRunning) InstanceFor<AsyncCacheFillerBase<TEntity>>(AsyncCacheFillerDescription).Wait(this);
 
             InnerCache.RemoveByTechnicalKey(technicalKey);
         }

@@ -88,7 +88,7 @@ namespace Lanlavik.Data
 
         internal override ProgressiveMemento CreateProgressiveMementoInternal(ProgressiveMemento childMemento)
         {
-            return new ListProgressiveMemento(Entity, (IMementoHost)this, childMemento);
+            return new ListProgressiveMemento(Entity, this, childMemento);
         }
 
         /// <summary>

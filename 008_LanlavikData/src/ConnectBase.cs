@@ -832,7 +832,7 @@ namespace Lanlavik.Data
 
         internal void ExecuteScriptStream(string scriptStream)
         {
-            ExecuteScriptStream(scriptStream, (Dictionary<string, string>)null);
+            ExecuteScriptStream(scriptStream, null);
         }
 
         #endregion

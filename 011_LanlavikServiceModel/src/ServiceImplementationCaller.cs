@@ -176,11 +176,11 @@ namespace Lanlavik.ServiceModel
                 // such as "[date - time.045] message" can read differently from one machine to
                 // another despite the invariant format.
                 DateTime now = DateTime.Now;
-                text = string.Format(CultureInfo.InvariantCulture, "[{0} - {1}.{2:000}] {3}", (object)now.ToShortDateString(), (object)now.ToLongTimeString(), (object)now.Millisecond, message);
+                text = string.Format(CultureInfo.InvariantCulture, "[{0} - {1}.{2:000}] {3}", now.ToShortDateString(), now.ToLongTimeString(), now.Millisecond, message);
             }
             else
             {
-                text = string.Format(CultureInfo.InvariantCulture, "{0}", (object)message);
+                text = string.Format(CultureInfo.InvariantCulture, "{0}", message);
             }
 
             if (withReturn)

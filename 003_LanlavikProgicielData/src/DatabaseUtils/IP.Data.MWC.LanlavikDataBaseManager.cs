@@ -105,7 +105,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         {
             // The physical name doubles as the logical name, and the data and log directories are
             // the same.
-            AttachBase(physicalBaseName, physicalBaseName, baseDir, (string)null);
+            AttachBase(physicalBaseName, physicalBaseName, baseDir, null);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         /// <param name="baseDir">Directory where the database can be found.</param>
         public static void AttachBase(string physicalBaseName, string logicalBaseName, string baseDir)
         {
-            AttachBase(physicalBaseName, logicalBaseName, baseDir, (string)null);
+            AttachBase(physicalBaseName, logicalBaseName, baseDir, null);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         /// <param name="baseLogDir">Directory where the database log can be found.</param>
         public static void AttachBase(string physicalBaseName, string logicalBaseName, string baseDataDir, string baseLogDir, string dataSource)
         {
-            AttachBase(physicalBaseName, logicalBaseName, baseDataDir, baseLogDir, (IDictionary<string, string>)null, false, dataSource);
+            AttachBase(physicalBaseName, logicalBaseName, baseDataDir, baseLogDir, null, false, dataSource);
         }
 
         /// <summary>
@@ -529,7 +529,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         /// <param name="baseName">Database name.</param>
         public static void RebuildIndex(string baseName)
         {
-            RebuildIndex(baseName, (string)null);
+            RebuildIndex(baseName, null);
         }
 
         /// <summary>
@@ -1168,7 +1168,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         /// <param name="logicalBaseName">The database name.</param>
         public static void RestoreBackUp(string fileName, string logicalBaseName)
         {
-            RestoreBackUp(fileName, logicalBaseName, String.Empty, (string)null);
+            RestoreBackUp(fileName, logicalBaseName, String.Empty, null);
         }
 
         /// <summary>
@@ -1179,7 +1179,7 @@ namespace Lanlavik.Progiciel.Data.DatabaseUtils
         /// <param name="physicalBaseName">The physical database name.</param>
         public static void RestoreBackUp(string fileName, string logicalBaseName, string physicalBaseName)
         {
-            RestoreBackUp(fileName, logicalBaseName, physicalBaseName, (string)null);
+            RestoreBackUp(fileName, logicalBaseName, physicalBaseName, null);
         }
 
         public static void RestoreBackUp(string fileName, string logicalBaseName, string physicalBaseName, string dataSource)

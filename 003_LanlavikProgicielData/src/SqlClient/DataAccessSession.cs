@@ -17,14 +17,14 @@ namespace Lanlavik.Progiciel.Data.SqlClient
         /// <param name="scopeOption">Option de la portée de transaction.</param>
         /// <param name="br">Le résultat métier.</param>
         public DataAccessSession(TransactionScopeOption scopeOption, Lanlavik.Data.BusinessResult br)
-            : this((Lanlavik.Data.ConnectBase)null, scopeOption, br)
+            : this(null, scopeOption, br)
         { }
 
         /// <summary>
         /// Internal overloads add the access mode, read-write by default.
         /// </summary>
         internal DataAccessSession(TransactionScopeOption scopeOption, Lanlavik.Data.BusinessResult br, Lanlavik.Data.ConnectionAccess access = Lanlavik.Data.ConnectionAccess.ReadWrite)
-            : this((Lanlavik.Data.ConnectBase)null, scopeOption, br, access)
+            : this(null, scopeOption, br, access)
         { }
 
         /// <summary>
@@ -32,11 +32,11 @@ namespace Lanlavik.Progiciel.Data.SqlClient
         /// </summary>
         /// <param name="br">Le résultat métier.</param>
         public DataAccessSession(Lanlavik.Data.BusinessResult br)
-            : this((Lanlavik.Data.ConnectBase)null, TransactionScopeOption.Required, br)
+            : this(null, TransactionScopeOption.Required, br)
         { }
 
         internal DataAccessSession(Lanlavik.Data.BusinessResult br, Lanlavik.Data.ConnectionAccess access = Lanlavik.Data.ConnectionAccess.ReadWrite)
-            : this((Lanlavik.Data.ConnectBase)null, TransactionScopeOption.Required, br, access)
+            : this(null, TransactionScopeOption.Required, br, access)
         { }
 
         /// <summary>

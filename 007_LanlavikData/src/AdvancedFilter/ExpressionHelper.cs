@@ -176,9 +176,9 @@ namespace Lanlavik.Data.AdvancedFilter
             }
 
             return Expression.Binary(
-                    (Expression)Expression.Property(filterField.Path, valueFunc),
+                    Expression.Property(filterField.Path, valueFunc),
                     ConvertCriterion(filter.Criterion),
-                    (Expression)Expression.Constant(value));
+                    Expression.Constant(value));
         }
 
         private static object StringFunction(object data)

@@ -50,7 +50,7 @@ namespace Lanlavik.Data.Package
         /// </summary>
         /// <param name="description">The description to copy.</param>
         public ElementDescription(ElementDescription description)
-            :base((ElementBaseDescription)description)
+            :base(description)
         {
             _idData = description._idData;
             _uncompressSize = description._uncompressSize;

@@ -66,7 +66,7 @@ namespace Lanlavik.Data.Deployment
 
         public static void CreatePackage(SetupDescription description, string contentPath, string packageFilePath)
         {
-            CreatePackage(description, contentPath, packageFilePath, null, (PackageExecutionInfos)null);
+            CreatePackage(description, contentPath, packageFilePath, null, null);
         }
 
         public static void CreatePackage(SetupDescription description, string contentPath, string packageFilePath, string execStub, PackageExecutionInfos setupProviderInfos)

@@ -11,7 +11,7 @@ namespace Lanlavik.Data.SqlClient
         /// <summary>
         /// internal used for business result filling.
         /// </summary>
-        internal DataAccessInternalSession(BusinessResult br) : this((ConnectBase)null, TransactionScopeOption.Required, br, ConnectionAccess.ReadWrite) { }
+        internal DataAccessInternalSession(BusinessResult br) : this(null, TransactionScopeOption.Required, br, ConnectionAccess.ReadWrite) { }
         /// <summary>
         /// internal used for business result filling.
         /// </summary>

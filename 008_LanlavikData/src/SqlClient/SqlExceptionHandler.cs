@@ -266,7 +266,7 @@ namespace Lanlavik.Data.SqlClient
                             catch (Exception)
                             { }
                             
-                            if (String.IsNullOrEmpty((string)constraint)) // Could Find Regex that captures name of Constraint? <> 
+                            if (String.IsNullOrEmpty(constraint)) // Could Find Regex that captures name of Constraint? <> 
                             {
                                 // t-sql syntax error foreign key constraint with no constraint info.
                                 if (e.Number == 515 || e.Number == 681)

@@ -299,7 +299,7 @@ namespace Lanlavik.Data.SqlClient
         /// Initialise une nouvelle instance selon la source de données actuelle.
         /// </summary>
         /// <overloads>Cette surcharge utilise la source de données actuelle.</overloads>
-        public SqlHelper() : this((string)null) { }
+        public SqlHelper() : this(null) { }
 
         /// <summary>
         /// This query lists XP_msver rows, then appends the OS details from sys.dm_os_windows_info,
@@ -1257,7 +1257,7 @@ DROP TABLE #SVer";
         {
             // An empty base name and no parameters are passed, and the timeout is resolved from
             // configuration further down the chain.
-            ExecuteScriptStream(scriptStream, string.Empty, (Dictionary<string, string>)null);
+            ExecuteScriptStream(scriptStream, string.Empty, null);
         }
 
         /// <summary>

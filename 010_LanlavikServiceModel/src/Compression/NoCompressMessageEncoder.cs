@@ -40,7 +40,7 @@ namespace Lanlavik.ServiceModel.Compression
                 _serviceProvider._sizeResponse = buffer.Count;
             }
 
-            if (ServiceProvider.EnableLimiter && ((Runtime.StandardServiceParametersBase)Runtime.ServiceParametersBase.Parameters).Side == Configuration.Side.Server)
+            if (ServiceProvider.EnableLimiter && Runtime.ServiceParametersBase.Parameters.Side == Configuration.Side.Server)
             {
                 MessageUtils.WaitForLimiter(_sizeRequest, buffer.Count);
             }
@@ -57,7 +57,7 @@ namespace Lanlavik.ServiceModel.Compression
 
         public override Message ReadMessage(Stream stream, int maxSizeOfHeaders, string contentType)
         {
-            if (((Runtime.StandardServiceParametersBase)Runtime.ServiceParametersBase.Parameters).Side == Configuration.Side.Server && (_serviceProvider != null && _serviceProvider._existCallingEvents || ServiceProvider.EnableLimiter))
+            if (Runtime.ServiceParametersBase.Parameters.Side == Configuration.Side.Server && (_serviceProvider != null && _serviceProvider._existCallingEvents || ServiceProvider.EnableLimiter))
             {
                 string tempFile = FileUtils.GetUniqueFileName(Path.GetTempPath(), Guid.NewGuid());
                 FileStream fs = new FileStream(tempFile, FileMode.Create, FileAccess.ReadWrite, FileShare.Delete, 8192, FileOptions.DeleteOnClose);
@@ -90,7 +90,7 @@ namespace Lanlavik.ServiceModel.Compression
 
         public override void WriteMessage(Message message, Stream stream)
         {
-            if (((Runtime.StandardServiceParametersBase)Runtime.ServiceParametersBase.Parameters).Side == Configuration.Side.Server && (_serviceProvider != null && _serviceProvider._existCallingEvents || ServiceProvider.EnableLimiter))
+            if (Runtime.ServiceParametersBase.Parameters.Side == Configuration.Side.Server && (_serviceProvider != null && _serviceProvider._existCallingEvents || ServiceProvider.EnableLimiter))
             {
                 string tempFile = FileUtils.GetUniqueFileName(Path.GetTempPath(), Guid.NewGuid());
                 using (FileStream fs = new FileStream(tempFile, FileMode.Create, FileAccess.ReadWrite, FileShare.Delete, 8192, FileOptions.DeleteOnClose))

@@ -147,7 +147,7 @@ namespace Lanlavik.Diagnostics
         /// <summary>
         /// Ecart type
         /// </summary>
-        public double StandardDeviationMilliSeconds { get { return (_nbCall == 0) ? 0 : Math.Sqrt((double)(_tickTotalCarre / _nbCall - AverageMilliSeconds * AverageMilliSeconds)); } }
+        public double StandardDeviationMilliSeconds { get { return (_nbCall == 0) ? 0 : Math.Sqrt(_tickTotalCarre / _nbCall - AverageMilliSeconds * AverageMilliSeconds); } }
 
         /// <summary>
         /// Temps passé par les enfants du chrono en millisec

@@ -583,7 +583,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
             OnCreateChannel(_channelFactory);
             TInterface channel = _channelFactory.CreateChannel();
 
-            if (((StandardServiceParametersBase)ServiceParametersBase.Parameters).IsDebugMode)
+            if (ServiceParametersBase.Parameters.IsDebugMode)
             {
                 // Retrieve the IClientChannel interface
                 ICommunicationObject proxy = channel as ICommunicationObject;
