@@ -1291,8 +1291,7 @@ namespace Lanlavik.Data
 
         public OwnedEditableObjectBase GetView(EntityKey entityKey)
         {
-            var result = GetView(entityKey, false);
-            return result;
+            return GetView(entityKey, false);
         }
         #endregion
     }

@@ -669,8 +669,7 @@ namespace Lanlavik.Data
         /// <returns>SqlCommand</returns>
         public SqlCommand CreateSqlCommand(string cmdText)
         {
-            var cmd = new SqlCommand(cmdText, CurrentConnection);
-            return cmd;
+            return new SqlCommand(cmdText, CurrentConnection);
         }
 
         /// <summary>

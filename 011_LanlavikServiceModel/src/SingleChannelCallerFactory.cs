@@ -46,8 +46,7 @@ namespace Lanlavik.ServiceModel
                 // share one order.
                 callParameters[refParametersIndex] = new SingleChannelCallParameter(refParameters[refParametersIndex], refParameterTypes[refParametersIndex]);
             }
-            var singleChannelCallResponse = new SingleChannelCallResponse(response, callParameters);
-            return singleChannelCallResponse;
+            return new SingleChannelCallResponse(response, callParameters);
         }
     }
 }

@@ -28,8 +28,7 @@ namespace Lanlavik.ServiceModel.Activation
         {
             object serviceImplementation = ServiceManagerObjectFactory.Createinstance();
             // Passing an object rather than a type makes the host serve that existing instance.
-            ServiceHost instance = new CustomServiceHost(serviceImplementation, baseAddresses); 
-            return instance;      
+            return new CustomServiceHost(serviceImplementation, baseAddresses);
         }
 
     }

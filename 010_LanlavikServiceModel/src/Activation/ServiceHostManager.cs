@@ -669,8 +669,7 @@ namespace Lanlavik.ServiceModel.Activation
         private static CustomServiceHost BuildServiceHost(String svcFullName)
         {
             Type classType = GetServiceImplementationType(svcFullName);
-            CustomServiceHost instance = new CustomServiceHost(classType);
-            return instance;
+            return new CustomServiceHost(classType);
         }
 
         private static Type GetServiceImplementationType(string typeName)

@@ -81,8 +81,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient
             // Response headers come back through the out parameter so they can travel with the
             // stream in the returned HttpStreamResponse.
             StreamResponse stream = launcher.LaunchStreamRequest(requestUrl, headers, null, out Dictionary<string, string> responseHeaders);
-            var ret = new HttpStreamResponse(stream, responseHeaders);
-            return ret;
+            return new HttpStreamResponse(stream, responseHeaders);
         }
         #endregion
 
@@ -142,8 +141,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient
             // Same flow as the GET stream variant, but the content instance is sent as the request
             // body.
             StreamResponse stream = launcher.LaunchStreamRequest(requestUrl, headers, content, out Dictionary<string, string> responseHeaders);
-            var ret = new HttpStreamResponse(stream, responseHeaders);
-            return ret;
+            return new HttpStreamResponse(stream, responseHeaders);
         }
 
         /// <summary>

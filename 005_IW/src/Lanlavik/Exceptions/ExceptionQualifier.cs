@@ -32,15 +32,13 @@ namespace Lanlavik.Exceptions
         {
             // Critical if any exception in the chain is unregistered. A null exception gives an
             // empty chain and so false.
-            var r = ExceptionHelper.GetInnerExceptions(e).Any(IsCriticalExceptionPrivate);
-            return r;
+            return ExceptionHelper.GetInnerExceptions(e).Any(IsCriticalExceptionPrivate);
         }
 
         private bool IsCriticalExceptionPrivate(Exception e)
         {
             // Exact type match: subclasses of a registered type still count as critical.
-            var r = !_exceptions.Contains(e.GetType());
-            return r;
+            return !_exceptions.Contains(e.GetType());
         }
 
     }

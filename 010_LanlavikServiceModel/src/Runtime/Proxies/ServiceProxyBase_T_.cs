@@ -42,8 +42,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
         {
             get
             {
-                IClientChannel c = _channel as IClientChannel;
-                return c;
+                return _channel as IClientChannel;
             }
         }
         protected override TInterface InnerInterface

@@ -896,8 +896,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
         {
             TypeSyntax nametypeSyntax = AsTypeSyntax(type);
             // Null when the type syntax is not a name, for example an array type.
-            NameSyntax nameSyntax = nametypeSyntax as NameSyntax;
-            return nameSyntax;
+            return nametypeSyntax as NameSyntax;
         }
 
         private static NameSyntax GetNameSyntaxFromString(string typeFullName)

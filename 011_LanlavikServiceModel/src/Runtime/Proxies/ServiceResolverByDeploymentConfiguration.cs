@@ -110,8 +110,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
                         {
                             LogAsDebug($"AVANT instantiation de l'implémentation");
                             // Instantiation de l'implémentation
-                            var instance = Activator.CreateInstance(t);
-                            return instance;
+                            return Activator.CreateInstance(t);
                         }
                         finally
                         {
