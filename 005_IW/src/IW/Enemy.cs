@@ -1550,9 +1550,9 @@ namespace IW
             
             // Diagonal parts for speed 5: sin 45° gives about 3.54, sin 30° gives 2.5 and sin 60°
             // gives about 4.33.
-            float num1 = (float)(Math.Sin(Math.PI / 4) * amount);
-            float num2 = (float)(Math.Sin(Math.PI / 6) * amount);
-            float num3 = (float)(Math.Sin(Math.PI / 3) * amount);
+            float diag45 = (float)(Math.Sin(Math.PI / 4) * amount);
+            float diag30 = (float)(Math.Sin(Math.PI / 6) * amount);
+            float diag60 = (float)(Math.Sin(Math.PI / 3) * amount);
 
             if(Angle != 4)
                 Smoke.AddParticle(SmokePosition, new Vector3(amount, 0, 1));
@@ -1567,27 +1567,27 @@ namespace IW
             // quadrant is dropped.
             if (Angle != 4 && Angle != 3)
             {
-                Smoke.AddParticle(SmokePosition, new Vector3(num1, num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(num3, num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(num1, num2, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(diag45, diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(diag60, diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(diag45, diag30, 1));
             }
             if (Angle != 3 && Angle != 2)
             {
-                Smoke.AddParticle(SmokePosition, new Vector3(-num1, num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(-num3, num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(-num1, num2, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(-diag45, diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(-diag60, diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(-diag45, diag30, 1));
             }
             if (Angle != 1 && Angle != 4)
             {
-                Smoke.AddParticle(SmokePosition, new Vector3(num1, -num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(num3, -num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(num1, -num2, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(diag45, -diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(diag60, -diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(diag45, -diag30, 1));
             }
             if (Angle != 1 && Angle != 2)
             {
-                Smoke.AddParticle(SmokePosition, new Vector3(-num1, -num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(-num3, -num1, 1));
-                Smoke.AddParticle(SmokePosition, new Vector3(-num1, -num2, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(-diag45, -diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(-diag60, -diag45, 1));
+                Smoke.AddParticle(SmokePosition, new Vector3(-diag45, -diag30, 1));
             }
         }
     }
