@@ -111,21 +111,21 @@ namespace IW
 
             // The dash radius follows the circle scale; at the idle setRad of 7.5 the dashes sit
             // 63 units from the pearl.
-            float num  = 8.4f * setRad;
+            float dashRadius = 8.4f * setRad;
             for (int i = 2; i < sLeaser.sprites.Length; i ++)
             {
                 // Spreads the twelve dash sprites evenly around the ring, 30 degrees apart, all
                 // offset by rotate so the ring spins one degree per update.
-                float num2 = (i - 1) / (float)(sLeaser.sprites.Length - 2) * 360f + rotate;
+                float dashAngle = (i - 1) / (float)(sLeaser.sprites.Length - 2) * 360f + rotate;
                 if (pearl != null)
                 {
-                    Vector2 a = Vector2.Lerp(pearl.firstChunk.lastPos,  pearl.firstChunk.pos, timeStacker) + num * Custom.DegToVec(num2);
+                    Vector2 a = Vector2.Lerp(pearl.firstChunk.lastPos,  pearl.firstChunk.pos, timeStacker) + dashRadius * Custom.DegToVec(dashAngle);
                     sLeaser.sprites[i].x = a.x - camPos.x;
                     sLeaser.sprites[i].y = a.y - camPos.y;
                 }
                 sLeaser.sprites[i].scaleX = 4f;
                 sLeaser.sprites[i].scaleY = 8f;
-                sLeaser.sprites[i].rotation = num2;
+                sLeaser.sprites[i].rotation = dashAngle;
             }
 
             // Every sprite is hidden when no data pearl is tracked, even though positions above
@@ -286,8 +286,8 @@ namespace IW
             // The gap between the shown and real duration, scaled by ten; the ring turns red while
             // the shown value lags the real one by more than about 0.6, so a sudden drop flashes
             // red until the ring catches up.
-            float num = 10f * (lastDuration - module.duration);
-            lrpColor = (int)(num - 5f) > 0 ? Color.red : Color.white;
+            float lag = 10f * (lastDuration - module.duration);
+            lrpColor = (int)(lag - 5f) > 0 ? Color.red : Color.white;
         }
 
         public override void ClearSprites()
@@ -344,14 +344,14 @@ namespace IW
 
         public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
         {
-            Vector2 vector = Vector2.Lerp(this.lastPos, this.pos, timeStacker);
-            sLeaser.sprites[0].x = vector.x - camPos.x;
-            sLeaser.sprites[0].y = vector.y - camPos.y;
+            Vector2 drawPos = Vector2.Lerp(this.lastPos, this.pos, timeStacker);
+            sLeaser.sprites[0].x = drawPos.x - camPos.x;
+            sLeaser.sprites[0].y = drawPos.y - camPos.y;
             sLeaser.sprites[0].isVisible = true;
             sLeaser.sprites[0].scale = this.setScale;
 
-            sLeaser.sprites[1].x = vector.x - camPos.x;
-            sLeaser.sprites[1].y = vector.y + 30f - camPos.y;
+            sLeaser.sprites[1].x = drawPos.x - camPos.x;
+            sLeaser.sprites[1].y = drawPos.y + 30f - camPos.y;
             // The arrow shows over the reader icon only while PearlReading.reader is set, and over
             // the other icon only while it is not.
             sLeaser.sprites[1].isVisible = reader ? PearlReading.reader : !PearlReading.reader;
@@ -533,18 +533,18 @@ namespace IW
         {
             orig.Invoke(self, s);
             //读取存档保存时的已读珠数据
-            string[] array = Regex.Split(s, "<dpA>");
-            for (int i = 0; i < array.Length; i++)
+            string[] pieces = Regex.Split(s, "<dpA>");
+            for (int i = 0; i < pieces.Length; i++)
             {
-                bool flag = false;
-                string[] array2 = Regex.Split(array[i], "<dpB>");
-                string key = array2[0];
+                bool keepAsUnrecognized = false;
+                string[] keyAndValue = Regex.Split(pieces[i], "<dpB>");
+                string key = keyAndValue[0];
                 if (key == "PEARREADRECORD")
                 {
                     // The list is cleared before loading so a record is never merged with entries
                     // from an earlier load.
                     pearlList.Clear();
-                    foreach (string text in array2[1].Split(new char[]
+                    foreach (string text in keyAndValue[1].Split(new char[]
                     {
                         ','
                     }))
@@ -560,17 +560,17 @@ namespace IW
                             }
                         }
                     }
-                    origData = array2[1];
+                    origData = keyAndValue[1];
                 }
                 else
                 {
-                    flag = false;
+                    keepAsUnrecognized = false;
                 }
                 // Pieces that are not the record are already kept in unrecognizedSaveStrings by the
                 // game's own loader, so they are not added again here.
-                if (flag && array[i].Trim().Length > 0 && array2.Length >= 1)
+                if (keepAsUnrecognized && pieces[i].Trim().Length > 0 && keyAndValue.Length >= 1)
                 {
-                    self.unrecognizedSaveStrings.Add(array[i]);
+                    self.unrecognizedSaveStrings.Add(pieces[i]);
                 }
             }
         }
@@ -591,7 +591,7 @@ namespace IW
         public Vector2 labelPos;
         public List<GlyphLabel> labelList = new List<GlyphLabel>();
 
-        public int num, num2;
+        public int glyphIndex, num2;
         public int testseed;
         public TypingModule(Player player) {
             self = player;
@@ -635,11 +635,11 @@ namespace IW
                     }
                 }
                 if (labelList.Count > 0) {
-                    for (num = 0; num < labelList.Count; num++) {
+                    for (glyphIndex = 0; glyphIndex < labelList.Count; glyphIndex++) {
                         // Lays the glyphs out in rows of ten, 20 units apart, each new row 20
-                        // units lower; the 13th glyph (num 12) sits at column 2 of row 1, offset
+                        // units lower; the 13th glyph (index 12) sits at column 2 of row 1, offset
                         // (30, 80) from the body.
-                        labelList[num].setPos = self.mainBodyChunk.pos + new Vector2(-10 + (20 * (num % 10)), 100 - (20 * (num / 10)));
+                        labelList[glyphIndex].setPos = self.mainBodyChunk.pos + new Vector2(-10 + (20 * (glyphIndex % 10)), 100 - (20 * (glyphIndex / 10)));
                     }
                 }
             }
