@@ -137,11 +137,11 @@ namespace IW
 
         public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
         {
-            Vector2 vector = Vector2.Lerp(this.lastPos, this.pos, timeStacker);
+            Vector2 drawPos = Vector2.Lerp(this.lastPos, this.pos, timeStacker);
             for (int i = 0; i < sLeaser.sprites.Length; i++)
             {
-                sLeaser.sprites[i].x = vector.x - camPos.x;
-                sLeaser.sprites[i].y = vector.y - camPos.y;
+                sLeaser.sprites[i].x = drawPos.x - camPos.x;
+                sLeaser.sprites[i].y = drawPos.y - camPos.y;
                 // Number 2 is an invisible placeholder.
                 if (spriteNum == 2)
                 {
