@@ -106,14 +106,14 @@ public class GenericFeature
                             self.ReleaseGrasp(i);
                         }
                     }
-                    Vector2 vector = self.bodyChunks[0].pos;
+                    Vector2 particlePos = self.bodyChunks[0].pos;
                     if (Random.value < 0.5f)
                     {
-                        vector = self.bodyChunks[1].pos;
+                        particlePos = self.bodyChunks[1].pos;
                     }
                     if (self.dissolved > 0f && Random.value < self.dissolved * 2f)
                     {
-                        self.room.AddObject(new MoreSlugcats.VoidParticle(vector + RWCustom.Custom.RNV() * 12f, RWCustom.Custom.DegToVec(RWCustom.Custom.AimFromOneVectorToAnother(self.bodyChunks[0].pos, self.bodyChunks[1].pos) + Random.Range(-5, 5)) * Random.Range(0.25f, 3f), Random.Range(20f, 80f)));
+                        self.room.AddObject(new MoreSlugcats.VoidParticle(particlePos + RWCustom.Custom.RNV() * 12f, RWCustom.Custom.DegToVec(RWCustom.Custom.AimFromOneVectorToAnother(self.bodyChunks[0].pos, self.bodyChunks[1].pos) + Random.Range(-5, 5)) * Random.Range(0.25f, 3f), Random.Range(20f, 80f)));
                     }
                 }
                 self.ProcessChatLog();
@@ -176,66 +176,66 @@ public class GenericFeature
             }
             // Damage and stun are scaled by the creature template's resistances, as the base game
             // does.
-            float num = damage / self.Template.baseDamageResistance;
-            float num2 = (damage * 30f + stunBonus) / self.Template.baseStunResistance;
+            float scaledDamage = damage / self.Template.baseDamageResistance;
+            float scaledStun = (damage * 30f + stunBonus) / self.Template.baseStunResistance;
             if (self.State is HealthState)
             {
                 // Stun grows as health falls toward zero: at health 0.25, InverseLerp gives 0.5,
                 // so the multiplier is between 1.5 and 2.
-                num2 *= 1.5f + Mathf.InverseLerp(0.5f, 0f, (self.State as HealthState).health) * Random.value;
+                scaledStun *= 1.5f + Mathf.InverseLerp(0.5f, 0f, (self.State as HealthState).health) * Random.value;
             }
             if (type.Index != -1)
             {
                 if (self.Template.damageRestistances[type.Index, 0] > 0f)
                 {
-                    num /= self.Template.damageRestistances[type.Index, 0];
+                    scaledDamage /= self.Template.damageRestistances[type.Index, 0];
                 }
                 if (self.Template.damageRestistances[type.Index, 1] > 0f)
                 {
-                    num2 /= self.Template.damageRestistances[type.Index, 1];
+                    scaledStun /= self.Template.damageRestistances[type.Index, 1];
                 }
             }
             if (ModManager.MSC)
             {
                 if (self.room != null && self.room.world.game.IsArenaSession && self.room.world.game.GetArenaGameSession.chMeta != null && self.room.world.game.GetArenaGameSession.chMeta.resistMultiplier > 0f && self is not Player)
                 {
-                    num /= self.room.world.game.GetArenaGameSession.chMeta.resistMultiplier;
+                    scaledDamage /= self.room.world.game.GetArenaGameSession.chMeta.resistMultiplier;
                 }
                 
                 if (self.room != null && self.room.world.game.IsArenaSession && self.room.world.game.GetArenaGameSession.chMeta != null && self.room.world.game.GetArenaGameSession.chMeta.invincibleCreatures && self is not Player)
                 {
-                    num = 0f;
+                    scaledDamage = 0f;
                 }
                 // For this character water deals nothing, explosions a fifth and everything else a
                 // tenth of the damage, times base resistance; e.g. damage 1 at resistance 1 gives
                 // 0.1.
                 if (self.room != null && (self is Player) && ((self as Player).slugcatStats.name == Plugin.IWName))
                 {
-                    if (type == Creature.DamageType.Water) num = 0;
-                    else if (type == Creature.DamageType.Explosion) num = damage / 5f * self.Template.baseDamageResistance;
-                    else num = damage / 10f * self.Template.baseDamageResistance;
+                    if (type == Creature.DamageType.Water) scaledDamage = 0;
+                    else if (type == Creature.DamageType.Explosion) scaledDamage = damage / 5f * self.Template.baseDamageResistance;
+                    else scaledDamage = damage / 10f * self.Template.baseDamageResistance;
 
                 }
                 self.stunDamageType = type;
             }
-            self.Stun((int)num2);
+            self.Stun((int)scaledStun);
             // The shield loses ten units per point of scaled damage; with damage 1 from a
             // non-explosive hit, 1 unit.
-            iWModule.duration -= 10 * num;
+            iWModule.duration -= 10 * scaledDamage;
             if (ModManager.MSC)
             {
                 self.stunDamageType = MoreSlugcats.MoreSlugcatsEnums.DamageType.None;
             }
             if (self.State is HealthState)
             {
-                (self.State as HealthState).health -= num;
+                (self.State as HealthState).health -= scaledDamage;
                 // Quick-death creatures may die at or below zero health, and always below -1.
                 if (self.Template.quickDeath && ((Random.value < -(self.State as HealthState).health || (self.State as HealthState).health < -1f) || ((self.State as HealthState).health < 0f && Random.value < 0.33f)))
                 {
                     self.Die();
                 }
             }
-            if (num >= self.Template.instantDeathDamageLimit)
+            if (scaledDamage >= self.Template.instantDeathDamageLimit)
             {
                 self.Die();
             }
