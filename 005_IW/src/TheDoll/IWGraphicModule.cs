@@ -35,21 +35,21 @@ namespace TheDoll
                 list.Add(this.self.player.tongue.rope.GetPosition(i));
             }
             list.Add(this.self.player.mainBodyChunk.pos);
-            float num = 0f;
+            float totalLength = 0f;
             for (int j = 1; j < list.Count; j++)
             {
-                num += Vector2.Distance(list[j - 1], list[j]);
+                totalLength += Vector2.Distance(list[j - 1], list[j]);
             }
             // Each point is aligned at its fraction of total length, from 0 at the tip to 1 at the
             // body. If all points coincide, the total is 0 and the division gives NaN.
-            float num2 = 0f;
+            float lengthSoFar = 0f;
             for (int k = 0; k < list.Count; k++)
             {
                 if (k > 0)
                 {
-                    num2 += Vector2.Distance(list[k - 1], list[k]);
+                    lengthSoFar += Vector2.Distance(list[k - 1], list[k]);
                 }
-                this.self.AlignRope(num2 / num, list[k]);
+                this.self.AlignRope(lengthSoFar / totalLength, list[k]);
             }
             for (int l = 0; l < this.self.ropeSegments.Length; l++)
             {
@@ -254,46 +254,46 @@ namespace TheDoll
             }
             sLeaser.sprites[this.ropesprite].color = new Color(0.1f, 0.1f, 0.15f);
             sLeaser.sprites[this.hooksprite].color = Color.white;
-            float num = Mathf.Lerp(this.self.lastStretch, this.self.stretch, timeStacker);
-            Vector2 vector = Vector2.Lerp(this.self.ropeSegments[0].lastPos, this.self.ropeSegments[0].pos, timeStacker);
+            float stretchFac = Mathf.Lerp(this.self.lastStretch, this.self.stretch, timeStacker);
+            Vector2 prevPoint = Vector2.Lerp(this.self.ropeSegments[0].lastPos, this.self.ropeSegments[0].pos, timeStacker);
             // Pushes the first rope point 1 unit out, away from the second segment, so the hook
             // end slightly overhangs the mesh.
-            vector += Custom.DirVec(Vector2.Lerp(this.self.ropeSegments[1].lastPos, this.self.ropeSegments[1].pos, timeStacker), vector) * 1f;
-            float num2 = 0f;
+            prevPoint += Custom.DirVec(Vector2.Lerp(this.self.ropeSegments[1].lastPos, this.self.ropeSegments[1].pos, timeStacker), prevPoint) * 1f;
+            float totalDiagonal = 0f;
             for (int j = 1; j < this.self.ropeSegments.Length; j++)
             {
-                float num3 = (float)j / (float)(this.self.ropeSegments.Length - 1);
-                Vector2 vector2;
+                float alongRope = (float)j / (float)(this.self.ropeSegments.Length - 1);
+                Vector2 point;
                 if (j < this.self.ropeSegments.Length - 2)
                 {
-                    vector2 = Vector2.Lerp(this.self.ropeSegments[j].lastPos, this.self.ropeSegments[j].pos, timeStacker);
+                    point = Vector2.Lerp(this.self.ropeSegments[j].lastPos, this.self.ropeSegments[j].pos, timeStacker);
                 }
                 else
                 {
                     // The last two points are pinned to sprite 9's drawn position, converted back
                     // to world space by adding camPos. This keeps the rope anchored to the face
                     // sprite as it is drawn, not to the simulated segments.
-                    vector2 = new Vector2(sLeaser.sprites[9].x + camPos.x, sLeaser.sprites[9].y + camPos.y);
+                    point = new Vector2(sLeaser.sprites[9].x + camPos.x, sLeaser.sprites[9].y + camPos.y);
                 }
-                Vector2 normalized = Custom.PerpendicularVector((vector - vector2).normalized);
+                Vector2 normalized = Custom.PerpendicularVector((prevPoint - point).normalized);
                 // Rope half-width ranges from 0.2 to 1.8. In the middle of the rope (sin peak),
-                // the stretch factor num has the most weight. At the ends, sin is 0 and the width
+                // the stretch factor has the most weight. At the ends, sin is 0 and the width
                 // is 0.2+1.6=1.8 regardless of stretch.
-                float d = 0.2f + 1.6f * Mathf.Lerp(1f, num, Mathf.Pow(Mathf.Sin(num3 * 3.1415927f), 0.7f));
-                Vector2 vector3 = vector - normalized * d;
-                Vector2 vector4 = vector2 + normalized * d;
-                float num4 = Mathf.Sqrt(Mathf.Pow(vector3.x - vector4.x, 2f) + Mathf.Pow(vector3.y - vector4.y, 2f));
-                if (!float.IsNaN(num4))
+                float d = 0.2f + 1.6f * Mathf.Lerp(1f, stretchFac, Mathf.Pow(Mathf.Sin(alongRope * 3.1415927f), 0.7f));
+                Vector2 corner0 = prevPoint - normalized * d;
+                Vector2 corner3 = point + normalized * d;
+                float diagonal = Mathf.Sqrt(Mathf.Pow(corner0.x - corner3.x, 2f) + Mathf.Pow(corner0.y - corner3.y, 2f));
+                if (!float.IsNaN(diagonal))
                 {
-                    num2 += num4;
+                    totalDiagonal += diagonal;
                 }
-                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4, vector3 - camPos);
-                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4 + 1, vector + normalized * d - camPos);
-                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4 + 2, vector2 - normalized * d - camPos);
-                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4 + 3, vector4 - camPos);
+                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4, corner0 - camPos);
+                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4 + 1, prevPoint + normalized * d - camPos);
+                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4 + 2, point - normalized * d - camPos);
+                (sLeaser.sprites[this.ropesprite] as TriangleMesh).MoveVertice((j - 1) * 4 + 3, corner3 - camPos);
                 // Each quad begins where the previous one ended, so consecutive quads share an
                 // edge point.
-                vector = vector2;
+                prevPoint = point;
             }
             if (this.self.player.tongue.Free || this.self.player.tongue.Attached)
             {
@@ -303,15 +303,15 @@ namespace TheDoll
             {
                 sLeaser.sprites[this.ropesprite].isVisible = false;
             }
-            int num7 = (sLeaser.sprites[this.ropesprite] as TriangleMesh).vertices.Length;
-            bool flag = this.self.player.tongue.mode == Player.Tongue.Mode.Retracted;
+            int vertexCount = (sLeaser.sprites[this.ropesprite] as TriangleMesh).vertices.Length;
+            bool retracted = this.self.player.tongue.mode == Player.Tongue.Mode.Retracted;
             sLeaser.sprites[this.hooksprite].scaleX = 0.4f;
             sLeaser.sprites[this.hooksprite].scaleY = 0.3f;
             // The hook sits on vertex 0, the first rope vertex, and points along vertex 3 to
             // vertex 0, which is the direction of the first quad.
             sLeaser.sprites[this.hooksprite].SetPosition((sLeaser.sprites[this.ropesprite] as TriangleMesh).vertices[0]);
             sLeaser.sprites[this.hooksprite].rotation = RWCustom.Custom.VecToDeg(((sLeaser.sprites[this.ropesprite] as TriangleMesh).vertices[0] - (sLeaser.sprites[this.ropesprite] as TriangleMesh).vertices[3]).normalized);
-            if (flag)
+            if (retracted)
             {
                 sLeaser.sprites[this.hooksprite].isVisible = false;
             }
