@@ -218,39 +218,39 @@ namespace TheDoll
                         sLeaser.sprites[firstSprite + k].isVisible = self.Consious;
                     }
                 }
-                Vector2 vector = Center(timeStacker);
+                Vector2 center = Center(timeStacker);
                 for (int l = 0; l < 2; l++)
                 {
-                    sLeaser.sprites[firstSprite + l].x = vector.x - camPos.x;
-                    sLeaser.sprites[firstSprite + l].y = vector.y - camPos.y;
+                    sLeaser.sprites[firstSprite + l].x = center.x - camPos.x;
+                    sLeaser.sprites[firstSprite + l].y = center.y - camPos.y;
                     sLeaser.sprites[firstSprite + l].scale = Radius((float)l, timeStacker) / 8f;
                     sLeaser.sprites[firstSprite + l].color = color;
                 }
                 // Inner ring alpha fades from 3/radius to fully opaque as white rises.
                 sLeaser.sprites[firstSprite].alpha = 1f * Mathf.Lerp(3f / Radius(0f, timeStacker), 1f, Mathf.Lerp(lastWhite, white, timeStacker));
                 sLeaser.sprites[firstSprite + 1].alpha = 1.2f / Radius(1f, timeStacker);
-                int num = firstBitSprite;
+                int spriteIndex = firstBitSprite;
                 for (int m = 0; m < bits.Length; m++)
                 {
                     for (int n = 0; n < bits[m].Length; n++)
                     {
                         // Bits are spread evenly around 360 degrees, offset by the ring's
                         // rotation.
-                        float num2 = (float)n / (float)bits[m].Length * 360f + Rotation(m, timeStacker);
+                        float bitAngle = (float)n / (float)bits[m].Length * 360f + Rotation(m, timeStacker);
                         // Ring 0 dashes are fixed at length 3.6 (6 times 0.6). Ring 1 is 6 times
                         // fill and ring 2 is 16 times fill.
-                        sLeaser.sprites[num].scaleY = (float)((m <= 1) ? 6 : 8) * (float)((m == 0) ? 0.6 : ((double)m)) * ((m == 0) ? 1f : bits[m][n].Fill(timeStacker));
-                        sLeaser.sprites[num].scaleX = (float)((m == 0) ? 3 : 2);
-                        float num3 = 0.5f * sLeaser.sprites[num].scaleY;
+                        sLeaser.sprites[spriteIndex].scaleY = (float)((m <= 1) ? 6 : 8) * (float)((m == 0) ? 0.6 : ((double)m)) * ((m == 0) ? 1f : bits[m][n].Fill(timeStacker));
+                        sLeaser.sprites[spriteIndex].scaleX = (float)((m == 0) ? 3 : 2);
+                        float halfDash = 0.5f * sLeaser.sprites[spriteIndex].scaleY;
                         // Ring 2 sits at radius index 3.6 (1.8 times 2). The half dash length is
                         // added so each dash starts at the ring edge instead of being centred on
                         // it.
-                        Vector2 vector2 = vector + Custom.DegToVec(num2) * (Radius((float)((m <= 1) ? m : (1.8f * m)) + ((m == 0) ? 0.1f : 1f), timeStacker) + num3);
-                        sLeaser.sprites[num].x = vector2.x - camPos.x;
-                        sLeaser.sprites[num].y = vector2.y - camPos.y;
-                        sLeaser.sprites[num].rotation = num2;
-                        sLeaser.sprites[num].color = color;
-                        num++;
+                        Vector2 bitPos = center + Custom.DegToVec(bitAngle) * (Radius((float)((m <= 1) ? m : (1.8f * m)) + ((m == 0) ? 0.1f : 1f), timeStacker) + halfDash);
+                        sLeaser.sprites[spriteIndex].x = bitPos.x - camPos.x;
+                        sLeaser.sprites[spriteIndex].y = bitPos.y - camPos.y;
+                        sLeaser.sprites[spriteIndex].rotation = bitAngle;
+                        sLeaser.sprites[spriteIndex].color = color;
+                        spriteIndex++;
                     }
                 }
             }
@@ -290,17 +290,17 @@ namespace TheDoll
                 }
                 for (int n = 0; n < bits.Length; n++)
                 {
-                    for (int num2 = 0; num2 < bits[n].Length; num2++)
+                    for (int bitIndex = 0; bitIndex < bits[n].Length; bitIndex++)
                     {
-                        bits[n][num2].Update();
+                        bits[n][bitIndex].Update();
                     }
                 }
                 // About once per 60 ticks, every bit on one random ring is set to full and blinks.
                 if (UnityEngine.Random.value < 0.016666668f && bits.Length != 0)
                 {
-                    for (int l = UnityEngine.Random.Range(0, bits.Length), num3 = 0; num3 < bits[l].Length; num3++)
+                    for (int l = UnityEngine.Random.Range(0, bits.Length), bitIndex = 0; bitIndex < bits[l].Length; bitIndex++)
                     {
-                        bits[l][num3].SetToMax();
+                        bits[l][bitIndex].SetToMax();
                     }
                 }
                 lastExpand = expand;
@@ -310,14 +310,14 @@ namespace TheDoll
                 push = Custom.LerpAndTick(push, getToPush, 0.02f, 0.02f * 1.25f);               
                 white = Custom.LerpAndTick(white, getToWhite, 0.07f, 0.022727273f);
             
-                bool flag = false;
+                bool turnedWhite = false;
                 // Roughly a 1 in 160 chance per tick. Turning white from a non-white state also
                 // forces a new expand and push.
                 if (UnityEngine.Random.value < 0.025f * 0.25f)
                 {
                     if (UnityEngine.Random.value < 0.125f)
                     {
-                        flag = getToWhite < 1f;
+                        turnedWhite = getToWhite < 1f;
                         getToWhite = 1f;
                     }
                     else
@@ -325,15 +325,15 @@ namespace TheDoll
                         getToWhite = 0f;
                     }
                 }
-                if (UnityEngine.Random.value < 0.025f * 0.25f || flag)
+                if (UnityEngine.Random.value < 0.025f * 0.25f || turnedWhite)
                 {
                     // If forced by white, the halo always expands to between 0.6 and 1.2.
                     // Otherwise half the time it resets to 0.6.
-                    getToExpand = (((UnityEngine.Random.value < 0.5f) && !flag) ? 0.6f : Mathf.Lerp(0.6f, 1.2f, Mathf.Pow(UnityEngine.Random.value, 1.5f)));
+                    getToExpand = (((UnityEngine.Random.value < 0.5f) && !turnedWhite) ? 0.6f : Mathf.Lerp(0.6f, 1.2f, Mathf.Pow(UnityEngine.Random.value, 1.5f)));
                 }
-                if (UnityEngine.Random.value < 0.025f * 0.25f || flag)
+                if (UnityEngine.Random.value < 0.025f * 0.25f || turnedWhite)
                 {
-                    getToPush = (((UnityEngine.Random.value < 0.5f) && !flag) ? 0f : (-1 + UnityEngine.Random.Range(0, UnityEngine.Random.Range(1, 3 ))));
+                    getToPush = (((UnityEngine.Random.value < 0.5f) && !turnedWhite) ? 0f : (-1 + UnityEngine.Random.Range(0, UnityEngine.Random.Range(1, 3 ))));
                 }
             }
 
