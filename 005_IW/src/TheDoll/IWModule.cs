@@ -47,8 +47,8 @@ namespace TheDoll
 
         public Vector2 labelPos;
 
-        public int num = 0;
-        public int num2 = 0;
+        public int glyphIndex = 0;
+        public int emojiIndex = 0;
 
         public int testseed = 0;
 
@@ -227,26 +227,26 @@ namespace TheDoll
             // Fires only on the first frame jump is pressed (input[0] held, input[1] not), never
             // while pickup is held and only after canJump has run out, which in practice means in
             // mid-air.
-            bool flag = !shot && self.input[0].jmp && !self.input[1].jmp && !self.input[0].pckp && self.canJump <= 0 
+            bool shootRope = !shot && self.input[0].jmp && !self.input[1].jmp && !self.input[0].pckp && self.canJump <= 0 
                 && self.bodyMode != Player.BodyModeIndex.Crawl
                 && self.animation != Player.AnimationIndex.ClimbOnBeam && self.animation != Player.AnimationIndex.AntlerClimb
                 && self.animation != Player.AnimationIndex.HangFromBeam && RopeCheck();
 
-            if (flag)
+            if (shootRope)
             {
                 // The default aim is forward and upward. (flip, 0.7) normalised is about (±0.82,
                 // 0.57), roughly 35° above horizontal.
-                Vector2 vector = new Vector2((float)self.flipDirection, 0.7f);
-                Vector2 vector2 = vector.normalized;
+                Vector2 defaultAim = new Vector2((float)self.flipDirection, 0.7f);
+                Vector2 aim = defaultAim.normalized;
 
-                bool flag1 = self.input[0].y > 0;
-                if (flag1)
+                bool aimUp = self.input[0].y > 0;
+                if (aimUp)
                 {
-                    vector2 = new Vector2(0f, 1f);
+                    aim = new Vector2(0f, 1f);
                 }
                 // Adds 20% of the direction of travel, so shots lean the way the player is moving.
-                vector2 = (vector2 + self.mainBodyChunk.vel.normalized * 0.2f).normalized;
-                self.tongue.Shoot(vector2); // Shoot the rope
+                aim = (aim + self.mainBodyChunk.vel.normalized * 0.2f).normalized;
+                self.tongue.Shoot(aim); // Shoot the rope
                 shot = true;
             }
             // shot blocks a second fire until the rope comes back fully retracted.
@@ -323,22 +323,22 @@ namespace TheDoll
                 }
                 if (labelList.Count > 0)
                 {
-                    for (num = 0; num < labelList.Count; num++)
+                    for (glyphIndex = 0; glyphIndex < labelList.Count; glyphIndex++)
                     {
                         // Ten glyphs per row, 20 units apart. The whole block is raised by one row
                         // per ten glyphs (at most 49 counted), so new rows grow downward while the
                         // block stays above the player. With 23 glyphs, glyph 12 sits at column 2
                         // in row 1, and the block is raised 40.
-                        labelList[num].setPos = self.mainBodyChunk.pos + new Vector2(-10f + 20 * (num % 10), 20f - 20 * (num / 10) + 20 * (Math.Min(labelList.Count, 49) / 10));
+                        labelList[glyphIndex].setPos = self.mainBodyChunk.pos + new Vector2(-10f + 20 * (glyphIndex % 10), 20f - 20 * (glyphIndex / 10) + 20 * (Math.Min(labelList.Count, 49) / 10));
                     }
                 }
                 if (emojiList.Count > 0)
                 {
-                    for (num2 = 0; num2 < emojiList.Count; num2++)
+                    for (emojiIndex = 0; emojiIndex < emojiList.Count; emojiIndex++)
                     {
                         // Each emoji reuses the slot of the placeholder glyph added with it, so it
                         // lines up with the glyph grid.
-                        emojiList[num2].setPos = self.mainBodyChunk.pos + new Vector2(-10f + 20 * (emojiPosList[num2] % 10), 20f - 20 * (emojiPosList[num2] / 10) + 20 * (Math.Min(labelList.Count, 49) / 10));
+                        emojiList[emojiIndex].setPos = self.mainBodyChunk.pos + new Vector2(-10f + 20 * (emojiPosList[emojiIndex] % 10), 20f - 20 * (emojiPosList[emojiIndex] / 10) + 20 * (Math.Min(labelList.Count, 49) / 10));
                     }
                 }
                 if (cursor != null)
