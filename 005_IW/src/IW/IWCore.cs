@@ -267,7 +267,7 @@ namespace IW
             // Fill is the shown duration over the configured maximum; with cfgduration 10 and
             // lastDuration 5 the ring is half full. A configured value of zero would divide by
             // zero.
-            fullfill = (float)lastDuration / Plugin.option.cfgduration.Value;
+            fullfill = lastDuration / Plugin.option.cfgduration.Value;
             if (lastDuration != module.duration) RingUpdate();
         }
 

@@ -380,7 +380,7 @@ namespace IW
             Player.TilePosition = Level.Position;
 
             // One tile spans 8 world units, so tile (3,5) is placed at world (24,40,0).
-            Player.Position = new Vector3((float)Player.TilePosition.X * 8, (float)Player.TilePosition.Y * 8, 0);
+            Player.Position = new Vector3(Player.TilePosition.X * 8, Player.TilePosition.Y * 8, 0);
 
             HookPosition = Player.Position;
         }
