@@ -242,8 +242,8 @@ namespace TheDoll
             sLeaser.sprites[1].isVisible = false;
             for (int i = 0; i < 2; i++)
             {
-                sLeaser.sprites[5 + i].isVisible = (((Limb)this.self.hands[i]).mode != Limb.Mode.Retracted && ((this.self.player.animation != Player.AnimationIndex.ClimbOnBeam && this.self.player.animation != Player.AnimationIndex.ZeroGPoleGrab) || !((Limb)this.self.hands[i]).reachedSnapPosition));
-                if ((this.self.player.animation == Player.AnimationIndex.ClimbOnBeam || this.self.player.animation == Player.AnimationIndex.HangFromBeam || this.self.player.animation == Player.AnimationIndex.GetUpOnBeam || this.self.player.animation == Player.AnimationIndex.ZeroGPoleGrab) && ((Limb)this.self.hands[i]).reachedSnapPosition)
+                sLeaser.sprites[5 + i].isVisible = (this.self.hands[i].mode != Limb.Mode.Retracted && ((this.self.player.animation != Player.AnimationIndex.ClimbOnBeam && this.self.player.animation != Player.AnimationIndex.ZeroGPoleGrab) || !this.self.hands[i].reachedSnapPosition));
+                if ((this.self.player.animation == Player.AnimationIndex.ClimbOnBeam || this.self.player.animation == Player.AnimationIndex.HangFromBeam || this.self.player.animation == Player.AnimationIndex.GetUpOnBeam || this.self.player.animation == Player.AnimationIndex.ZeroGPoleGrab) && this.self.hands[i].reachedSnapPosition)
                 {
                     sLeaser.sprites[7 + i].isVisible = true;
                 }
@@ -359,28 +359,28 @@ namespace TheDoll
             get
             {
                 // Any break in the chain from player to game gives 0 threat.
-                if (this.self != null && this.self.player != null && ((Creature)this.self.player).abstractCreature != null && ((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world != null && ((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game != null)
+                if (this.self != null && this.self.player != null && this.self.player.abstractCreature != null && this.self.player.abstractCreature.world != null && this.self.player.abstractCreature.world.game != null)
                 {
-                    if (((RainWorldGame)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).GameOverModeActive)
+                    if (this.self.player.abstractCreature.world.game.GameOverModeActive)
                     {
                         return 0f;
                     }
-                    else if (((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager != null && ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.musicPlayer != null && ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.musicPlayer.threatTracker != null)
+                    else if (this.self.player.abstractCreature.world.game.manager != null && this.self.player.abstractCreature.world.game.manager.musicPlayer != null && this.self.player.abstractCreature.world.game.manager.musicPlayer.threatTracker != null)
                     {
-                        return ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.musicPlayer.threatTracker.currentMusicAgnosticThreat;
+                        return this.self.player.abstractCreature.world.game.manager.musicPlayer.threatTracker.currentMusicAgnosticThreat;
                     }
                     else
                     {
                         // When the music player's tracker is unavailable, a fallback
                         // ThreatDetermination is created once on the manager and reused
                         // afterwards.
-                        if (((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager != null && ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.fallbackThreatDetermination == null)
+                        if (this.self.player.abstractCreature.world.game.manager != null && this.self.player.abstractCreature.world.game.manager.fallbackThreatDetermination == null)
                         {
-                            ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.fallbackThreatDetermination = new ThreatDetermination(0);
+                            this.self.player.abstractCreature.world.game.manager.fallbackThreatDetermination = new ThreatDetermination(0);
                         }
-                        if (((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager != null && ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.fallbackThreatDetermination != null)
+                        if (this.self.player.abstractCreature.world.game.manager != null && this.self.player.abstractCreature.world.game.manager.fallbackThreatDetermination != null)
                         {
-                            return ((MainLoopProcess)((AbstractWorldEntity)((Creature)this.self.player).abstractCreature).world.game).manager.fallbackThreatDetermination.currentMusicAgnosticThreat;
+                            return this.self.player.abstractCreature.world.game.manager.fallbackThreatDetermination.currentMusicAgnosticThreat;
                         }
                         return 0f;
                     }

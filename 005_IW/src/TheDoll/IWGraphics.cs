@@ -161,7 +161,7 @@ namespace TheDoll
 
             public Vector2 Center(float timeStacker)
             {
-                Vector2 p = Vector2.Lerp((((PlayerGraphics)(self.graphicsModule)).head as BodyPart).lastPos, (((PlayerGraphics)(self.graphicsModule)).head as BodyPart).pos, timeStacker);
+                Vector2 p = Vector2.Lerp(((PlayerGraphics)(self.graphicsModule)).head.lastPos, ((PlayerGraphics)(self.graphicsModule)).head.pos, timeStacker);
                 return p;
             }
 
