@@ -93,6 +93,26 @@ namespace Lanlavik.Data.SqlClient
             command.Connection.FireInfoMessageEventOnUserErrors = true;
         }
 
+        /// <summary>
+        /// Finalizes the command of a reader; when that throws, the reader, if any, is closed before
+        /// the exception goes on, so its connection is not left busy.
+        /// </summary>
+        private void FinalizeCommand(SqlCommand command, IDisposable reader)
+        {
+            try
+            {
+                FinalizeCommand(command);
+            }
+            catch
+            {
+                if (reader != null)
+                {
+                    reader.Dispose();
+                }
+                throw;
+            }
+        }
+
         private void FinalizeCommand(SqlCommand command)
         {
             if (command == null)
@@ -198,18 +218,7 @@ namespace Lanlavik.Data.SqlClient
             }
             finally
             {
-                try
-                {
-                    FinalizeCommand(command);
-                }
-                catch
-                {
-                    if (reader != null)
-                    {
-                        reader.Close();
-                    }
-                    throw;
-                }
+                FinalizeCommand(command, reader);
             }
         }
 
@@ -230,18 +239,7 @@ namespace Lanlavik.Data.SqlClient
             }
             finally
             {
-                try
-                {
-                    FinalizeCommand(command);
-                }
-                catch
-                {
-                    if (reader != null)
-                    {
-                        reader.Close();
-                    }
-                    throw;
-                }
+                FinalizeCommand(command, reader);
             }
         }
 
@@ -279,18 +277,7 @@ namespace Lanlavik.Data.SqlClient
             }
             finally
             {
-                try
-                {
-                    FinalizeCommand(command);
-                }
-                catch
-                {
-                    if (xmlReader != null)
-                    {
-                        xmlReader.Close();
-                    }
-                    throw;
-                }
+                FinalizeCommand(command, xmlReader);
             }
         }
     }

@@ -112,18 +112,7 @@ namespace Lanlavik.Data.SqlClient
             }
             finally
             {
-                try
-                {
-                    FinalizeCommand(command);
-                }
-                catch
-                {
-                    if (reader != null)
-                    {
-                        reader.Close();
-                    }
-                    throw;
-                }
+                FinalizeCommand(command, reader);
             }
         }
 
@@ -145,18 +134,7 @@ namespace Lanlavik.Data.SqlClient
             }
             finally
             {
-                try
-                {
-                    FinalizeCommand(command);
-                }
-                catch
-                {
-                    if (reader != null)
-                    {
-                        reader.Close();
-                    }
-                    throw;
-                }
+                FinalizeCommand(command, reader);
             }
         }
 
@@ -195,18 +173,7 @@ namespace Lanlavik.Data.SqlClient
             }
             finally
             {
-                try
-                {
-                    FinalizeCommand(command);
-                }
-                catch
-                {
-                    if (xmlReader != null)
-                    {
-                        xmlReader.Close();
-                    }
-                    throw;
-                }
+                FinalizeCommand(command, xmlReader);
             }
         }
         #endregion
@@ -340,6 +307,26 @@ namespace Lanlavik.Data.SqlClient
             // With this set, user errors arrive as InfoMessage events and do not throw while
             // executing; FinalizeCommand is then the only place that raises them.
             command.Connection.FireInfoMessageEventOnUserErrors = true;
+        }
+
+        /// <summary>
+        /// Finalizes the command of a reader; when that throws, the reader, if any, is closed before
+        /// the exception goes on, so its connection is not left busy.
+        /// </summary>
+        private void FinalizeCommand(SqlCommand command, IDisposable reader)
+        {
+            try
+            {
+                FinalizeCommand(command);
+            }
+            catch
+            {
+                if (reader != null)
+                {
+                    reader.Dispose();
+                }
+                throw;
+            }
         }
 
         private void FinalizeCommand(SqlCommand command)
