@@ -154,26 +154,7 @@ namespace Lanlavik.ServiceModel.Description
                 throw new NotSupportedException("Reading of information in context directly in a secondary thread is not allowed. To do this, use the method ClientContext.Read");
             }
 
-            object value;
-            bool found;
-            var takeLock = !_itemsLock.IsReadLockHeld && !_itemsLock.IsWriteLockHeld;
-            if (takeLock)
-            {
-                _itemsLock.EnterReadLock();
-            }
-            try
-            {
-                found = _properties.TryGetValue(key, out value);
-            }
-            finally
-            {
-                if (takeLock)
-                {
-                    _itemsLock.ExitReadLock();
-                }
-            }
-
-            if (found)
+            if (TryGetValueLocked(key, out var value))
             {
                 // A stored non-string is returned through ToString, so an int 5 comes back as "5".
                 return value?.ToString();
