@@ -282,11 +282,10 @@ namespace Limilabs.Mail
             string publicKeyDnsSelector,
             string publicKeyDnsDomain)
         {
-            // The DKIM hash algorithm is taken from the key's SignatureAlgorithm URI, so it always
-            // matches the supplied key.
+            // The DKIM hash algorithm is SHA-256, as in MailMessage.DKIMSign.
             var signatureInfo = new DKIMSignatureInfo
                 {
-                    HashAlgorithmName = DKIMHashAlgorithm.FromW3Uri(rsa.SignatureAlgorithm),
+                    HashAlgorithmName = DKIMHashAlgorithm.SHA256,
                     Selector = publicKeyDnsSelector,
                     Domain = publicKeyDnsDomain
                 };
