@@ -71,5 +71,12 @@ namespace Backend.Tests.Progiciel
             description.ControlToRestore(toRestore);
             Assert.False(toRestore.IsSuccess);
         }
+
+        [Fact]
+        public void Backup_settings_keep_a_new_turnover_count()
+        {
+            var settings = new BackupSettings(null) { EndDomainTurnOver = 3 };
+            Assert.Equal(3, settings.EndDomainTurnOver);
+        }
     }
 }

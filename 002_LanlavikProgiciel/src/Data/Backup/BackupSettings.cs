@@ -89,9 +89,7 @@ namespace Lanlavik.Progiciel.Data.Backup
 			get { return _endDomainTurnOver; }
 			set
 			{
-				// The constructor sets 5, so the value is never Int32.MinValue here and this
-				// setter has no effect unless deserialisation wrote that value.
-				if (_endDomainTurnOver == Int32.MinValue)
+				if (_endDomainTurnOver != value)
 				{
 					_endDomainTurnOver = value;
 				}
