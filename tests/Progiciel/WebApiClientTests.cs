@@ -5,9 +5,11 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using Lanlavik.Data;
+using Lanlavik.Progiciel.Security;
 using Lanlavik.Progiciel.ServiceModel;
 using Lanlavik.Progiciel.ServiceModel.Runtime;
 using Lanlavik.Progiciel.ServiceModel.WebApiClient;
+using Lanlavik.ServiceModel;
 using Lanlavik.ServiceModel.Configuration;
 using Lanlavik.ServiceModel.Runtime;
 using Lanlavik.ServiceModel.Security;
@@ -26,6 +28,7 @@ namespace Backend.Tests.Progiciel
             private readonly HttpListener _listener = new HttpListener();
             public readonly string BaseAddress;
             public string LastDeleted;
+            public int RefusedUploads;
 
             public ItemsApi()
             {
@@ -54,12 +57,17 @@ namespace Backend.Tests.Progiciel
                             answer = "\"token-of-alice\"";
                         }
                     }
+                    else if (RefusedUploads > 0 && path.EndsWith("/files", StringComparison.Ordinal))
+                    {
+                        // The token expired on its way: the upload is refused once with 401.
+                        RefusedUploads--;
+                    }
                     else if (context.Request.Headers["Authorization"] == "Bearer token-of-alice")
                     {
                         switch (context.Request.HttpMethod)
                         {
                             case "GET": status = 200; answer = "{\"Id\":1,\"Name\":\"first\"}"; break;
-                            case "POST": status = 201; answer = path.EndsWith("/files", StringComparison.Ordinal) ? "{\"Id\":3,\"Name\":\"upload\"}" : "{\"Id\":2,\"Name\":" + JObject.Parse(body)["Name"].ToString(Newtonsoft.Json.Formatting.None) + "}"; break;
+                            case "POST": status = 201; answer = path.EndsWith("/files", StringComparison.Ordinal) ? "{\"Id\":3,\"Name\":\"" + (body.Contains("minutes") ? "upload" : "no file") + "\"}" : "{\"Id\":2,\"Name\":" + JObject.Parse(body)["Name"].ToString(Newtonsoft.Json.Formatting.None) + "}"; break;
                             case "PUT": status = 200; break;
                             case "DELETE": status = 200; LastDeleted = path; break;
                         }
@@ -161,6 +169,42 @@ namespace Backend.Tests.Progiciel
             }
             finally
             {
+                StandardServiceParametersBase.StandardParameters = previous;
+            }
+        }
+
+        /// <summary>A client application's provider: its client context is seen from every thread.</summary>
+        private sealed class ClientProvider : Lanlavik.ServiceModel.IServiceProvider, IServiceProviderForMWC
+        {
+            public ClientContextBase ClientContext { get; set; }
+            public bool IsCurrentThreadOwner => true;
+            public TService GetService<TService>() { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void MultipartUploadRefusedOnceIsSentAgainWithItsFile()
+        {
+            StandardServiceParametersBase previous = StandardServiceParametersBase.StandardParameters;
+            StandardServiceParametersBase.StandardParameters = new ServiceParameters(Side.ClientSide);
+            var context = new ClientContext { ClientId = "C42", DomainId = 7, DataSetLabel = "Main" };
+            ServiceProviderHelperBase.TestServiceProvider = new ClientProvider { ClientContext = context };
+            TokensContextAccessor.Instance.TokensContext = new TokensContext();
+            TokensContextAccessor.Instance.TokensContext.SaveTokens("token-of-alice", "", new AuthenticationInfoProvider().GetTenantScheme(string.Empty, context));
+            try
+            {
+                using (var api = new ItemsApi { RefusedUploads = 1 })
+                {
+                    var helper = new WebApiRequestHelper(new WebApiRequestHelperParameter());
+                    BusinessResult<Item> uploaded = helper.LaunchMultiPartRequest<Item>(api.BaseAddress + "api/v1/files",
+                        new Dictionary<string, string> { { "Name", "upload" } },
+                        new Dictionary<string, Stream> { { "file", new MemoryStream(Encoding.UTF8.GetBytes("minutes")) } });
+                    Assert.True(uploaded.IsSuccess, uploaded.GetAllViolationMessages());
+                    Assert.Equal("upload", uploaded.Value.Name);
+                }
+            }
+            finally
+            {
+                ServiceProviderHelperBase.TestServiceProvider = null;
                 StandardServiceParametersBase.StandardParameters = previous;
             }
         }

@@ -191,10 +191,20 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
             // reaches GenerateMultipartRequest.
             _headers = new Dictionary<string, string>();
 
+            // A retry sends the streams again from where they started.
+            var startPositions = streams.Where(stream => stream.Value?.CanSeek == true).ToDictionary(stream => stream.Key, stream => stream.Value.Position);
+
             // launch async in order to wait end of the request before Garbage Collector deletes streams
             BusinessResult<TOut> br = await LaunchWithAuthenticationAsync(
                 authorizationHeaders => LaunchMultipartRequestInternal<TOut>(requestUrl, authorizationHeaders, values, streams),
-                () => LaunchMultiPartRequest<TOut>(requestUrl, values, streams)).ConfigureAwait(false);
+                () =>
+                {
+                    foreach (KeyValuePair<string, long> start in startPositions)
+                    {
+                        streams[start.Key].Position = start.Value;
+                    }
+                    return LaunchMultiPartRequest<TOut>(requestUrl, values, streams);
+                }).ConfigureAwait(false);
 
             return br;
         }
@@ -366,7 +376,7 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
                 // MultipartFormDataContent.Add can throws exception that should be checked
                 // if content value, and therefore streams, caller should check  that content value has been correctly set
                 //(ie values which are null are not valid)
-                var streamContent = new StreamContent(stream.Value);
+                var streamContent = new CallerStreamContent(stream.Value);
                 // need to handle double key with parameter name, for example "docs1"
                 content.Add(streamContent, stream.Key, stream.Key);
             }
@@ -379,6 +389,21 @@ namespace Lanlavik.Progiciel.ServiceModel.WebApiClient.Internal
             return content;
         }
         
+        /// <summary>
+        /// Leaves the caller's stream open when the sent request is disposed, so that a retry can
+        /// send it again.
+        /// </summary>
+        private sealed class CallerStreamContent : StreamContent
+        {
+            public CallerStreamContent(Stream content) : base(content)
+            {
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+            }
+        }
+
         private static HttpRequestMessage GenerateMultipartRequest(string requestUrl, Dictionary<string, string> authorizationHeaders,
             MultipartFormDataContent content)
         {
