@@ -140,7 +140,7 @@ namespace Lanlavik.Data
                 }
 
                 // For AdminIP the login is forced to the install login before the builder runs, so
-                // BuildConnectionString sets UserID to it and derives the password through
+                // BuildConnectionString sets UserID to it and takes the password through
                 // GetPassword.
                 if (_connectionType == ConnectionType.AdminIP)
                 {
@@ -226,8 +226,8 @@ namespace Lanlavik.Data
                     sqlBuilder.Password = !String.IsNullOrEmpty(password) ? password : string.Empty;
                 }
 
-                // When a user has no password, one is derived from the user name, which also
-                // covers a UserID that came from the base string with no password.
+                // When a user has no password, the install login gets its own from GetPassword;
+                // this also covers a UserID that came from the base string with no password.
                 if (String.IsNullOrEmpty(sqlBuilder.Password) && !String.IsNullOrEmpty(sqlBuilder.UserID))
                 {
                     sqlBuilder.Password = GetPassword(sqlBuilder.UserID);
@@ -541,7 +541,7 @@ namespace Lanlavik.Data
         }
 
         /// <summary>
-        /// Génération automatique du mot de passe
+        /// Mot de passe du login d'installation (vide pour les autres logins)
         /// </summary>
         public static string GetPassword(string userId)
         {
@@ -550,20 +550,8 @@ namespace Lanlavik.Data
                 return SqlHelper.PassWordInstall;
             }
 
-            StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < userId.Length; i++)
-            {
-                if (i == userId.Length - 1)
-                {
-                    sb.Append(userId[i]);
-                }
-                else
-                {
-                    sb.Append(userId[i].ToString() + "_");
-                }
-            }
-
-            return sb.ToString();
+            // No password is derived from another login's name: it keeps the one its connection string gives.
+            return String.Empty;
         }
 
         /// <summary>

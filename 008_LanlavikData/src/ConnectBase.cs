@@ -867,12 +867,8 @@ namespace Lanlavik.Data
                 return SqlHelper.PassWordInstall;
             }
 
-            var password = new StringBuilder();
-            for (int i = 0; i < userId.Length; i++)
-            {
-                password.Append(i == userId.Length - 1 ? userId[i].ToString() : userId[i] + "_");
-            }
-            return password.ToString();
+            // Aucun mot de passe n'est déduit du nom des autres logins : ils gardent celui de leur chaîne de connexion.
+            return string.Empty;
         }
     }
 }

@@ -123,6 +123,26 @@ namespace Backend.Tests.Data
         }
 
         [Fact]
+        public void ALoginWithoutPasswordGetsNoneMadeFromItsName()
+        {
+            OnFreshThread(() =>
+            {
+                ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=srv1;Initial Catalog=Sales;User ID=app");
+                try
+                {
+                    using (var connection = new ConnectBase("Sales", ConnectionType.Default))
+                    {
+                        Assert.Equal("", new SqlConnectionStringBuilder(connection.CurrentConnection.ConnectionString).Password);
+                    }
+                }
+                finally
+                {
+                    ConnectBase.ThreadConnectionStringRule = null;
+                }
+            });
+        }
+
+        [Fact]
         public void ScriptsAreSplitOnGoLinesOnly()
         {
             string script = "CREATE TABLE T (Id int)\r\nGO\r\nINSERT INTO T VALUES (1) -- go on\ngo\nSELECT 'GOTO' FROM T\r\n  Go  \r\n";
