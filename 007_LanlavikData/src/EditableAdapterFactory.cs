@@ -29,9 +29,11 @@ namespace Lanlavik.Data
         /// </summary>
         private IEditableAdapterBase _owner;
         /// <summary>
-        /// Null until the first GetAdapterType call builds and fills it.
+        /// Filled by RegisterAdapterType, and by the NeedAdapterTypes handlers on the first
+        /// GetAdapterType call.
         /// </summary>
-        private Dictionary<Type, Type> _adapterTypes;
+        private Dictionary<Type, Type> _adapterTypes = new Dictionary<Type, Type>();
+        private bool _adapterTypesAsked;
 
         /// <summary>
         /// Raised when the factory needs the registered adapter types.
@@ -454,11 +456,10 @@ namespace Lanlavik.Data
         protected Type GetAdapterType(Type wrappedObjectType)
         {
             Type adapterType;
-            if (_adapterTypes == null)
+            if (!_adapterTypesAsked)
             {
-                _adapterTypes = new Dictionary<Type, Type>();
-                // Raised only once, when the map is first built; handlers subscribed later are
-                // never asked.
+                _adapterTypesAsked = true;
+                // Raised only once, on the first lookup; handlers subscribed later are never asked.
                 if (NeedAdapterTypes != null)
                 {
                     var e = new GetAdapterTypesEventArgs();

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.IO;
 using Lanlavik.Data;
@@ -29,6 +30,29 @@ namespace Backend.Tests.Data
                 get { return (int)ReadUncommitted("Age"); }
                 set { WriteUncommitted("Age", value); }
             }
+        }
+
+        public class PersonFactory : EditableAdapterFactory
+        {
+            public Type AdapterTypeOf(Type entityType)
+            {
+                return GetAdapterType(entityType);
+            }
+
+            protected override Type GetDefaultAdapterType(Type wrappedObjectType)
+            {
+                return null;
+            }
+        }
+
+        [Fact]
+        public void AnAdapterTypeRegisteredOnANewFactoryIsTheOneItGivesBesideTheTypesItsHandlerAdds()
+        {
+            var factory = new PersonFactory();
+            factory.NeedAdapterTypes += (sender, e) => e.AdaptedAdapterPairTypes.Add(typeof(string), typeof(PersonView));
+            factory.RegisterAdapterType(typeof(PersonView));
+            Assert.Equal(typeof(PersonView), factory.AdapterTypeOf(typeof(Person)));
+            Assert.Equal(typeof(PersonView), factory.AdapterTypeOf(typeof(string)));
         }
 
         [Fact]
