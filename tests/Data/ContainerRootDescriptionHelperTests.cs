@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using Lanlavik.Data;
 using Lanlavik.Data.Package;
 using Xunit;
 
@@ -50,6 +51,19 @@ namespace Backend.Tests.Data
                 Assert.IsType<NotesRootDescription>(copy);
                 Assert.Equal("monday", Assert.IsType<NotesDescription>(copy.ContainerDescriptions.Single()).Folder);
             }
+        }
+
+        [Fact]
+        public void EachDescriptionCheckedToGenerateGetsAnIdOfItsOwn()
+        {
+            var first = new ContainerRootDescription { UserName = "ana", IdProvider = Guid.NewGuid() };
+            var second = new ContainerRootDescription { UserName = "ana", IdProvider = first.IdProvider };
+            var result = new BusinessResult();
+            first.ControlToGenerate(result);
+            second.ControlToGenerate(result);
+            Assert.True(result.IsSuccess);
+            Assert.NotEqual(Guid.Empty, first.Id.Value);
+            Assert.NotEqual(first.Id, second.Id);
         }
     }
 }

@@ -414,7 +414,7 @@ namespace Lanlavik.Data.Package
                     Internal.ResourceTypes.Framework, "Backup.ServerErrors.GenerateArgsError", "'IdProvider' is void or empty");
 
             // Id (identification du descriptif d'archive)
-            if ((this.Id == null) || (String.IsNullOrEmpty(this.Id.ToString()) == true))
+            if ((this.Id == null) || (this.Id == Guid.Empty))
                 this.Id = Guid.NewGuid();
         }
 
