@@ -239,6 +239,15 @@ namespace Backend.Tests.Data
         }
 
         [Fact]
+        public void TwoNamedInstancesOfOneServerHaveKeysOfTheirOwn()
+        {
+            PropertyInfo[] key = typeof(Instance).GetProperties().Where(p => p.GetCustomAttributes(false).Any(a => a.GetType().Name == "KeyAttribute")).ToArray();
+            var first = new Instance("srv1", "IW", new Version(13, 0));
+            var second = new Instance("srv1", "IW2", new Version(13, 0));
+            Assert.NotEqual(key.Select(p => p.GetValue(first)), key.Select(p => p.GetValue(second)));
+        }
+
+        [Fact]
         public void BackupAndRestoreProgressMessagesGiveTheirPercent()
         {
             SqlErrorCollection errors = NewSqlException(

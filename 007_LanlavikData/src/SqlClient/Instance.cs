@@ -3,11 +3,12 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Lanlavik.Data.SqlClient {
 	/// <summary>
-	/// ServerName is the key, so two instances on one server share a key.
+	/// ServerName and InstanceName are the key, so two instances on one server have keys of their own.
 	/// </summary>
 	public class Instance {
 		[Key]
 		public string ServerName { get; set; }
+		[Key]
 		public string InstanceName { get; set; }
 		public Version Version { get; set; }
 
