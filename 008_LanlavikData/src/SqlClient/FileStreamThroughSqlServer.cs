@@ -135,13 +135,10 @@ namespace Lanlavik.Data.SqlClient
         {
             get 
             { 
-                // While _readPos is below the buffer size, this returns the buffer size instead of
-                // a file length; for example, with a buffer of 65536 and _readPos at 0, Length is
-                // 65536.
-                if (_bufferSize > _readPos) 
-                    return _bufferSize;
+                // A stream that is read gives the length of the file on the server; one that is
+                // written gives the bytes sent to the server so far, as Position does.
                 if (CanRead)
-                    return _readPos;
+                    return new SqlHelper(this.DataSource).GetFileLength(_path);
                 return _writePos;
             }
         }
