@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Runtime.InteropServices;
 using Lanlavik;
 using Lanlavik.IO;
 using Lanlavik.Runtime;
@@ -38,6 +39,16 @@ namespace Backend.Tests.CoreRest
             {
                 Directory.Delete(dir, true);
             }
+        }
+
+        // The enumerator of a disc image's items is reached through the native table of IMAPI2FS:
+        // Next (as RemoteNext), Skip, Reset, Clone, after the three methods of IUnknown.
+        [Fact]
+        public void TheImageItemsEnumeratorMethodsTakeTheirNativeSlots()
+        {
+            Assert.Equal(3, Marshal.GetComSlotForMethodInfo(typeof(IEnumFsiItems).GetMethod("RemoteNext")));
+            Assert.Equal(4, Marshal.GetComSlotForMethodInfo(typeof(IEnumFsiItems).GetMethod("Skip")));
+            Assert.Equal(6, Marshal.GetComSlotForMethodInfo(typeof(IEnumFsiItems).GetMethod("Clone")));
         }
     }
 }

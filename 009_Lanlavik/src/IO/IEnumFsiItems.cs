@@ -9,11 +9,6 @@ namespace Lanlavik.IO
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IEnumFsiItems
 	{
-		/// <summary>GetNext Method.</summary>
-		/// <param name="celt">Specifies the number of items to retrieve.</param>
-		/// <param name="rgelt">Pointer to the new IFsiItem object.</param>
-		/// <param name="pceltFetched">An optional pointer to a memory location that receives the count of items retrieved. It can be NULL for celt equal to one but shall point to a valid location if celt is set greater than one.</param>
-		void GetNext(uint celt, out IFsiItem rgelt, out uint pceltFetched);
 		//
 		// Resumen:
 		//     psiItems.RemoteNext method. This method is provided for of the purpose that allows
