@@ -1,6 +1,7 @@
 namespace Lanlavik.ServiceModel
 {
     using System;
+    using System.Runtime.CompilerServices;
     using Lanlavik.Data.SqlClient;
     using Lanlavik.Diagnostics;
     using Lanlavik.Diagnostics.Tracing;
@@ -16,17 +17,13 @@ namespace Lanlavik.ServiceModel
         #region Private things
 
         /// <summary>
-        /// Code unique d'identification des exceptions lorsque qu'elles remontent les couches.
+        /// Code unique d'identification des exceptions lorsque qu'elles remontent les couches,
+        /// avec les informations de l'application, rangés sous chaque exception.
         /// </summary>
         /// <remarks>
         /// Ce code sera indiqué dans la FaultException s'il elle est levée.
         /// </remarks>
-        private Guid _uniqueCode;
-
-        /// <summary>
-        /// The _exception application informations
-        /// </summary>
-        private TraceContext _exceptionApplicationInformations = new TraceContext();
+        private readonly ConditionalWeakTable<Exception, Tuple<Guid, TraceContext>> _faultTraces = new ConditionalWeakTable<Exception, Tuple<Guid, TraceContext>>();
 
         #endregion
 
@@ -49,19 +46,22 @@ namespace Lanlavik.ServiceModel
             }
 #pragma warning restore IW0002 // Disable Error tag on MWC Source generator (MWC)
 #pragma warning restore CA1307 // Specify StringComparison for clarity
+            // The code and trace context are those that ProvideFault, which WCF calls before
+            // HandleError, kept for this error, so the trace carries the same code as the fault
+            // sent to the client, even when other requests fail meanwhile.
+            Tuple<Guid, TraceContext> faultTrace = _faultTraces.GetValue(error, e => Tuple.Create(Guid.Empty, new TraceContext()));
+
             // In debug mode every exception, communication errors included, is traced with a note;
             // otherwise communication errors are skipped.
             if (ServiceApplicationBase.IsDebugModeActivate())
             {
-                // The code and trace context come from ProvideFault, which WCF calls before
-                // HandleError, so the trace carries the same code as the fault sent to the client.
-                Trace.Write(_exceptionApplicationInformations, error, _uniqueCode, "(Exception tracée car debug mode actif). ");
+                Trace.Write(faultTrace.Item2, error, faultTrace.Item1, "(Exception tracée car debug mode actif). ");
             }
             else
             {
                 if (!(error is CommunicationException))
                 {
-                    Trace.Write(_exceptionApplicationInformations, error, _uniqueCode);
+                    Trace.Write(faultTrace.Item2, error, faultTrace.Item1);
                 }
             }
 
@@ -88,25 +88,29 @@ namespace Lanlavik.ServiceModel
             {
                 string faultMessage = null;
                 // A new code per error lets the client's fault be matched with the server trace.
-                _uniqueCode = Guid.NewGuid();
+                Guid uniqueCode = Guid.NewGuid();
+                TraceContext exceptionApplicationInformations;
 
                 if (ServiceApplicationBase.Instance != null)
                 {
                     try
                     {
-                        _exceptionApplicationInformations = ServiceApplicationBase.Instance.GetCurrentApplicationTraceContext();
+                        exceptionApplicationInformations = ServiceApplicationBase.Instance.GetCurrentApplicationTraceContext();
                     }
                     catch (ObjectDisposedException)
                     {
                         // The application may be disposed while shutting down; an empty context
                         // still lets the fault be built.
-                        _exceptionApplicationInformations = new TraceContext();
+                        exceptionApplicationInformations = new TraceContext();
                     }
                 }
                 else
                 {
-                    _exceptionApplicationInformations = new TraceContext();
+                    exceptionApplicationInformations = new TraceContext();
                 }
+
+                _faultTraces.Remove(error);
+                _faultTraces.Add(error, Tuple.Create(uniqueCode, exceptionApplicationInformations));
 
                 // Database maintenance messages are meant for the user, so they are sent as is;
                 // any other error gets a generic message.
@@ -122,7 +126,7 @@ namespace Lanlavik.ServiceModel
                 // The code is written as an XML name: Mono rejects a GUID that starts with a digit
                 // (the client then gets no fault at all), so that character is escaped
                 // (XmlConvert.DecodeName gives the GUID back).
-                FaultCode code = new FaultCode(System.Xml.XmlConvert.EncodeLocalName(_uniqueCode.ToString()));
+                FaultCode code = new FaultCode(System.Xml.XmlConvert.EncodeLocalName(uniqueCode.ToString()));
                 FaultReason faultReason = new FaultReason(faultMessage);
 
                 bool includeExceptionDetail = ServiceApplicationBase.IsDebugModeActivate();

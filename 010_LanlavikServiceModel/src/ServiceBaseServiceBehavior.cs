@@ -34,8 +34,8 @@ namespace Lanlavik.ServiceModel
         {
             if (serviceHostBase != null)
             {
-                // Each channel dispatcher gets its own handler, because the handler keeps
-                // per-error state in fields.
+                // Each channel dispatcher gets its own handler, which keeps the code and trace
+                // context of each of its errors.
                 foreach (ChannelDispatcher channelDispatcher in serviceHostBase.ChannelDispatchers)
                 {
                     channelDispatcher.ErrorHandlers.Add(new ServiceBaseErrorHandler());

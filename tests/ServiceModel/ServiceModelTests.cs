@@ -7,6 +7,8 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml;
+using Backend.Tests.Core;
 using Lanlavik.Configuration;
 using Lanlavik.Deployment;
 using Lanlavik.ServiceModel;
@@ -290,6 +292,25 @@ namespace Backend.Tests.ServiceModel
         }
 
         /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
+        [Fact]
+        public void Two_errors_whose_faults_are_provided_before_they_are_handled_are_each_traced_under_their_own_fault_code()
+        {
+            System.ServiceModel.Dispatcher.IErrorHandler handler = new ServiceBaseErrorHandler();
+            var first = new InvalidOperationException("first request failed");
+            Message firstFault = null;
+            Message secondFault = null;
+            handler.ProvideFault(first, MessageVersion.Soap11, ref firstFault);
+            handler.ProvideFault(new InvalidOperationException("second request failed"), MessageVersion.Soap11, ref secondFault);
+            string firstCode = XmlConvert.DecodeName(MessageFault.CreateFault(firstFault, int.MaxValue).Code.Name);
+
+            using (var capture = new TraceCapture())
+            {
+                Assert.True(handler.HandleError(first));
+
+                Assert.Contains(capture.Lines, l => l.Value.Contains("first request failed") && l.Value.Contains(firstCode));
+            }
+        }
+
         private sealed class IisFactory : IisHostFactory
         {
             public ServiceHost CreateServiceHost(Type serviceType, Uri baseAddress)
