@@ -19,8 +19,6 @@ namespace Lanlavik.ServiceModel
         private readonly ITokensContextAccessor _tokenRepositoryAccessor;
         private readonly ILogger _logger = null;
 
-        private readonly IServiceEndpointsSecurityContext _serviceEndpointsSecurityContext = new ServiceEndpointsSecurityContext();
-
         /// <summary>
         /// Constructor
         /// </summary>
@@ -39,10 +37,9 @@ namespace Lanlavik.ServiceModel
             this._logger = logger;
             this._tokenRepositoryAccessor = tokenRepositoryAccessor;
 
-            // Falls back to the shared instance only when endpoint authentication is ActivatedByToken;
-            // otherwise a null accessor is kept and reaching the authorization check would throw
-            // NullReferenceException.
-            if (this._tokenRepositoryAccessor == null && this._serviceEndpointsSecurityContext.ServiceEndpointsAuthentication == ServiceEndpointsSecurityActivation.ActivatedByToken)
+            // A null accessor falls back to the shared instance, as in the parameterless constructor,
+            // whatever the endpoint authentication.
+            if (this._tokenRepositoryAccessor == null)
             {
                 this._tokenRepositoryAccessor = TokensContextAccessor.Instance;
             }

@@ -284,11 +284,26 @@ namespace Backend.Tests.ServiceModel
             Assert.Same(principal.AuthenticationInfosProviders, onThread);
         }
 
+        [Fact]
+        public void A_service_implementation_caller_made_without_a_token_accessor_calls_the_operation()
+        {
+            var caller = new ServiceImplementationCaller(null, null);
+            Assert.Equal("pong", caller.CallWithOperationContract(new PingService(), typeof(ITwoEndpointsContract), nameof(ITwoEndpointsContract.Ping), new object[0], null));
+        }
+
         [ServiceContract]
         public interface ITwoEndpointsContract
         {
             [OperationContract]
             string Ping();
+        }
+
+        private sealed class PingService : ITwoEndpointsContract
+        {
+            public string Ping()
+            {
+                return "pong";
+            }
         }
 
         /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
