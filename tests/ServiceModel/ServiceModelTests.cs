@@ -291,6 +291,31 @@ namespace Backend.Tests.ServiceModel
             Assert.Equal("pong", caller.CallWithOperationContract(new PingService(), typeof(ITwoEndpointsContract), nameof(ITwoEndpointsContract.Ping), new object[0], null));
         }
 
+        [Fact]
+        public void Two_threads_writing_one_context_at_the_same_time_both_keep_their_update()
+        {
+            var context = new ClientContextBase();
+            var firstEditing = new ManualResetEventSlim();
+            var secondEditing = new ManualResetEventSlim();
+            Task first = Task.Run(() => context.Write((ClientContextBase clone) =>
+            {
+                firstEditing.Set();
+                secondEditing.Wait(TimeSpan.FromSeconds(1));
+                clone.UserId = "bob";
+            }));
+            firstEditing.Wait();
+            Task second = Task.Run(() => context.Write((ClientContextBase clone) =>
+            {
+                secondEditing.Set();
+                first.Wait();
+                clone.Password = "secret";
+            }));
+            Task.WaitAll(first, second);
+
+            Assert.Equal("bob", context.UserId);
+            Assert.Equal("secret", context.Password);
+        }
+
         [ServiceContract]
         public interface ITwoEndpointsContract
         {

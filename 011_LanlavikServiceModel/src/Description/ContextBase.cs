@@ -23,6 +23,7 @@ namespace Lanlavik.ServiceModel.Description
         /// </summary>
         internal IServiceProviderForMWC _serviceProvider = null;
         private readonly ReaderWriterLockSlim _itemsLock = new ReaderWriterLockSlim();
+        private readonly object _writeLock = new object();
         private Dictionary<string, object> _properties = new Dictionary<string, object>();
         internal Dictionary<string, object> Properties
         {
@@ -345,13 +346,16 @@ namespace Lanlavik.ServiceModel.Description
             writeContextDelegate) where TClientContext : ContextBase, new()
         {
             // The delegate edits a private clone, and the result is copied back in one
-            // write-locked step, so readers never see a half-finished update.
-            var cloneContext = Clone<TClientContext>();
+            // write-locked step, so readers never see a half-finished update. Writes take turns,
+            // so each clone holds the previous write and no write overwrites another.
+            lock (_writeLock)
+            {
+                var cloneContext = Clone<TClientContext>();
 
-            writeContextDelegate(cloneContext);
+                writeContextDelegate(cloneContext);
 
-            CopyFrom(cloneContext);
-
+                CopyFrom(cloneContext);
+            }
         }
 
         /// <summary>
