@@ -377,7 +377,10 @@ namespace Lanlavik.ServiceModel
             EnvironmentVariableHelper.TryGetBoolean("IP_ServiceModel_UseTestCertificate", ref isUseTestCertificateOk);
             if (isUseTestCertificateOk)
             {
-                ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => true;
+                // A test certificate is accepted though its root is not trusted; its host name, dates and
+                // signatures are still checked.
+                ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None
+                    || (sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors && chain.ChainStatus.All(status => status.Status == X509ChainStatusFlags.UntrustedRoot));
             }
 
             ClientConfiguration.Initialize(serviceParameters);
