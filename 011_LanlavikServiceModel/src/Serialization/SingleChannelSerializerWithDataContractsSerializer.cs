@@ -211,7 +211,7 @@ namespace Lanlavik.ServiceModel.Serialization
 
 			if (!string.IsNullOrEmpty(responseObject.ResponseTypeAssemblyQualifiedName))
 			{
-				Type responseType = GetTypeFromAssemblyQualifiedName(responseObject.ResponseTypeAssemblyQualifiedName);
+				Type responseType = CheckOperationType(GetTypeFromAssemblyQualifiedName(responseObject.ResponseTypeAssemblyQualifiedName));
 				if (responseType != null)
 				{
 					responseObject.Response = Deserialize(responseType, decompress);
@@ -231,7 +231,7 @@ namespace Lanlavik.ServiceModel.Serialization
 			SingleChannelCallParameter param = Deserialize<SingleChannelCallParameter>(stream);
 			if (!string.IsNullOrEmpty(param.ParameterTypeAssemblyQualifiedName))
 			{
-				Type paramType = GetTypeFromAssemblyQualifiedName(param.ParameterTypeAssemblyQualifiedName);
+				Type paramType = CheckOperationType(GetTypeFromAssemblyQualifiedName(param.ParameterTypeAssemblyQualifiedName));
 				if (paramType != null)
 				{
 					parameter.Value = Deserialize(paramType, stream);
@@ -245,6 +245,24 @@ namespace Lanlavik.ServiceModel.Serialization
 					                                    + parameter.ParameterTypeAssemblyQualifiedName);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Only a type that an operation of the known contracts takes or returns is read from the wire: the
+		/// proxies write their parameters' types, a service the type of the value it returns.
+		/// </summary>
+		private static Type CheckOperationType(Type type)
+		{
+			IEnumerable<Type> operationTypes = new[] { Configuration.Internal.ProtocolType.SingleChannel, Configuration.Internal.ProtocolType.WCF }
+				.SelectMany(protocolType => ContractsAndServicesExplorer.Instance[protocolType]?.ContractTypes ?? Enumerable.Empty<Type>())
+				.SelectMany(contract => contract.GetInterfaces().Append(contract))
+				.SelectMany(contract => contract.GetMethods())
+				.SelectMany(operation => operation.GetParameters().Select(parameter => parameter.ParameterType.IsByRef ? parameter.ParameterType.GetElementType() : parameter.ParameterType).Append(operation.ReturnType));
+			if (!operationTypes.Any(operationType => operationType == type || (operationType != typeof(object) && operationType.IsAssignableFrom(type))))
+			{
+				throw new InvalidOperationException("While deserializing for SingleChannel, no operation of the contracts takes or returns the Type " + type.AssemblyQualifiedName);
+			}
+			return type;
 		}
 
 		public Dictionary<string, object> DeserializeContextProperties(string properties)
