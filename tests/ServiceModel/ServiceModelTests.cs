@@ -278,7 +278,12 @@ namespace Backend.Tests.ServiceModel
         {
             var principal = (ServiceProvider)typeof(ServiceProvider).GetField("_singletonServiceProviderPrincipal", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
             object onThread = null;
-            var thread = new Thread(() => onThread = ServiceProvider.Instance.AuthenticationInfosProviders);
+            // Other test groups set ServiceProviderHelperBase.TestServiceProvider at times, which Instance would follow.
+            var thread = new Thread(() =>
+            {
+                ServiceProvider.CreateServiceProviderForCurrentThread(new ClientContextBase());
+                onThread = ServiceProvider.Instance.AuthenticationInfosProviders;
+            });
             thread.Start();
             thread.Join();
             Assert.Same(principal.AuthenticationInfosProviders, onThread);
