@@ -114,25 +114,12 @@ namespace Backend.Tests.Data
                         Assert.Equal("secret", built.Password);
                         Assert.Equal(ConnectionStringRuleBase.WorkStationId, built.WorkstationID);
                     }
-                }
-                finally
-                {
-                    ConnectBase.ThreadConnectionStringRule = null;
-                }
-            });
-        }
 
-        [Fact]
-        public void ALoginWithoutPasswordGetsNoneMadeFromItsName()
-        {
-            OnFreshThread(() =>
-            {
-                ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=srv1;Initial Catalog=Sales;User ID=app");
-                try
-                {
-                    using (var connection = new ConnectBase("Sales", ConnectionType.Default))
+                    // A login without a password gets none made from its name.
+                    ConnectBase.ThreadConnectionStringRule = new SettableConnectionStringRule("Data Source=srv1;Initial Catalog=Sales;User ID=app");
+                    using (var withoutPassword = new ConnectBase("Sales", ConnectionType.Default))
                     {
-                        Assert.Equal("", new SqlConnectionStringBuilder(connection.CurrentConnection.ConnectionString).Password);
+                        Assert.Equal("", new SqlConnectionStringBuilder(withoutPassword.CurrentConnection.ConnectionString).Password);
                     }
                 }
                 finally

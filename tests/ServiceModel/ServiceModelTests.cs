@@ -336,7 +336,6 @@ namespace Backend.Tests.ServiceModel
             }
         }
 
-        /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
         [Fact]
         public void Two_errors_whose_faults_are_provided_before_they_are_handled_are_each_traced_under_their_own_fault_code()
         {
@@ -356,6 +355,7 @@ namespace Backend.Tests.ServiceModel
             }
         }
 
+        /// <summary>IIS's call of the factory (Mono's ServiceHostFactory.CreateServiceHost(string, Uri[]) is not implemented).</summary>
         private sealed class IisFactory : IisHostFactory
         {
             public ServiceHost CreateServiceHost(Type serviceType, Uri baseAddress)
