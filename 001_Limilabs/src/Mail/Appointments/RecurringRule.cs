@@ -62,7 +62,7 @@ namespace Limilabs.Mail.Appointments {
             recurringRule.ByMinute = NullableInt.Parse( header.GetValueParameter( "BYMINUTE" ) );
             recurringRule.ByHour = NullableInt.Parse( header.GetValueParameter( "BYHOUR" ) );
             // BYDAY items go through the single-name constructor, so a prefixed item like "2MO"
-            // keeps its digits in Name and Offset stays 1.
+            // keeps its digits in Name and Offset stays 0.
             recurringRule.ByDay = header.GetValueParameters( "BYDAY" ).ConvertAll( x => new Weekday( x ) );
             recurringRule.ByMonthDay = header.GetValueParameters( "BYMONTHDAY" ).ConvertAll( x => int.Parse( x ) );
             recurringRule.ByYearDay = header.GetValueParameters( "BYYEARDAY" ).ConvertAll( x => int.Parse( x ) );

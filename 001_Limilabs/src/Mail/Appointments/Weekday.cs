@@ -24,7 +24,7 @@ namespace Limilabs.Mail.Appointments {
         /// Initializes a new instance of the <see cref="Weekday"/> class.
         /// </summary>
         /// <param name="name">The name.</param>
-        internal Weekday( string name ) : this( 1, name ) {
+        internal Weekday( string name ) : this( 0, name ) {
         }
 
         /// <summary>
@@ -74,9 +74,9 @@ namespace Limilabs.Mail.Appointments {
         }
 
         internal string Render() {
-            // Offset 1 is the default and is rendered as the bare name, so "1SU" and "SU" both
-            // render as "SU"; -1 renders as "-1SU".
-            if ( Offset == 1 )
+            // Offset 0 (no occurrence given) is rendered as the bare name, so "SU" renders as "SU",
+            // 1 as "1SU" and -1 as "-1SU".
+            if ( Offset == 0 )
                 return Name;
 
             return Offset + Name;
