@@ -209,7 +209,7 @@ namespace Lanlavik.IO {
                 drive = drive[0].ToString();
             }
             drive += ":";
-            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\DOS Devices", true);
+            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\DOS Devices", false);
             if (key != null) {
                 // Returns the mapped folder, with the four-character prefix removed. For example,
                 // \??\C:\Data gives C:\Data.
