@@ -180,7 +180,7 @@ namespace Lanlavik.IO {
             // DriveHelper.IsMapDrive alone.
             bool result = true;
             try {
-                RegistryKey pDosDevicesRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\DOS Devices", true);
+                RegistryKey pDosDevicesRegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\DOS Devices", false);
                 if (pDosDevicesRegKey != null) {
                     if (pDosDevicesRegKey.GetValue(drive) == null) {
                         result = false;
