@@ -80,5 +80,22 @@ namespace Backend.Tests.CoreRest
                 File.Delete(pfx);
             }
         }
+
+        [Fact]
+        public void AFailedSaveOfACollectionKeepsTheExistingFile()
+        {
+            string pfx = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pfx");
+            try
+            {
+                var certificates = new CertificateInformationCollection { CreatePfx(pfx, "secret-3"), new CertificateInformation(new CertificateIdentity()) };
+                byte[] before = File.ReadAllBytes(pfx);
+                Assert.Throws<CertificateException>(() => CertificateHelper.SaveTo(certificates, pfx, Secure("secret-3")));
+                Assert.Equal(before, File.ReadAllBytes(pfx));
+            }
+            finally
+            {
+                File.Delete(pfx);
+            }
+        }
     }
 }

@@ -620,16 +620,16 @@ namespace Lanlavik.Security.Cryptography
             
             try
             {
-                // The existing file is deleted before export, so an export failure afterwards
-                // leaves no file at all.
-                if (File.Exists(certificateFilePath))
-                {
-                    File.Delete(certificateFilePath);
-                }
-
                 Byte[] data = certificateInformation.CertificateInstance.Export(X509ContentType.Pfx, filePassword);
                 if (( data != null ) && ( data.Length > 0 ))
                 {
+                    // The existing file is deleted only once the export has succeeded, so an
+                    // export failure leaves it as it was.
+                    if (File.Exists(certificateFilePath))
+                    {
+                        File.Delete(certificateFilePath);
+                    }
+
                     // FileMode.Create with FileShare.None writes the exported bytes exclusively.
                     using (FileStream newKeyFile = new FileStream(certificateFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 1))
                     {
@@ -675,21 +675,21 @@ namespace Lanlavik.Security.Cryptography
                 // and only that file is deleted and written.
                 certificateFilePath = Path.ChangeExtension(certificateFilePath, ".pfx"); // car export en Pfx
 
-                if (File.Exists(certificateFilePath))
-                {
-                    File.Delete(certificateFilePath);
-                }
-
                 Byte[] data = null;
                 X509Certificate2Collection certificateCollection = certificateInformations.ToCertificates();
                 // Export happens only when every entry produced a certificate; a count mismatch
-                // leaves data null and raises the export error.
+                // leaves data null and raises the export error, and an existing file is kept.
                 if (certificateCollection != null && certificateCollection.Count == certificateInformations.Count)
                 {
                     data = certificateCollection.Export(X509ContentType.Pfx, InternalCertificate.CreateString(filePassword));
                 }
                 if (( data != null ) && ( data.Length > 0 ))
                 {
+                    if (File.Exists(certificateFilePath))
+                    {
+                        File.Delete(certificateFilePath);
+                    }
+
                     using (FileStream newKeyFile = new FileStream(certificateFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 1))
                     {
                         newKeyFile.Write(data, 0, data.Length);
