@@ -321,6 +321,18 @@ namespace Backend.Tests.ServiceModel
             Assert.Equal("secret", context.Password);
         }
 
+        [Fact]
+        public void Threads_resolving_one_uncached_type_name_at_the_same_time_all_get_the_type()
+        {
+            var barrier = new Barrier(8);
+            Task<Type>[] resolutions = Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() =>
+            {
+                barrier.SignalAndWait();
+                return SingleChannelSerializerWithDataContractsSerializer.GetTypeFromAssemblyQualifiedName(typeof(PingService).AssemblyQualifiedName);
+            }, TaskCreationOptions.LongRunning)).ToArray();
+            Assert.All(resolutions, resolution => Assert.Same(typeof(PingService), resolution.Result));
+        }
+
         [ServiceContract]
         public interface ITwoEndpointsContract
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -275,7 +276,7 @@ namespace Lanlavik.ServiceModel.Serialization
 			return this.Serialize<Dictionary<string, object>>(properties);
 		}
 
-		private static readonly Dictionary<string, Type> _typeCache = new Dictionary<string, Type>();
+		private static readonly ConcurrentDictionary<string, Type> _typeCache = new ConcurrentDictionary<string, Type>();
 
 		//Les Regex utilisées pour extraire les différentes informations
 		internal static readonly string FullTypeNameKey = "FullTypeName";
@@ -431,7 +432,7 @@ namespace Lanlavik.ServiceModel.Serialization
 
 			if (type != null)
 			{
-				_typeCache.Add(assemblyQualifiedTypeName, type);
+				_typeCache.TryAdd(assemblyQualifiedTypeName, type);
 			}
 			else
 			{
