@@ -297,6 +297,30 @@ namespace Backend.Tests.ServiceModel
         }
 
         [Fact]
+        public void In_warning_mode_a_call_without_a_token_passes_the_check_when_a_provider_gives_a_tenant()
+        {
+            GlobalAuthenticationInfoProvidersCollection.Instance.RegisterAuthenticationInfoProvider(new TenantProvider());
+            SetupParameters hostSetup = SetupParameters.Default;
+            SetupParameters.Default = new SetupParameters();
+            SetupParameters.Default.Service["ServiceEndpointsAuthentication"] = "Warning";
+            try
+            {
+                new ServiceAuthenticationChecker(new TokensContext()).CheckAuthorization(typeof(ITwoEndpointsContract).GetMethod(nameof(ITwoEndpointsContract.Ping)), null);
+            }
+            finally
+            {
+                SetupParameters.Default = hostSetup;
+            }
+        }
+
+        private sealed class TenantProvider : IAuthenticationInfoProvider
+        {
+            public TenantScheme GetTenantScheme(string applicationName, ClientContextBase clientContext) => default(TenantScheme);
+            public TenantScheme GetTenantScheme(string applicationName, ServiceContextBase serviceContext) => (TenantScheme)("IP", "12", "Main", "bob");
+            public CustomHeader GetAuthenticationHeader(string applicationName, string method, ClientContextBase clientContext) => null;
+        }
+
+        [Fact]
         public void Two_threads_writing_one_context_at_the_same_time_both_keep_their_update()
         {
             var context = new ClientContextBase();

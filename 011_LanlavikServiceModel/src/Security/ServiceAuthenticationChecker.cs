@@ -72,7 +72,7 @@ namespace Lanlavik.ServiceModel.Security
                 // Check token validity.
                 Trace.WriteLine("ServiceAuthenticationChecker : Demande de validation du jeton.", TraceLevel.Debug);
                 // In Warning mode the error handler only traces, so execution goes on and an
-                // invalid token is still stored below.
+                // invalid token is still stored below, when there is one.
                 if (!JsonWebTokenHelper.IsTokenValid(accessToken))
                 {
                     // Invalid token !
@@ -80,7 +80,10 @@ namespace Lanlavik.ServiceModel.Security
                 }
 
                 // Store query identity with its method.
-                StoreToken(accessToken);
+                if (!string.IsNullOrEmpty(accessToken))
+                {
+                    StoreToken(accessToken);
+                }
 
             }
             catch (MessageHeaderException)
