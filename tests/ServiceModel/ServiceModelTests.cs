@@ -19,6 +19,8 @@ using Lanlavik.ServiceModel.Configuration.Internal;
 using Lanlavik.ServiceModel.Runtime.Proxies;
 using Lanlavik.ServiceModel.Security;
 using Lanlavik.ServiceModel.Serialization;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using Xunit;
 
 namespace Backend.Tests.ServiceModel
@@ -355,6 +357,20 @@ namespace Backend.Tests.ServiceModel
                 return SingleChannelSerializerWithDataContractsSerializer.GetTypeFromAssemblyQualifiedName(typeof(PingService).AssemblyQualifiedName);
             }, TaskCreationOptions.LongRunning)).ToArray();
             Assert.All(resolutions, resolution => Assert.Same(typeof(PingService), resolution.Result));
+        }
+
+        [Fact]
+        public void A_single_channel_proxy_passes_a_ref_parameter_with_its_type()
+        {
+            string code = SyntaxFactory.NamespaceDeclaration(SyntaxFactory.IdentifierName("Generated")).WithSingleChannelProxyClass(typeof(IRefContract)).NormalizeWhitespace().ToFullString();
+            Assert.Contains("new Lanlavik.ServiceModel.SingleChannelCallParameter(count, typeof(System.Int32),", code);
+        }
+
+        [ServiceContract]
+        public interface IRefContract
+        {
+            [OperationContract]
+            void Count(ref int count);
         }
 
         [ServiceContract]

@@ -681,7 +681,7 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
                 IList<ArgumentSyntax> ctorArgs = new List<ArgumentSyntax>();
                 ctorArgs.Add(SyntaxFactory.Argument(SyntaxFactory.IdentifierName(param.Name)));
                 Type paramType = param.ParameterType;
-                if (param.IsOut)
+                if (param.ParameterType.IsByRef)
                 {
                     paramType = param.ParameterType.GetElementType();
                 }
