@@ -373,6 +373,20 @@ namespace Backend.Tests.ServiceModel
             void Count(ref int count);
         }
 
+        [Fact]
+        public void The_wcf_clone_of_a_contract_that_names_itself_keeps_that_name_once()
+        {
+            string code = SyntaxFactory.NamespaceDeclaration(SyntaxFactory.IdentifierName("Generated")).WithWcfStandardClonedInterface(typeof(INamedContract)).NormalizeWhitespace().ToFullString();
+            Assert.Contains("ServiceContractAttribute(Name = \"Named\")]", code);
+        }
+
+        [ServiceContract(Name = "Named")]
+        public interface INamedContract
+        {
+            [OperationContract]
+            string Ping();
+        }
+
         [ServiceContract]
         public interface ITwoEndpointsContract
         {

@@ -180,10 +180,9 @@ namespace Lanlavik.ServiceModel.Runtime.Proxies
                     arguments = arguments.Add(SyntaxFactory.AttributeArgument(GetAttributeArgumentExpression(namedArg.TypedValue)).WithNameEquals(SyntaxFactory.NameEquals(SyntaxFactory.IdentifierName(namedArg.MemberName))));
                 }
                 // The clone has a different interface name. Forcing Name to the original type name
-                // keeps the WCF contract name the same as the original contract's. This argument
-                // is added after any copied ones, so an explicit Name already present would appear
-                // twice.
-                if (attributeData.AttributeType.FullName == typeof(ServiceContractAttribute).FullName)
+                // keeps the WCF contract name the same as the original contract's. An explicit Name
+                // already copied above is kept as it is.
+                if (attributeData.AttributeType.FullName == typeof(ServiceContractAttribute).FullName && !attributeData.NamedArguments.Any(namedArg => namedArg.MemberName == "Name"))
                 {
                     arguments = arguments.Add(SyntaxFactory.AttributeArgument(SyntaxFactory.LiteralExpression(SyntaxKind.StringLiteralExpression, SyntaxFactory.Literal(iType.Name))).WithNameEquals(SyntaxFactory.NameEquals(SyntaxFactory.IdentifierName("Name"))));
                 }
