@@ -1694,7 +1694,7 @@ namespace Lanlavik.UpdaterService
                                     bool isStillNeeded = CheckIfUpdateIsStillNeeded(applicationName, packageFile, packageUpdate, registeredApplicationsByRadical);
                                     if (packageUpdate.PackageDescription.PackageDataType == SetupPackageType.Bundle && string.Equals(applicationName, "CO"))
                                     {
-                                        isStillNeeded = CheckIfUpdateIsStillNeeded("CP", packageFile, packageUpdate, registeredApplicationsByRadical);
+                                        isStillNeeded = isStillNeeded || CheckIfUpdateIsStillNeeded("CP", packageFile, packageUpdate, registeredApplicationsByRadical);
                                     }
                                     if (!isStillNeeded)
                                     {

@@ -134,6 +134,23 @@ namespace Backend.Tests.Updater
             Assert.DoesNotContain("ne semble pas contenir de mise à jour valide", launched.ErrorMessage);
             Assert.Contains("wtsapi32", launched.ErrorMessage);
         }
+
+        // The repository's cleaning keeps a CO bundle that a CO application still needs, though
+        // no CP application needs it.
+        [Fact]
+        public void CleaningKeepsACoBundleNeededByCo()
+        {
+            _environment.Service.SetUpdaterSettings(new ApplicationUpdaterSettingsV1("CO", UpdaterEnvironment.NewFolder("co")) { CurrentVersion = new Version(1, 0, 0, 0), PlanningSettings = new ApplicationUpdaterPlanningSettingsV1() });
+            // A first cleaning removes the setups (they have no model): the second removes no other.
+            DeploymentService.CleanRepository();
+            Guid bundleId = Guid.NewGuid();
+            string bundle = Path.Combine(_environment.ParamsFolder, DeploymentConst.RepositoryFolder, bundleId + ".dplx");
+            SetupPackageHelper.CreatePackage(new SetupDescription { Id = bundleId, ApplicationName = "CO", Version = "2.0.0.0", PackageDataType = SetupPackageType.Bundle, FullSetup = false }, UpdaterEnvironment.NewFolder("bundle"), bundle);
+            DeploymentService.CleanRepository();
+            File.Copy(_environment.LocalSetupPackage, Path.Combine(_environment.ParamsFolder, DeploymentConst.UpdaterFolder, "local.dplx"), true);
+
+            Assert.True(File.Exists(bundle));
+        }
     }
 
     /// <summary>
