@@ -1116,9 +1116,9 @@ namespace Lanlavik.UpdaterService
                 TraceAggregator.Current.WriteLine("Recherche hors ligne du paquet : " + packageId + " - " + (description.PackageUpdate != null ? "Trouvé" : "Pas trouvé"));
             }
 
-            // In disconnected mode every entry is forced to Server location and marked valid,
-            // whatever was found locally.
-            if (DeploymentService.AllowDisconectedUpdates)
+            // In disconnected mode every entry found is forced to Server location and marked
+            // valid; an entry not found stays NotFound.
+            if (DeploymentService.AllowDisconectedUpdates && description.PackageUpdate != null)
             {
                 description.PackageLocation = PackageLocation.Server;
                 description.PackageUpdate.IsValid = true;

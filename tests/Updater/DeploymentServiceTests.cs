@@ -151,6 +151,32 @@ namespace Backend.Tests.Updater
 
             Assert.True(File.Exists(bundle));
         }
+
+        // Disconnected updates, server out of reach: a params package of the index whose file is
+        // gone is passed over, and the other one is still offered.
+        [Fact]
+        public void DisconnectedParamsOfferedDespiteAMissingOne()
+        {
+            string downloaded = Path.Combine(_environment.ParamsFolder, DeploymentConst.UpdaterFolder);
+            Guid missingId = Guid.NewGuid(), paramsId = Guid.NewGuid();
+            UpdaterEnvironment.CreatePackage(missingId, SetupPackageType.Params, "1.0.0.0", "params", downloaded);
+            UpdaterEnvironment.CreatePackage(paramsId, SetupPackageType.Params, "1.0.0.0", "params", downloaded);
+            _environment.Service.GetRegisteredUpdates(UpdaterEnvironment.Application, _environment.ApplicationPath);
+            File.Delete(Path.Combine(_environment.ParamsFolder, DeploymentConst.RepositoryFolder, missingId + ".dplx"));
+            SetupParameters.Default.Service["CheckSetupStillValid"] = false;
+            ServiceProviderHelperBase.TestServiceProvider = new UpdaterEnvironment.UpdateServerProvider(new Uri("http://127.0.0.1:9/UpdateServer/"));
+            try
+            {
+                SimpleBusinessResult<SetupDescriptionV1> result = _environment.Service.GetMostRelevantUpdateDescription(UpdaterEnvironment.CreateInfos(_environment.ApplicationPath, _environment.ModelId), UpdateKindFiltersV1.Parameters);
+
+                Assert.Equal(paramsId, result.Value?.Id);
+            }
+            finally
+            {
+                SetupParameters.Default.Service["CheckSetupStillValid"] = null;
+                ServiceProviderHelperBase.TestServiceProvider = new UpdaterEnvironment.UpdateServerProvider(_environment.ServerAddress);
+            }
+        }
     }
 
     /// <summary>
