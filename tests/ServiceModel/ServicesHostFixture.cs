@@ -174,15 +174,16 @@ namespace Backend.Tests.ServiceModel
             ServiceProvider.Initialize(new ServiceParametersBase(Side.Client));
             Assert.Equal("Client", ServiceProvider.DefaultClientConfigurationName);
 
+            // The principal provider, which the test threads' providers are made from, may be missing
+            // even where this thread has a provider of its own (made while another test's TestServiceProvider was set).
             try
             {
-                UseClientConfiguration();
+                ServiceProvider.CreateSingletonInstance(new ClientContextBase());
             }
             catch (InitializeServiceProviderException)
             {
-                ServiceProvider.CreateSingletonInstance(new ClientContextBase());
-                UseClientConfiguration();
             }
+            UseClientConfiguration();
         }
 
         /// <summary>
@@ -252,6 +253,8 @@ namespace Backend.Tests.ServiceModel
         {
             var server = new SqlServerStandIn(1433);
             server.CreateCommonDatabaseKeyAndLogin();
+            // The common base is set up with the shipped configuration, whichever fixture or test ran before.
+            SetupParameters.Default = SetupParameters.Load(Path.Combine(ServicesHostFixture.BuiltHostDirectory, SetupProvider.SetupConfigFileName));
             Data.SqlClientTests.OnFreshThread(() => DataBaseManager.UpdateCommonBase(server.DataSource));
             return server;
         }
